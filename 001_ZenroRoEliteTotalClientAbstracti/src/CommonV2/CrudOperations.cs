@@ -1,0 +1,9 @@
+namespace ZenroRo.Elite.TotalClient.Abstractions.CommonV2;
+
+[Flags]
+public enum CrudOperations
+{
+    Create,
+    Update,
+    Delete
+}

@@ -1,0 +1,9 @@
+namespace ZenroRo.Elite.TotalClient.Abstractions.DesignCollectionsV2.EditorV2;
+
+/// <summary>
+/// Its only member is Published, so its value is 0.
+/// </summary>
+public enum CollectionStatusV2
+{
+    Published
+}

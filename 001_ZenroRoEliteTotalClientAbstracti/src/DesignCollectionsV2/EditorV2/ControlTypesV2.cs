@@ -1,0 +1,13 @@
+namespace ZenroRo.Elite.TotalClient.Abstractions.DesignCollectionsV2.EditorV2;
+
+/// <summary>
+/// Other is the first member, so it is the default value 0.
+/// </summary>
+public enum ControlTypesV2
+{
+    Other,
+    Floor,
+    Message,
+    Arrow,
+    TimeDate
+}

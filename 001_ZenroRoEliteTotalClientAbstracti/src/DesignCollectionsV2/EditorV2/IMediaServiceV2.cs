@@ -1,0 +1,32 @@
+using ZenroRo.Elite.TotalClient.Abstractions.CommonV2;
+using ZenroRo.ElitePI.DesignerV2.Abstractions.DesignElements;
+
+namespace ZenroRo.Elite.TotalClient.Abstractions.DesignCollectionsV2.EditorV2;
+
+/// <summary>
+/// Contract for media paths and for converting media to fit a target rectangle.
+/// </summary>
+public interface IMediaServiceV2
+{
+    string GetPathFromMediaUUID(string mediaUUID);
+
+    string GetMediaExtension(string elitepath);
+
+    Task<Stream> GetVideoThumbnail(Stream videostream, string ext, RectDTO rect,  CancellationToken cancellationToken);
+    /// <summary>
+    /// Each fit method gets a stream, a path, a content type and a target size. It reports progress
+    /// through the callback and returns the new stream with its content type.
+    /// </summary>
+    Task<(Stream stream, string contenttype)> ScaleToFitMediaAsync(Stream ms, string path, string contenttype, RectDTO size, Func<UploadProgressEventArgs, Task> updateprogressasync, CancellationToken ct);
+    Task<(Stream stream, string contenttype)> StretchToFitMediaAsync(Stream ms, string path, string contenttype, RectDTO size, Func<UploadProgressEventArgs, Task> updateprogressasync, CancellationToken ct);
+    Task<(Stream stream, string contenttype)> PreserveSizeMediaAsync(Stream ms, string path, string contenttype, RectDTO size, Func<UploadProgressEventArgs, Task> updateprogressasync, CancellationToken ct);
+    /// <summary>
+    /// Either part of the returned pair may be null.
+    /// </summary>
+    Task<(Stream? stream,string? contenttype)> CleanMediaStream(string elitepath, Stream stream, CancellationToken ct, RectDTO size, Func<ConversionProgressDTO,Task> progressfunction);
+    /// <summary>
+    /// This one takes the same arguments as the other fit methods.
+    /// </summary>
+    Task<(Stream stream, string contenttype)> PreserveSizeCenterMediaAsync(Stream ms, string path, string contenttype, RectDTO size, Func<UploadProgressEventArgs, Task> updateprogressasync, CancellationToken ct);
+    Task<(Stream stream, string contenttype)> ScaleToFullMediaAsync(Stream ms, string path, string contenttype, RectDTO size, Func<UploadProgressEventArgs, Task> updateprogressasync, CancellationToken ct);
+}

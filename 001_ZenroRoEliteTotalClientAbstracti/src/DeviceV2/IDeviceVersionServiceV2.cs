@@ -1,0 +1,15 @@
+namespace ZenroRo.Elite.TotalClient.Abstractions.DeviceV2;
+
+/// <summary>
+/// Works out whether a device's product version needs updating.
+/// </summary>
+public interface IDeviceVersionServiceV2
+{
+    Version GetTargetVersion();
+    Task<Stream> GetTargetVersionStreamAsync(CancellationToken cancellationToken);
+    (bool isNewVersionAvailable, bool FailedValidation) GetUpdateStatus(string productversion);
+    /// <summary>
+    /// The result is nullable.
+    /// </summary>
+    Task<string?> ValidateEEPStreamAsync(Stream content, CancellationToken cancellationToken);
+}

@@ -1,0 +1,3 @@
+namespace ZenroRo.Elite.TotalClient.Abstractions.Graph;
+
+public record ENetNode : Node;

@@ -1,0 +1,14 @@
+namespace ZenroRo.Elite.TotalClient.Abstractions.Graph;
+
+/// <summary>
+/// Flags: Bank is 1, Group is 2 and Car is 4; All is 7, which sets all three bits.
+/// </summary>
+[Flags]
+public enum GraphContainment
+{
+    Bank = 1,
+    Group = 2,
+    Car = 4,
+    Collection = 5,
+    All = 7
+}

@@ -1,0 +1,16 @@
+namespace ZenroRo.Elite.TotalClient.Abstractions.Jobs;
+
+/// <summary>
+/// Recurring is the first member, so it is the default value 0.
+/// </summary>
+public enum JobStatuses
+{
+    Recurring,
+    Enqueued,
+    Scheduled,
+    Failed,
+    Deleted,
+    Processing,
+    Awaiting,
+    Succeeded
+}

@@ -1,0 +1,31 @@
+using ZenroRo.Core.Tools.AsyncEvent;
+
+namespace ZenroRo.Elite.TotalClient.Abstractions.NotificationV2;
+
+/// <summary>
+/// Stores user notifications, counts those still active and raises changes in batches.
+/// </summary>
+public interface INotificationServiceV2 : ISimpleRefreshEvent
+{
+    Task PushNotificationAsync(string message, MessageTypes level, CancellationToken cancellationToken);
+
+    Task<List<NotificationDTOV2>> GetAllNotificationsAsync(CancellationToken cancellationToken);
+
+    /// <summary>
+    /// Clearing marks notifications as no longer active; it is separate from deleting them.
+    /// </summary>
+    Task SetNotificationsClearAsync(NotificationUUID[] notificationUUID, CancellationToken cancellationToken);
+
+    Task<int> GetActiveCountAsync(CancellationToken cancellationToken);
+    Task<int> GetActiveCountForLevelAsync(MessageTypes notificationType, CancellationToken cancellationToken);
+
+    event AsyncEventHandler<NotificationDTOV2[]> NotificationsChanged;
+}
+
+public enum MessageTypes
+{
+    Info,
+    Warning,
+    Error,
+    Success
+}

@@ -1,0 +1,9 @@
+namespace ZenroRo.ElitePI.DesignerV2.Controls;
+
+/// <summary>
+/// The core control 'Control Element'
+/// </summary>
+public class GenericControl : Control
+{
+
+}

@@ -1,0 +1,11 @@
+using Microsoft.AspNetCore.Components;
+
+namespace ZALNOTOR.UI.Components.Components.Common
+{
+    /// <summary>
+    /// Intentionally empty.
+    /// </summary>
+    public class PropertyColumnDeviceSubscription : ComponentBase
+    {
+    }
+}

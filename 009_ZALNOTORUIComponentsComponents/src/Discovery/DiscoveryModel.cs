@@ -1,0 +1,85 @@
+namespace ZALNOTOR.UI.Components.Components.Discovery;
+
+using ZenroRo.Core.Tools.Collections;
+using ZenroRo.FluentUI.Common.DataGrid.ColumnLayouts;
+
+/// <summary>
+/// Each property is a grid column whose header, order, sorting and visibility come from its
+/// ColumnOrdering attribute; properties marked visible: false stay off the default layout.
+/// </summary>
+public class DiscoveryModel
+{
+	[ColumnOrdering("MAC Address", priority: 10, sortable: true)]
+	public string? MACAddress
+	{
+		get; init;
+	}
+
+	[ColumnOrdering("Identity", priority: 20, sortable: true)]
+	public string? Identity
+	{
+		get; init;
+	}
+
+	[ColumnOrdering("Version", priority: 30)]
+	public string? Version
+	{
+		get; init;
+	}
+
+	[ColumnOrdering("Platform", visible: false)]
+	public string? Platform
+	{
+		get; init;
+	}
+
+	[ColumnOrdering("Uptime", visible: false)]
+	public TimeSpan? Uptime
+	{
+		get; init;
+	}
+
+	[ColumnOrdering("SoftwareID", visible: false)]
+	public string? SoftwareID
+	{
+		get; init;
+	}
+
+	[ColumnOrdering("BoardName", visible: false)]
+	public string? BoardName
+	{
+		get; init;
+	}
+
+	[ColumnOrdering("IPv6Address", visible: false)]
+	public string? IPv6Address
+	{
+		get; init;
+	}
+
+	[ColumnOrdering("InterfaceName", visible: false)]
+	public string? InterfaceName
+	{
+		get; init;
+	}
+
+	/// <summary>
+	/// Priority 15 places this column between MAC Address (10) and Identity (20) even though it is
+	/// declared last.
+	/// </summary>
+	[ColumnOrdering("IPv4Address", priority:15, sortable: true)]
+	public string? IPv4Address
+	{
+		get; init;
+	}
+
+	/// <summary>
+	/// Hidden column that still drives the default sort; it starts empty rather than null, so rows
+	/// without a value compare as empty.
+	/// </summary>
+	[ColumnOrdering("Unpack", defaultSort: true, visible: false)]
+	public ValueList<byte> Unpack
+	{
+		get; init;
+	} = [];
+}

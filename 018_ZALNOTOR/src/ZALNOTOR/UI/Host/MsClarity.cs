@@ -1,0 +1,8 @@
+namespace ZALNOTOR.UI.Host;
+
+/// <summary>
+/// Microsoft Clarity
+/// </summary>
+public record MsClarity
+{
+}

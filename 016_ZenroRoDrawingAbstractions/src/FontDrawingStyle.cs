@@ -7,6 +7,8 @@ namespace ZenroRo.Drawing.Abstractions;
 public enum FontDrawingStyle
 {
     Regular = 0,
+    Normal = Regular,
+    normal = Regular,
     Bold = 1,
     Italic = 2,
     BoldItalic = Bold | Italic,

@@ -1,5 +1,4 @@
 using ZenroRo.Core.Tools.Collections;
-using ZenroRo.Core.Tools.Collections.Interfaces;
 using ZenroRo.Elite.TotalClient.Abstractions.CommonV2;
 using System;
 

@@ -1,8 +1,4 @@
 using ZenroRo.Elite.TotalClient.Abstractions.SubscriptionsV2;
-using ZenroRo.Elite.TotalClient.DAL.DisplayDeviceModel;
-using ZenroRo.Elite.TotalClient.DAL.ENETModel;
-using ZenroRo.Elite.TotalClient.DAL.Model.DisplayDeviceModel;
-using ZenroRo.Elite.TotalClient.DAL.ScanningModel;
 using Microsoft.Data.Sqlite;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;

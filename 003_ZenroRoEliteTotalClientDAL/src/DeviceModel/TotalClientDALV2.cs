@@ -1,5 +1,3 @@
-using ZenroRo.Emulator.UartClient.DAL.AppSettings;
-using ZenroRo.Emulator.UartClient.DAL.DeviceModel.Enums;
 using Microsoft.EntityFrameworkCore;
 using System.Text.Json;
 

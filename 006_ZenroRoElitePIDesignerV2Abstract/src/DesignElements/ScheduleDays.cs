@@ -16,4 +16,7 @@ public enum ScheduleDays
     Friday = 0b010_0000,
     Saturday = 0b100_0000,
     All = 0b111_1111,
+    // The design file's own "every day" bit (Design.ALL_MASK), set beside or instead of the days.
+    ScheduleDays_Everyday = 0b1000_0000,
+    EveryDay = ScheduleDays_Everyday,
 }

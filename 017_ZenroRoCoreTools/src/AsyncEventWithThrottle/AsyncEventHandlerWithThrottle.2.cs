@@ -43,7 +43,7 @@ public class AsyncEventHandlerWithThrottle<T, U> : IDisposable
             var helper = this.tranformation.Invoke(x);
             // Handlers receive the transformed arguments once per batch, not once per raised item.
             await Event.InvokeAsync(this, helper);
-        }, callOnDispose: true);
+        }, FireOnFirst: true);
 
         // Assigned after the throttle is built; code that fires the throttle earlier in the
         // constructor would see this field still null.

@@ -1,4 +1,3 @@
-using ZenroRo.Core.Tools.Services;
 using ZenroRo.ElitePI.DesignerV2.Abstractions.DesignElements;
 using System;
 using System.Collections.Generic;

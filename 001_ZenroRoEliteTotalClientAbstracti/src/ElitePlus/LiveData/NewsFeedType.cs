@@ -9,5 +9,10 @@ public enum NewsFeedType
     World = 2,
     Top = 3,
     Political = 4,
-    Business = 5
+    Business = 5,
+    // The stored default of a new subscription (no feed chosen, the device's own data), and the
+    // customer's own feed.
+    WithDeviceData = 0,
+    None = WithDeviceData,
+    Proprietary = 6
 }

@@ -1,4 +1,5 @@
 using ZenroRo.Core.Tools;
+using ZenroRo.Core.Tools.AsyncEvent;
 using ZenroRo.Core.Tools.Collections;
 using ZenroRo.NetworkDiscovery.Abstractions;
 using Microsoft.Extensions.Hosting;

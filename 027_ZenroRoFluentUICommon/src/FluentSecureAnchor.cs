@@ -29,10 +29,10 @@ public class FluentSecureAnchor : FluentAnchor, IFluentSecureElement
 	public Icon? IconStartLocked { get; set; }
 
 	[Parameter]
-	public Icon? IconEndLocked { get; set; } = new LockClosed().WithColor(Color.FillInverse);
+	public Icon? IconEndLocked { get; set; } = new LockClosed().WithColor(Microsoft.FluentUI.AspNetCore.Components.Color.FillInverse);
 
 	[Parameter]
-	public Appearance AppearanceLocked { get; set; } = Appearance.Outline;
+	public Appearance AppearanceLocked { get; set; } = Microsoft.FluentUI.AspNetCore.Components.Appearance.Outline;
 
 	[Parameter]
 	public object? Resource { get; set; }

@@ -35,7 +35,7 @@ public class FluentSecureButton : FluentButton, IFluentSecureElement
 	public Icon? IconStartLocked { get; set; }
 
 	[Parameter]
-	public Icon? IconEndLocked { get; set; } = new LockClosed().WithColor(Color.FillInverse);
+	public Icon? IconEndLocked { get; set; } = new LockClosed().WithColor(Microsoft.FluentUI.AspNetCore.Components.Color.FillInverse);
 
 	[Parameter]
 	public object? Resource { get; set; }

@@ -33,7 +33,7 @@ public class FluentSecureNavLink : FluentNavLink, IFluentSecureElement
 	public Icon? IconStartLocked { get; set; }
 
 	[Parameter]
-	public Icon? IconEndLocked { get; set; } = new LockClosed().WithColor(Color.FillInverse);
+	public Icon? IconEndLocked { get; set; } = new LockClosed().WithColor(Microsoft.FluentUI.AspNetCore.Components.Color.FillInverse);
 
 
 	[Parameter]

@@ -32,7 +32,7 @@ public class FluentSecureSwitch : FluentSwitch, IFluentSecureElement
 	public Icon? IconStartLocked { get; set; }
 
 	[Parameter]
-	public Icon? IconEndLocked { get; set; } = new LockClosed().WithColor(Color.FillInverse);
+	public Icon? IconEndLocked { get; set; } = new LockClosed().WithColor(Microsoft.FluentUI.AspNetCore.Components.Color.FillInverse);
 
 	[Parameter]
 	public object? Resource { get; set; }

@@ -27,7 +27,7 @@ namespace ZenroRo.FluentUI.Common
         private Func<TGridItem, string> compiledPropertyExpression;
         private Func<TGridItem, string> compiledPropertyExpressionURL { get; set; }
 
-        private GridSort<TGridItem> _customSortBy;
+        private IGridSort<TGridItem> _customSortBy;
 
         private GridSort<TGridItem> _sortBuilder;
 
@@ -62,7 +62,7 @@ namespace ZenroRo.FluentUI.Common
 
 
         [Parameter]
-        public override GridSort<TGridItem>? SortBy
+        public override IGridSort<TGridItem>? SortBy
         {
             // A caller-supplied SortBy overrides the built-in address sort; the built-in sort
             // applies only while none is given.

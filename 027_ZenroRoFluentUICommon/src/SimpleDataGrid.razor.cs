@@ -31,9 +31,9 @@ public class SimpleDataGrid<TGridItem> : ComponentBase
 
             foreach (var property in properties)
             {
-                __Blazor.ZenroRo.FluentUI.Common.SimpleDataGrid.TypeInference.CreateTemplateColumn_0<TGridItem>(__builder2, 9, 10, true, 11, property.Name, 12, new global::System.Nullable<bool>(true), 13, sort(property), 14, (global::Microsoft.AspNetCore.Components.RenderFragment<TGridItem>)((context) => (__builder3) => {__builder3.AddContent(15, GetString(property, context));
+                __builder2.OpenComponent<global::Microsoft.FluentUI.AspNetCore.Components.TemplateColumn<TGridItem>>(9); __builder2.AddComponentParameter(10, "Tooltip", true); __builder2.AddComponentParameter(11, "Title", property.Name); __builder2.AddComponentParameter(12, "Sortable", new global::System.Nullable<bool>(true)); __builder2.AddComponentParameter(13, "SortBy", sort(property)); __builder2.AddComponentParameter(14, "ChildContent", (global::Microsoft.AspNetCore.Components.RenderFragment<TGridItem>)((context) => (__builder3) => {__builder3.AddContent(15, GetString(property, context));
                 }
-                ));
+                )); __builder2.CloseComponent();
             }
         }
         ));

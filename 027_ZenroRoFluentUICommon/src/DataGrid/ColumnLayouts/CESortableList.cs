@@ -37,7 +37,7 @@ public class CESortableList : ComponentBase
         {
             __builder2.OpenElement(7, "div");
             __builder2.AddAttribute(8, "class", "sortable-grab");
-            __Blazor.ZenroRo.FluentUI.Common.DataGrid.ColumnLayouts.CESortableList.TypeInference.CreateFluentIcon_0<global::Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size20.ArrowSort>(__builder2, 9, 10, new global::Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size20.ArrowSort());
+            __builder2.OpenComponent<global::Microsoft.FluentUI.AspNetCore.Components.FluentIcon<global::Microsoft.FluentUI.AspNetCore.Components.Icon>>(9); __builder2.AddComponentParameter(10, "Value", new global::Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size20.ArrowSort()); __builder2.CloseComponent();
             __builder2.CloseElement();
             __builder2.AddMarkupContent(11, "\r\n        ");
             __builder2.OpenElement(12, "div");

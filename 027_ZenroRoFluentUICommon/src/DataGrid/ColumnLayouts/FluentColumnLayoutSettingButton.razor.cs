@@ -1,6 +1,6 @@
 using Microsoft.FluentUI.AspNetCore.Components;
-using Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size20;
-using Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size16;
+using static Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size20;
+using static Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size16;
 using Microsoft.AspNetCore.Components;
 namespace ZenroRo.FluentUI.Common.DataGrid.ColumnLayouts;
 

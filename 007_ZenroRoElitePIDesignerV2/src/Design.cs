@@ -1,6 +1,5 @@
 using ZenroRo.ElitePI.DesignerV2.Abstractions.Storage;
 using ZenroRo.ElitePI.DesignerV2.Controls;
-using ZenroRo.ElitePI.DesignerV2.Linear;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,7 +1,6 @@
 using ZenroRo.ElitePI.DesignerV2.Abstractions.DesignElements;
 using ZenroRo.Core.Tools;
 using ZenroRo.Core.Tools.Collections;
-using ZenroRo.ElitePI.DesignerV2.Abstractions.InifileMappings;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using System.Text.RegularExpressions;

@@ -1,4 +1,3 @@
-using ZenroRo.Abstractions;
 using ZenroRo.ElitePI.DesignerV2.Abstractions.DesignElements;
 
 namespace ZenroRo.ElitePI.DesignerV2;

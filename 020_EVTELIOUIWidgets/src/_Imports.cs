@@ -8,23 +8,6 @@ using Microsoft.AspNetCore.Components.WebAssembly.Http;
 using Microsoft.JSInterop;
 using EVTELIO.UI.Widgets;
 using EVTELIO.UI.Widgets.BarCodes;
-using EVTELIO.UI.Widgets.Calendar;
-using EVTELIO.UI.Widgets.Cards;
-using EVTELIO.UI.Widgets.Elements;
-using EVTELIO.UI.Widgets.Grid;
-using EVTELIO.UI.Widgets.Inputs;
-using EVTELIO.UI.Widgets.Inputs.Auto;
-using EVTELIO.UI.Widgets.Inputs.CodeInput;
-using EVTELIO.UI.Widgets.Inputs.CSKEditor;
-using EVTELIO.UI.Widgets.Inputs.Selectors;
-using EVTELIO.UI.Widgets.Labels;
-using EVTELIO.UI.Widgets.Layout;
-using EVTELIO.UI.Widgets.MobileEvents;
-using EVTELIO.UI.Widgets.Reports;
-using EVTELIO.UI.Widgets.Selectors;
-using EVTELIO.UI.Widgets.SliderElements;
-using EVTELIO.UI.Widgets.Swapper;
-using EVTELIO.UI.Widgets.Tabs;
 
 namespace EVTELIO.UI.Widgets;
 

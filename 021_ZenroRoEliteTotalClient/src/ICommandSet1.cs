@@ -1,10 +1,8 @@
-using ZenroRo.Elite.Enums;
 
 using ZenroRo.Network.SSHHelper;
 using ZenroRo.Network.SSHHelper.ZenroRo;
 using ZenroRo.Network.SSHHelper.ZenroRo.Network.SSHHelper;
 using ZenroRo.Network.SSHHelper.ZenroRo.Network.SSHHelper.Elite;
-using ZenroRo.Network.SSHHelper.MFC;
 
 using Renci.SshNet;
 using Renci.SshNet.Common;
@@ -15,7 +13,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using ZenroRo.Core.Tools.BackgroundProgress;
 using ZenroRo.Elite.TotalClient.DAL.DeviceModel;
-using ZenroRo.Elite.TotalClient.DAL.DeviceModel.Network;
 using System.IO;
 
 namespace ZenroRo.Elite.TotalClient

@@ -1,6 +1,5 @@
 using ZenroRo.Network;
 using ZenroRo.Network.SSHHelper;
-using ZenroRo.Network.SSHHelper.ZenroRo.Elite;
 using ZenroRo.Network.SSHHelper.ZenroRo.Network.SSHHelper;
 using ZenroRo.Network.SSHHelper.ZenroRo.Network.SSHHelper.Elite;
 

@@ -1,8 +1,6 @@
 using ZenroRo.Core.Tools.BackgroundProgress;
-using ZenroRo.Core.Tools.VersionHelper;
 using ZenroRo.Elite.TotalClient.Abstractions.RemoteServicesV2;
 using ZenroRo.Elite.TotalClient.CommandScripts;
-using ZenroRo.Elite.TotalClient.DownloadMwebcamConfigCommand;
 using ZenroRo.ElitePI;
 using ZenroRo.ElitePI.DesignerV2;
 using Microsoft.Extensions.Logging;

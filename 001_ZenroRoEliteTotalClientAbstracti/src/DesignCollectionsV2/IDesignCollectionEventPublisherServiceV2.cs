@@ -12,5 +12,5 @@ public interface IDesignCollectionEventPublisherServiceV2
     /// <summary>
     /// Awaits delivery of the change notifications raised through the methods above.
     /// </summary>
-    Task FlushAsync(CancellationToken none);
+    Task FlushAsync(CancellationToken none = default);
 }

@@ -19,23 +19,23 @@ public interface IDesignCollectionServiceV2 : ISimpleRefreshEvent
     /// The caller's update action sets the fields of the new collection; the collection itself is
     /// built from the zip stream.
     /// </summary>
-    Task<DesignCollectionDTOV2> CreateDesignCollectionFromZipAsync(Stream ZIPStream, string ZIPName, Action<IDesignCollectionUpdateV2> updateaction, CancellationToken cancellationToken);
+    Task<DesignCollectionDTOV2> CreateDesignCollectionFromZipAsync(Stream ZIPStream, string ZIPName, Action<IDesignCollectionUpdateV2> updateaction, CancellationToken cancellationToken = default);
     /// <summary>
     /// Returns null when no stored collection matches the zip's content.
     /// </summary>
-    Task<DesignCollectionDTOV2?> GetExistingDesignCollectionFromZipOrDefaultAsync(Stream ZIPStream, CancellationToken cancellationToken);
-    Task<DesignCollectionDTOV2> UpdateDesignCollectionAsync(string DesignCollectionUUID, Action<IDesignCollectionUpdateV2> updateaction, CancellationToken cancellationToken);
-    Task<DesignCollectionDTOV2[]> GetDesignCollectionsAsync(CancellationToken cancellationToken);
+    Task<DesignCollectionDTOV2?> GetExistingDesignCollectionFromZipOrDefaultAsync(Stream ZIPStream, CancellationToken cancellationToken = default);
+    Task<DesignCollectionDTOV2> UpdateDesignCollectionAsync(string DesignCollectionUUID, Action<IDesignCollectionUpdateV2> updateaction, CancellationToken cancellationToken = default);
+    Task<DesignCollectionDTOV2[]> GetDesignCollectionsAsync(CancellationToken cancellationToken = default);
     /// <summary>
     /// Takes an array, so several collections can be removed in one call.
     /// </summary>
-    Task RemoveDesignCollectionsAsync(string[] DesignCollectionUUID, CancellationToken cancellationToken);
-    Task<DownloadDesignCollectionResponseWithStream> DownloadDesignCollectionAsZipAsync(string DesignCollectionUUID, CancellationToken cancellationToken);
-    Task<DesignCollectionDTOV2> GetDesignCollectionAsync(string DisplayDesignCollectionUUID, CancellationToken cancellationToken);
+    Task RemoveDesignCollectionsAsync(string[] DesignCollectionUUID, CancellationToken cancellationToken = default);
+    Task<DownloadDesignCollectionResponseWithStream> DownloadDesignCollectionAsZipAsync(string DesignCollectionUUID, CancellationToken cancellationToken = default);
+    Task<DesignCollectionDTOV2> GetDesignCollectionAsync(string DisplayDesignCollectionUUID, CancellationToken cancellationToken = default);
     /// <summary>
     /// Returns null when no collection has the given hash.
     /// </summary>
-    Task<DesignCollectionDTOV2?> GetExistingDesignCollectionFromHashOrDefaultAsync(string hash, CancellationToken cancellationToken);
-    Task<DesignCollectionMiniDTOV2[]> GetDesignCollectionMiniDTOs(string[] designUUIDS, CancellationToken cancellationToken);
-    Task<DesignCollectionDTOV2> CopyDesignAsync(DesignCollectionDTOV2 collection, CancellationToken cancellationToken);
+    Task<DesignCollectionDTOV2?> GetExistingDesignCollectionFromHashOrDefaultAsync(string hash, CancellationToken cancellationToken = default);
+    Task<DesignCollectionMiniDTOV2[]> GetDesignCollectionMiniDTOs(string[] designUUIDS, CancellationToken cancellationToken = default);
+    Task<DesignCollectionDTOV2> CopyDesignAsync(DesignCollectionDTOV2 collection, CancellationToken cancellationToken = default);
 }

@@ -7,5 +7,14 @@ public enum DeviceStatusV2
 {
     Offline,
     Online,
-    ScheduledMaintenance = 3
+    ScheduledMaintenance = 3,
+    // States the screens and jobs name; Maintenance fills the free value 2, Available is Online.
+    Maintenance = 2,
+    Stale = 4,
+    Restarting = 5,
+    Uploading = 6,
+    UpgradingSoftware = 7,
+    Sleeping = 8,
+    Testing = 9,
+    Available = Online
 }

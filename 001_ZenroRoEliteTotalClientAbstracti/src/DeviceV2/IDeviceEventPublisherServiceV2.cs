@@ -7,7 +7,7 @@ namespace ZenroRo.Elite.TotalClient.Abstractions.DeviceV2;
 /// </summary>
 public interface IDeviceEventPublisherServiceV2
 {
-    Task FlushAsync(CancellationToken none);
+    Task FlushAsync(CancellationToken none = default);
     void OnDisplayDeviceChanged(string DeviceUUID, CrudOperations crud);
     /// <summary>
     /// The WithParentUpdate flag is passed along with the batch of items.

@@ -6,10 +6,10 @@ namespace ZenroRo.Elite.TotalClient.Abstractions.DeviceV2;
 public interface IDeviceVersionServiceV2
 {
     Version GetTargetVersion();
-    Task<Stream> GetTargetVersionStreamAsync(CancellationToken cancellationToken);
+    Task<Stream> GetTargetVersionStreamAsync(CancellationToken cancellationToken = default);
     (bool isNewVersionAvailable, bool FailedValidation) GetUpdateStatus(string productversion);
     /// <summary>
     /// The result is nullable.
     /// </summary>
-    Task<string?> ValidateEEPStreamAsync(Stream content, CancellationToken cancellationToken);
+    Task<string?> ValidateEEPStreamAsync(Stream content, CancellationToken cancellationToken = default);
 }

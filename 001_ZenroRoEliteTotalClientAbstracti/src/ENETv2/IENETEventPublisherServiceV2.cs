@@ -7,7 +7,7 @@ namespace ZenroRo.Elite.TotalClient.Abstractions.ENETv2;
 /// </summary>
 public interface IENETEventPublisherServiceV2
 {
-    Task FlushAsync(CancellationToken none);
+    Task FlushAsync(CancellationToken none = default);
     void OnENETChanged(string ENETUUID, CrudOperations crud);
     void OnENETChanged(ENETChangedEventArgDTO[] items, bool WithParentUpdate);
 }

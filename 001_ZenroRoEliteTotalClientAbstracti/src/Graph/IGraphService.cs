@@ -8,9 +8,9 @@ namespace ZenroRo.Elite.TotalClient.Abstractions.Graph;
 /// </summary>
 public interface IGraphService 
 {
-    Task<Graph> GetDeviceGraphAsync(CancellationToken clt);
-    Task<Graph> GetDeviceGraphAsync(Func<DeviceDTOV2, bool> filter, GraphContainment graphContainment, CancellationToken clt);
-    Task<Graph> GetCollectionGraphAsync(CancellationToken clt);
+    Task<Graph> GetDeviceGraphAsync(CancellationToken clt = default);
+    Task<Graph> GetDeviceGraphAsync(Func<DeviceDTOV2, bool> filter, GraphContainment graphContainment, CancellationToken clt = default);
+    Task<Graph> GetCollectionGraphAsync(CancellationToken clt = default);
     /// <summary>
     /// startingCollectionUUID is optional and may be null.
     /// </summary>

@@ -7,7 +7,7 @@ namespace ZenroRo.Elite.TotalClient.Abstractions.GroupsV2;
 /// </summary>
 public interface IDeviceGroupEventPublisherServiceV2
 {
-    Task FlushAsync(CancellationToken none);
+    Task FlushAsync(CancellationToken none = default);
     void OnDeviceGroupChanged(string DeviceGroupUUID, CrudOperations crud);
     void OnDeviceGroupMembershipChanged(DeviceGroupMembershipChangedEventArgDTO[] items);
     /// <summary>

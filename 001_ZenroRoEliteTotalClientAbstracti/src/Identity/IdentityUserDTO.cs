@@ -8,6 +8,15 @@ namespace ZenroRo.Elite.TotalClient.Abstractions.Identity;
 public record IdentityUserDTO
 {
     /// <summary>
+    /// An empty user, which the identity service hands back when no user has the ID asked for.
+    /// </summary>
+    [System.Diagnostics.CodeAnalysis.SetsRequiredMembers]
+    public IdentityUserDTO()
+    {
+        Id = string.Empty;
+    }
+
+    /// <summary>
     /// The user ID.
     /// </summary>
     public required string Id { get; init; }

@@ -10,13 +10,13 @@ public interface ILogViewerServiceV2 : ISimpleRefreshEvent
 {
     event AsyncEventHandler<ILogEntryChanged[]> LogEntriesChanged;
 
-    Task<LogEntryDTOV2> GetLogEntryAsync(string LogEntryUUID, CancellationToken cancellationToken);
+    Task<LogEntryDTOV2> GetLogEntryAsync(string LogEntryUUID, CancellationToken cancellationToken = default);
 
-    Task ClearBeforeAsync(DateTime when, CancellationToken cancellationToken);
+    Task ClearBeforeAsync(DateTime when, CancellationToken cancellationToken = default);
 
     /// <summary>
     /// Paging is applied over entries sorted newest first. The predicate is a delegate, so
     /// filtering runs in memory on the entry objects.
     /// </summary>
-    Task<List<LogEntryDTOV2>> GetLogsOrderedByWhenDescendingAsync(int skip, int take, Func<LogEntryDTOV2, bool> predicate, CancellationToken cancellationToken);
+    Task<List<LogEntryDTOV2>> GetLogsOrderedByWhenDescendingAsync(int skip, int take, Func<LogEntryDTOV2, bool> predicate, CancellationToken cancellationToken = default);
 }

@@ -6,5 +6,5 @@ namespace ZenroRo.Elite.TotalClient.Abstractions.LoggingV2;
 /// </summary>
 public interface ILoggerPublisherServiceV2
 {
-    Task PushLog(LogEntryDTOV2 log, CancellationToken cancellationToken);
+    Task PushLog(LogEntryDTOV2 log, CancellationToken cancellationToken = default);
 }

@@ -8,7 +8,7 @@ namespace ZenroRo.Elite.TotalClient.Abstractions.Networks;
 /// </summary>
 public interface INetworkRangeEventPublisherServiceV2
 {
-    Task FlushAsync(CancellationToken none);
+    Task FlushAsync(CancellationToken none = default);
     /// <summary>
     /// OnNetworkRangeChanged queues changes without awaiting; FlushAsync pushes everything queued.
     /// </summary>

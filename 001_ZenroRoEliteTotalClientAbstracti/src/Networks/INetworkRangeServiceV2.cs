@@ -30,12 +30,12 @@ public interface INetworkRangeServiceV2 : ISimpleRefreshEvent
     /// <summary>
     /// The callback fills in the new range fields. The stored result is returned.
     /// </summary>
-    Task<NetworkRangeDTOV2> CreateNetworkRangeAsync(Action<INetworkRangeUpdateV2> updateaction, CancellationToken cancellationToken);
-    Task<NetworkRangeDTOV2> UpdateNetworkRangeAsync(string NetworkRangeUUID, Action<INetworkRangeUpdateV2> updateaction, CancellationToken cancellationToken);
-    Task<NetworkRangeDTOV2[]> GetNetworkRangesAsync(CancellationToken cancellationToken);
-    Task<NetworkRangeDTOV2> GetNetworkRangeAsync(string NetworkRangeUUID, CancellationToken cancellationToken);
+    Task<NetworkRangeDTOV2> CreateNetworkRangeAsync(Action<INetworkRangeUpdateV2> updateaction, CancellationToken cancellationToken = default);
+    Task<NetworkRangeDTOV2> UpdateNetworkRangeAsync(string NetworkRangeUUID, Action<INetworkRangeUpdateV2> updateaction, CancellationToken cancellationToken = default);
+    Task<NetworkRangeDTOV2[]> GetNetworkRangesAsync(CancellationToken cancellationToken = default);
+    Task<NetworkRangeDTOV2> GetNetworkRangeAsync(string NetworkRangeUUID, CancellationToken cancellationToken = default);
     /// <summary>
     /// Takes several UUIDs so a batch can be removed in one call.
     /// </summary>
-    Task RemoveNetworkRangesAsync(string[] NetworkRangeUUID, CancellationToken cancellationToken);
+    Task RemoveNetworkRangesAsync(string[] NetworkRangeUUID, CancellationToken cancellationToken = default);
 }

@@ -7,17 +7,17 @@ namespace ZenroRo.Elite.TotalClient.Abstractions.NotificationV2;
 /// </summary>
 public interface INotificationServiceV2 : ISimpleRefreshEvent
 {
-    Task PushNotificationAsync(string message, MessageTypes level, CancellationToken cancellationToken);
+    Task PushNotificationAsync(string message, MessageTypes level, CancellationToken cancellationToken = default);
 
-    Task<List<NotificationDTOV2>> GetAllNotificationsAsync(CancellationToken cancellationToken);
+    Task<List<NotificationDTOV2>> GetAllNotificationsAsync(CancellationToken cancellationToken = default);
 
     /// <summary>
     /// Clearing marks notifications as no longer active; it is separate from deleting them.
     /// </summary>
-    Task SetNotificationsClearAsync(NotificationUUID[] notificationUUID, CancellationToken cancellationToken);
+    Task SetNotificationsClearAsync(NotificationUUID[] notificationUUID, CancellationToken cancellationToken = default);
 
-    Task<int> GetActiveCountAsync(CancellationToken cancellationToken);
-    Task<int> GetActiveCountForLevelAsync(MessageTypes notificationType, CancellationToken cancellationToken);
+    Task<int> GetActiveCountAsync(CancellationToken cancellationToken = default);
+    Task<int> GetActiveCountForLevelAsync(MessageTypes notificationType, CancellationToken cancellationToken = default);
 
     event AsyncEventHandler<NotificationDTOV2[]> NotificationsChanged;
 }

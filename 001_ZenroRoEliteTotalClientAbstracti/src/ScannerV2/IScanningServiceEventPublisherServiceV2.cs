@@ -9,7 +9,7 @@ namespace ZenroRo.Elite.TotalClient.Abstractions.ScannerV2;
 public interface IScanningServiceEventPublisherServiceV2
 {
     void OnScanJobChanged(string scanjobUUID, CrudOperations crud);
-    Task FlushAsync(CancellationToken none);
+    Task FlushAsync(CancellationToken none = default);
     void OnScanJobChanged(ScanJobContentChangedEventArgDTO[] items);
     /// <summary>
     /// WithParentUpdate also marks the owning scan job as changed.

@@ -14,12 +14,12 @@ public interface IScanningServiceV2 : ISimpleRefreshEvent
     /// <summary>
     /// MaxDegreeOfParallelism caps how many ports are probed at the same time on the one host.
     /// </summary>
-    Task<ScanResultItemDTOV2> ScanAsync(string hostNameOrIPAddress, ushort[] ports, int MaxDegreeOfParallelism, CancellationToken cancellationToken);
+    Task<ScanResultItemDTOV2> ScanAsync(string hostNameOrIPAddress, ushort[] ports, int MaxDegreeOfParallelism, CancellationToken cancellationToken = default);
 
     /// <summary>
     /// Batch call; one response is returned per request.
     /// </summary>
-    Task<ScanRegisterDeviceResponseDTOV2[]> RegisterDevicesAsync(ScanRegisterDeviceRequestDTOV2[] requests, CancellationToken cancellationToken);
+    Task<ScanRegisterDeviceResponseDTOV2[]> RegisterDevicesAsync(ScanRegisterDeviceRequestDTOV2[] requests, CancellationToken cancellationToken = default);
 
 
 
@@ -29,7 +29,7 @@ public interface IScanningServiceV2 : ISimpleRefreshEvent
     /// <summary>
     /// A job is created with its items but does not run until StartScanJobAsync is called.
     /// </summary>
-    Task<CreateScanJobResponseDTO> CreateScanJobAsync(string name, string notes, CreateScanJobRequestItemDTO[] items, CancellationToken cancellationToken);
+    Task<CreateScanJobResponseDTO> CreateScanJobAsync(string name, string notes, CreateScanJobRequestItemDTO[] items, CancellationToken cancellationToken = default);
 
     #endregion
 
@@ -40,17 +40,17 @@ public interface IScanningServiceV2 : ISimpleRefreshEvent
     /// <summary>
     /// One overload lists all jobs, the other returns a single job by UUID.
     /// </summary>
-    Task<IReadOnlyList<GetScanJobHistoryResponseDTO>> GetScanJobHistoryAsync(CancellationToken cancellationToken);
-    Task<GetScanJobHistoryResponseDTO> GetScanJobHistoryAsync(string ScanJobUUID, CancellationToken cancellationToken);
-    Task<IReadOnlyList<GetScanJobDetailsResponseDTO>> GetScanJobDetailsAsync(string ScanJobUUID, CancellationToken cancellationToken);
+    Task<IReadOnlyList<GetScanJobHistoryResponseDTO>> GetScanJobHistoryAsync(CancellationToken cancellationToken = default);
+    Task<GetScanJobHistoryResponseDTO> GetScanJobHistoryAsync(string ScanJobUUID, CancellationToken cancellationToken = default);
+    Task<IReadOnlyList<GetScanJobDetailsResponseDTO>> GetScanJobDetailsAsync(string ScanJobUUID, CancellationToken cancellationToken = default);
 
-    Task RemoveScanJobAsync(string ScanJobUUID, CancellationToken cancellationToken);
+    Task RemoveScanJobAsync(string ScanJobUUID, CancellationToken cancellationToken = default);
     #endregion
 
 
 
     #region Start Scan Job
-    Task StartScanJobAsync(string ScanJobUUID, CancellationToken cancellationToken);
+    Task StartScanJobAsync(string ScanJobUUID, CancellationToken cancellationToken = default);
     #endregion
 
 
@@ -62,7 +62,7 @@ public interface IScanningServiceV2 : ISimpleRefreshEvent
     /// <param name="ScanJobUUID"></param>
     /// <param name="cancellationToken"></param>
     /// <returns></returns>
-    Task StopScanJobAsync(string ScanJobUUID, CancellationToken cancellationToken);
+    Task StopScanJobAsync(string ScanJobUUID, CancellationToken cancellationToken = default);
 
     /// <summary>
     /// Make sure scan job is finished
@@ -70,7 +70,7 @@ public interface IScanningServiceV2 : ISimpleRefreshEvent
     /// <param name="ScanJobUUID"></param>
     /// <param name="cancellationToken"></param>
     /// <returns></returns>
-    Task MarkScanJobFinishAsync(string ScanJobUUID, CancellationToken cancellationToken);
+    Task MarkScanJobFinishAsync(string ScanJobUUID, CancellationToken cancellationToken = default);
 
 
 
@@ -79,7 +79,7 @@ public interface IScanningServiceV2 : ISimpleRefreshEvent
 
     #region General Editing
 
-    Task UpdateScanJobItemsAsync(SetScanJobDetailsRequestDTO[] requests, CancellationToken cancellationToken);
+    Task UpdateScanJobItemsAsync(SetScanJobDetailsRequestDTO[] requests, CancellationToken cancellationToken = default);
 
     #endregion
 

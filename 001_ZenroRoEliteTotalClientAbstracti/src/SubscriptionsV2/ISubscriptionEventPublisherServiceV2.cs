@@ -12,7 +12,7 @@ public interface ISubscriptionEventPublisherServiceV2
     /// The parameter is named DeviceGroupUUID but is passed as the key of the changed subscription.
     /// </summary>
     void OnSubscriptionChanged(string DeviceGroupUUID, CrudOperations crud);
-    Task FlushAsync(CancellationToken none);
+    Task FlushAsync(CancellationToken none = default);
     void OnSubscriptionMembershipChanged(SubscriptionMembershipChangedEventArgDTO[] items);
     void OnSubscriptionChanged(SubscriptionChangedEventArgDTO[] items, bool WithParentUpdate);
 }

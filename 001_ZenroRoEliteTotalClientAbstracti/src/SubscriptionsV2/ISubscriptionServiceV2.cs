@@ -38,16 +38,16 @@ public interface ISubscriptionServiceV2 : ISimpleRefreshEvent
     event AsyncEventHandler<SubscriptionChangedEventArgDTO[]> SubscriptionChanged;
     event AsyncEventHandler<SubscriptionMembershipChangedEventArgDTO[]> SubscriptionMembershipChanged;
 
-    Task<SubscriptionDTOV2> CreateSubscriptionAsync(Action<ISubscriptionUpdateV2> updateaction, CancellationToken cancellationToken);
+    Task<SubscriptionDTOV2> CreateSubscriptionAsync(Action<ISubscriptionUpdateV2> updateaction, CancellationToken cancellationToken = default);
 
     /// <summary>
     /// The OrDefault suffix means this can return no value when no subscription is marked as
     /// default.
     /// </summary>
-    Task<SubscriptionDTOV2> GetDefaultSubscriptionOrDefaultAsync(CancellationToken cancellationToken);
+    Task<SubscriptionDTOV2> GetDefaultSubscriptionOrDefaultAsync(CancellationToken cancellationToken = default);
 
-    Task<SubscriptionDTOV2> UpdateSubscriptionAsync(string SubscriptionUUID, Action<ISubscriptionUpdateV2> updateaction, CancellationToken cancellationToken);
-    Task<SubscriptionDTOV2[]> GetSubscriptionsAsync(CancellationToken cancellationToken);
-    Task<SubscriptionDTOV2> GetSubscriptionAsync(string SubscriptionUUID, CancellationToken cancellationToken);
-    Task RemoveSubscriptionsAsync(string[] SubscriptionUUIDs, CancellationToken cancellationToken);
+    Task<SubscriptionDTOV2> UpdateSubscriptionAsync(string SubscriptionUUID, Action<ISubscriptionUpdateV2> updateaction, CancellationToken cancellationToken = default);
+    Task<SubscriptionDTOV2[]> GetSubscriptionsAsync(CancellationToken cancellationToken = default);
+    Task<SubscriptionDTOV2> GetSubscriptionAsync(string SubscriptionUUID, CancellationToken cancellationToken = default);
+    Task RemoveSubscriptionsAsync(string[] SubscriptionUUIDs, CancellationToken cancellationToken = default);
 }

@@ -11,7 +11,9 @@ namespace ZenroRo.Elite.TotalClient.DAL.DeviceModel
         /// </summary>
         Offline = 0,
         Online = 1,
-        ScheduledMaintenance = 3
+        ScheduledMaintenance = 3,
+        // Same value as DeviceStatusV2.Stale: a device not heard from for a long time.
+        Stale = 4
     }
 
     public interface IDeviceUUID

@@ -1,25 +1,12 @@
 using ZALNOTOR.UI.Components.Components.Collections.Dialogs;
 using ZALNOTOR.UI.Components.Components.Controls;
 using ZALNOTOR.UI.Components.Components.Tasks;
-using ZALNOTOR.UI.Components.Pages.Projects;
 using ZenroRo.Elite.Jobs.Abstractions;
-using ZenroRo.Elite.Jobs.Abstractions.DesignV2;
-using ZenroRo.Elite.Jobs.Models.ECM;
-using ZenroRo.Elite.Jobs.Models.ECMDevices;
 using ZenroRo.Elite.TotalClient.Abstractions;
-using ZenroRo.Elite.TotalClient.Abstractions.ContentManagement;
-using ZenroRo.Elite.TotalClient.Abstractions.Design;
-using ZenroRo.Elite.TotalClient.Abstractions.DesignCollections;
 using ZenroRo.Elite.TotalClient.Abstractions.DesignCollectionsV2;
 using ZenroRo.Elite.TotalClient.Abstractions.DesignCollectionsV2.EditorV2;
-using ZenroRo.Elite.TotalClient.Abstractions.DeviceScreenshots;
-using ZenroRo.Elite.TotalClient.Abstractions.Devices;
-using ZenroRo.Elite.TotalClient.Abstractions.Devices.DeviceLogLevels;
-using ZenroRo.Elite.TotalClient.Abstractions.Devices.DeviceScreenshotsV2;
 using ZenroRo.Elite.TotalClient.Abstractions.Navigation;
-using ZenroRo.Elite.TotalClient.Abstractions.State;
 using ZenroRo.FluentUI.Common;
-using ZenroRo.FluentUI.Common.Helper;
 using ZenroRo.NetworkDiscovery;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
@@ -36,7 +23,6 @@ using static ZALNOTOR.UI.Components.Components.Collections.CollectionDetail;
 using Size24 = Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size24;
 using static System.Net.WebRequestMethods;
 using System.IO;
-using ZALNOTOR.UI.Components.Pages;
 
 namespace ZALNOTOR.UI.Components.Components.Collections;
 

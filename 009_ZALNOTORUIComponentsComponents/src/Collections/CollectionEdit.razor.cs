@@ -14,6 +14,7 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using ZALNOTOR.UI.Components.Components.Collections.Dialogs;
+using Icons = Microsoft.FluentUI.AspNetCore.Components.Icons;
 
 namespace ZALNOTOR.UI.Components.Components.Collections;
 

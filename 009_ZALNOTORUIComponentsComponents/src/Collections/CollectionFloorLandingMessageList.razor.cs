@@ -1,4 +1,3 @@
-using ZALNOTOR.UI.Components.Components.Collections.Services;
 using ZenroRo.Elite.TotalClient.Abstractions.DesignCollectionsV2.EditorV2;
 using Microsoft.AspNetCore.Components;
 using ZenroRo.Core.Tools.Collections;

@@ -1,4 +1,3 @@
-using ZALNOTOR.UI.Components.Components.Collections.Services;
 using ZenroRo.Elite.TotalClient.Abstractions.CommonV2;
 using ZenroRo.FluentUI.Common.DataGrid.ColumnLayouts;
 

@@ -1,10 +1,7 @@
 using ZALNOTOR.UI.Components.Components.Common;
 using ZALNOTOR.UI.Components.Components.Controls;
 using ZALNOTOR.UI.Components.Components.Devices;
-using ZALNOTOR.UI.Components.Helpers;
-using ZALNOTOR.UI.Components.Options;
 using ZenroRo.Core.Tools.BackgroundProgress;
-using ZenroRo.Elite.TotalClient.Abstractions.Devices;
 using ZenroRo.Elite.TotalClient.Abstractions.Navigation;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
@@ -19,6 +16,7 @@ using ZenroRo.Elite.TotalClient.Abstractions.RemoteServicesV2;
 using ZenroRo.Elite.TotalClient.Abstractions.DeviceV2;
 using ZenroRo.FluentUI.Common;
 using System.Threading.Tasks;
+using Icons = Microsoft.FluentUI.AspNetCore.Components.Icons;
 
 namespace ZALNOTOR.UI.Components.Components.Collections;
 

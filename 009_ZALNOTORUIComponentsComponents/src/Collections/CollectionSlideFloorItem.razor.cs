@@ -9,6 +9,7 @@ using Microsoft.FluentUI.AspNetCore.Components;
 using Microsoft.FluentUI.AspNetCore.Components.Extensions;
 using System.Linq;
 using System.Threading.Tasks;
+using Icons = Microsoft.FluentUI.AspNetCore.Components.Icons;
 
 namespace ZALNOTOR.UI.Components.Components.Collections
 {

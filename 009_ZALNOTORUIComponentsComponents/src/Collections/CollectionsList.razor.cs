@@ -12,11 +12,9 @@ using Microsoft.AspNetCore.Components.Web;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.Logging;
 using Microsoft.FluentUI.AspNetCore.Components;
-using ZenroRo.Elite.TotalClient.Abstractions.DesignCollectionsV2.DesignCollectionApprovalsV1;
 using ZALNOTOR.UI.Components.Components.Collections.Dialogs;
 using ZALNOTOR.UI.Components.Components.Tasks;
 using ZenroRo.Elite.TotalClient.Abstractions.NotificationV2;
-using ZALNOTOR.UI.Components.Services;
 
 namespace ZALNOTOR.UI.Components.Components.Collections
 {

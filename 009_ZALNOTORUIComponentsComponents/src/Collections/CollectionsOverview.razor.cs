@@ -1,9 +1,5 @@
 #nullable enable
 using ZALNOTOR.UI.Components.Components.Misc;
-using ZALNOTOR.UI.Components.Core.Services;
-using ZALNOTOR.UI.Components.Data.V2;
-using ZALNOTOR.UI.Components.Pages.Collections;
-using ZALNOTOR.UI.Components.State;
 using ZenroRo.Core.Tools.Collections;
 using ZenroRo.Elite.TotalClient.Abstractions.DesignCollectionsV2;
 using ZenroRo.Elite.TotalClient.Abstractions.DesignCollectionsV2.EditorV2;

@@ -23,6 +23,7 @@ using Microsoft.FluentUI.AspNetCore.Components;
 using Microsoft.JSInterop;
 using System.ComponentModel.DataAnnotations;
 using System.Net.Http.Json;
+using Icons = Microsoft.FluentUI.AspNetCore.Components.Icons;
 
 namespace ZALNOTOR.UI.Components.Components.Collections;
 public class SlideEdit: DataFetcherComponent<SlideEdit.SlideDetailDTO>

@@ -1,8 +1,6 @@
 using ZenroRo.Elite.TotalClient.Abstractions.DesignCollectionsV2.EditorV2;
 using ZenroRo.Elite.TotalClient.Abstractions.DeviceV2;
-using ZenroRo.Elite.TotalClient.Abstractions.DisplaySourceV2;
 using ZenroRo.Elite.TotalClient.Abstractions.Navigation;
-using ZenroRo.Elite.TotalClient.Abstractions.SessionV2;
 using ZenroRo.ElitePI.DesignerV2.Abstractions.DesignElements;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
@@ -15,6 +13,7 @@ using Microsoft.FluentUI.AspNetCore.Components.Extensions;
 using Microsoft.FluentUI.AspNetCore.Components.Utilities;
 using System.Collections.Concurrent;
 using System.Linq.Expressions;
+using Icons = Microsoft.FluentUI.AspNetCore.Components.Icons;
 
 namespace ZALNOTOR.UI.Components.Components.Common;
 

@@ -2,6 +2,7 @@ using ZenroRo.Elite.TotalClient.Abstractions.RemoteServicesV2;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.FluentUI.AspNetCore.Components;
+using Icons = Microsoft.FluentUI.AspNetCore.Components.Icons;
 
 namespace ZALNOTOR.UI.Components.Components.Common
 {

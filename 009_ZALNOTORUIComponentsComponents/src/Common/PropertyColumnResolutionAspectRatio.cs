@@ -1,5 +1,4 @@
 using ZenroRo.Elite.TotalClient.Abstractions.CommonV2;
-using ZenroRo.Elite.TotalClient.Abstractions.MediaDataV2;
 using ZenroRo.Elite.TotalClient.Abstractions.Navigation;
 using ZenroRo.ElitePI.DesignerV2.Abstractions.DesignElements;
 using Microsoft.AspNetCore.Components;

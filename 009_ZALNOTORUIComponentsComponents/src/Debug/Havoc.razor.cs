@@ -1,4 +1,3 @@
-using ZALNOTOR.UI.Components.JSInterop.Paint;
 using ZenroRo.Elite.TotalClient.Abstractions.CommonV2;
 using ZenroRo.Elite.TotalClient.Abstractions.DesignCollectionsV2;
 using ZenroRo.Elite.TotalClient.Abstractions.DesignCollectionsV2.EditorV2;
@@ -19,14 +18,10 @@ using System;
 using System.Net.Http.Json;
 using System.ComponentModel.DataAnnotations;
 using ZenroRo.Elite.TotalClient.Abstractions;
-using ZenroRo.Elite.TotalClient.Abstractions.NetworkDiscoveryV2;
 using Microsoft.FluentUI.AspNetCore.Components.Emoji;
 using System.Threading.Tasks;
-using ZALNOTOR.UI.Components.Components.Devices.NonPublic;
-using ZALNOTOR.UI.Components.Services;
 using System.Diagnostics;
 using Microsoft.Extensions.Options;
-using ZenroRo.Core.Tools.OptionsAccessors;
 using MermaidJS.Blazor;
 namespace ZALNOTOR.UI.Components.Components.Debug;
 

@@ -1,8 +1,6 @@
 using System.Linq.Expressions;
 using ZenroRo.Elite.TotalClient.Abstractions.DesignCollectionsV2;
-using ZenroRo.Elite.TotalClient.Abstractions.DesignCollectionsV2.Models;
 using ZenroRo.Elite.TotalClient.Abstractions.DeviceV2;
-using ZenroRo.Elite.TotalClient.Abstractions.DeviceV2.Exceptions;
 using ZenroRo.Elite.TotalClient.Abstractions.GroupsV2;
 using ZenroRo.Elite.TotalClient.Abstractions.Navigation;
 using ZenroRo.Elite.TotalClient.Abstractions.RemoteServicesV2;

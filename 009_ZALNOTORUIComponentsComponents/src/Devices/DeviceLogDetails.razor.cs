@@ -1,6 +1,5 @@
 using ZALNOTOR.UI.Components.Components.Common;
 using ZALNOTOR.UI.Components.Components.Tasks;
-using ZALNOTOR.UI.Components.Model;
 using ZenroRo.Elite.TotalClient.Abstractions;
 using ZenroRo.Elite.TotalClient.Abstractions.CommonV2;
 using ZenroRo.Elite.TotalClient.Abstractions.DeviceV2;
@@ -13,7 +12,7 @@ using Microsoft.Extensions.Logging;
 using System.Linq;
 using System.Threading;
 using Microsoft.FluentUI.AspNetCore.Components;
-using static Microsoft.FluentUI.AspNetCore.Components.Icons;
+using Microsoft.FluentUI.AspNetCore.Components.Icons;
 
 namespace ZALNOTOR.UI.Components.Components.Devices
 {

@@ -1,10 +1,7 @@
 using ZALNOTOR.UI.Components.Components.Misc;
-using ZALNOTOR.UI.Components.ThemeManager;
 using ZenroRo.Elite.TotalClient.Abstractions.DeviceV2;
-using ZenroRo.Elite.TotalClient.Abstractions.ActionJobV2;
 using ZenroRo.FluentUI.Common;
 using ZenroRo.Identity.Abstraction;
-using ZenroRo.Identity.Policy;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.AspNetCore.Components.Rendering;

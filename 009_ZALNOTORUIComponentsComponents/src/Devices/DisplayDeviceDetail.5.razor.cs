@@ -1,10 +1,4 @@
-using ZALNOTOR.UI.Components.Common.Providers;
 using ZALNOTOR.UI.Components.Components.Common;
-using ZALNOTOR.UI.Components.Components.Common.Layout;
-using ZALNOTOR.UI.Components.Components.Devices.V1;
-using ZALNOTOR.UI.Components.Provider;
-using ZALNOTOR.UI.Components.Provider.DeviceProvider;
-using ZALNOTOR.UI.Components.Services;
 using ZenroRo.Core.Tools.BackgroundProgress;
 using ZenroRo.Elite.TotalClient.Abstractions.CommonV2;
 using ZenroRo.Elite.TotalClient.Abstractions.DeviceV2;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Concurrent;
 using System.Threading.Tasks;
-using ZALNOTOR.UI.Components.Models;
 using ZenroRo.Drawing.Abstractions;
 using ZenroRo.Elite.Jobs.Abstractions;
 using ZenroRo.Elite.TotalClient.Abstractions.DeviceV2;

@@ -8,21 +8,17 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 
-using ZenroRo.Elite.TotalClient.Abstractions.DeviceStatusNotificationV2;
 using ZenroRo.Elite.TotalClient.Abstractions.DeviceV2;
 using ZenroRo.Elite.TotalClient.Abstractions.SubscriptionsV2;
 using ZenroRo.Elite.TotalClient.Abstractions.Navigation;
 using ZALNOTOR.UI.Components.Components.Common.Anchor;
-using ZALNOTOR.UI.Components.Components.Common.ClickToCopy;
 using ZALNOTOR.UI.Components.Components.Misc;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
 using ZenroRo.FluentUI.Common;
 using ZALNOTOR.UI.Components.Components.Common;
-using ZALNOTOR.UI.Components.Services;
 using ZenroRo.Core.Tools;
-using ZenroRo.Elite.TotalClient.Abstractions.UserPreferenceV2;
-using ZALNOTOR.UI.Components.Services.Sorers;
+using Icons = Microsoft.FluentUI.AspNetCore.Components.Icons;
 
 namespace ZALNOTOR.UI.Components.Components.Devices
 {

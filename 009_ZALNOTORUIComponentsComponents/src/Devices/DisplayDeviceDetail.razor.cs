@@ -5,7 +5,6 @@ using ZALNOTOR.UI.Components.Components.Misc.Dialogs;
 using ZALNOTOR.UI.Components.Components.Tasks;
 using ZenroRo.Core.Tools.BackgroundProgress;
 using ZenroRo.Elite.TotalClient.Abstractions.CommonV2;
-using ZenroRo.Elite.TotalClient.Abstractions.CompanyV2;
 using ZenroRo.Elite.TotalClient.Abstractions.DesignCollectionsV2;
 using ZenroRo.Elite.TotalClient.Abstractions.DeviceV2;
 using ZenroRo.Elite.TotalClient.Abstractions.ElitePlus.LiveData;

@@ -1,6 +1,5 @@
 #pragma warning disable CS0108 // Member hides inherited member; missing new keyword
 
-using ZALNOTOR.UI.Components.Components.Dialogs;
 using ZALNOTOR.UI.Components.Components.Tasks;
 using ZenroRo.Core.Tools.Collections;
 using ZenroRo.Elite.TotalClient.Abstractions.CommonV2;
@@ -9,7 +8,6 @@ using ZenroRo.Elite.TotalClient.Abstractions.Navigation;
 using ZenroRo.FluentUI.Common;
 using ZenroRo.FluentUI.Common.DataGrid.ColumnLayouts;
 using ZALNOTOR.UI.Components.Components.Devices.Dialogs;
-using ZenroRo.Elite.Jobs.Abstractions.JobsV2;
 using ZenroRo.Elite.TotalClient.Abstractions.SubscriptionsV2;
 using ZenroRo.FluentUI.Common.DataGrid;
 using Microsoft.AspNetCore.Components;

@@ -2,23 +2,19 @@ using ZenroRo.Core.Tools;
 using ZenroRo.Core.Tools.Collections;
 using ZenroRo.Elite.TotalClient.Abstractions.DeviceV2;
 using ZenroRo.Elite.TotalClient.Abstractions.Navigation;
-using ZenroRo.Elite.TotalClient.Abstractions.Pairing;
-using ZenroRo.Elite.TotalClient.Abstractions.Station;
 using ZenroRo.FluentUI.Common;
 using ZenroRo.FluentUI.Common.DataGrid;
 using ZenroRo.FluentUI.Common.DataGrid.ColumnLayouts;
 using ZALNOTOR.UI.Components.Components.Tasks;
-using ZALNOTOR.UI.Components.Helpers;
-using ZALNOTOR.UI.Components.Models;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.Logging;
 using Microsoft.FluentUI.AspNetCore.Components;
-using Microsoft.FluentUI.AspNetCore.Components.Icons.Filled.Size16;
-using Microsoft.FluentUI.AspNetCore.Components.Icons.Filled.Size20;
-using Microsoft.FluentUI.AspNetCore.Components.Icons.Filled.Size24;
-using Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size16;
-using Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size20;
+using static Microsoft.FluentUI.AspNetCore.Components.Icons.Filled.Size16;
+using static Microsoft.FluentUI.AspNetCore.Components.Icons.Filled.Size20;
+using static Microsoft.FluentUI.AspNetCore.Components.Icons.Filled.Size24;
+using static Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size16;
+using static Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size20;
 
 namespace ZALNOTOR.UI.Components.Components.Devices;
 public partial class DisplayDeviceLogList : DataFetcherComponent<ValueList<DisplayDeviceLogList.ModelWrapper>>

@@ -3,7 +3,6 @@ using System.Text;
 using ZenroRo.Elite.TotalClient.Abstractions.DeviceV2;
 using ZenroRo.Elite.TotalClient.Abstractions.Graph;
 using ZenroRo.Elite.TotalClient.Abstractions.Navigation;
-using ZenroRo.Elite.TotalClient.Abstractions.Tools;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Routing;
 using MermaidJS.Blazor;

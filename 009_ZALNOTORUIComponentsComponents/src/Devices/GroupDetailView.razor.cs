@@ -20,10 +20,10 @@ using Microsoft.AspNetCore.Components.Web;
 using Microsoft.FluentUI.AspNetCore.Components;
 using ZenroRo.Elite.TotalClient.Abstractions.ElitePlus.LiveData;
 using ZenroRo.Elite.TotalClient.Abstractions.SubscriptionsV2;
-using ZenroRo.Elite.TotalClient.Abstractions.ElitePlus.Core.DTOs.Collections;
 using Microsoft.Extensions.Logging;
 using ZenroRo.Core.Tools.Collections;
 using ZenroRo.Core.Tools.BackgroundProgress;
+using Icons = Microsoft.FluentUI.AspNetCore.Components.Icons;
 
 namespace ZALNOTOR.UI.Components.Components.Devices;
 

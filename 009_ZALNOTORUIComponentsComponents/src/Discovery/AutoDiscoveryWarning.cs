@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading;
 
 using ZenroRo.Elite.TotalClient.Abstractions.Navigation;
-using ZenroRo.FluentUI.Common.Icons;
 using ZenroRo.NetworkDiscovery.Abstractions;
 
 using Microsoft.AspNetCore.Components;

@@ -4,8 +4,8 @@ using ZenroRo.FluentUI.Common;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.FluentUI.AspNetCore.Components;
-using Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size20;
-using Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size24;
+using static Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size20;
+using static Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size24;
 using System.Threading.Tasks;
 
 namespace ZALNOTOR.UI.Components.Components.ECMLogs;

@@ -11,18 +11,13 @@ using System.Threading.Tasks;
 
 using ZALNOTOR.UI.Components.Components.ECMLogs;
 
-using ZenroRo.Elite.TotalClient.Abstractions.Resources;
 
-using ZenroRo.FluentUI.Common.Queryables;
 
-using ZALNOTOR.UI.Components.Tools.Colors;
 
 using ZALNOTOR.UI.Components.Components.Tasks;
 
-using ZenroRo.Elite.Drawings;
 using ZenroRo.Core.Tools.Collections;
 using ZenroRo.FluentUI.Common;
-using ZenroRo.FluentUI.Common.QueryableLinq;
 
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;

@@ -1,7 +1,5 @@
 using System.ComponentModel.DataAnnotations;
 using System.Linq.Expressions;
-using ZALNOTOR.UI.Components.Components.ENETs.Grids;
-using ZALNOTOR.UI.Components.Components.ENETs.Misc;
 using ZenroRo.Core.Tools.Collections;
 using ZenroRo.Elite.TotalClient.Abstractions.DeviceV2;
 using ZenroRo.Elite.TotalClient.Abstractions.ENETv2;
@@ -18,8 +16,6 @@ using ZALNOTOR.UI.Components.Components.Common;
 using Dialogs = ZALNOTOR.UI.Components.Components.ENETs.Dialogs;
 using MermaidJS.Blazor;
 using ZALNOTOR.UI.Components.Components.ENETs.Dialogs;
-using ZALNOTOR.UI.Components.Components.Devices.Filter;
-using ZenroRo.Core.Tools.Extensions;
 using ZALNOTOR.UI.Components.Components.Devices;
 
 

@@ -4,7 +4,6 @@ using ZenroRo.Core.Tools.Enums;
 using ZenroRo.Elite.TotalClient.Abstractions.ElitePlus.LiveData;
 using ZenroRo.Elite.TotalClient.Abstractions.SubscriptionsV2;
 using ZALNOTOR.UI.Components.Components.ElitePlus.Dialogs;
-using ZenroRo.Elite.TotalClient.Abstractions.V2;
 using ZALNOTOR.UI.Components.Components.Common;
 using ZenroRo.FluentUI.Common;
 using Microsoft.AspNetCore.Components;

@@ -1,5 +1,4 @@
 using System.ComponentModel.DataAnnotations;
-using ZALNOTOR.UI.Components.Components.Subscriptions.Dialogs;
 using ZenroRo.Core.Tools.Collections;
 using ZenroRo.Elite.TotalClient.Abstractions.SubscriptionsV2;
 using ZenroRo.Elite.TotalClient.Abstractions.ElitePlus.LiveData;

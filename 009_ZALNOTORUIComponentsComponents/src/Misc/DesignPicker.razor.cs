@@ -3,7 +3,7 @@ using ZenroRo.Elite.TotalClient.Abstractions.DesignCollectionsV2.EditorV2;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.FluentUI.AspNetCore.Components;
-using Microsoft.FluentUI.AspNetCore.Components.Icons.Filled.Size28;
+using static Microsoft.FluentUI.AspNetCore.Components.Icons.Filled.Size28;
 
 namespace ZALNOTOR.UI.Components.Components.Misc;
 

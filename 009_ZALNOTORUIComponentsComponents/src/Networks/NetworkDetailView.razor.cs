@@ -13,7 +13,6 @@ using Microsoft.Extensions.Logging;
 using Microsoft.FluentUI.AspNetCore.Components;
 using ZALNOTOR.UI.Components.Components.Networks.Dialogs;
 using ZenroRo.Core.Tools.Abstractions;
-using ZenroRo.FluentUI.Common.Extensions;
 using MermaidJS.Blazor;
 using System;
 using System.Collections.Concurrent;

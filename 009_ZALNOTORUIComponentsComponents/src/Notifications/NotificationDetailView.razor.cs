@@ -9,7 +9,6 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.FluentUI.AspNetCore.Components;
 using RegularIcons = Microsoft.FluentUI.AspNetCore.Components.Icons.Regular;
-using ZenroRo.FluentUI.Common.Extensions;
 
 namespace ZALNOTOR.UI.Components.Components.Notifications;
 

@@ -1,5 +1,4 @@
 using ZALNOTOR.UI.Components.Components.Tasks;
-using ZALNOTOR.UI.Components.Utilities.Tools;
 using ZenroRo.Drawing.Abstractions;
 using ZenroRo.Elite.TotalClient.Abstractions.DeviceV2;
 using ZenroRo.Elite.TotalClient.Abstractions.Navigation;

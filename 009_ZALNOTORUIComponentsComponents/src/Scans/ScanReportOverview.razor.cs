@@ -7,7 +7,7 @@ using ZALNOTOR.UI.Components.Components.Misc;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.FluentUI.AspNetCore.Components;
-using Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size24;
+using static Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size24;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;

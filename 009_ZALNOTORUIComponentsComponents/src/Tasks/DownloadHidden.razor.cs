@@ -1,5 +1,3 @@
-using ZenroRo.Elite.TotalClient.Abstractions.DataSource;
-using ZenroRo.FluentUI.Common.Components.InputFile;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.WebUtilities;
 using Microsoft.Extensions.Logging;

@@ -11,7 +11,6 @@ using ZALNOTOR.UI.Components.Components.Scans;
 using ZALNOTOR.UI.Components.Components.Misc.Dialogs;
 using ZALNOTOR.UI.Components.Components.ENETs.Dialogs;
 using ZALNOTOR.UI.Components.Components.Collections.Dialogs;
-using ZALNOTOR.UI.Components.Components.Devices.Services;
 using ZALNOTOR.UI.Components.Information;
 using ZenroRo.Core.Tools.Versions;
 using ZenroRo.Core.Tools.Abstractions.Versions;

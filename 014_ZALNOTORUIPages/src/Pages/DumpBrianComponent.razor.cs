@@ -1,5 +1,4 @@
 using ZALNOTOR.UI.Components.Components.Controls.Svg;
-using ZALNOTOR.UI.Pages.Pages.Areas.DesignLibraries.ControlMessageItems;
 using ZenroRo.Drawing.Abstractions;
 using ZenroRo.Elite.TotalClient.Abstractions.DesignCollectionsV2;
 using ZenroRo.Elite.TotalClient.Abstractions.DesignCollectionsV2.EditorV2;

@@ -3,7 +3,6 @@ using ZenroRo.Core.Tools.Abstractions.IO;
 using ZenroRo.Core.Tools.AsyncEvent;
 using ZenroRo.Core.Tools.AsyncEventWithThrottle;
 using ZenroRo.Core.Tools.Collections;
-using ZenroRo.Core.Tools.Extensions;
 using ZenroRo.Core.Tools.IO;
 using ZenroRo.Elite.TotalClient.Abstractions.CommonV2;
 using ZenroRo.Elite.TotalClient.Abstractions.DesignCollectionsV2;

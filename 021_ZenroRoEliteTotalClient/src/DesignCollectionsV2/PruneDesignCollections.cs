@@ -1,9 +1,7 @@
 using ZenroRo.Elite.TotalClient.Abstractions.CommonV2;
 using ZenroRo.Elite.TotalClient.Abstractions.PersistenceServicesV2;
 using ZenroRo.Elite.TotalClient.CommonV2;
-using ZenroRo.Elite.TotalClient.DAL.DesignerDataStoreV2Context;
 using ZenroRo.Elite.TotalClient.DAL.DeviceModel;
-using ZenroRo.Elite.TotalClient.DAL.PersistenceManagerV2Context;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Logging;
 using System;

@@ -19,7 +19,6 @@ using ZenroRo.Elite.TotalClient.Abstractions.GroupsV2;
 using ZenroRo.Elite.TotalClient.Abstractions.PersistenceServicesV2;
 using ZenroRo.Elite.TotalClient.Abstractions.RemoteServicesV2;
 using ZenroRo.Elite.TotalClient.Abstractions.SubscriptionsV2;
-using ZenroRo.Elite.TotalClient.Abstractions.VersionServicesV2;
 using ZenroRo.Elite.TotalClient.CommonV2;
 using ZenroRo.Elite.TotalClient.DAL.DeviceModel;
 

@@ -8,7 +8,6 @@ using ZenroRo.Elite.TotalClient.Abstractions.DesignCollectionsV2;
 using ZenroRo.Elite.TotalClient.Abstractions.ENETv2;
 using ZenroRo.Elite.TotalClient.Abstractions.GroupsV2;
 using ZenroRo.Elite.TotalClient.Abstractions.ScannerV2;
-using ZenroRo.Elite.TotalClient.Abstractions.SheduleV2.DTO;
 using ZenroRo.Elite.TotalClient.Abstractions.SubscriptionsV2;
 using ZenroRo.Elite.TotalClient.DAL.DeviceModel;
 using ZenroRo.NetworkDiscovery.Abstractions;

@@ -2,7 +2,6 @@ using ZenroRo.Core.Tools.AsyncEvent;
 using ZenroRo.Core.Tools.AsyncEventWithThrottle;
 using ZenroRo.Elite.TotalClient.Abstractions.CommonV2;
 using ZenroRo.Elite.TotalClient.Abstractions.GroupsV2;
-using ZenroRo.Elite.TotalClient.Abstractions.JobsServiceVirtual2;
 using ZenroRo.Elite.TotalClient.Abstractions.SubscriptionsV2;
 using ZenroRo.Elite.TotalClient.CommonV2;
 using ZenroRo.Elite.TotalClient.DAL.DeviceModel;

@@ -2,7 +2,6 @@ using System.Text.Json;
 using System.Text.Json.Serialization;
 using ZenroRo.Core.Tools.AsyncEvent;
 using ZenroRo.Core.Tools.Throttling;
-using ZenroRo.Elite.TotalClient.Abstractions.NetworkSettingsV2;
 using ZenroRo.Elite.TotalClient.Abstractions.RemoteServicesV2;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Caching.Memory;

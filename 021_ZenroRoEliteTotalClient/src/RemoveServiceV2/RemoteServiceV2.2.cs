@@ -1,13 +1,11 @@
 using ZenroRo.Core.Tools.BackgroundProgress;
 using ZenroRo.Core.Tools.Collections;
 using ZenroRo.Elite.TotalClient.Abstractions.RemoteServicesV2;
-using ZenroRo.Elite.TotalClient.DTOs.CommandSets.V1;
 using ZenroRo.ElitePI.DesignerV2;
 using ZenroRo.ElitePI.DesignerV2.Abstractions;
 using ZenroRo.ElitePI.DesignerV2.StorageProviders;
 using ZenroRo.ElitePI.DesignerV2.StorageProviders.Compressed;
 using ZenroRo.Network.SSHHelper;
-using ZenroRo.Network.SSHHelper.Elite;
 using Microsoft.Extensions.Logging;
 using Polly;
 using Renci.SshNet;

@@ -4,14 +4,12 @@ using ZenroRo.Core.Tools.BackgroundProgress;
 using ZenroRo.Core.Tools.IO;
 using ZenroRo.Elite.TotalClient.Abstractions.CommonV2;
 using ZenroRo.Elite.TotalClient.Abstractions.DesignCollectionsV2;
-using ZenroRo.Elite.TotalClient.Abstractions.DesignCollectionsV2.Design;
 using ZenroRo.Elite.TotalClient.Abstractions.DeviceV2;
 using ZenroRo.Elite.TotalClient.Abstractions.RemoteServicesV2;
 using ZenroRo.ElitePI.DesignerV2;
 using ZenroRo.ElitePI.DesignerV2.Abstractions.Storage;
 using ZenroRo.ElitePI.DesignerV2.StorageProviders.Common;
 using ZenroRo.ElitePI.DesignerV2.StorageProviders.Compressed;
-using ZenroRo.Video.Common.Models;
 using System.IO.Compression;
 
 using Microsoft.Extensions.DependencyInjection;

@@ -1,15 +1,9 @@
-using ZenroRo.Core.Tools.AsyncHelpers;
-using ZenroRo.Core.Tools.Conversion;
 using ZenroRo.Elite.Concrete;
-using ZenroRo.Elite.FileTransfers;
 using ZenroRo.Elite.TotalClient.Abstractions;
 using ZenroRo.Elite.TotalClient.Abstractions.DeviceV2;
-using ZenroRo.Elite.TotalClient.Abstractions.NetworkV2;
 using ZenroRo.Elite.TotalClient.Abstractions.RemoteServicesV2;
-using ZenroRo.Elite.TotalClient.Abstractions.RemoteServicesV2.Responses;
 using ZenroRo.ElitePI.DesignerV2;
 using ZenroRo.ElitePI.DesignerV2.StorageProviders.Compressed;
-using ZenroRo.Network.Responses;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
 using MoreLinq;

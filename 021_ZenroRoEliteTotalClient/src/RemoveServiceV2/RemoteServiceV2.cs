@@ -17,11 +17,9 @@ using Microsoft.Extensions.Options;
 using ZenroRo.Core.Tools;
 using ZenroRo.Core.Tools.BackgroundProgress;
 using ZenroRo.Core.Tools.Collections;
-using ZenroRo.Core.Tools.FunctionalEither;
 using ZenroRo.ElitePI.DesignerV2;
 using ZenroRo.ElitePI.DesignerV2.StorageProviders;
 using ZenroRo.Network;
-using ZenroRo.Network.CommunicationObjectsFactory;
 using ZenroRo.Network.SSHHelper;
 using ZenroRo.NetworkDiscovery.Abstractions;
 
@@ -32,13 +30,8 @@ using ZenroRo.Elite.TotalClient.Abstractions.DesignCollectionsV2;
 using ZenroRo.Elite.TotalClient.Abstractions.DeviceV2;
 using ZenroRo.Elite.TotalClient.Abstractions.NotificationV2;
 using ZenroRo.Elite.TotalClient.Abstractions.RemoteServicesV2;
-using ZenroRo.Elite.TotalClient.Elite2;
 using ZenroRo.Elite.TotalClient.Manager;
 using ZenroRo.Network.SSHHelper.ZenroRo.Network.SSHHelper.Elite2;
-using ZenroRo.ElitePI.DesignerV2.DataObjects.Variables;
-using ZenroRo.ElitePI.DesignerV2.GFX;
-using ZenroRo.ElitePI.DesignerV2.Exceptions;
-using ZenroRo.Elite.TotalClient.RemoveServiceV2.ElitePI;
 using ZenroRo.Elite.TotalClient.Abstractions.ElitePlus.LiveData;
 
 namespace ZenroRo.Elite.TotalClient.RemoveServiceV2

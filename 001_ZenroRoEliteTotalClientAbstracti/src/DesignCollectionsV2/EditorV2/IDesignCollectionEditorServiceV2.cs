@@ -15,7 +15,7 @@ public interface IDesignCollectionEditorServiceV2 : ISimpleRefreshEvent
     /// </summary>
     Task<T> FastForwardDesignKeyContentAsync<T>(T keys, CancellationToken cancellationToken) where T : DesignCompositeKeyDTOV2;
 
-    Task<DesignCompositeKeyDTOV2> FastForwardDesignKeyContentAsync(IDesignKey keys, CancellationToken cancellationToken);
+    Task<DesignCompositeKeyDTOV2> FastForwardDesignKeyContentAsync(IDesignKey keys, CancellationToken cancellationToken = default);
 
     /// <summary>
     /// Each Encode method turns a key into a string, and the matching Decode method turns that
@@ -30,21 +30,21 @@ public interface IDesignCollectionEditorServiceV2 : ISimpleRefreshEvent
     string EncodeDesignKey(IDesignCompositeKey key);
     DesignCompositeKeyDTOV2 DecodeDesignKey(string data);
 
-    Task<DesignDTOV2> GetDesignAsync(string DesignCollectionUUID, CancellationToken cancellationToken);
+    Task<DesignDTOV2> GetDesignAsync(string DesignCollectionUUID, CancellationToken cancellationToken = default);
 
-    Task<GetMediaResponseWithStream> GetMediaAsync(string MediaUUID, CancellationToken cancellationToken);
+    Task<GetMediaResponseWithStream> GetMediaAsync(string MediaUUID, CancellationToken cancellationToken = default);
     /// <summary>
     /// Unlike GetMediaAsync, this skips the cache.
     /// </summary>
-    Task<GetMediaResponseWithStream> GetMediaNoCacheAsync(string MediaUUID, CancellationToken cancellationToken);
-    Task<ScheduledMessageDTOV2[]> GetScheduledMessagesAsync(IDesignControlCompositeKey key, CancellationToken cancellationToken);
+    Task<GetMediaResponseWithStream> GetMediaNoCacheAsync(string MediaUUID, CancellationToken cancellationToken = default);
+    Task<ScheduledMessageDTOV2[]> GetScheduledMessagesAsync(IDesignControlCompositeKey key, CancellationToken cancellationToken = default);
     /// <summary>
     /// The given keys set the new message order; the call returns the reordered messages.
     /// </summary>
-    Task<ScheduledMessageDTOV2[]> ReorderMessagesAsync(IDesignControlMessageCompositeKey[] messageKeyWithVersionDTOV2s, CancellationToken cancellationToken);
-    Task<ScheduledMessageDTOV2> GetScheduledMessageAsync(IDesignControlMessageCompositeKey key, CancellationToken cancellationToken);
-    Task<FloorMessageDTOV2> GetFloorMessageAsync(IDesignControlMessageCompositeKey key, CancellationToken cancellationToken);
-    Task<FloorMessageDTOV2[]> GetFloorMessagesAsync(IDesignControlCompositeKey key, CancellationToken cancellationToken);
+    Task<ScheduledMessageDTOV2[]> ReorderMessagesAsync(IDesignControlMessageCompositeKey[] messageKeyWithVersionDTOV2s, CancellationToken cancellationToken = default);
+    Task<ScheduledMessageDTOV2> GetScheduledMessageAsync(IDesignControlMessageCompositeKey key, CancellationToken cancellationToken = default);
+    Task<FloorMessageDTOV2> GetFloorMessageAsync(IDesignControlMessageCompositeKey key, CancellationToken cancellationToken = default);
+    Task<FloorMessageDTOV2[]> GetFloorMessagesAsync(IDesignControlCompositeKey key, CancellationToken cancellationToken = default);
 
     /// <summary>
     /// This method takes no cancellation token.
@@ -54,38 +54,38 @@ public interface IDesignCollectionEditorServiceV2 : ISimpleRefreshEvent
     /// <summary>
     /// Uploads several alternatives for one path, each stream paired with its content type.
     /// </summary>
-    Task<DesignCompositeKeyDTOV2> UploadContentAlternativesAsync(IDesignCompositeKey keys, string elitepath, (Stream stream, string contenttype)[] values, CancellationToken cancellationToken);
+    Task<DesignCompositeKeyDTOV2> UploadContentAlternativesAsync(IDesignCompositeKey keys, string elitepath, (Stream stream, string contenttype)[] values, CancellationToken cancellationToken = default);
     /// <summary>
     /// The size argument is optional and defaults to null.
     /// </summary>
     Task<DesignCompositeKeyDTOV2> UploadContentAsync(IDesignCompositeKey keys, string elitepath, Stream stream, CancellationToken ct, RectDTO? size = null);
-    Task<IDesignControlMessageCompositeKey> AppendScheduledMessageAsync(IDesignControlCompositeKey key, Action<IScheduledMessageUpdate> updateaction, CancellationToken none);
+    Task<IDesignControlMessageCompositeKey> AppendScheduledMessageAsync(IDesignControlCompositeKey key, Action<IScheduledMessageUpdate> updateaction, CancellationToken none = default);
 
-    Task<string[]> GetListContentAlternativesAsync(IDesignCompositeKey keys, string elitepath, CancellationToken cancellationToken);
-    Task<Stream> GetContentAlternativeAsync(IDesignCompositeKey keys, string elitepath, string contentype, CancellationToken cancellationToken);
+    Task<string[]> GetListContentAlternativesAsync(IDesignCompositeKey keys, string elitepath, CancellationToken cancellationToken = default);
+    Task<Stream> GetContentAlternativeAsync(IDesignCompositeKey keys, string elitepath, string contentype, CancellationToken cancellationToken = default);
     /// <summary>
     /// Takes a font manager and returns a font manager after loading the design's fonts.
     /// </summary>
-    Task<IFontManager> LoadFontManagerFromDesignAsync(string designCollectionUUID, IFontManager fontManager, CancellationToken cancellationToken);
+    Task<IFontManager> LoadFontManagerFromDesignAsync(string designCollectionUUID, IFontManager fontManager, CancellationToken cancellationToken = default);
 
-    Task<string[]> GetReferencedFontFamiliesFromDesignAsync(string designCollectionUUID, CancellationToken cancellationToken);
+    Task<string[]> GetReferencedFontFamiliesFromDesignAsync(string designCollectionUUID, CancellationToken cancellationToken = default);
 
-    Task<IDesignControlMessageCompositeKey> AppendFloorMessageAsync(IDesignControlCompositeKey key, Action<IFloorMessageUpdate> updateaction, CancellationToken none);
-    Task<IDesignControlMessageCompositeKey> UpdateFloorMessageAsync(IDesignControlMessageCompositeKey key, Action<IFloorMessageUpdate> updateaction, CancellationToken none);
-    Task<IDesignControlMessageCompositeKey> UpdateDisplayElementMessageAsync(IDesignControlMessageCompositeKey key, Action<IDisplayElementUpdate> updateaction, CancellationToken none);
+    Task<IDesignControlMessageCompositeKey> AppendFloorMessageAsync(IDesignControlCompositeKey key, Action<IFloorMessageUpdate> updateaction, CancellationToken none = default);
+    Task<IDesignControlMessageCompositeKey> UpdateFloorMessageAsync(IDesignControlMessageCompositeKey key, Action<IFloorMessageUpdate> updateaction, CancellationToken none = default);
+    Task<IDesignControlMessageCompositeKey> UpdateDisplayElementMessageAsync(IDesignControlMessageCompositeKey key, Action<IDisplayElementUpdate> updateaction, CancellationToken none = default);
 
-    Task<IDesignControlMessageCompositeKey> UpdateScheduledMessageAsync(IDesignControlMessageCompositeKey key, Action<IScheduledMessageUpdate> updateaction, CancellationToken none);
+    Task<IDesignControlMessageCompositeKey> UpdateScheduledMessageAsync(IDesignControlMessageCompositeKey key, Action<IScheduledMessageUpdate> updateaction, CancellationToken none = default);
 
 
     /// <summary>
     /// Returns the updated design key together with a count.
     /// </summary>
-    Task<(DesignCompositeKeyDTOV2 DesignCompositeKeyDTOV2,int count)> RenameContentAsync(IDesignCompositeKey DesignCompositeKeyDTOV2, string targetpath_orginalext, string targetpath, CancellationToken lifetimeCancellationToken);
+    Task<(DesignCompositeKeyDTOV2 DesignCompositeKeyDTOV2,int count)> RenameContentAsync(IDesignCompositeKey DesignCompositeKeyDTOV2, string targetpath_orginalext, string targetpath, CancellationToken lifetimeCancellationToken = default);
 
-    Task<string[]> GetMissingFontFamiliesAsync(IDesignCompositeKey designCompositeKey, CancellationToken cancellationToken);
-    Task<string[]> GetFontFamiliesAsync(IDesignCompositeKey designCompositeKey, CancellationToken cancellationToken);
+    Task<string[]> GetMissingFontFamiliesAsync(IDesignCompositeKey designCompositeKey, CancellationToken cancellationToken = default);
+    Task<string[]> GetFontFamiliesAsync(IDesignCompositeKey designCompositeKey, CancellationToken cancellationToken = default);
 
-    Task<string> GetRecommendedNextVersionCodeAsync(string designCollectionUUID, CancellationToken cancellationToken);
+    Task<string> GetRecommendedNextVersionCodeAsync(string designCollectionUUID, CancellationToken cancellationToken = default);
 
-    Task<string> GetUniqueFileNameAsync(string designCollectionUUID, string elitepath,  CancellationToken cancellationToken);
+    Task<string> GetUniqueFileNameAsync(string designCollectionUUID, string elitepath,  CancellationToken cancellationToken = default);
 }

@@ -12,14 +12,14 @@ public interface IMediaServiceV2
 
     string GetMediaExtension(string elitepath);
 
-    Task<Stream> GetVideoThumbnail(Stream videostream, string ext, RectDTO rect,  CancellationToken cancellationToken);
+    Task<Stream> GetVideoThumbnail(Stream videostream, string ext, RectDTO rect,  CancellationToken cancellationToken = default);
     /// <summary>
     /// Each fit method gets a stream, a path, a content type and a target size. It reports progress
     /// through the callback and returns the new stream with its content type.
     /// </summary>
-    Task<(Stream stream, string contenttype)> ScaleToFitMediaAsync(Stream ms, string path, string contenttype, RectDTO size, Func<UploadProgressEventArgs, Task> updateprogressasync, CancellationToken ct);
-    Task<(Stream stream, string contenttype)> StretchToFitMediaAsync(Stream ms, string path, string contenttype, RectDTO size, Func<UploadProgressEventArgs, Task> updateprogressasync, CancellationToken ct);
-    Task<(Stream stream, string contenttype)> PreserveSizeMediaAsync(Stream ms, string path, string contenttype, RectDTO size, Func<UploadProgressEventArgs, Task> updateprogressasync, CancellationToken ct);
+    Task<(Stream stream, string contenttype)> ScaleToFitMediaAsync(Stream ms, string path, string contenttype, RectDTO size, Func<UploadProgressEventArgs, Task> updateprogressasync, CancellationToken ct = default);
+    Task<(Stream stream, string contenttype)> StretchToFitMediaAsync(Stream ms, string path, string contenttype, RectDTO size, Func<UploadProgressEventArgs, Task> updateprogressasync, CancellationToken ct = default);
+    Task<(Stream stream, string contenttype)> PreserveSizeMediaAsync(Stream ms, string path, string contenttype, RectDTO size, Func<UploadProgressEventArgs, Task> updateprogressasync, CancellationToken ct = default);
     /// <summary>
     /// Either part of the returned pair may be null.
     /// </summary>
@@ -27,6 +27,6 @@ public interface IMediaServiceV2
     /// <summary>
     /// This one takes the same arguments as the other fit methods.
     /// </summary>
-    Task<(Stream stream, string contenttype)> PreserveSizeCenterMediaAsync(Stream ms, string path, string contenttype, RectDTO size, Func<UploadProgressEventArgs, Task> updateprogressasync, CancellationToken ct);
-    Task<(Stream stream, string contenttype)> ScaleToFullMediaAsync(Stream ms, string path, string contenttype, RectDTO size, Func<UploadProgressEventArgs, Task> updateprogressasync, CancellationToken ct);
+    Task<(Stream stream, string contenttype)> PreserveSizeCenterMediaAsync(Stream ms, string path, string contenttype, RectDTO size, Func<UploadProgressEventArgs, Task> updateprogressasync, CancellationToken ct = default);
+    Task<(Stream stream, string contenttype)> ScaleToFullMediaAsync(Stream ms, string path, string contenttype, RectDTO size, Func<UploadProgressEventArgs, Task> updateprogressasync, CancellationToken ct = default);
 }

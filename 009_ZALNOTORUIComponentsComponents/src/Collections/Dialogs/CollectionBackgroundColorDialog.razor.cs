@@ -1,4 +1,3 @@
-using ZALNOTOR.UI.Components.Helpers.Utilities;
 
 using ZenroRo.Drawing.Abstractions;
 using ZenroRo.Elite.TotalClient.Abstractions.DesignCollectionsV2;
@@ -17,6 +16,7 @@ using System;
 using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
+using Icons = Microsoft.FluentUI.AspNetCore.Components.Icons;
 
 namespace ZALNOTOR.UI.Components.Components.Collections.Dialogs
 {

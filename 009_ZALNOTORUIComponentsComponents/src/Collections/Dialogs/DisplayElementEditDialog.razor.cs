@@ -1,10 +1,8 @@
 using ZALNOTOR.UI.Components.Components.Common;
 using ZALNOTOR.UI.Components.Components.Misc;
 using ZenroRo.Elite.TotalClient.Abstractions.DesignCollectionsV2.EditorV2;
-using ZenroRo.Elite.TotalClient.Abstractions.MessagesV2.EditorV2;
 using ZenroRo.Elite.TotalClient.Abstractions.Navigation;
 using ZenroRo.ElitePI.DesignerV2.Abstractions.DesignElements;
-using ZenroRo.ElitePI.DesignerV2.Abstractions.MessagingDTOV2;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Web;

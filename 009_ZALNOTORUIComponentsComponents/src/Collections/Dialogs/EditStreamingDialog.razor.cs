@@ -1,4 +1,3 @@
-using ZALNOTOR.UI.Components.ExtensionMethods;
 
 using ZenroRo.Drawing.Abstractions;
 using ZenroRo.Elite.TotalClient.Abstractions.DesignCollectionsV2.EditorV2;

@@ -1,5 +1,4 @@
 using ZALNOTOR.UI.Components.Components.Common;
-using ZALNOTOR.UI.Components.Components.Dialogs;
 
 using ZenroRo.Elite.TotalClient.Abstractions.DesignCollectionsV2.EditorV2;
 using ZenroRo.ElitePI.DesignerV2.Abstractions.DesignElements;

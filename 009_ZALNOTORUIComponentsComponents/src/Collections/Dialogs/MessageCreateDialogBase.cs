@@ -1,4 +1,3 @@
-using ZALNOTOR.UI.Components.Services.Interfaces;
 using ZenroRo.Drawing.Abstractions;
 using ZenroRo.Elite.TotalClient.Abstractions.CommonV2;
 using ZenroRo.Elite.TotalClient.Abstractions.DesignCollectionsV2.EditorV2;

@@ -1,22 +1,16 @@
 using ZenroRo.Elite.TotalClient.Abstractions.DesignCollectionsV2;
-using ZenroRo.Elite.TotalClient.Abstractions.DesignCollectionsV2.Commands;
 using ZenroRo.Elite.TotalClient.Abstractions.DesignCollectionsV2.EditorV2;
-using ZenroRo.Elite.TotalClient.Abstractions.DesignCollectionsV2.Requests;
-using ZenroRo.Elite.TotalClient.Abstractions.DesignCollectionsV2.Results;
-using ZenroRo.Elite.TotalClient.Abstractions.IFormatFactoryServicesV2;
 using ZenroRo.Elite.TotalClient.Abstractions.PersistenceServicesV2;
-using ZenroRo.Elite.TotalClient.Abstractions.ServicesV2;
 using ZenroRo.Drawing.Abstractions;
-using ZenroRo.FluentUI.Common.Collections.Dialogs;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.FluentUI.AspNetCore.Components;
-using ZenroRo.Web.Tools.Paint.Interfaces;
 using System.IO;
 using System.Linq.Expressions;
 using System.Text.Json;
+using Icons = Microsoft.FluentUI.AspNetCore.Components.Icons;
 
 namespace ZALNOTOR.UI.Components.Components.Collections.Dialogs;
 

@@ -1,4 +1,3 @@
-using ZALNOTOR.UI.Components.Components.Collections.Cells.Editors;
 using ZALNOTOR.UI.Components.Components.Collections.Dialogs;
 using ZenroRo.Core.Tools;
 using ZenroRo.Drawing.Abstractions;

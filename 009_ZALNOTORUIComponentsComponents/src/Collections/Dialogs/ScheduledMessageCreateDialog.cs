@@ -3,12 +3,12 @@ using System.Collections.Generic;
 using System.Linq.Expressions;
 using ZenroRo.Elite.TotalClient.Abstractions.DesignCollectionsV2.EditorV2;
 using ZenroRo.ElitePI.DesignerV2.Abstractions.DesignElements;
-using ZenroRo.ElitePI.DesignerV2.Abstractions.DesignElements.DisplayElements;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.FluentUI.AspNetCore.Components;
+using Icons = Microsoft.FluentUI.AspNetCore.Components.Icons;
 namespace ZALNOTOR.UI.Components.Components.Collections.Dialogs
 {
     /// <summary>

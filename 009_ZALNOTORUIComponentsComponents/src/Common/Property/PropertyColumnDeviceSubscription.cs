@@ -7,6 +7,7 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.FluentUI.AspNetCore.Components;
 using System.Linq.Expressions;
 using Microsoft.AspNetCore.WebUtilities;
+using Icons = Microsoft.FluentUI.AspNetCore.Components.Icons;
 
 namespace ZALNOTOR.UI.Components.Components.Common.Property
 {

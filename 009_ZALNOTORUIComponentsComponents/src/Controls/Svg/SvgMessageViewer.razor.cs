@@ -1,5 +1,4 @@
 using ZenroRo.Elite.TotalClient.Abstractions.DesignCollectionsV2.EditorV2;
-using ZenroRo.Elite.TotalClient.Abstractions.Media;
 using ZenroRo.Elite.TotalClient.Abstractions.Navigation;
 using ZenroRo.ElitePI.DesignerV2.Abstractions.DesignElements;
 using Microsoft.AspNetCore.Components;

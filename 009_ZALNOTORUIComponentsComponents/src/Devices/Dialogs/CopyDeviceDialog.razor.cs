@@ -1,4 +1,3 @@
-using ZenroRo.Core.Tools.Extensions;
 using ZenroRo.Core.Tools.Tasks;
 using ZenroRo.Elite.TotalClient.Abstractions.DeviceV2;
 using ZenroRo.Elite.TotalClient.Abstractions.Navigation;
@@ -6,8 +5,8 @@ using ZenroRo.Elite.TotalClient.Abstractions.RemoteServicesV2;
 using ZenroRo.Elite.TotalClient.Abstractions.ScannerV2;
 using Microsoft.AspNetCore.Components;
 using Microsoft.FluentUI.AspNetCore.Components;
-using Microsoft.FluentUI.AspNetCore.Components.Icons.Filled.Size24;
-using Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size24;
+using static Microsoft.FluentUI.AspNetCore.Components.Icons.Filled.Size24;
+using static Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size24;
 
 using System.Linq;
 using System.Threading;

@@ -1,4 +1,3 @@
-using ZALNOTOR.UI.Components.Common;
 using ZenroRo.Elite.TotalClient.Abstractions;
 using ZenroRo.Elite.TotalClient.Abstractions.Networks;
 using Microsoft.AspNetCore.Components;

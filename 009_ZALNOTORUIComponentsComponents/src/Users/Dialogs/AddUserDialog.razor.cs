@@ -1,4 +1,3 @@
-using ZALNOTOR.UI.Components.Shared;
 using ZenroRo.Elite.TotalClient.Abstractions.Identity;
 using ZenroRo.FluentUI.Common;
 using Microsoft.AspNetCore.Components;
@@ -11,6 +10,7 @@ using Microsoft.Extensions.Options;
 using Microsoft.FluentUI.AspNetCore.Components;
 using System.Collections.Generic;
 using System.Linq.Expressions;
+using Icons = Microsoft.FluentUI.AspNetCore.Components.Icons;
 
 namespace ZALNOTOR.UI.Components.Components.Users.Dialogs;
 

@@ -2,7 +2,6 @@ using ZenroRo.Core.Tools;
 using ZenroRo.Core.Tools.AsyncEvent;
 using ZenroRo.Core.Tools.Collections;
 using ZenroRo.Drawing.Abstractions;
-using ZenroRo.Elite.Jobs.Abstractions.Tasks;
 using ZenroRo.Elite.TotalClient.Abstractions;
 using ZenroRo.Elite.TotalClient.Abstractions.DesignCollectionsV2.EditorV2;
 using ZenroRo.ElitePI.DesignerV2.Abstractions.DesignElements;

@@ -1,8 +1,6 @@
 #define TRACE
 using ZenroRo.Core.Tools.IO;
 using ZenroRo.Elite.Concrete;
-using ZenroRo.Elite.Storage.SQLite;
-using ZenroRo.Elite.TotalClient.Abstractions.ClientInterfaces;
 using ZenroRo.Elite.TotalClient.Abstractions.CommonV2;
 using ZenroRo.Elite.TotalClient.Abstractions.DesignCollectionsV2;
 using ZenroRo.Elite.TotalClient.Abstractions.DesignCollectionsV2.EditorV2;
@@ -11,7 +9,6 @@ using ZenroRo.ElitePI.DesignerV2;
 using ZenroRo.ElitePI.DesignerV2.Abstractions.DesignElements;
 using ZenroRo.ElitePI.DesignerV2.Abstractions.Storage;
 using ZenroRo.ElitePI.DesignerV2.Controls;
-using ZenroRo.ElitePI.DesignerV2.Logging;
 using ZenroRo.ElitePI.DesignerV2.StorageProviders;
 using Microsoft.Extensions.Logging;
 using System;

@@ -6,13 +6,10 @@ using System.Threading.Tasks;
 using ZenroRo.ElitePI.DesignerV2;
 using ZenroRo.Elite.TotalClient.Abstractions.DesignCollectionsV2.EditorV2;
 using ZenroRo.ElitePI.DesignerV2.Abstractions;
-using ZenroRo.ElitePI.DesignerV2.DrawingObjects;
 using ZenroRo.ElitePI.DesignerV2.Abstractions.DesignElements;
 using Microsoft.Extensions.Logging;
 using ZenroRo.ElitePI.DesignerV2.Controls;
 using ZenroRo.ElitePI.DesignerV2.Abstractions.Storage;
-using ZenroRo.ElitePI.DesignerV2.Abstractions.DrawingObjects;
-using ZenroRo.ElitePI.DesignerV2.DesignElements;
 using ZenroRo.Elite.TotalClient.Abstractions.DesignCollectionsV2;
 using ZenroRo.Elite.TotalClient.Abstractions.CommonV2;
 

@@ -8,8 +8,6 @@ using ZenroRo.ElitePI.DesignerV2.Abstractions;
 using ZenroRo.ElitePI.DesignerV2.Abstractions.DesignElements;
 using ZenroRo.ElitePI.DesignerV2.Abstractions.Storage;
 using ZenroRo.ElitePI.DesignerV2.Controls;
-using ZenroRo.ElitePI.DesignerV2.Storage;
-using ZenroRo.ElitePI.DesignerV2.StorageProviders.Paths;
 using ZenroRo.Video.Common;
 using MoreLinq;
 using static ZenroRo.ElitePI.DesignerV2.Controls.Control;

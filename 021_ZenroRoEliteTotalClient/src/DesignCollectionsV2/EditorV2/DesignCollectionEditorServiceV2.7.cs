@@ -6,7 +6,6 @@ using System.IO.Compression;
 using System.Linq;
 using System;
 using ZenroRo.ElitePI.DesignerV2.Abstractions.Storage;
-using ZenroRo.Elite.TotalClient.Abstractions.Helpers;
 using System.Runtime;
 using System.Text.Json.Serialization.Metadata;
 using ZenroRo.Video.Common;

@@ -4,7 +4,6 @@ using ZenroRo.Elite.TotalClient.Abstractions.DesignCollectionsV2.EditorV2;
 using ZenroRo.ElitePI.DesignerV2.Abstractions.DesignElements;
 using ZenroRo.ElitePI.DesignerV2.Abstractions.Storage;
 using ZenroRo.Video.Common;
-using ZenroRo.Video.Common.FFmpeg;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Caching.Memory;
 using Microsoft.Extensions.Logging;

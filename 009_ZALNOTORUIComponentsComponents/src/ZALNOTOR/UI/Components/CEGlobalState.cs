@@ -1,5 +1,6 @@
 using Blazored.LocalStorage;
 using ZenroRo.Core.Tools;
+using AsyncEvent = ZenroRo.Core.Tools.AsyncEvent;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Routing;
 using Microsoft.Extensions.Logging;

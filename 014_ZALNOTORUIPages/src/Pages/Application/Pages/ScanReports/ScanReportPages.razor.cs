@@ -6,7 +6,6 @@ using ZALNOTOR.UI.Components.Components.ECMLogs;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.Logging;
-using ZALNOTOR.UI.Components.Components.Machines;
 
 namespace ZALNOTOR.UI.Pages.Pages.Application.Pages.ScanReports
 {

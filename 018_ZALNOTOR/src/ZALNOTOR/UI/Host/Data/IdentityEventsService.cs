@@ -1,4 +1,6 @@
 using ZenroRo.Core.Tools;
+using AsyncEvent = ZenroRo.Core.Tools.AsyncEvent;
+using AsyncEventWithThrottle = ZenroRo.Core.Tools.AsyncEventWithThrottle;
 
 using ZenroRo.Elite.TotalClient.Abstractions.Identity;
 

@@ -1,8 +1,5 @@
 using ZALNOTOR.UI.Components.Components.Collections;
-using ZenroRo.Elite.TotalClient.Abstractions.DesignCollections;
 using ZenroRo.Elite.TotalClient.Abstractions.DesignCollectionsV2.EditorV2;
-using ZenroRo.Elite.TotalClient.Abstractions.MediaCollections;
-using ZenroRo.Elite.TotalClient.Abstractions.SlideSchedules;
 using ZenroRo.FluentUI.Common;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;

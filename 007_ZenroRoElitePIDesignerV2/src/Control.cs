@@ -21,7 +21,7 @@ namespace ZenroRo.ElitePI.DesignerV2
     /// </summary>
     public interface IInifileLineProvider
     {
-        IReadOnlyList<string> GetSectionLineItems(Func<string, bool>[] OmitFuncs);
+        IReadOnlyList<string> GetSectionLineItems(params Func<string, bool>[] OmitFuncs);
     }
 
     public interface ISectionLineItemsProvider

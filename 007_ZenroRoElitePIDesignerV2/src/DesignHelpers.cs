@@ -19,7 +19,7 @@ public static class DesignHelpers
     private const string MASTER_SECTION_NAME = "Master";
     private const string tocpath = "tocindex.json";
 
-    public static async Task<Design> LoadAsync(ILoggerFactory loggerFactory, IFileReadProvider fileProvider, CancellationToken cancellationToken)
+    public static async Task<Design> LoadAsync(ILoggerFactory loggerFactory, IFileReadProvider fileProvider, CancellationToken cancellationToken = default)
     {
         //Load Data
         if (loggerFactory is null)
@@ -169,7 +169,7 @@ public static class DesignHelpers
     /// <summary>
     /// Same as SaveCopyAsync2 without progress reporting.
     /// </summary>
-    public static Task SaveCopyAsync(Design design, IFileWriteProvider fileWriteProvider, CancellationToken cancellationToken, bool skipcontent = false)
+    public static Task SaveCopyAsync(Design design, IFileWriteProvider fileWriteProvider, CancellationToken cancellationToken = default, bool skipcontent = false)
     {
         return SaveCopyAsync2(design, fileWriteProvider, null, cancellationToken, skipcontent);
     }

@@ -12,16 +12,16 @@ public record DisplayElement(DisplayElementTypes DisplayElementType, FontEffects
     private ValueListDV2<string> textValues = new ValueListDV2<string>();
 
     public DisplayElementTypes DisplayElementType
-    { get; init; } = DisplayElementType;
+    { get; set; } = DisplayElementType;
 
     public FontEffects Effects
-    { get; init; } = Effects;
+    { get; set; } = Effects;
 
     public Font Font
-    { get; init; } = Font;
+    { get; set; } = Font;
 
     public Media? Media
-    { get; init; } = Media;
+    { get; set; } = Media;
 
     public DisplayElementDTO AsDTO() =>
         new DisplayElementDTO

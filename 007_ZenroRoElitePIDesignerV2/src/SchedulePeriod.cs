@@ -138,7 +138,7 @@ namespace ZenroRo.ElitePI.DesignerV2
             /// The given item is changed in place and returned along with the message number read
             /// from the same line.
             /// </summary>
-            public static (SchedulePeriod, int) Parse(string stringdata, SchedulePeriod item)
+            public static (SchedulePeriod Instance, int Ordinal) Parse(string stringdata, SchedulePeriod item)
             {
                   string[] items = stringdata.Split(",");
                   // Exactly 8 fields are required, so the later Length checks always pass, and the

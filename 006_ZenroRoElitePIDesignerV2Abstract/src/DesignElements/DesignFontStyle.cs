@@ -9,5 +9,11 @@ public enum DesignFontStyle
     Normal = 0,
     Bold = 1,
     Italic = 2,
-    Underline = 4
+    Underline = 4,
+    // Names the design model and screens use for the same bits.
+    Regular = Normal,
+    NONE = Normal,
+    BOLD = Bold,
+    ITALIC = Italic,
+    UNDERLINE = Underline
 }

@@ -8,4 +8,7 @@ public enum TextAlignment
     Left = 0,
     Right = 1,
     Center = 2,
+    LEFT = Left,
+    RIGHT = Right,
+    CENTER = Center,
 }

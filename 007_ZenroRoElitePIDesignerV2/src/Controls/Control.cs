@@ -113,7 +113,7 @@ public abstract class Control : IInifileSectionProvider, IInifileLineProvider
         return IniSection.GetSectionReferencedFilePaths();
     }
 
-    public virtual List<string> GetFontFamilies(Func<string, bool>[] omitfuncs)
+    public virtual List<string> GetFontFamilies(params Func<string, bool>[] omitfuncs)
     {
         var link = new List<string>();
         if (DisplayElement?.Font?.Face is not null) link.Add(DisplayElement.Font.Face);

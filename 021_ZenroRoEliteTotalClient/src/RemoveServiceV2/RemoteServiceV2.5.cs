@@ -64,7 +64,7 @@ public partial class RemoteServiceV2 : ZenroRo.Elite.TotalClient.Abstractions.Re
             helper.UpsertTask(message2);
 
             using var provider = await ctx.CommandSet2.GetFileReadWriteProviderAsync(designinfo, cancellationToken);
-            var design = await DesignHelpers.LoadAsync(loggerFactory, provider, token: cancellationToken);
+            var design = await DesignHelpers.LoadAsync(loggerFactory, provider, cancellationToken: cancellationToken);
 
             var  tmpfilesvc= this.serviceProvider.GetRequiredService<Core.Tools.Abstractions.IO.ITempFileService>();
             using var tempfile = tmpfilesvc.CreateScopedTempFile();

@@ -9,6 +9,8 @@ public enum ZipArchiveStreamMode
 {
     ReadOnly, //all reads are permitted, no writing
     WritingWithLimitedReading, // writing and limited reading
+    Read = ReadOnly,
+    Create = WritingWithLimitedReading,
 }
 
 public class ZipArchiveStreamImpl : ILowLevelProvider, IDisposable

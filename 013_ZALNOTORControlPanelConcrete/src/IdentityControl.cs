@@ -332,7 +332,7 @@ namespace ZALNOTOR.ControlPanel.Concrete
             return task;
         }
 
-        public (string Username, string Password,string[] AllRoles) GetAdminInformation()
+        public (string?, string?, string[] roles) GetAdminInformation()
         {
             var (Username, Password, AllRoles) = _identityInformationControlPanelServiceV2.GetAdminUser();
             return (Username, Password, AllRoles);

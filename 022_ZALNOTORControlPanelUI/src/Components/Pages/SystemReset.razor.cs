@@ -1,4 +1,5 @@
 using ZALNOTOR.ControlPanel.Abstractions;
+using ZALNOTOR.ControlPanel.UI.Components.Shared;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
@@ -178,7 +179,7 @@ public class SystemResetPage : ComponentBase
     /// </summary>
     private async Task OnResetAdminClicked(MouseEventArgs args)
     {
-        var parameters = new DialogParameters()
+        var parameters = new DialogParameters<string>()
         {
             Title = "Reset admin account",
             Content = "Are you sure you want to reset the admin account? Administrator will be named 'Administrator' with password: 'Admin123'. This will shutdown ECM Host.",
@@ -188,7 +189,7 @@ public class SystemResetPage : ComponentBase
             Modal = true
         };
 
-        IDialogReference dialog = await DialogService.ShowDialogAsync<MessageBoxDialog>(parameters);
+        IDialogReference dialog = await DialogService.ShowDialogAsync<MessageBoxDialog, string>(parameters);
         DialogResult? dialogResult = await dialog.Result;
 
         if (dialogResult.Cancelled)
@@ -201,7 +202,7 @@ public class SystemResetPage : ComponentBase
         isResetInProgress = true;
         // Not awaited, so the handler returns at once. Completion and errors are reported only
         // through PerformResetAsync's toasts and log.
-        _ = PerformResetAsync(IdentityControl!.ResetAdminAccountAsync);
+        _ = PerformResetAsync(IdentityControl!.ResetCreateAdminAsync);
     }
 
     /// <summary>
@@ -210,7 +211,7 @@ public class SystemResetPage : ComponentBase
     /// </summary>
     private async Task OnResetSecurityDatabaseClicked(MouseEventArgs args)
     {
-        var parameters = new DialogParameters()
+        var parameters = new DialogParameters<string>()
         {
             Title = "Reset the identity and security databases",
             Content = "Are you sure you want to reset the identity and security databases? All data in those databases will be lost. This will shutdown ECM Host.",
@@ -220,7 +221,7 @@ public class SystemResetPage : ComponentBase
             Modal = true
         };
 
-        IDialogReference dialog = await DialogService.ShowDialogAsync<MessageBoxDialog>(parameters);
+        IDialogReference dialog = await DialogService.ShowDialogAsync<MessageBoxDialog, string>(parameters);
         DialogResult? dialogResult = await dialog.Result;
 
         if (dialogResult.Cancelled)
@@ -229,7 +230,7 @@ public class SystemResetPage : ComponentBase
         }
 
         isResetInProgress = true;
-        _ = PerformResetAsync(IdentityControl!.ResetSecurityDatabaseAsync);
+        _ = PerformResetAsync(IdentityControl!.ResetAndCreateSecurityDBAsync);
     }
 
     /// <summary>
@@ -237,7 +238,7 @@ public class SystemResetPage : ComponentBase
     /// </summary>
     private async Task OnResetContentManagerClicked(MouseEventArgs args)
     {
-        var parameters = new DialogParameters()
+        var parameters = new DialogParameters<string>()
         {
             Title = "Reset the Content Manager storage",
             Content = "Are you sure you want to remove all data in Content Manager? This action cannot be undone and will stop the ECM Host.",
@@ -247,7 +248,7 @@ public class SystemResetPage : ComponentBase
             Modal = true
         };
 
-        IDialogReference dialog = await DialogService.ShowDialogAsync<MessageBoxDialog>(parameters);
+        IDialogReference dialog = await DialogService.ShowDialogAsync<MessageBoxDialog, string>(parameters);
         DialogResult? dialogResult = await dialog.Result;
 
         if (dialogResult.Cancelled)

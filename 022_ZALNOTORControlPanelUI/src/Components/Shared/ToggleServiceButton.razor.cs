@@ -85,8 +85,8 @@ public class ToggleServiceButton : ComponentBase
         // NotFound enables both buttons, so an operator can try either action when the state can't
         // be read. Each also needs its feature flag, so a service without CanStop never gets an
         // enabled Stop button.
-        canStart = _serviceFeature.HasFlag(ServiceFeature.CanStart) && (_serviceState == ServiceStatus.Stopped || _serviceState == ServiceStatus.NotFound);
-        canStop = _serviceFeature.HasFlag(ServiceFeature.CanStop) && (_serviceState == ServiceStatus.Running || _serviceState == ServiceStatus.NotFound);
+        canStart = _serviceFeature.HasFlag(ServiceFeature.Start) && (_serviceState == ServiceStatus.Stopped || _serviceState == ServiceStatus.Unknown);
+        canStop = _serviceFeature.HasFlag(ServiceFeature.Stop) && (_serviceState == ServiceStatus.Running || _serviceState == ServiceStatus.Unknown);
     }
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)

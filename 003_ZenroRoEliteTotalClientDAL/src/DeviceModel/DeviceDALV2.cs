@@ -9,12 +9,12 @@ public record DeviceDALV2 : IDatabaseRecordEF, IDeviceUUID
 {
     public string DeviceUUID { get; set; }
     public string DeviceName { get; set; }
-    public string? DeviceCode { get; set; }
-    public string? DeviceNotes { get; set; }
+    public string DeviceCode { get; set; }
+    public string DeviceNotes { get; set; }
     /// <summary>
     /// Starts as an empty list rather than null, so callers can add tags straight away.
     /// </summary>
-    public List<string>? DeviceTags { get; set; } = new List<string>();
+    public List<string> DeviceTags { get; set; } = new List<string>();
     public DisplayDeviceNetworkInfoDALV2? EnetDevice { get; set; } = new DisplayDeviceNetworkInfoDALV2();
     public DisplayDeviceNetworkInfoWithGatewayDALV2? LocalNet { get; set; } = new DisplayDeviceNetworkInfoWithGatewayDALV2();
     public string? DeviceGroupUUID { get; set; }
@@ -33,9 +33,9 @@ public record DeviceDALV2 : IDatabaseRecordEF, IDeviceUUID
     public ResolutionValueTuple? Resolution { get; set; } = new ResolutionValueTuple { Height = 0, Width = 0 };
     public string? SubscriptionUUID { get; set; }
     public SubscriptionDALV2? Subscription { get; set; }
-    public string ProgramVersion { get; set; }
-    public string ExecutablePath { get; set; }
-    public string ParamConfigFilename { get; set; }
+    public string? ProgramVersion { get; set; }
+    public string? ExecutablePath { get; set; }
+    public string? ParamConfigFilename { get; set; }
     public int? LastLocatorCode { get; set; }
     public string? TimeZoneID { get; set; }
 }

@@ -9,8 +9,8 @@ public record DeviceGroupDALV2 : IDatabaseRecordEF, IDeviceGroup
 {
     public string DeviceGroupUUID { get; set; }
     public string DeviceGroupName { get; set; }
-    public string? DeviceGroupCode { get; set; }
-    public string? DeviceGroupNotes { get; set; } = string.Empty;
+    public string DeviceGroupCode { get; set; }
+    public string DeviceGroupNotes { get; set; } = string.Empty;
     /// <summary>
     /// Defaults to black as a hex colour string when none is given.
     /// </summary>

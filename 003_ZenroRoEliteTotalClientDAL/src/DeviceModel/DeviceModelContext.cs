@@ -260,9 +260,9 @@ namespace ZenroRo.Elite.TotalClient.DAL.DeviceModel
             var device = modelBuilder.Entity<DeviceDALV2>();
             device.ToTable("DisplayDevices");
             device.HasKey(x => x.DeviceUUID);
-            device.ComplexProperty(x => x.EnetDevice);
-            device.ComplexProperty(x => x.LocalNet);
-            device.ComplexProperty(x => x.Resolution);
+            device.ComplexProperty(x => x.EnetDevice).IsRequired();
+            device.ComplexProperty(x => x.LocalNet).IsRequired();
+            device.ComplexProperty(x => x.Resolution).IsRequired();
 
             device.HasOne<DeviceGroupDALV2>(x => x.DeviceGroup)
                 .WithMany()

@@ -7,7 +7,7 @@ public record DeviceScreenShotDALV2 : IDatabaseRecordEF, IDeviceUUID
 
     public string DeviceUUID { get; set; }
 
-    public string ContentType { get; set; }
+    public string? ContentType { get; set; }
 
     public DateTime AddedUTC { get; set; }
 
@@ -23,7 +23,7 @@ public record DeviceScreenShotDALV2 : IDatabaseRecordEF, IDeviceUUID
 
     public ResolutionValueTuple Resolution { get; set; }
 
-    public string ETag { get; set; }
+    public string? ETag { get; set; }
 
     public DeviceDALV2 Device { get; set; }
 

@@ -7,5 +7,5 @@ namespace ZenroRo.Elite.TotalClient.DAL.DeviceModel;
 public record DisplayDeviceNetworkInfoWithGatewayDALV2
     : DisplayDeviceNetworkInfoDALV2
 {
-    public string GatewayIPAddress { get; set; }
+    public string? GatewayIPAddress { get; set; }
 }

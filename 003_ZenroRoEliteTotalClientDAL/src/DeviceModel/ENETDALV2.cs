@@ -7,7 +7,7 @@ public record ENETDALV2 : IDatabaseRecordEF
 
     public string ENETIPAddress { get; set; }
 
-    public string ENETAutoPhysicalAddress { get; set; }
+    public string? ENETAutoPhysicalAddress { get; set; }
 
     public string ENETOwner { get; set; }
 

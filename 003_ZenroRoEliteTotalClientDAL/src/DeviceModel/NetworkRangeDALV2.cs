@@ -36,12 +36,12 @@ namespace ZenroRo.Elite.TotalClient.DAL.DeviceModel
         /// <summary>
         /// Start IP for the Range
         /// </summary>
-        public string IPAddressStartScan { get; set; } = string.Empty;
+        public string? IPAddressStartScan { get; set; } = string.Empty;
 
         /// <summary>
         /// End IP for the Range
         /// </summary>
-        public string IPAddressEndScan { get; set; } = string.Empty;
+        public string? IPAddressEndScan { get; set; } = string.Empty;
 
         /// <summary>
         /// Flag indicates wether to search the default known ports

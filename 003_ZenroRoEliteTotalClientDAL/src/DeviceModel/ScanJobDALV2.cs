@@ -10,9 +10,9 @@ namespace ZenroRo.Elite.TotalClient.DAL.DeviceModel
         /// </summary>
         public string ScanJobUUID { get; set; } = Guid.NewGuid().ToString();
 
-        public string Name { get; set; } = string.Empty;
+        public string? Name { get; set; } = string.Empty;
 
-        public string Notes { get; set; } = string.Empty;
+        public string? Notes { get; set; } = string.Empty;
 
         public DateTime CreatedUTC { get; set; } = DateTime.UtcNow;
 

@@ -12,7 +12,7 @@ namespace ZenroRo.Elite.TotalClient.DAL.DeviceModel
         /// <summary>
         /// Required, so an instance cannot be constructed without a hash.
         /// </summary>
-        required public string DesignCollectionHash { get; set; }
+        required public string? DesignCollectionHash { get; set; }
         public DateTime AddedUTC { get; set; } = DateTime.UtcNow;
         public DateTime UpdatedUTC { get; set; } = DateTime.UtcNow;
         public List<DeviceDALV2> Devices { get; set; } = [];
@@ -50,7 +50,7 @@ namespace ZenroRo.Elite.TotalClient.DAL.DeviceModel
         /// <summary>
         /// Null means no replacement has been recorded; the navigation below shares this key.
         /// </summary>
-        public string? ReplacedWithDesignCollectionUUID { get; set; }
+        public string ReplacedWithDesignCollectionUUID { get; set; }
 
         public DesignCollectionDALV2? ReplacedWithDesignCollection { get; set; }
 

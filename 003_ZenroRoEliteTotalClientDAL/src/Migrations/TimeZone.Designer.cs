@@ -147,11 +147,8 @@ namespace ZenroRo.Elite.TotalClient.DAL.Migrations
                     b.Property<string>("SubscriptionUUID")
                         .HasColumnType("TEXT");
 
-                    b.Property<string>("TimeZoneName")
+                    b.Property<string>("TimeZoneID")
                         .HasColumnType("TEXT");
-
-                    b.Property<double?>("UTCOffset")
-                        .HasColumnType("REAL");
 
                     b.Property<DateTime>("UpdatedUTC")
                         .HasColumnType("TEXT");

@@ -123,4 +123,14 @@ public class BackgroundProgressHelper(Func<BackgroundProgressDTOs, Task>? backgr
         backgroundprogressaction?.Invoke(BackgroundProgressDTOs);
     }
 
+    public void UpsertTask(BackgroundTaskProgressDTO item) => UpsertTask([item]);
+
+    /// <summary>
+    /// Takes in the tasks of a nested operation's progress, so they show as steps of this one.
+    /// </summary>
+    public Task ProgressIncrement(BackgroundProgressDTOs progress)
+    {
+        UpsertTask(progress.BackgroundProgresses);
+        return Task.CompletedTask;
+    }
 }

@@ -1,15 +1,30 @@
+using System.Text.RegularExpressions;
+using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc.Testing;
 
 namespace ZALNOTOR.UI.Host.Tests;
 
 /// <summary>
-/// Starts the ECM host as Program.cs wires it and checks the page shell it serves.
+/// The ECM host as Program.cs wires it, with its data folder in a temporary directory.
 /// </summary>
-public class HostStartTests : IClassFixture<WebApplicationFactory<Program>>
+public class EcmHostFactory : WebApplicationFactory<Program>
 {
-    private readonly WebApplicationFactory<Program> factory;
+    public string DataFolder { get; } = Directory.CreateTempSubdirectory("ecm-host").FullName;
 
-    public HostStartTests(WebApplicationFactory<Program> factory) => this.factory = factory;
+    protected override void ConfigureWebHost(IWebHostBuilder builder)
+    {
+        builder.UseSetting("PersistenceServiceOptions:BasePath", DataFolder);
+    }
+}
+
+/// <summary>
+/// Starts the ECM host and checks the page shell and the sign-in.
+/// </summary>
+public class HostStartTests : IClassFixture<EcmHostFactory>
+{
+    private readonly EcmHostFactory factory;
+
+    public HostStartTests(EcmHostFactory factory) => this.factory = factory;
 
     [Fact]
     public async Task Root_answers_with_the_app_shell()
@@ -21,5 +36,26 @@ public class HostStartTests : IClassFixture<WebApplicationFactory<Program>>
         Assert.Equal(System.Net.HttpStatusCode.OK, response.StatusCode);
         var html = await response.Content.ReadAsStringAsync();
         Assert.Contains("_framework/blazor.web.js", html);
+    }
+
+    [Fact]
+    public async Task The_default_admin_signs_in_and_is_sent_to_change_its_password()
+    {
+        using var client = factory.CreateClient(new WebApplicationFactoryClientOptions { AllowAutoRedirect = false });
+
+        var page = await client.GetStringAsync("/Account/Login");
+        var token = Regex.Match(page, "name=\"__RequestVerificationToken\"[^>]*value=\"([^\"]+)\"").Groups[1].Value;
+        var formName = Regex.Match(page, "name=\"_handler\" value=\"([^\"]+)\"").Groups[1].Value;
+        var response = await client.PostAsync("/Account/Login", new FormUrlEncodedContent(new Dictionary<string, string>
+        {
+            ["__RequestVerificationToken"] = token,
+            ["_handler"] = formName,
+            ["Input.Email"] = "Admin@ecm.local",
+            ["Input.Password"] = "admin",
+        }));
+
+        Assert.Equal(System.Net.HttpStatusCode.Redirect, response.StatusCode);
+        Assert.Equal("/Account/Manage/ChangePassword", response.Headers.Location!.AbsolutePath);
+        Assert.True(File.Exists(Path.Combine(factory.DataFolder, "Security.db")));
     }
 }

@@ -1,20 +1,81 @@
+using Blazored.LocalStorage;
+using Microsoft.AspNetCore.Identity;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.EntityFrameworkCore;
 using Microsoft.FluentUI.AspNetCore.Components;
+using ZALNOTOR.UI.Components.Information;
 using ZALNOTOR.UI.Host;
 using ZALNOTOR.UI.Host.Components;
+using ZALNOTOR.UI.Host.Components.Account;
+using ZALNOTOR.UI.Host.Data;
 using ZenroRo.Core.Tools.Abstractions.Versions;
 using ZenroRo.Core.Tools.Versions;
+using ZenroRo.Elite.Concrete.PersistenceServicesV2;
+using ZenroRo.Elite.TotalClient.Abstractions.Identity;
+using ZenroRo.Elite.TotalClient.Abstractions.PersistenceServicesV2;
+using ZenroRo.FluentUI.Common.DataGrid.ColumnLayouts;
+using ZenroRo.FluentUI.Common.LocalStorage.Abstractions;
+using ZenroRo.FluentUI.Common.Concrete;
+using ZenroRo.Identity.Abstraction;
+using ZenroRo.Identity.Concrete;
+using ZenroRo.Identity.Concrete.Data;
+using ZenroRo.IPC.Abstractions;
+using ZenroRo.IPC.Concrete;
 
 var builder = WebApplication.CreateBuilder(args);
 
+builder.AddECMUISettings();
 builder.Services.Configure<TelemetryOptions>(builder.Configuration.GetSection(nameof(TelemetryOptions)));
 builder.Services.AddSingleton<IAppVersionService>(new AppVersionService(typeof(Program).Assembly));
+
+// The data folder, shared with the control panel.
+builder.Services.Configure<PersistenceServiceOptions>(builder.Configuration.GetSection(nameof(PersistenceServiceOptions)));
+builder.Services.AddSingleton<IPersistenceService, PersistenceService>();
 
 builder.Services.AddRazorComponents()
     .AddInteractiveServerComponents();
 builder.Services.AddFluentUIComponents();
 builder.Services.AddControllersWithViews();
+builder.Services.AddBlazoredLocalStorage();
+builder.Services.AddScoped<ILocalStorageServiceV2, LocalStorageServerProvider>();
+builder.Services.AddScoped<IColumnLayoutManagerFactory, ColumnLayoutManagerFactory>();
+
+// Sign-in: ASP.NET Identity over the security database, with cookies.
+builder.Services.AddCascadingAuthenticationState();
+builder.Services.AddScoped<IdentityUserAccessor>();
+builder.Services.AddScoped<IdentityRedirectManager>();
+builder.Services.AddAuthentication(IdentityConstants.ApplicationScheme)
+    .AddIdentityCookies();
+builder.Services.ConfigureApplicationCookie(options =>
+{
+    options.LoginPath = "/Account/Login";
+    options.AccessDeniedPath = "/Account/AccessDenied";
+});
+builder.Services.AddDbContext<ApplicationDbContext>((sp, options) =>
+    options.UseSqlite($"Data Source={sp.GetRequiredService<IPersistenceService>().GetSecurityDBPath()}"));
+builder.Services.AddIdentityCore<ApplicationUser>()
+    .AddRoles<IdentityRole>()
+    .AddEntityFrameworkStores<ApplicationDbContext>()
+    .AddSignInManager()
+    .AddDefaultTokenProviders();
+builder.Services.AddAuthorization(options => options.AddCustomPolicies());
+builder.Services.AddSingleton<IdentityEventsService>();
+builder.Services.AddSingleton<IIdentityEventsService>(sp => sp.GetRequiredService<IdentityEventsService>());
+builder.Services.AddScoped<IIdentityInformationService, IdentityInformationService>();
+builder.Services.AddScoped<IIdentityInformationControlPanelServiceV2, IdentityInformationControlPanelServiceV2>();
+
+// The control panel asks the host to shut down through this pipe.
+builder.Services.AddSingleton<IIPCListener, IPCListener>();
 
 var app = builder.Build();
+
+app.Services.GetRequiredService<IPersistenceService>().InitializeDirectories();
+using (var scope = app.Services.CreateScope())
+{
+    await scope.ServiceProvider.GetRequiredService<IIdentityInformationControlPanelServiceV2>()
+        .TryAndCreateDefaultAllRolesAndUsersAsync(CancellationToken.None);
+}
+_ = app.Services.GetRequiredService<IIPCListener>().StartListeningAsync(PipeNames.ShutdownPipeName);
 
 if (!app.Environment.IsDevelopment())
 {
@@ -22,12 +83,21 @@ if (!app.Environment.IsDevelopment())
 }
 
 app.UseStaticFiles();
+app.UseAuthentication();
+app.UseAuthorization();
 app.UseAntiforgery();
 
 app.MapControllers();
 app.MapRazorComponents<App>()
     .AddInteractiveServerRenderMode()
     .AddAdditionalAssemblies(typeof(ZALNOTOR.UI.Pages.Components.UIApp).Assembly);
+
+// The user profile's sign-out form posts here.
+app.MapPost("/Account/Logout", async (SignInManager<ApplicationUser> signInManager, [FromForm] string? returnUrl) =>
+{
+    await signInManager.SignOutAsync();
+    return TypedResults.LocalRedirect($"~/{returnUrl?.TrimStart('/')}");
+});
 
 app.Run();
 

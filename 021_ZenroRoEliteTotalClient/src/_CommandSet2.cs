@@ -14,7 +14,6 @@ using ZenroRo.Elite.TotalClient.Abstractions;
 using ZenroRo.Core.Tools.Platforms;
 using ZenroRo.Elite.TotalClient;
 using System.Diagnostics.Metrics;
-using ArpLookup;
 using ZenroRo.Core.Tools;
 using ZenroRo.Network;
 

@@ -7,7 +7,7 @@ public interface IDeviceVersionServiceV2
 {
     Version GetTargetVersion();
     Task<Stream> GetTargetVersionStreamAsync(CancellationToken cancellationToken = default);
-    (bool isNewVersionAvailable, bool FailedValidation) GetUpdateStatus(string productversion);
+    (bool IsUpdateAvailable, bool IsUnsupportedVersion) GetUpdateStatus(string productversion);
     /// <summary>
     /// The result is nullable.
     /// </summary>

@@ -1057,6 +1057,12 @@ internal class DeviceServiceV2 : IDeviceServiceV2, ISimpleRefreshEvent, IDeviceA
         }
     }
 
+    /// <summary>
+    /// The device graph, resolved when asked for, as the graph service itself depends on this one.
+    /// </summary>
+    public Task<Graph> GetDefaultGraphAsync(Func<object, bool> value, GraphContainment graphContainment, CancellationToken cancellationToken = default) =>
+        serviceProvider.GetRequiredService<IGraphService>().GetDeviceGraphAsync(x => value(x), graphContainment, cancellationToken);
+
     public async Task<TimeZoneDTO[]> GetEliteTimeZonesAsync(CancellationToken cancellationToken)
     {
         var temp = await this.TimeZoneMapLazyTask.Value;

@@ -44,7 +44,7 @@ internal class DeviceVersionServiceV2 : IDeviceVersionServiceV2 {
 	/// The first flag is false only when the reported version is not below the target; the second
 	/// flag is true only for unparseable versions and the listed 1.8 revisions.
 	/// </summary>
-	public (bool updateStatusChecked, bool updateStatus) GetUpdateStatus(string productversion) {
+	public (bool IsUpdateAvailable, bool IsUnsupportedVersion) GetUpdateStatus(string productversion) {
 		if (!Version.TryParse(productversion, out var reportedVersion)) {
 			return (true, true);
 		}

@@ -1,7 +1,6 @@
 using System.Net;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
-using static ZenroRo.Core.Tools.Exceptions.ArgumentValidationHelper;
 using static ZenroRo.Elite.TotalClient.Abstractions.Networks.INetworkAddressServiceV2;
 namespace ZenroRo.Elite.TotalClient.NetworksV2
 {

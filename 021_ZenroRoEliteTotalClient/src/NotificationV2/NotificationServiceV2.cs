@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using static ZenroRo.Core.Tools.Exceptions.ArgumentValidationHelper;
 namespace ZenroRo.Elite.TotalClient.NotificationV2
 {
     /// <summary>

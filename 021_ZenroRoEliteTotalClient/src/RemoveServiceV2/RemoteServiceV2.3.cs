@@ -26,11 +26,9 @@ using System.Threading;
 using System.Threading.Tasks;
 using ZenroRo.Elite.TotalClient.Abstractions.CommonV2;
 using System.Numerics;
-using AccessDeniedException = ZenroRo.Elite.TotalClient.Manager.AccessDeniedException;
 using ArgumentException = System.ArgumentException;
 using ZenroRo.Core.Tools.Resources;
 using ZenroRo.ElitePI.DesignerV2.Abstractions;
-using DeviceNotConnected = ZenroRo.Elite.TotalClient.Abstractions.RemoteServicesV2.DeviceNotConnected;
 
 namespace ZenroRo.Elite.TotalClient.RemoveServiceV2
 {

@@ -17,9 +17,6 @@ using Microsoft.Extensions.Logging;
 using Polly;
 using MoreLinq;
 
-using HelperRelayCommand_IContext_CancellationToken = ZenroRo.Elite.TotalClient.Abstractions.Helpers.RelayCommand<ZenroRo.Elite.V2.IContext, System.Threading.CancellationToken>;
-using HelperRelayCommand_Version = ZenroRo.Elite.TotalClient.Abstractions.Helpers.RelayCommand<System.Version>;
-using HelperRelayCommand_DeviceCastingServiceParameter = ZenroRo.Elite.TotalClient.Abstractions.Helpers.RelayCommand<ZenroRo.Elite.TotalClient.Abstractions.DeviceCastingV2.DeviceCastingServiceParameter>;
 using DeviceDTO_Task = System.Threading.Tasks.Task<ZenroRo.Elite.TotalClient.Abstractions.DeviceV2.DeviceDTOV2>;
 using System;
 using Microsoft.AspNetCore.WebUtilities;

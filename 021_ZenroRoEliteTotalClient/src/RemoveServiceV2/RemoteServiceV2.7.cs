@@ -14,8 +14,6 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using DatabaseDevice = ZenroRo.Elite.TotalClient.DAL.Models.DbModels.DatabaseDevice;
-using DbModelDevice = ZenroRo.Elite.TotalClient.DAL.Models.DbModels.DatabaseDevice;
 namespace ZenroRo.Elite.TotalClient.RemoveServiceV2;
 public partial class RemoteServiceV2 : IRemoteServiceV2
 {

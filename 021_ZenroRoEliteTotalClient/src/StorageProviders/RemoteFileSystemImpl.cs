@@ -20,14 +20,14 @@ internal class RemoteFileSystemImpl
     private const char NONWINDOWSDIRSEP = '/';
     private const char WINDOWSDIRSEP = '\\';
     private readonly ISSHClientContext sshclient;
-    private readonly Elite.Concrete.Slot slot;
+    private readonly Elite.TotalClient.Slot slot;
     private readonly ILogger<RemoteFileSystemImpl> logger;
 
     #endregion Fields
 
     #region Constructors
 
-    public RemoteFileSystemImpl(ISSHClientContext sshclient, Elite.Concrete.Slot slot, ILogger<RemoteFileSystemImpl> logger)
+    public RemoteFileSystemImpl(ISSHClientContext sshclient, Elite.TotalClient.Slot slot, ILogger<RemoteFileSystemImpl> logger)
     {
         this.sshclient = sshclient;
         this.slot = slot ?? throw new ArgumentNullException(nameof(slot));

@@ -17,16 +17,16 @@ public interface IMediaServiceV2
     /// Each fit method gets a stream, a path, a content type and a target size. It reports progress
     /// through the callback and returns the new stream with its content type.
     /// </summary>
-    Task<(Stream stream, string contenttype)> ScaleToFitMediaAsync(Stream ms, string path, string contenttype, RectDTO size, Func<UploadProgressEventArgs, Task> updateprogressasync, CancellationToken ct = default);
-    Task<(Stream stream, string contenttype)> StretchToFitMediaAsync(Stream ms, string path, string contenttype, RectDTO size, Func<UploadProgressEventArgs, Task> updateprogressasync, CancellationToken ct = default);
-    Task<(Stream stream, string contenttype)> PreserveSizeMediaAsync(Stream ms, string path, string contenttype, RectDTO size, Func<UploadProgressEventArgs, Task> updateprogressasync, CancellationToken ct = default);
+    Task<(Stream stream, string pathrevised)> ScaleToFitMediaAsync(Stream ms, string path, string contenttype, RectDTO size, Func<UploadProgressEventArgs, Task> updateprogressasync, CancellationToken ct = default);
+    Task<(Stream stream, string pathrevised)> StretchToFitMediaAsync(Stream ms, string path, string contenttype, RectDTO size, Func<UploadProgressEventArgs, Task> updateprogressasync, CancellationToken ct = default);
+    Task<(Stream stream, string pathrevised)> PreserveSizeMediaAsync(Stream ms, string path, string contenttype, RectDTO size, Func<UploadProgressEventArgs, Task> updateprogressasync, CancellationToken ct = default);
     /// <summary>
     /// Either part of the returned pair may be null.
     /// </summary>
-    Task<(Stream? stream,string? contenttype)> CleanMediaStream(string elitepath, Stream stream, CancellationToken ct, RectDTO size, Func<ConversionProgressDTO,Task> progressfunction);
+    Task<(Stream? stream,string? pathrevised)> CleanMediaStream(string elitepath, Stream stream, CancellationToken ct, RectDTO size, Func<ConversionProgressDTO,Task> progressfunction);
     /// <summary>
     /// This one takes the same arguments as the other fit methods.
     /// </summary>
-    Task<(Stream stream, string contenttype)> PreserveSizeCenterMediaAsync(Stream ms, string path, string contenttype, RectDTO size, Func<UploadProgressEventArgs, Task> updateprogressasync, CancellationToken ct = default);
-    Task<(Stream stream, string contenttype)> ScaleToFullMediaAsync(Stream ms, string path, string contenttype, RectDTO size, Func<UploadProgressEventArgs, Task> updateprogressasync, CancellationToken ct = default);
+    Task<(Stream stream, string pathrevised)> PreserveSizeCenterMediaAsync(Stream ms, string path, string contenttype, RectDTO size, Func<UploadProgressEventArgs, Task> updateprogressasync, CancellationToken ct = default);
+    Task<(Stream stream, string pathrevised)> ScaleToFullMediaAsync(Stream ms, string path, string contenttype, RectDTO size, Func<UploadProgressEventArgs, Task> updateprogressasync, CancellationToken ct = default);
 }

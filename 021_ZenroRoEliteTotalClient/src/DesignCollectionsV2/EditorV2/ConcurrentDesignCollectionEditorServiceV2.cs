@@ -294,7 +294,7 @@ namespace ZenroRo.Elite.TotalClient.DesignCollectionsV2.EditorV2
             }
         }
 
-        public async Task<(DesignCompositeKeyDTOV2, int)> RenameContentAsync(IDesignCompositeKey designKeyDTO, string targetpath_orginalext, string targetpath, CancellationToken lifetimeCancellationToken)
+        public async Task<(DesignCompositeKeyDTOV2 DesignCompositeKeyDTOV2, int count)> RenameContentAsync(IDesignCompositeKey designKeyDTO, string targetpath_orginalext, string targetpath, CancellationToken lifetimeCancellationToken)
         {
             ArgumentNullException.ThrowIfNull(designKeyDTO, nameof(designKeyDTO));
             ArgumentNullException.ThrowIfNull(designKeyDTO.DesignKey, nameof(designKeyDTO.DesignKey));
@@ -366,7 +366,7 @@ namespace ZenroRo.Elite.TotalClient.DesignCollectionsV2.EditorV2
         /// Only the key is checked here; the streams and content types in values are passed on
         /// unchecked, and the streams are read while the collection lock is held.
         /// </summary>
-        public async Task<DesignCompositeKeyDTOV2> UploadContentAlternativesAsync(IDesignCompositeKey key, string elitepath, (System.IO.Stream stream, string ContentType)[] values, CancellationToken cancellationToken)
+        public async Task<DesignCompositeKeyDTOV2> UploadContentAlternativesAsync(IDesignCompositeKey key, string elitepath, (System.IO.Stream stream, string contenttype)[] values, CancellationToken cancellationToken)
         {
             ArgumentNullException.ThrowIfNull(key, nameof(key));
             ArgumentNullException.ThrowIfNull(key.DesignKey, nameof(key.DesignKey));

@@ -29,7 +29,7 @@ partial class DesignCollectionEditorServiceV2 : ZenroRo.Elite.TotalClient.Abstra
     /// Each value pairs a stream with its content type and becomes one alternative file. The
     /// design's own content is left unchanged.
     /// </summary>
-    public async Task<DesignCompositeKeyDTOV2> UploadContentAlternativesAsync(IDesignCompositeKey keys, string elitepath, (Stream, string)[] values, CancellationToken cancellationToken)
+    public async Task<DesignCompositeKeyDTOV2> UploadContentAlternativesAsync(IDesignCompositeKey keys, string elitepath, (Stream stream, string contenttype)[] values, CancellationToken cancellationToken)
     {
         ArgumentNullException.ThrowIfNull(keys);
 

@@ -108,7 +108,7 @@ namespace ZenroRo.Elite.TotalClient.DesignCollectionsV2.EditorV2
         }
 
 
-        public async Task<(DesignCompositeKeyDTOV2 key, int tally)> RenameContentAsync
+        public async Task<(DesignCompositeKeyDTOV2 DesignCompositeKeyDTOV2, int count)> RenameContentAsync
             (IDesignCompositeKey key, string targetpath_orginalext, string targetpath, CancellationToken cancellationToken)
         {
             if (key is null)

@@ -38,7 +38,7 @@ namespace ZenroRo.Elite.TotalClient.DesignCollectionsV2.EditorV2
     internal partial class DesignCollectionEditorServiceV2 : IDesignCollectionEditorServiceV2, ISimpleRefreshEvent, IDisposable
     {
 
-        async Task<T> FwdAndMirrorKeys<T>(T keys, CancellationToken cancellationToken) where T : DesignCompositeKeyDTOV2
+        public async Task<T> FastForwardDesignKeyContentAsync<T>(T keys, CancellationToken cancellationToken) where T : DesignCompositeKeyDTOV2
         {
             var oritinalkey = await this.FastForwardDesignKeyContentAsync(keys.DesignKey, cancellationToken);
             var lastkeys = DesignCompositeKeyDTOV2.CreateFrom(keys);

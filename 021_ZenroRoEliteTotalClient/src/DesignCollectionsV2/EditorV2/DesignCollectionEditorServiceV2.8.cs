@@ -9,7 +9,6 @@ using Microsoft.Extensions.Caching.Memory;
 using Microsoft.Extensions.Logging;
 using System.Net.Http.Headers;
 using System.Text.RegularExpressions;
-using static ZenroRo.ElitePI.DesignerV2.Abstractions.DesignElements.DisplayTimeOptionsDTO;
 
 namespace ZenroRo.Elite.TotalClient.DesignCollectionsV2.EditorV2
 {

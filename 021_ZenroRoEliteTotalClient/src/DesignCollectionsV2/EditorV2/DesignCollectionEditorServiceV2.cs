@@ -204,7 +204,7 @@ namespace ZenroRo.Elite.TotalClient.DesignCollectionsV2.EditorV2
             };
         }
 
-        private static ResolutionDTOV2 CreateResolutionDTOV2(Size size) {
+        private static ResolutionDTOV2 CreateResolutionDTOV2(ElitePI.DesignerV2.Size size) {
             _ = size ?? throw new ArgumentNullException(nameof(size));
             var width = size.Width;
             var height = size.Height;

@@ -1,3 +1,4 @@
+using ZenroRo.Elite.TotalClient.Abstractions.DesignCollectionsV2.EditorV2;
 using ZenroRo.ElitePI.DesignerV2.Abstractions.DesignElements;
 using AbstractsDraw = ZenroRo.Drawing.Abstractions;
 namespace ZenroRo.Elite.TotalClient.DesignCollectionsV2.EditorV2

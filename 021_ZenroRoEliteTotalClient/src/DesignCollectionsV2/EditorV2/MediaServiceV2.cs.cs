@@ -1,6 +1,6 @@
 using ZenroRo.Core.Tools;
 using ZenroRo.Drawing.Abstractions;
-using ZenroRo.Drawing.Abstractions.EliteExtensions;
+using static ZenroRo.Drawing.Abstractions.EliteExtensions;
 using ZenroRo.Elite.TotalClient.Abstractions.CommonV2;
 using ZenroRo.Elite.TotalClient.Abstractions.DesignCollectionsV2.EditorV2;
 using ZenroRo.Video.Common;
@@ -74,7 +74,7 @@ namespace ZenroRo.Elite.TotalClient.DesignCollectionsV2.EditorV2
         /// Crops or pads images to the target size without scaling. Video uses FillScreen zoom.
         /// Unknown media returns the input stream itself, not a copy.
         /// </summary>
-        public async Task<(Stream, string pathrevised)> PreserveSizeMediaAsync(Stream ms, string path, string contenttype, RectDTO size, Func<UploadProgressEventArgs, Task> updateprogressasync, CancellationToken ct)
+        public async Task<(Stream stream, string pathrevised)> PreserveSizeMediaAsync(Stream ms, string path, string contenttype, RectDTO size, Func<UploadProgressEventArgs, Task> updateprogressasync, CancellationToken ct)
         {
             Stream result = new MemoryStream();
             var mediaType = ContentTypeToDisplayType(contenttype);
@@ -111,7 +111,7 @@ namespace ZenroRo.Elite.TotalClient.DesignCollectionsV2.EditorV2
         /// Same as PreserveSizeMediaAsync, but the image crop or pad is centred. Video still uses
         /// FillScreen.
         /// </summary>
-        public async Task<(Stream, string pathrevised)> PreserveSizeCenterMediaAsync(Stream ms, string path, string contenttype, RectDTO size, Func<UploadProgressEventArgs, Task> updateprogressasync, CancellationToken ct)
+        public async Task<(Stream stream, string pathrevised)> PreserveSizeCenterMediaAsync(Stream ms, string path, string contenttype, RectDTO size, Func<UploadProgressEventArgs, Task> updateprogressasync, CancellationToken ct)
         {
             Stream result = new MemoryStream();
             var mediaType = ContentTypeToDisplayType(contenttype);
@@ -141,7 +141,7 @@ namespace ZenroRo.Elite.TotalClient.DesignCollectionsV2.EditorV2
         /// Fills the whole canvas with the image. Video uses FillScreen, the same as the
         /// preserve-size variants.
         /// </summary>
-        public async Task<(Stream, string pathrevised)> ScaleToFullMediaAsync(Stream ms, string path, string contenttype, RectDTO size, Func<UploadProgressEventArgs, Task> updateprogressasync, CancellationToken ct)
+        public async Task<(Stream stream, string pathrevised)> ScaleToFullMediaAsync(Stream ms, string path, string contenttype, RectDTO size, Func<UploadProgressEventArgs, Task> updateprogressasync, CancellationToken ct)
         {
             Stream result = new MemoryStream();
             var mediaType = ContentTypeToDisplayType(contenttype);
@@ -171,7 +171,7 @@ namespace ZenroRo.Elite.TotalClient.DesignCollectionsV2.EditorV2
         /// Distorts the aspect ratio to match the target exactly. This is the only variant that
         /// uses Stretch zoom for video.
         /// </summary>
-        public async Task<(Stream, string pathrevised)> StretchToFitMediaAsync(Stream ms, string path, string contenttype, RectDTO size, Func<UploadProgressEventArgs, Task> updateprogressasync, CancellationToken ct)
+        public async Task<(Stream stream, string pathrevised)> StretchToFitMediaAsync(Stream ms, string path, string contenttype, RectDTO size, Func<UploadProgressEventArgs, Task> updateprogressasync, CancellationToken ct)
         {
             Stream outStream = new MemoryStream();
             var mediaType = ContentTypeToDisplayType(contenttype);
@@ -201,7 +201,7 @@ namespace ZenroRo.Elite.TotalClient.DesignCollectionsV2.EditorV2
         /// <summary>
         /// Scales to fit whole and pads the rest. Video uses FitToScreen.
         /// </summary>
-        public async Task<(Stream, string pathrevised)> ScaleToFitMediaAsync(Stream ms, string path, string contenttype, RectDTO size, Func<UploadProgressEventArgs, Task> updateprogressasync, CancellationToken ct)
+        public async Task<(Stream stream, string pathrevised)> ScaleToFitMediaAsync(Stream ms, string path, string contenttype, RectDTO size, Func<UploadProgressEventArgs, Task> updateprogressasync, CancellationToken ct)
         {
             Stream result = new MemoryStream();
             var mediaType = ContentTypeToDisplayType(contenttype);
@@ -233,7 +233,7 @@ namespace ZenroRo.Elite.TotalClient.DesignCollectionsV2.EditorV2
         /// progress function is never called.
         /// </summary>
         [Obsolete]
-        public Task<(Stream, string pathrevised)> CleanMediaStream(string elitepath, Stream stream, CancellationToken ct, RectDTO size, Func<ConversionProgressDTO, Task> progressfunction)
+        public Task<(Stream stream, string pathrevised)> CleanMediaStream(string elitepath, Stream stream, CancellationToken ct, RectDTO size, Func<ConversionProgressDTO, Task> progressfunction)
         {
             var result = CleanMediaStream(elitepath, stream, ct, size);
             return Task.FromResult((result.Result, elitepath));

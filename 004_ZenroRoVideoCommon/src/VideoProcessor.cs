@@ -51,7 +51,8 @@ public class VideoProcessor : IDisposable
 
     public enum OutputImageFormats
     {
-        Png
+        Png,
+        PNG = Png
     }
 
     public async Task<Stream> GetThumbNailAsync(
@@ -59,7 +60,7 @@ public class VideoProcessor : IDisposable
                                 int height,
                                 OutputImageFormats outputImageFormat,
                                 Zooming zoom,
-                                Func<ConversionProgressEventArgs, Task> updateprogressasync,
+                                Func<ConversionProgressEventArgs, Task> eventHandler,
                                 CancellationToken cancellationToken)
     {
         // Only the first video stream is used; an input without one throws here.
@@ -90,7 +91,7 @@ public class VideoProcessor : IDisposable
         // inside the handler.
         ffmpeg.OnProgress += async (object sender, Xabe.FFmpeg.Events.ConversionProgressEventArgs args) =>
         {
-            await updateprogressasync.Invoke(new ConversionProgressEventArgs(
+            await eventHandler.Invoke(new ConversionProgressEventArgs(
                 args.Duration,
                 args.TotalLength,
                 args.ProcessId));
@@ -142,13 +143,16 @@ public class VideoProcessor : IDisposable
     {
         MP4,
         WMV1_AVI,
+        WMV = WMV1_AVI,
     }
 
     public enum Zooming
     {
         Fit,
         Full,
-        Stretch
+        Stretch,
+        FitToScreen = Fit,
+        FillScreen = Full,
     }
 
     public async Task<Stream> ConvertToAsync(
@@ -156,7 +160,7 @@ public class VideoProcessor : IDisposable
                                 int height,
                                 OutputVideoFormats outputFormat,
                                 Zooming zoom,
-                                Func<ConversionProgressEventArgs, Task> updateprogressasync,
+                                Func<ConversionProgressEventArgs, Task> eventHandler,
                                 CancellationToken cancellationToken)
     {
         var videoStream = this.InputMediaInfo.VideoStreams.First();
@@ -195,7 +199,7 @@ public class VideoProcessor : IDisposable
                                                 .UseMultiThread(true);
         ffmpeg.OnProgress += async (object sender, Xabe.FFmpeg.Events.ConversionProgressEventArgs args) =>
         {
-            await updateprogressasync.Invoke(new ConversionProgressEventArgs(
+            await eventHandler.Invoke(new ConversionProgressEventArgs(
                 args.Duration,
                 args.TotalLength,
                 args.ProcessId));

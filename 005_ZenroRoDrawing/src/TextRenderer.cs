@@ -106,7 +106,7 @@ namespace ZenroRo.Drawing
                 }
 
                 ArgumentNullException.ThrowIfNull(font, nameof(FontFamilyName));
-                Font renderingFont = font.CreateFont(FontSize, FontDrawingStyle);
+                Font renderingFont = font.CreateFont(FontSize, (FontStyle)((int)FontDrawingStyle & 3));
 
                 var decorations = FontDrawingStyle.HasFlag(FontDrawingStyle.Underline) ? TextDecorations.Underline : TextDecorations.None;
 

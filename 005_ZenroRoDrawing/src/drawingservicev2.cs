@@ -104,13 +104,12 @@ namespace ZenroRo.Drawing
         /// <summary>
         /// Output favours speed over size: no filtering, fastest compression, and no metadata.
         /// </summary>
-        ImageEncoder GetDefaultImageEncoder()
+        IImageEncoder GetDefaultImageEncoder()
         {
             return new PngEncoder
             {
                 FilterMethod = PngFilterMethod.None,
                 CompressionLevel = PngCompressionLevel.BestSpeed,
-                SkipMetadata = true
                 
             };
         }
@@ -119,7 +118,7 @@ namespace ZenroRo.Drawing
         /// The match is case-insensitive; any extension not listed, including ".png", falls back to
         /// a PNG encoder with default settings.
         /// </summary>
-        ImageEncoder GetEncoderFromExt(string ext)
+        IImageEncoder GetEncoderFromExt(string ext)
         {
             switch (ext.ToLower())
             {

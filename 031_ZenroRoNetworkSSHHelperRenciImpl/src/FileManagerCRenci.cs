@@ -1,6 +1,6 @@
 namespace ZenroRo.Network.SSHHelper.RenciImpl;
 
-using ZenroRo.Core.Tools.Platforms;
+using global::ZenroRo.Core.Tools.Platforms;
 using ZenroRo.Network;
 
 using Microsoft.Extensions.Logging;

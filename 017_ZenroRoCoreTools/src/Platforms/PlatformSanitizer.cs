@@ -9,7 +9,7 @@ using System.Runtime.InteropServices;
 /// </summary>
 public static class PlatformSanitizer
 {
-    public static string? GetDirectoryName(string? path)
+    public static string? GetDirectoryName(this string? path)
     {
         if (path is null)
         {

@@ -104,11 +104,11 @@ namespace ZenroRo.Elite.TotalClient.DesignCollectionsV2.EditorV2
                         var webFriendlyStream = await videoProcessor.ConvertToAsync(
                             width: keys.Rect.Width,
                             height: keys.Rect.Height,
-                            videoOutputFormat: VideoProcessor.OutputVideoFormats.MP4,
-                            zooming: VideoProcessor.Zooming.Stretch,
-                            progressHandler: (eventArgs) =>
+                            outputFormat: VideoProcessor.OutputVideoFormats.MP4,
+                            zoom: VideoProcessor.Zooming.Stretch,
+                            eventHandler: (eventArgs) =>
                             {
-                                logger.LogDebug($"#{transcode_id} 🎥 Transcoding '{keys.ElitePath}' {eventArgs.ProgressPer.ToString("F1")}%: {eventArgs.ProgressBytes} bytes/{eventArgs.ProgressMilliseconds} ms");
+                                logger.LogDebug($"#{transcode_id} 🎥 Transcoding '{keys.ElitePath}' {eventArgs.Percent}%: {eventArgs.CurrentPosition.TotalMilliseconds} ms");
                                 return Task.CompletedTask;
                             },
                             cancellationToken: cancellationToken

@@ -2,13 +2,13 @@ namespace ZenroRo.Network.SSHHelper.ZenroRo.Network.SSHHelper.Elite
 {
     public record GetCurrentParamsResponseDTO
     {
-        public string? ExecutablePath { get; init; }
+        public string? ExecutablePath { get; set; }
 
-        public string? ParamConfigFilename { get; init; }
+        public string? ParamConfigFilename { get; set; }
 
-        public string? ProductVerTextOnly { get; init; }
+        public string? ProductVerTextOnly { get; set; }
 
-        public string? ScreenWidthHeigth { get; init; }
+        public string? ScreenWidthHeigth { get; set; }
 
         public Version GetVersionOfDefault()
         {

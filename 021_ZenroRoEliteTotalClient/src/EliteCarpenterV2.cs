@@ -230,11 +230,9 @@ namespace ZenroRo.Elite.TotalClient
 
 
             // BrowserTimeProvider Services
-            serviceCollection.AddTransient<BrowserTimeProvider>();
-            // The time providers are transient and forward to a fresh BrowserTimeProvider each
-            // time. Each resolve of IBrowserTimeProvider or TimeProvider returns a new instance,
-            // not one shared clock.
-            serviceCollection.AddTransient<IBrowserTimeProvider>(x => x.GetRequiredService<BrowserTimeProvider>());
+            serviceCollection.AddScoped<BrowserTimeProvider>();
+            // One browser clock per circuit, so the zone the browser reports is kept for the session.
+            serviceCollection.AddScoped<IBrowserTimeProvider>(x => x.GetRequiredService<BrowserTimeProvider>());
             serviceCollection.AddTransient<TimeProvider>(x => x.GetRequiredService<BrowserTimeProvider>());
 
 
@@ -373,6 +371,79 @@ namespace ZenroRo.Elite.TotalClient
 
                 throw;
             }
+        }
+
+        /// <summary>
+        /// A check of a display's clock against this server's, set up with the calls that follow and
+        /// run by <see cref="DeviceTimeCheck.UpdateTimeIfNeededAsync"/>.
+        /// </summary>
+        public DeviceTimeCheck CreateAsync(ILoggerFactory loggerFactory, IServiceProvider serviceProvider, string deviceUUID) =>
+            new(this, loggerFactory, serviceProvider, deviceUUID);
+    }
+
+    /// <summary>
+    /// Pings a display and, when its clock is more than 30 seconds away from this server's time in
+    /// the display's zone, sets it. Failed attempts are tried again, up to three in all.
+    /// </summary>
+    public class DeviceTimeCheck(ElitePITotalClientFactory factory, ILoggerFactory loggerFactory, IServiceProvider serviceProvider, string deviceUUID)
+    {
+        private const int MAX_TIME_DRIFT_ALLOWED_SECONDS = 30;
+        private const int MAX_ATTEMPTS = 3;
+
+        private TimeSpan attemptTimeout = Timeout.InfiniteTimeSpan;
+        private Action<TimeSpan>? reportDuration;
+        private ILogger? logger;
+
+        public DeviceTimeCheck WithRetry(TimeSpan timeoutPerAttempt)
+        {
+            attemptTimeout = timeoutPerAttempt;
+            return this;
+        }
+
+        public DeviceTimeCheck WithTimeSpeed(Action<TimeSpan> effectiveDuration, ILogger logger)
+        {
+            reportDuration = effectiveDuration;
+            this.logger = logger;
+            return this;
+        }
+
+        public async Task<UpdateTimeIfNeededResponse> UpdateTimeIfNeededAsync(CancellationToken cancellationToken)
+        {
+            var stopwatch = System.Diagnostics.Stopwatch.StartNew();
+            for (var attempt = 1; ; attempt++)
+            {
+                using var attemptCts = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken);
+                attemptCts.CancelAfter(attemptTimeout);
+                try
+                {
+                    var response = await CheckOnceAsync(attemptCts.Token);
+                    reportDuration?.Invoke(stopwatch.Elapsed);
+                    return response with { Duration = stopwatch.Elapsed };
+                }
+                catch (Exception ex) when (attempt < MAX_ATTEMPTS && !cancellationToken.IsCancellationRequested)
+                {
+                    logger?.LogDebug(ex, "Time check of {DeviceUUID} failed on attempt {Attempt}", deviceUUID, attempt);
+                }
+            }
+        }
+
+        private async Task<UpdateTimeIfNeededResponse> CheckOnceAsync(CancellationToken cancellationToken)
+        {
+            var device = await serviceProvider.GetRequiredService<IDeviceServiceV2>().GetDeviceAsync(deviceUUID, cancellationToken);
+            var connectionInfo = new ConnectionInfo() { Address = System.Net.IPAddress.Parse(device.ENet.IPAddress), Port = device.ENet.Port };
+            using var context = await factory.CreateAsync(loggerFactory, serviceProvider, connectionInfo, cancellationToken);
+
+            var ping = await context.CommandSet1!.PingAsync(cancellationToken);
+            var zone = ping.TimeZone is not null && TimeZoneInfo.TryFindSystemTimeZoneById(ping.TimeZone.Id, out var found) ? found : ((IResponseWrapper<object>)ping).GetTimeZone();
+            var serverTimeInDeviceZone = TimeZoneInfo.ConvertTimeFromUtc(DateTime.UtcNow, zone);
+            var drift = ping.When - serverTimeInDeviceZone;
+            if (Math.Abs(drift.TotalSeconds) <= MAX_TIME_DRIFT_ALLOWED_SECONDS)
+            {
+                return new UpdateTimeIfNeededResponse(false, drift, TimeSpan.Zero);
+            }
+
+            await context.CommandSet1.UpdateTimeAsync(serverTimeInDeviceZone.ToString("MMMM dd, yyyy hh:mm:ss tt"), cancellationToken);
+            return new UpdateTimeIfNeededResponse(true, drift, TimeSpan.Zero);
         }
     }
 }

@@ -5,5 +5,6 @@ public enum CrudOperations
 {
     Create,
     Update,
-    Delete
+    Delete,
+    Insert = Create
 }

@@ -18,5 +18,10 @@ public enum Orientations
     /// <summary>
     ///     Defines the Square.
     /// </summary>
-    Square
+    Square,
+
+    Portrait = Portait,
+
+    // Landscape turned upside down.
+    Flipped = 3
 }

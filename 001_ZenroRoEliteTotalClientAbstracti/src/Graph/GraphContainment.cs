@@ -10,5 +10,7 @@ public enum GraphContainment
     Group = 2,
     Car = 4,
     Collection = 5,
-    All = 7
+    All = 7,
+    // A lift car seen as one channel of displays.
+    Channel = Car
 }

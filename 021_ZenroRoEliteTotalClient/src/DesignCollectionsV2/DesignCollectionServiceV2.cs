@@ -174,6 +174,7 @@ namespace ZenroRo.Elite.TotalClient.DesignCollectionsV2
             var dbentity = db.DesignCollections.Add(new DesignCollectionDALV2()
             {
                 DesignCollectionUUID = Guid.NewGuid().ToString(),
+                DesignCollectionHash = null,
             });
             ApplyUpdateFunction.UpdateWith(dbentity.Entity, updateaction);
 

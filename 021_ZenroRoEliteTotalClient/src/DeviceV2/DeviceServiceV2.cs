@@ -1053,7 +1053,7 @@ internal class DeviceServiceV2 : IDeviceServiceV2, ISimpleRefreshEvent, IDeviceA
             // update-available if GetUpdateStatus reports both.
             int updateavailable = tally.Where(x => x.t.IsUpdateAvailable).Sum(x => x.Count);
 
-            return new DeviceVersionFeatureCountDTOV2(Unsupported: unsupported, UpdateAvailable: updateavailable);
+            return new DeviceVersionFeatureCountDTOV2(UnsupportedVersionCount: unsupported, UpdateAvailableCount: updateavailable);
         }
     }
 

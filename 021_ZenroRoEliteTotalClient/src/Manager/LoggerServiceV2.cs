@@ -37,7 +37,7 @@ namespace ZenroRo.Elite.TotalClient.Manager
             this.V_LOGLIMIT = options.Value.SystemLogsToKeep;
             // With a one second interval, bursts of pushes reach subscribers as batched arrays
             // instead of one event per entry.
-            throtler = new ThrottleV2<log?>(interval: TimeSpan.FromMilliseconds(1000), action: this.RaiseLogEntriesChanged, manualtrigger: true);
+            throtler = new ThrottleV2<log?>(throttlerate: TimeSpan.FromMilliseconds(1000), OnRunAsync: this.RaiseLogEntriesChanged, FireOnFirst: true);
 
             this.LogEntriesChanged += OnLogEntriesChanged;
         }

@@ -137,7 +137,7 @@ private async Task<(bool existing, string designCollectionUUID)> ImportCollectio
             var ds = await context.CommandSet2.GetActiveSlotAndDesignNameAsync(cancellationToken);
             using (var fileprov = await context.CommandSet2.GetFileReadWriteProviderAsync(ds, cancellationToken))
             {
-                var hash = await fileprov.GetHashAsync(cancellationToken);
+                var hash = await DesignHelpers.GetHashAsync(fileprov, cancellationToken);
                 logger.LogDebug("Attempting Importing Design Library If Needed using Hashes (Fast)");
                 var designfromdb = await designCollectionServiceV2.GetExistingDesignCollectionFromHashOrDefaultAsync(hash, cancellationToken);
                 // A match by hash skips the download entirely and reports the design as already
@@ -163,7 +163,7 @@ private async Task<(bool existing, string designCollectionUUID)> ImportCollectio
     {
         using (var tempprovider = ZipArchiveFileSystemProvider.Create(dataa.Stream, serviceProvider))
         {
-            var hash = await tempprovider.GetHashAsync(cancellationToken);
+            var hash = await DesignHelpers.GetHashAsync(tempprovider, cancellationToken);
             // Holding a lock keyed by the content hash serialises concurrent imports of the same
             // design, so that only one of them creates the collection and the others find it on
             // their re-check.

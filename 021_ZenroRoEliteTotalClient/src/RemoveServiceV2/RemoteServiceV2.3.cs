@@ -138,7 +138,7 @@ namespace ZenroRo.Elite.TotalClient.RemoveServiceV2
                                     : await context.CommandSet1.UpdateSoftwareDeviceAsync(stream,
                                         backgroundProgressHelper, preValidatedExeName, cancellationToken);
                                 return x;
-                            }, cancellationToken: cancellationToken);
+                            }, cancelationToken: cancellationToken);
                 }
                 catch (NotSupportedException ex)
                 {

@@ -100,7 +100,7 @@ namespace ZenroRo.Elite.TotalClient.RemoveServiceV2
                         {
                             // Per-file progress goes to the same helper, so those tasks appear
                             // next to the stage tasks.
-                            await DesignHelpers.SaveCopyAsync2(design,fileWriteProvider,bph.UpsertTask,cancellationToken,false);
+                            await DesignHelpers.SaveCopyAsync2(design,fileWriteProvider,bph.ProgressIncrement,cancellationToken,false);
                         }
                         
                         sw.Stop();

@@ -459,61 +459,11 @@ namespace ZenroRo.Elite.TotalClient.RemoveServiceV2
 
         }
 
-        public async Task UploadCollection(string deviceUUID, Stream collectionstream, TimeSpan timeout, CancellationToken cancellationToken_outer)
-        {
-            CancellationToken cancellationToken;
-            var linkedCts = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken_outer);
-            try
-            {
-                linkedCts.CancelAfter(timeout);
-                cancellationToken = linkedCts.Token;
+        public Task UploadCollection(string deviceUUID, Stream collectionstream, TimeSpan timeout, CancellationToken cancellationToken_outer) =>
+            UploadCollectionAsync(deviceUUID, collectionstream, timeout, cancellationToken_outer);
 
-                await BlockUnsupportedAsync(deviceUUID, cancellationToken, nameof(UploadCollection));
-
-                // The Uploading status is pushed before connecting. This method never resets it.
-                await deviceAdvancedServiceV2.PushDeviceStatusAsync(deviceUUID, DeviceStatusV2.Uploading, cancellationToken);
-                var deviceInfo = await GetConnectionInfoV2(deviceUUID, cancellationToken);
-                using (var sshclient = await SSHClientContextFactory.CreateAsync(deviceInfo.Address, deviceInfo.Port, cancellationToken))
-                {
-                    var cmds = await sshclient.GetElitePiCommandsAsync();
-                    // The stream is read from its current position. This method neither rewinds
-                    // nor disposes it.
-                    await cmds.UploadCollectionAsync(collectionstream, cancellationToken);
-                }
-            }
-            finally
-            {
-                linkedCts.Dispose();
-            }
-        }
-
-        public async Task<DownloadCollectionResponseWithStreamV2> DownloadCollectionAsync(string deviceUUID, Func<BackgroundProgressDTOs, Task> backgroundprogressaction, TimeSpan timeout, CancellationToken cancellationToken_outer)
-        {
-            CancellationToken cancellationToken;
-            var linkedCts = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken_outer);
-            IElitePiCommands? cmds = null;
-            try
-            {
-                linkedCts.CancelAfter(timeout);
-                cancellationToken = linkedCts.Token;
-
-                await BlockUnsupportedAsync(deviceUUID, cancellationToken, nameof(DownloadCollectionAsync));
-
-                var deviceInfo = await GetConnectionInfoV2(deviceUUID, cancellationToken);
-
-                using (var sshclient = await SSHClientContextFactory.CreateAsync(deviceInfo.Address, deviceInfo.Port, cancellationToken))
-                {
-                    cmds = await sshclient.GetElitePiCommandsAsync();
-                    // The SSH context is disposed as this return runs, and the linked source is
-                    // disposed right after that.
-                    return new DownloadCollectionResponseWithStreamV2(deviceUUID, await cmds.DownloadCollectionAsync(backgroundprogressaction, cancellationToken));
-                }
-            }
-            finally
-            {
-                linkedCts.Dispose();
-            }
-        }
+        public Task<DownloadCollectionResponseWithStreamV2> DownloadCollectionAsync(string deviceUUID, Func<BackgroundProgressDTOs, Task> backgroundprogressaction, TimeSpan timeout, CancellationToken cancellationToken_outer) =>
+            DownloadDefaultDesignCollectionAsync(deviceUUID, backgroundprogressaction, timeout, cancellationToken_outer);
 
         private async Task<ConnectionInfo> GetConnectionInfoV2(string deviceUUID, CancellationToken cancellationToken)
         {

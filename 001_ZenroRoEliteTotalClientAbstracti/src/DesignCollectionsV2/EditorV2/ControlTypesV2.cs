@@ -9,5 +9,11 @@ public enum ControlTypesV2
     Floor,
     Message,
     Arrow,
-    TimeDate
+    TimeDate,
+    // The names of the design file's control kinds.
+    FloorDisplay = Floor,
+    FullMatrix = Message,
+    ArrowDisplay = Arrow,
+    TimeAndDate = TimeDate,
+    MessageDisplay = Other
 }

@@ -7,5 +7,9 @@ public enum MessageTypes
 {
     Floor,
     Scheduled,
-    Unknown
+    Unknown,
+    FloorMessage = Floor,
+    ScheduledMessage = Scheduled,
+    // Scheduled messages listed as the events they show.
+    Event = Scheduled
 }

@@ -126,41 +126,6 @@ namespace ZenroRo.Elite.TotalClient.DesignCollectionsV2.EditorV2
                     Control cntrl = design.Controls[c];
                     switch (cntrl)
                     {
-                        case ImageControl ic:
-                            // The match is exact string equality, so a difference in case or path
-                            // form leaves the reference unchanged.
-                            if (ic.ImageFilename == targetpath_orginalext)
-                            {
-
-                                cntrl = ic with { ImageFilename = targetpath };
-                                design.Controls[c] = cntrl;
-                                tally++;
-                            }
-                            break;
-                        case MultiMediaControl mmc:
-                            if (mmc.MediaFileInfo.FileName == targetpath_orginalext)
-                            {
-
-                                cntrl = mmc with { MediaFileInfo = mmc.MediaFileInfo with { FileName = targetpath } };
-                                design.Controls[c] = cntrl;
-                                tally++;
-                            }
-                            break;
-                        case CrawlControl cc:
-                            for (int i = 0; i < cc.CrawlMessages.Count; i++)
-                            {
-                                string? o = cc.CrawlMessages[i].Media?.Placeholder;
-                                if (o is not null && o == targetpath_orginalext)
-                                {
-                                    // With-expressions on media make a new record, which is then
-                                    // assigned back into the message. The control is written back
-                                    // to the list even when nothing matched.
-                                    cc.CrawlMessages[i].Media = cc.CrawlMessages[i].Media with { Placeholder = targetpath };
-                                    tally++;
-                                }
-                            }
-                            design.Controls[c] = cc;
-                            break;
                         case FloorControl fc:
                             for (int i = 0; i < fc.FloorMessages.Count; i++)
                             {
@@ -220,9 +185,9 @@ namespace ZenroRo.Elite.TotalClient.DesignCollectionsV2.EditorV2
             FontManager fontManager = new();
 
 
-            await LoadFontManagerFromDesignAsync(designCompositeKey.DesignKey.DesignCollectionUUID, fontManager);
+            await LoadFontManagerFromDesignAsync(designCompositeKey.DesignKey.DesignCollectionUUID, fontManager, cancellationToken);
 
-            string[] rfonts = await GetReferencedFontFamiliesFromDesignAsync(designCompositeKey.DesignKey.DesignCollectionUUID);
+            string[] rfonts = await GetReferencedFontFamiliesFromDesignAsync(designCompositeKey.DesignKey.DesignCollectionUUID, cancellationToken);
 
             // The spread makes a copy of the array, so the caller never holds the array that came
             // back from the helper.
@@ -236,9 +201,9 @@ namespace ZenroRo.Elite.TotalClient.DesignCollectionsV2.EditorV2
             FontManager fontManager = new();
 
 
-            await LoadFontManagerFromDesignAsync(designCompositeKey.DesignKey.DesignCollectionUUID, fontManager);
+            await LoadFontManagerFromDesignAsync(designCompositeKey.DesignKey.DesignCollectionUUID, fontManager, cancellationToken);
 
-            string[] rfonts = await GetReferencedFontFamiliesFromDesignAsync(designCompositeKey.DesignKey.DesignCollectionUUID);
+            string[] rfonts = await GetReferencedFontFamiliesFromDesignAsync(designCompositeKey.DesignKey.DesignCollectionUUID, cancellationToken);
 
             // Families are compared by their exact Name string.
             string[] fontfamlieswithfiles = [.. fontManager.GetFontFamilies().Select(a => a.Name)];
@@ -278,8 +243,8 @@ namespace ZenroRo.Elite.TotalClient.DesignCollectionsV2.EditorV2
             // Relatives are matched by both height and root UUID, so separate trees with their own
             // roots never share a numbering sequence.
             int numberOfRelativesAtSameHieght = heightAndRootCache
-                .Where(x => x.Item2.groupHeight == targetHeight)
-                .Where(x => x.Item2.groupRoot == Data.groupRoot)
+                .Where(x => x.Item2.depth == targetHeight)
+                .Where(x => x.Item2.rootUUID == Data.groupRoot)
                 .Count();
             // Example: a parent at height 2 gives a target height of 3; if four collections
             // sharing its root already sit at height 3, the result is "v3.04". The count includes

@@ -278,8 +278,8 @@ namespace ZenroRo.Elite.TotalClient.DesignCollectionsV2.EditorV2
                     returnDTO.DisplayElement.Font,
                     returnDTO.DisplayElement.Effects,
                     returnDTO.Location,
-                    IndividualVehicle: 0,
-                    IndividualParkingLevel: 0,
+                    offsetX: 0,
+                    offsetY: 0,
                     new ValueList<string>() { displaytext },
                     this.mediaNavigationService,
                     eliteDesignToDrawingConverter
@@ -339,8 +339,8 @@ namespace ZenroRo.Elite.TotalClient.DesignCollectionsV2.EditorV2
                     returnDTO.DisplayElement.Font,
                     returnDTO.DisplayElement.Effects,
                     returnDTO.Location,
-                    IndividualVehicle: 0,
-                    IndividualParkingLevel: 0,
+                    offsetX: 0,
+                    offsetY: 0,
                     new ValueList<string>() { firstLine, secondLine },
                     this.mediaNavigationService,
                     eliteDesignToDrawingConverter

@@ -129,22 +129,22 @@ namespace ZenroRo.Elite.TotalClient.DesignCollectionsV2.EditorV2
                 font.Size,
                 eliteDesignToDrawingConverter.MapEliteAlignment(effects.Alignment),
                 eliteDesignToDrawingConverter.MapEliteFontStyle(font.Style),
-                width: location.Width, height: location.Height,
-                fgColor: eliteDesignToDrawingConverter.MapEliteColorToDrawColor(font.Color),
-                highlightColor: eliteDesignToDrawingConverter.MapEliteColorToDrawColor(effects.Highlight.Color),
+                Width: location.Width, Height: location.Height,
+                NormalColor: eliteDesignToDrawingConverter.MapEliteColorToDrawColor(font.Color),
+                HighlightColor: eliteDesignToDrawingConverter.MapEliteColorToDrawColor(effects.Highlight.Color),
 
-                shadowColor: eliteDesignToDrawingConverter.MapEliteColorToDrawColor(effects.Shadow.Color),
-                textEffect: default(TextEffectStyle),
-                highlightStyle: eliteDesignToDrawingConverter.MapEliteEffectStyle(effects.Highlight.Style),
-                shadowStyle: eliteDesignToDrawingConverter.MapEliteEffectStyle(effects.Shadow.Style),
-                offsetX: offsetX,
-                offsetY: offsetY,
+                ShadowColor: eliteDesignToDrawingConverter.MapEliteColorToDrawColor(effects.Shadow.Color),
+                NormalTextEffectStyle: default(TextEffectStyle),
+                HighlightTextEffectStyle: eliteDesignToDrawingConverter.MapEliteEffectStyle(effects.Highlight.Style),
+                ShadowTextEffectStyle: eliteDesignToDrawingConverter.MapEliteEffectStyle(effects.Shadow.Style),
+                NormalOffsetX: offsetX,
+                NormalOffsetY: offsetY,
 
-                highlightOffsetX: eliteDesignToDrawingConverter.MapXOffset(effects.Highlight.Direction, effects.Highlight.Depth) + offsetX,
-                highlightOffsetY: eliteDesignToDrawingConverter.MapYOffset(effects.Highlight.Direction, effects.Highlight.Depth) + offsetY,
+                HighlightOffsetX: eliteDesignToDrawingConverter.MapXOffset(effects.Highlight.Direction, effects.Highlight.Depth) + offsetX,
+                HighlightOffsetY: eliteDesignToDrawingConverter.MapYOffset(effects.Highlight.Direction, effects.Highlight.Depth) + offsetY,
 
-                shadowOffsetX: eliteDesignToDrawingConverter.MapXOffset(effects.Shadow.Direction, effects.Shadow.Depth) + offsetX,
-                shadowOffsetY: eliteDesignToDrawingConverter.MapYOffset(effects.Shadow.Direction, effects.Shadow.Depth) + offsetY
+                ShadowOffsetX: eliteDesignToDrawingConverter.MapXOffset(effects.Shadow.Direction, effects.Shadow.Depth) + offsetX,
+                ShadowOffsetY: eliteDesignToDrawingConverter.MapYOffset(effects.Shadow.Direction, effects.Shadow.Depth) + offsetY
             );
 
         }
@@ -240,7 +240,7 @@ namespace ZenroRo.Elite.TotalClient.DesignCollectionsV2.EditorV2
         internal static ScheduleAggregateDTO MapAggregateSchedule(SchedulePeriodDTOV2[] schedulePeriods)
         {
             return new ScheduleAggregateDTO(
-                definition: SimpleScheduleDefinitionMutable.FromDTO(schedulePeriods),
+                simpleScheduleDefinitionMutable: SimpleScheduleDefinitionMutable.FromDTO(schedulePeriods),
                 schedulePeriods: schedulePeriods
             );
         }

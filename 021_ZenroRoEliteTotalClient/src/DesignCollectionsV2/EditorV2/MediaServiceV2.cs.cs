@@ -1,4 +1,5 @@
 using ZenroRo.Core.Tools;
+using Constants = ZenroRo.Core.Tools.Constants;
 using ZenroRo.Drawing.Abstractions;
 using static ZenroRo.Drawing.Abstractions.EliteExtensions;
 using ZenroRo.Elite.TotalClient.Abstractions.CommonV2;

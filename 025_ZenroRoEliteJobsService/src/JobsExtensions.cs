@@ -108,7 +108,7 @@ namespace ZenroRo.Elite.Jobs.Service
 
             var admin = new DashboardOptions()
             {
-                Authorization = new[] { new EliteAuthorizationFilter(serviceProvider, "admins") },
+                Authorization = new[] { new EliteAuthorizationFilter(serviceProvider, ["admins"]) },
                 AppPath = "http://your-app.net",
                 DefaultRecordsPerPage = 100,
                 DashboardTitle = "EMC Jobs",
@@ -121,7 +121,7 @@ namespace ZenroRo.Elite.Jobs.Service
 
             var users = new DashboardOptions()
             {
-                Authorization = new[] { new EliteAuthorizationFilter(serviceProvider, "users") },
+                Authorization = new[] { new EliteAuthorizationFilter(serviceProvider, ["users"]) },
                 AppPath = "http://your-app.net",
                 DefaultRecordsPerPage = 100,
                 DashboardTitle = "EMC Jobs",

@@ -61,7 +61,7 @@ public class News : UpdateAnythingJobs<LiveDataNewsResponseDTO, NewsFeedType>
 	/// <summary>
 	/// Returns the status and message that the base job reports for this device.
 	/// </summary>
-	protected override async Task<(string Status, string Message)> SendLiveData30Async(string DeviceUUID, LiveDataNewsResponseDTO response, CancellationToken cancellationToken)
+	protected override async Task<(string, string)> SendLiveData30Async(string DeviceUUID, LiveDataNewsResponseDTO response, CancellationToken cancellationToken)
 	{
 		await remoteTasks.SendNewsDataAsync(DeviceUUID, response, RemoteServiceDefaults.SendNewsDataTimeout, cancellationToken);
 		return ("News Sent", "News Sent to " + DeviceUUID);

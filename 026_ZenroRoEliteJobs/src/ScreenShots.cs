@@ -52,7 +52,7 @@ public class ScreenShots
             string.Empty));
     }
 
-    protected override async Task<(string subject, string Body)> SendLiveData30Async(string DeviceUUID, string response, CancellationToken cancellationToken)
+    protected override async Task<(string, string)> SendLiveData30Async(string DeviceUUID, string response, CancellationToken cancellationToken)
     {
         var x = await remoteTasks.AquireNewScreenShotAsync(DeviceUUID, RemoteServiceDefaults.AquireNewScreenShotTimeout, cancellationToken);
 

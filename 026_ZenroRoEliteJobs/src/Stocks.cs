@@ -48,7 +48,7 @@ public class Stocks
         return new(item.SubscriptionAccessToken, item.DeviceUUIDs, response);
     }
 
-    protected override async Task<(string subject, string Body)> SendLiveData30Async(string DeviceUUID, LiveDataResponseDTO response, CancellationToken cancellationToken)
+    protected override async Task<(string, string)> SendLiveData30Async(string DeviceUUID, LiveDataResponseDTO response, CancellationToken cancellationToken)
     {
         await remoteTasks.SendStockDataAsync(DeviceUUID, response, RemoteServiceDefaults.SendStockDataTimeout, cancellationToken);
         return (subject: "Stocks Sent",

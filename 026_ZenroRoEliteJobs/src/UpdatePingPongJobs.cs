@@ -89,7 +89,7 @@ public class UpdatePingPongJobs
                         // The ping is cut off after 5 s or at server shutdown, whichever comes
                         // first.
                         CancellationTokenSource cancellationTokenSource = CancellationTokenSource.CreateLinkedTokenSource(token, new CancellationTokenSource(DefaultTimeout_online).Token);
-                        PingPongResponseDTO response = await remoteTasks.PingDeviceAsyncV2(device.DeviceUUID, RemoteServiceDefaults.PingDeviceV2Timeout, cancellationTokenSource.Token, token);
+                        IRemoteOperationResultV2 response = await remoteTasks.PingDeviceAsyncV2(device.DeviceUUID, RemoteServiceDefaults.PingDeviceV2Timeout, cancellationTokenSource.Token, token);
                         if (!response.Success)
                         {
                             logger.LogWarning(offlinemessage);
@@ -138,7 +138,7 @@ public class UpdatePingPongJobs
                         try
                         {
                             CancellationTokenSource cancellationTokenSource = CancellationTokenSource.CreateLinkedTokenSource(token, new CancellationTokenSource(DefaultTimeout_offline).Token);
-                            PingPongResponseDTO response = await remoteTasks.PingDeviceAsync(device.DeviceUUID, RemoteServiceDefaults.PingDeviceTimeout, cancellationTokenSource.Token);
+                            IRemoteOperationResultV2 response = await remoteTasks.PingDeviceAsync(device.DeviceUUID, RemoteServiceDefaults.PingDeviceTimeout, cancellationTokenSource.Token);
                             // Each outcome is written to the device log; the status change itself
                             // is read back from the device service afterwards.
                             if (response.Success)

@@ -45,7 +45,7 @@ public class Weather : UpdateAnythingJobs<LiveDataResponseDTO, string>
 
         return new TupleSubscriptionAPIResult(item.SubscriptionAccessToken, item.DeviceUUIDs, response);
     }
-    protected override async Task<(string Title, string Notification)> SendLiveData30Async(string DeviceUUID, LiveDataResponseDTO response, CancellationToken cancellationToken)
+    protected override async Task<(string, string)> SendLiveData30Async(string DeviceUUID, LiveDataResponseDTO response, CancellationToken cancellationToken)
     {
         await remoteTasks.SendWeatherDataAsync(DeviceUUID, response, RemoteServiceDefaults.SendWeatherDataTimeout, cancellationToken);
         // The title and text are returned so the base class can report what each device was sent.

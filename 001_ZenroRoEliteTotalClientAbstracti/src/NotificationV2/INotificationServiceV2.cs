@@ -27,5 +27,12 @@ public enum MessageTypes
     Info,
     Warning,
     Error,
-    Success
+    Success,
+    // Names the jobs and screens use for the same four levels.
+    Information = Info,
+    Event = Info,
+    WarningWithLog = Warning,
+    ErrorWithLog = Error,
+    PingDeviceOffline = Warning,
+    PingDeviceOnline = Success
 }

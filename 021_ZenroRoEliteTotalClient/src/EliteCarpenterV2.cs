@@ -233,7 +233,7 @@ namespace ZenroRo.Elite.TotalClient
             serviceCollection.AddScoped<BrowserTimeProvider>();
             // One browser clock per circuit, so the zone the browser reports is kept for the session.
             serviceCollection.AddScoped<IBrowserTimeProvider>(x => x.GetRequiredService<BrowserTimeProvider>());
-            serviceCollection.AddTransient<TimeProvider>(x => x.GetRequiredService<BrowserTimeProvider>());
+            serviceCollection.AddTransient<TimeProvider>(x => new BrowserTimeProvider());
 
 
 

@@ -51,8 +51,13 @@ namespace ZenroRo.Elite.Jobs.Service
             BackgroundJobStatsChanged += (a, b) => SomethingChanged.InvokeAsync(a, EventArgs.Empty);
         }
 
+        private bool _disposed;
+
         public void Dispose()
         {
+            // The container disposes this instance once for each interface it is registered under.
+            if (_disposed) return;
+            _disposed = true;
             try
             {
                 _cts.Cancel();

@@ -12,5 +12,7 @@ public enum JobStatuses
     Deleted,
     Processing,
     Awaiting,
-    Succeeded
+    Succeeded,
+    // Jobs the server creates on its schedule, shown with the recurring jobs.
+    ServerGenerated = Recurring
 }

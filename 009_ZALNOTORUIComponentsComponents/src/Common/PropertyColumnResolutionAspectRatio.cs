@@ -14,7 +14,7 @@ namespace ZALNOTOR.UI.Components.Components.Common;
 /// </summary>
 public class PropertyColumnResolutionAspectRatio<TGridItem> : PropertyColumn<TGridItem, ResolutionDTOV2>
 {
-    private GridSort<TGridItem>? _customSortBy;
+    private IGridSort<TGridItem>? _customSortBy;
 
     private GridSort<TGridItem>? _sortBuilder;
 
@@ -39,7 +39,7 @@ public class PropertyColumnResolutionAspectRatio<TGridItem> : PropertyColumn<TGr
     public string AlternateTextWhenNull { get; set; } = "n/a";
 
     [Parameter]
-    public override GridSort<TGridItem>? SortBy
+    public override IGridSort<TGridItem>? SortBy
     {
         get { return _customSortBy ?? _sortBuilder; }
         set { _customSortBy = value; }

@@ -43,7 +43,7 @@ public class PropertyColumnResolutionWidthHeight<TGridItem> : PropertyColumn<TGr
     [Parameter]
     public string AlternateTextWhenNull { get; set; } = "n/a";
 
-    private GridSort<TGridItem>? _customSortBy;
+    private IGridSort<TGridItem>? _customSortBy;
     private GridSort<TGridItem>? _sortBuilder;
 
     private InternalComparer? internalComparer;
@@ -71,7 +71,7 @@ public class PropertyColumnResolutionWidthHeight<TGridItem> : PropertyColumn<TGr
     /// Gets or sets the grid sort; falls back to the sort built from the comparer.
     /// </summary>
     [Parameter]
-    public override GridSort<TGridItem>? SortBy
+    public override IGridSort<TGridItem>? SortBy
     {
         // An explicitly assigned SortBy wins; the built sort is used only while none has been set.
         get => _customSortBy ?? _sortBuilder;

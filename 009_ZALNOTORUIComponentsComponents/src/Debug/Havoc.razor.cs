@@ -18,7 +18,6 @@ using System;
 using System.Net.Http.Json;
 using System.ComponentModel.DataAnnotations;
 using ZenroRo.Elite.TotalClient.Abstractions;
-using Microsoft.FluentUI.AspNetCore.Components.Emoji;
 using System.Threading.Tasks;
 using System.Diagnostics;
 using Microsoft.Extensions.Options;

@@ -19,22 +19,22 @@ public record DeviceLogListModel
     /// <summary>
     /// The default is the creation time in UTC, not the time the device logged it.
     /// </summary>
-    [ColumnOrdering("When", 2, isAnalyticSummaryCard: true)]
+    [ColumnOrdering("When", 2)]
     public DateTime WhenUTC { get; init; } = DateTime.UtcNow;
-    [ColumnOrdering("Log Level", 3, isAnalyticSummaryCard: true)]
+    [ColumnOrdering("Log Level", 3)]
     public LogLevel LogLevel { get; init; } = LogLevel.None;
 
     [ColumnOrdering("Exception Names", 4)]
     public ValueList<string> ExceptionNames { get; init; } = [ ];
-    [ColumnOrdering("Log Message", 5, isAnalyticSummaryCard: true)]
+    [ColumnOrdering("Log Message", 5)]
     public string LogMessage { get; init; } = string.Empty;
     /// <summary>
     /// Being required, every object initializer must set this value.
     /// </summary>
-    [ColumnOrdering("Log Category", 5, isAnalyticSummaryCard: true)]
+    [ColumnOrdering("Log Category", 5)]
     public required string LogCategory { get; init; } = string.Empty;
 
-    [ColumnOrdering("Exception Messages", 6, isAnalyticSummaryCard: true)]
+    [ColumnOrdering("Exception Messages", 6)]
     public ValueList<string> ExceptionMessages { get; init; } = [ ];
     [ColumnOrdering("Stack Trace", 7)]
     public string StackTrace { get; init; } = string.Empty;

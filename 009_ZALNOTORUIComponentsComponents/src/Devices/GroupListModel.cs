@@ -18,13 +18,13 @@ namespace ZALNOTOR.UI.Components.Components.Devices
         /// <summary>
         ///     The Name of this DeviceGroup.
         /// </summary>
-        [ColumnOrdering("Name", 20, true, showTooltip: true)]
+        [ColumnOrdering("Name", 20, true)]
         public string DeviceGroupName { get; init; } = default!;
 
         /// <summary>
         ///     The Code of this DeviceGroup.
         /// </summary>
-        [ColumnOrdering("Code", 30, showTooltip: true)]
+        [ColumnOrdering("Code", 30)]
         public string DeviceGroupCode { get; init; } = default!;
 
         /// <summary>
@@ -36,7 +36,7 @@ namespace ZALNOTOR.UI.Components.Components.Devices
         /// <summary>
         ///     The Hex Color Code that represents this DeviceGroup (and all Nested Devices).
         /// </summary>
-        [ColumnOrdering("Color", 35, showTooltip: true)]
+        [ColumnOrdering("Color", 35)]
         public string DeviceGroupColor { get; init; } = "#000000";
 
         /// <summary>
@@ -54,25 +54,25 @@ namespace ZALNOTOR.UI.Components.Components.Devices
         /// <summary>
         ///     Whether or not this Group is the Default Group.
         /// </summary>
-        [ColumnOrdering("Is Default", 90, true, showTooltip: true)]
+        [ColumnOrdering("Is Default", 90, true)]
         public bool DeviceGroupIsDefault { get; init; }
 
         /// <summary>
         ///     The Array of Devices that are within this Group.
         /// </summary>
-        [ColumnOrdering("Devices", 80, showTooltip: true)]
+        [ColumnOrdering("Devices", 80)]
         public ValueList<string> Devices { get; init; } = [];
 
         /// <summary>
         ///     The Unique ID of the Subscription this Group belongs to, if any.
         /// </summary>
-        [ColumnOrdering("Subscription", 40, showTooltip: true)]
+        [ColumnOrdering("Subscription", 40)]
         public string SubscriptionUUID { get; init; } = null!;
 
         /// <summary>
         ///     The <see cref="SubscriptionSourceObjectDTOV2" /> this Group belongs to, if any.
         /// </summary>
-        [ColumnOrdering("Subscription Source", 110, hidden: true, showTooltip: true)]
+        [ColumnOrdering("Subscription Source", 110, visibleDefault: false)]
         public SubscriptionSourceObjectDTOV2 SubscriptionSource { get; init; } = null!;
     }
 }

@@ -14,10 +14,10 @@ public record UpdateHardwareListModel {
     [ColumnOrdering($"UUID", 10)]
     public string DeviceUUID { get; init; } = string.Empty;
 
-    [ColumnOrdering($"Name", 20, true, identifier: true)]
+    [ColumnOrdering($"Name", 20, true)]
     public string DeviceName { get; init; } = string.Empty;
 
-    [ColumnOrdering($"Code", 30, identifier: true)]
+    [ColumnOrdering($"Code", 30)]
     public string DeviceCode { get; init; } = string.Empty;
 
     [ColumnOrdering($"Group Name", 40)]
@@ -36,7 +36,7 @@ public record UpdateHardwareListModel {
     /// <summary>
     /// Holds a count, not the screenshot UUIDs themselves.
     /// </summary>
-    [ColumnOrdering($"Total Screen Shots", 60, isDefaultHidden: true)]
+    [ColumnOrdering($"Total Screen Shots", 60, visibleDefault: false)]
     public int DeviceScreenShotUUIDsLength { get; init; } = default!;
 
     [ColumnOrdering($"Resolution", 70)]
@@ -51,7 +51,7 @@ public record UpdateHardwareListModel {
     [ColumnOrdering($"Aspect Ratio", 90)]
     public ResolutionDTOV2 AspectRatio { get; init; } = default!;
 
-    [ColumnOrdering($"Status", 50, identifier: true)]
+    [ColumnOrdering($"Status", 50)]
     public DeviceStatusV2 DeviceStatus { get; init; } = default!;
 
     /// <summary>
@@ -73,20 +73,20 @@ public record UpdateHardwareListModel {
     [ColumnOrdering($"Notes", 150)]
     public string DeviceNotes { get; init; } = string.Empty;
 
-    [ColumnOrdering($"IP Address", 160, identifier: true)]
+    [ColumnOrdering($"IP Address", 160)]
     public string IPAddress { get; init; } = string.Empty;
 
     [ColumnOrdering($"Device Group UUID", 170)]
     public string DeviceGroupUUID { get; init; } = string.Empty;
 
-    [ColumnOrdering($"Subscription Source", 180, isDefaultHidden: true, identifier: true)]
+    [ColumnOrdering($"Subscription Source", 180, visibleDefault: false)]
     public SubscriptionSourceObjectDTOV2 SubscriptionSource { get; init; } = default!;
 
     /// <summary>
     /// Order 25 places this column between Name (20) and Code (30), so the declaration order of the
     /// properties does not decide where a column appears.
     /// </summary>
-    [ColumnOrdering($"Product Version", 25, identifier: true)]
+    [ColumnOrdering($"Product Version", 25)]
     public string ProductVersion { get; init; } = default!;
 
     [ColumnOrdering($"Last Locator Code", 200)]
@@ -102,12 +102,12 @@ public record UpdateHardwareListModel {
     /// These two flags start false, so a row built without them reads as a supported version with
     /// no update due.
     /// </summary>
-    [ColumnOrdering($"Unsupported", 230, isDefaultHidden: true)]
+    [ColumnOrdering($"Unsupported", 230, visibleDefault: false)]
     public bool IsUnsupportedVersion { get; init; } = default!;
 
-    [ColumnOrdering($"Update Needed", 240, isDefaultHidden: true)]
+    [ColumnOrdering($"Update Needed", 240, visibleDefault: false)]
     public bool IsUpdateAvailable { get; init; } = default!;
 
-    [ColumnOrdering($"Design UUID", 250, isDefaultHidden: true)]
+    [ColumnOrdering($"Design UUID", 250, visibleDefault: false)]
     public string DesignCollectionUUID { get; init; } = string.Empty;
 }

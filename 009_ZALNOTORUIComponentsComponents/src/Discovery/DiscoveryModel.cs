@@ -9,55 +9,55 @@ using ZenroRo.FluentUI.Common.DataGrid.ColumnLayouts;
 /// </summary>
 public class DiscoveryModel
 {
-	[ColumnOrdering("MAC Address", priority: 10, sortable: true)]
+	[ColumnOrdering("MAC Address", 10)]
 	public string? MACAddress
 	{
 		get; init;
 	}
 
-	[ColumnOrdering("Identity", priority: 20, sortable: true)]
+	[ColumnOrdering("Identity", 20)]
 	public string? Identity
 	{
 		get; init;
 	}
 
-	[ColumnOrdering("Version", priority: 30)]
+	[ColumnOrdering("Version", 30)]
 	public string? Version
 	{
 		get; init;
 	}
 
-	[ColumnOrdering("Platform", visible: false)]
+	[ColumnOrdering("Platform", 100, visibleDefault: false)]
 	public string? Platform
 	{
 		get; init;
 	}
 
-	[ColumnOrdering("Uptime", visible: false)]
+	[ColumnOrdering("Uptime", 100, visibleDefault: false)]
 	public TimeSpan? Uptime
 	{
 		get; init;
 	}
 
-	[ColumnOrdering("SoftwareID", visible: false)]
+	[ColumnOrdering("SoftwareID", 100, visibleDefault: false)]
 	public string? SoftwareID
 	{
 		get; init;
 	}
 
-	[ColumnOrdering("BoardName", visible: false)]
+	[ColumnOrdering("BoardName", 100, visibleDefault: false)]
 	public string? BoardName
 	{
 		get; init;
 	}
 
-	[ColumnOrdering("IPv6Address", visible: false)]
+	[ColumnOrdering("IPv6Address", 100, visibleDefault: false)]
 	public string? IPv6Address
 	{
 		get; init;
 	}
 
-	[ColumnOrdering("InterfaceName", visible: false)]
+	[ColumnOrdering("InterfaceName", 100, visibleDefault: false)]
 	public string? InterfaceName
 	{
 		get; init;
@@ -67,7 +67,7 @@ public class DiscoveryModel
 	/// Priority 15 places this column between MAC Address (10) and Identity (20) even though it is
 	/// declared last.
 	/// </summary>
-	[ColumnOrdering("IPv4Address", priority:15, sortable: true)]
+	[ColumnOrdering("IPv4Address", 15)]
 	public string? IPv4Address
 	{
 		get; init;
@@ -77,7 +77,7 @@ public class DiscoveryModel
 	/// Hidden column that still drives the default sort; it starts empty rather than null, so rows
 	/// without a value compare as empty.
 	/// </summary>
-	[ColumnOrdering("Unpack", defaultSort: true, visible: false)]
+	[ColumnOrdering("Unpack", 100, visibleDefault: false)]
 	public ValueList<byte> Unpack
 	{
 		get; init;

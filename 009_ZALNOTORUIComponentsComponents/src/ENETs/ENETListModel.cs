@@ -14,21 +14,21 @@ public record ENETListModel
     /// </summary>
     [ColumnOrdering("UUID", 7, false, true, true)]
     public string ENETUUID { get; init; } = string.Empty;
-    [ColumnOrdering("Physcial Address", 1, isDefault: true)]
+    [ColumnOrdering("Physcial Address", 1)]
     public string PhysicalAddress { get; init; } = string.Empty;
-    [ColumnOrdering("Name", 2, isDefault: true)]
+    [ColumnOrdering("Name", 2)]
     public string Name { get; init; } = string.Empty;
-    [ColumnOrdering("Code", 3, isDefault: true)]
+    [ColumnOrdering("Code", 3)]
     public string Code {get; init; } = string.Empty;
-    [ColumnOrdering("IP Address", 4, isDefault: true)]
+    [ColumnOrdering("IP Address", 4)]
     public string IPAddress { get; init; } = string.Empty;
     /// <summary>
     /// Text form of the port list, unlike the ushort array in ENETListView.
     /// </summary>
-    [ColumnOrdering("Ports In Use", 5, isDefault: true)]
+    [ColumnOrdering("Ports In Use", 5)]
     public string PortsInUse { get; init; } = string.Empty;
-    [ColumnOrdering("Number of Devices", 6, isDefault: true)]
+    [ColumnOrdering("Number of Devices", 6)]
     public int NumberOfDevices { get; init; }
-    [ColumnOrdering("Devices Online", 7, isDefault: true)]
+    [ColumnOrdering("Devices Online", 7)]
     public int DevicesOnline { get; init; }
 }

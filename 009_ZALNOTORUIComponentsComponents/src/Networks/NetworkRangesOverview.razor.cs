@@ -54,7 +54,7 @@ public class NetworkRangeModel
     [ColumnOrdering("Updated", 11)]
     public DateTime UpdatedUTC { get; init; }
 
-    [ColumnOrdering("Use Default Ports", 12,false,true)]
+    [ColumnOrdering("Use Default Ports", 12, false, true)]
     public bool UseDefaultPorts { get; init; }
 }
 

@@ -14,7 +14,7 @@ namespace ZALNOTOR.UI.Components.Components.Scans
         /// <summary>
         /// The UUID identifies the job but is kept out of both the grid and the CSV export.
         /// </summary>
-        [ColumnOrdering("Scan Job UUID", order: 1, isGridColumn: false, isCsvColumn: false)]
+        [ColumnOrdering("Scan Job UUID", order: 1)]
         public string ScanJobUUID { get; init; } = string.Empty;
         [ColumnOrdering("Name", order: 2, true)]
         public string? Name { get; init; }
@@ -40,7 +40,7 @@ namespace ZALNOTOR.UI.Components.Components.Scans
         public int NumberOfExistingDevices { get; init; }
         [ColumnOrdering("Number of Missing Devices", order: 11)]
         public int NumberOfMissingDevices { get; init; }
-        [ColumnOrdering("Is Running", order: 12, isDisplayedColumn: true)]
+        [ColumnOrdering("Is Running", order: 12)]
         public bool IsRunning { get; init; }
     }
 }

@@ -8,7 +8,6 @@ using ZenroRo.Identity.Abstraction;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.FluentUI.AspNetCore.Components;
-using Microsoft.FluentUI.AspNetCore.Components.Emoji.Animated;
 using FilledSize16 = Microsoft.FluentUI.AspNetCore.Components.Icons.Filled.Size16;
 using static Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size16;
 using System.Data;

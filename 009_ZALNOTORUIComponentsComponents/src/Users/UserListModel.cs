@@ -23,7 +23,7 @@ public record UserListModel()
     /// User Name is the only sortable column, so give the same flag to any other column that needs
     /// sorting.
     /// </summary>
-    [ColumnOrdering("User Name", 2, isSortable: true, isFill: true)]
+    [ColumnOrdering("User Name", 2)]
     public string UserName
     {
         get;
@@ -31,7 +31,7 @@ public record UserListModel()
         init;
     } = null!;
 
-    [ColumnOrdering("Email", 3, isFill: true)]
+    [ColumnOrdering("Email", 3)]
     public string Email
     {
         get;
@@ -39,7 +39,7 @@ public record UserListModel()
         init;
     } = null!;
 
-    [ColumnOrdering("Email Confirmed", 4, isFill: true)]
+    [ColumnOrdering("Email Confirmed", 4)]
     public bool EmailConfirmed
     {
         get;
@@ -47,7 +47,7 @@ public record UserListModel()
         init;
     }
 
-    [ColumnOrdering("Phone Number", 5, isFill: true)]
+    [ColumnOrdering("Phone Number", 5)]
     public string PhoneNumber
     {
         get;
@@ -55,7 +55,7 @@ public record UserListModel()
         init;
     } = null!;
 
-    [ColumnOrdering("Locked", 6, isFill: true)]
+    [ColumnOrdering("Locked", 6)]
     public bool LockoutEnabled
     {
         get;
@@ -67,14 +67,14 @@ public record UserListModel()
     /// Unlike the other columns, Roles and LockoutEnd keep a public setter, so they can be filled
     /// in after the record is created.
     /// </summary>
-    [ColumnOrdering("Roles", 7, isFill: true)]
+    [ColumnOrdering("Roles", 7)]
     public ValueList<string> Roles
     {
         get;
         set;
     } = [];
 
-    [ColumnOrdering("Access Failed Count", 8, isComparable: true, isFill: true)]
+    [ColumnOrdering("Access Failed Count", 8)]
     public int AccessFailedCount
     {
         get;
@@ -82,7 +82,7 @@ public record UserListModel()
         init;
     }
 
-    [ColumnOrdering("Lockout End", 9, isComparable: true, isFill: true)]
+    [ColumnOrdering("Lockout End", 9)]
     public DateTimeOffset? LockoutEnd
     {
         get;

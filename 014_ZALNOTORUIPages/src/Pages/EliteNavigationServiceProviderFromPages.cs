@@ -342,6 +342,11 @@ $"/ECM/DesignLibraries/Edit/Background/{designEncodedKey}";
         }
 
         /// <summary>
+        /// The import page for the one display; the import finds the library by the design's hash.
+        /// </summary>
+        public string GetDeviceImportCollectionFiles(string deviceUUID, string designCollectionUUID) => GetDesignImportJobList([deviceUUID]);
+
+        /// <summary>
         /// The slash before "?" is kept on purpose. One id "a" gives
         /// "/ECM/UpdateHardwareJob/?device=a".
         /// </summary>

@@ -27,6 +27,12 @@ namespace ZALNOTOR.UI.Components.Components.Collections.Dialogs
         private IDesignCollectionServiceV2 DesignCollectionServiceV2 { get; set; }
         private IEliteNavigationService NavigationService { get; set; }
         public IDesignCollectionEditorServiceV2 Editorservice { get;}
+
+        /// <summary>
+        /// Design libraries are added by uploading a zip, not through a dialog.
+        /// </summary>
+        public Task<CEDialogResult<CollectionDetailDTO>> OpenAddDialogAsync(CancellationToken cancellationToken) =>
+            Task.FromException<CEDialogResult<CollectionDetailDTO>>(new NotSupportedException("Design libraries are added by uploading a zip."));
         private NavigationManager NavigationManager { get; set; }
 
         /// <summary>

@@ -24,6 +24,12 @@ public class DeviceDialogFactory : IDeviceDialogFactory, ICreateEditDialogFactor
         DialogService = dialogService;
     }
 
+    /// <summary>
+    /// Displays are added by a network scan or by discovery, not through a dialog.
+    /// </summary>
+    public Task<CEDialogResult<DeviceDTOV2>> OpenAddDialogAsync(CancellationToken cancellationToken) =>
+        Task.FromException<CEDialogResult<DeviceDTOV2>>(new NotSupportedException("Displays are added by a network scan."));
+
     public async Task<CEDialogResult<DeviceDTOV2>> OpenEditDialogAsync(string DeviceUUID, CancellationToken cancellationToken)
     {
         // The device is loaded before the dialog opens, so a cancelled token stops the work before

@@ -3,14 +3,23 @@ using Microsoft.AspNetCore.Identity;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.FluentUI.AspNetCore.Components;
+using ZALNOTOR.UI.Components;
 using ZALNOTOR.UI.Components.Information;
+using ZALNOTOR.UI.Pages.Information;
+using ZALNOTOR.UI.Pages.Pages;
+using ZALNOTOR.UI.Pages.Shared;
+using ZenroRo.Elite.TotalClient.Abstractions.Navigation;
 using ZALNOTOR.UI.Host;
 using ZALNOTOR.UI.Host.Components;
 using ZALNOTOR.UI.Host.Components.Account;
 using ZALNOTOR.UI.Host.Data;
 using ZenroRo.Core.Tools.Abstractions.Versions;
 using ZenroRo.Core.Tools.Versions;
-using ZenroRo.Elite.Concrete.PersistenceServicesV2;
+using ZenroRo.Elite.Jobs;
+using ZenroRo.Elite.Jobs.NetworkJobs;
+using ZenroRo.Elite.Jobs.Service;
+using ZenroRo.Elite.TotalClient;
+using ZenroRo.Elite.TotalClient.DAL.DeviceModel;
 using ZenroRo.Elite.TotalClient.Abstractions.Identity;
 using ZenroRo.Elite.TotalClient.Abstractions.PersistenceServicesV2;
 using ZenroRo.FluentUI.Common.DataGrid.ColumnLayouts;
@@ -24,13 +33,42 @@ using ZenroRo.IPC.Concrete;
 
 var builder = WebApplication.CreateBuilder(args);
 
+builder.Logging.AddECMMemoryLogger();
 builder.AddECMUISettings();
 builder.Services.Configure<TelemetryOptions>(builder.Configuration.GetSection(nameof(TelemetryOptions)));
 builder.Services.AddSingleton<IAppVersionService>(new AppVersionService(typeof(Program).Assembly));
 
-// The data folder, shared with the control panel.
-builder.Services.Configure<PersistenceServiceOptions>(builder.Configuration.GetSection(nameof(PersistenceServiceOptions)));
-builder.Services.AddSingleton<IPersistenceService, PersistenceService>();
+// The ECM's services: device model (in the data folder shared with the control panel), devices,
+// design libraries, discovery and the rest.
+builder.Services.AddHttpClient();
+builder.Services.AddEliteServicesV2(builder.Configuration);
+
+// Background jobs; the activator creates each job class from the services.
+builder.Services.AddEliteBackgroundJobService(builder.Configuration);
+builder.Services.AddTransient<Weather>();
+builder.Services.AddTransient<Stocks>();
+builder.Services.AddTransient<News>();
+builder.Services.AddTransient<ScreenShots>();
+builder.Services.AddTransient<UpdatePingPongJobs>();
+builder.Services.AddTransient<UpdateDateTimeJobs>();
+builder.Services.AddTransient<RestartHardwareJobs>();
+builder.Services.AddTransient<RestartSoftwareJobs>();
+builder.Services.AddTransient<ImportDesignCollectionsFromDevicesJobs>();
+builder.Services.AddTransient<ScanJobBackgoundTask>();
+
+// The pages' services. AddECMServerServices (014) registers these together with the dialog
+// factories of the screens; until those screens build, the services they do not need are
+// registered here.
+builder.Services.Configure<VersionCheckingService.Options>(builder.Configuration.GetSection("VersionCheckingService"));
+builder.Services.AddScoped<IVersionCheckingService, VersionCheckingService>();
+builder.Services.AddScoped<CEGlobalState>();
+builder.Services.AddScoped<ECMNavProvider>();
+builder.Services.AddSingleton<EliteNavigationServiceProviderFromPages>();
+builder.Services.AddSingleton<IEliteNavigationService>(x => x.GetRequiredService<EliteNavigationServiceProviderFromPages>());
+builder.Services.AddSingleton<IAreaNavigationService>(x => x.GetRequiredService<EliteNavigationServiceProviderFromPages>());
+builder.Services.AddSingleton<IUserGuideNavigationService>(x => x.GetRequiredService<EliteNavigationServiceProviderFromPages>());
+builder.Services.AddSingleton<IMediaNavigationService>(x => x.GetRequiredService<EliteNavigationServiceProviderFromPages>());
+builder.Services.AddSingleton<IBackendNavigationService>(x => x.GetRequiredService<EliteNavigationServiceProviderFromPages>());
 
 builder.Services.AddRazorComponents()
     .AddInteractiveServerComponents();
@@ -70,12 +108,18 @@ builder.Services.AddSingleton<IIPCListener, IPCListener>();
 var app = builder.Build();
 
 app.Services.GetRequiredService<IPersistenceService>().InitializeDirectories();
+using (var deviceModel = app.Services.GetRequiredService<IDbContextFactory<DeviceModelContext>>().CreateDbContext())
+{
+    deviceModel.Database.Migrate();
+}
 using (var scope = app.Services.CreateScope())
 {
     await scope.ServiceProvider.GetRequiredService<IIdentityInformationControlPanelServiceV2>()
         .TryAndCreateDefaultAllRolesAndUsersAsync(CancellationToken.None);
 }
 _ = app.Services.GetRequiredService<IIPCListener>().StartListeningAsync(PipeNames.ShutdownPipeName);
+app.Services.AddEliteBackgroundJobActivator();
+app.Lifetime.AddEliteBackgroundJobLifetimeEvents(app.Services);
 
 if (!app.Environment.IsDevelopment())
 {
@@ -86,6 +130,13 @@ app.UseStaticFiles();
 app.UseAuthentication();
 app.UseAuthorization();
 app.UseAntiforgery();
+
+// Hangfire dashboards: /backgroundjobadmin for administrators, /backgroundjobmonitor to read.
+app.UseEliteBackgroundJobDashboard(app.Services, options => options with
+{
+    RolesWrite = [WellKnownRoles.Admin],
+    RolesRead = [],
+});
 
 app.MapControllers();
 app.MapRazorComponents<App>()

@@ -50,7 +50,12 @@ namespace ZALNOTOR.UI.Components.Information
             UpdateAvailable,
             UpdateRequired,
             Good,
-            Blacklisted
+            Blacklisted,
+            // The results the checking service reports: check turned off, list server offline,
+            // version not listed.
+            NotEvaluated = Unknown,
+            Ok = Good,
+            Error1 = Blacklisted + 1
         }
     }
 }

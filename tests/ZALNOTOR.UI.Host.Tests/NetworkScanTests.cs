@@ -1,0 +1,59 @@
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using Microsoft.Extensions.DependencyInjection;
+using ZenroRo.Elite.TotalClient.Abstractions.ScannerV2;
+
+namespace ZALNOTOR.UI.Host.Tests;
+
+/// <summary>
+/// The network scan as the host registers it: finds the SSH port among the open ones and turns it
+/// into a display once.
+/// </summary>
+public class NetworkScanTests : IClassFixture<EcmHostFactory>
+{
+    private readonly EcmHostFactory factory;
+
+    public NetworkScanTests(EcmHostFactory factory) => this.factory = factory;
+
+    [Fact]
+    public async Task A_scan_tells_the_ssh_port_from_another_open_port_and_registers_one_display()
+    {
+        using var ssh = Listen("SSH-2.0-display\r\n");
+        using var other = Listen("HTTP/1.0 400\r\n");
+        var sshPort = (ushort)((IPEndPoint)ssh.LocalEndpoint).Port;
+        var otherPort = (ushort)((IPEndPoint)other.LocalEndpoint).Port;
+        var scanner = factory.Services.GetRequiredService<IScanningServiceV2>();
+
+        var result = await scanner.ScanAsync("127.0.0.1", [sshPort, otherPort], 2);
+
+        Assert.Equal(ScanStatusesV2.Success, result.ScanStatus);
+        Assert.Equal([sshPort], result.PortsSSHOpened);
+        Assert.Contains(otherPort, result.PortsOpened);
+
+        var request = new ScanRegisterDeviceRequestDTOV2 { IPAddress = result.IPAddress, PortsSSHOpened = result.PortsSSHOpened };
+        var first = await scanner.RegisterDevicesAsync([request]);
+        var again = await scanner.RegisterDevicesAsync([request]);
+        var gone = await scanner.RegisterDevicesAsync([request with { PortsSSHOpened = [] }]);
+
+        var created = Assert.Single(first[0].NewDeviceUUIDs);
+        Assert.Empty(again[0].NewDeviceUUIDs);
+        Assert.Equal([created], again[0].ExitingDeviceUUIDs);
+        Assert.Equal([created], gone[0].MissingDeviceUUIDs);
+    }
+
+    private static TcpListener Listen(string greeting)
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        _ = Task.Run(async () =>
+        {
+            while (true)
+            {
+                using var client = await listener.AcceptTcpClientAsync();
+                await client.GetStream().WriteAsync(Encoding.ASCII.GetBytes(greeting));
+            }
+        });
+        return listener;
+    }
+}

@@ -39,6 +39,21 @@ public class HostStartTests : IClassFixture<EcmHostFactory>
     }
 
     [Fact]
+    public async Task The_paint_tool_page_and_the_module_its_component_imports_are_served()
+    {
+        using var client = factory.CreateClient();
+
+        var page = await client.GetStringAsync("/_content/ZenroRo.Web.Tools.Paint/paint.html");
+        var module = await client.GetStringAsync("/_content/ZenroRo.Web.Tools.Paint/PaintComponent.razor.js");
+
+        Assert.Contains("<canvas", page);
+        foreach (var export in new[] { "open_image", "update_image", "save_image", "save_json", "getByteChucks" })
+        {
+            Assert.Contains("export function " + export, module.Replace("export async function", "export function"));
+        }
+    }
+
+    [Fact]
     public async Task The_default_admin_signs_in_and_is_sent_to_change_its_password()
     {
         using var client = factory.CreateClient(new WebApplicationFactoryClientOptions { AllowAutoRedirect = false });

@@ -16,6 +16,9 @@ using ZenroRo.IPC.Abstractions;
 using ZenroRo.IPC.Concrete;
 
 var builder = WebApplication.CreateBuilder(args);
+// The wwwroot files and the framework's scripts are served from the build output in every
+// environment, not only in Development.
+builder.WebHost.UseStaticWebAssets();
 
 builder.Services.AddRazorComponents()
     .AddInteractiveServerComponents();

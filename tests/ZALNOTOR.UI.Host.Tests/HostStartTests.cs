@@ -14,6 +14,8 @@ public class EcmHostFactory : WebApplicationFactory<Program>
     protected override void ConfigureWebHost(IWebHostBuilder builder)
     {
         builder.UseSetting("PersistenceServiceOptions:BasePath", DataFolder);
+        // As the README's start command runs it.
+        builder.UseEnvironment("Production");
     }
 }
 
@@ -36,6 +38,10 @@ public class HostStartTests : IClassFixture<EcmHostFactory>
         Assert.Equal(System.Net.HttpStatusCode.OK, response.StatusCode);
         var html = await response.Content.ReadAsStringAsync();
         Assert.Contains("_framework/blazor.web.js", html);
+        foreach (var script in new[] { "_framework/blazor.web.js", "lib/Sortable/Sortable.min.js" })
+        {
+            Assert.Equal(System.Net.HttpStatusCode.OK, (await client.GetAsync(script)).StatusCode);
+        }
     }
 
     [Fact]

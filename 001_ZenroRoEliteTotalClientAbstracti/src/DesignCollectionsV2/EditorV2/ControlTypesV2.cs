@@ -15,5 +15,11 @@ public enum ControlTypesV2
     FullMatrix = Message,
     ArrowDisplay = Arrow,
     TimeAndDate = TimeDate,
-    MessageDisplay = Other
+    MessageDisplay = Other,
+    // The names the screens use: the time display, and the other displays, whose slides the user
+    // edits and picks in the design viewer.
+    Time = TimeDate,
+    Generic = Other,
+    Slides = Other,
+    Widget = Other
 }

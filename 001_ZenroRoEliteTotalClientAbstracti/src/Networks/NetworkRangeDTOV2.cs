@@ -8,6 +8,12 @@ namespace ZenroRo.Elite.TotalClient.Abstractions.Networks;
 public record NetworkRangeDTOV2 
 {
     /// <summary>
+    /// An empty range, for the add dialog to fill in.
+    /// </summary>
+    [System.Diagnostics.CodeAnalysis.SetsRequiredMembers]
+    public NetworkRangeDTOV2() { }
+
+    /// <summary>
     /// A unique identifier for the network IP range
     /// </summary>
     public required string NetworkRangeUUID { get; init; }

@@ -10,6 +10,7 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.FluentUI.AspNetCore.Components;
 using FilledSize16 = Microsoft.FluentUI.AspNetCore.Components.Icons.Filled.Size16;
 using static Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size16;
+using Color = Microsoft.FluentUI.AspNetCore.Components.Color;
 using System.Data;
 using System.Linq;
 using System.Linq.Expressions;

@@ -3,6 +3,7 @@ using ZenroRo.Drawing.Abstractions;
 using ZenroRo.Elite.TotalClient.Abstractions.DesignCollectionsV2;
 using ZenroRo.Elite.TotalClient.Abstractions.DesignCollectionsV2.EditorV2;
 using ZenroRo.Elite.TotalClient.Abstractions.NotificationV2;
+using MessageTypes = ZenroRo.Elite.TotalClient.Abstractions.NotificationV2.MessageTypes;
 using ZenroRo.ElitePI.DesignerV2.Abstractions.DesignElements;
 
 using Microsoft.AspNetCore.Components;

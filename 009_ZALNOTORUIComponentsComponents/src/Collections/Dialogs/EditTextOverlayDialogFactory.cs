@@ -38,7 +38,7 @@ public class EditTextOverlayDialogFactory(IDialogService dialogService, IDesignC
             Width = "900px"
         };
 
-        DialogReference dialogReference = await DialogService.ShowDialogAsync<DisplayElementDialogDTO>(typeof(DisplayElementEditDialog), data!, dialogParameters);
+        IDialogReference dialogReference = await DialogService.ShowDialogAsync<DisplayElementDialogDTO>(typeof(DisplayElementEditDialog), data!, dialogParameters);
 
         DialogResult dialogResult = await dialogReference.Result;
 

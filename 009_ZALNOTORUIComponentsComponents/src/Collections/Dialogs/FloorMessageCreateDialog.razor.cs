@@ -115,7 +115,7 @@ public class FloorMessageCreateDialog : MessageCreateDialogBase
         // "Lobby" gives "~Lobby." plus that extension. It is made unique within the collection and
         // then made safe as a file name. A null name interpolates as empty, giving "~." plus the
         // extension. The result is written back to Model.NewFileName so the append below uses it.
-        this.Model.NewFileName = this.persistenceService.GetSafeFileName(await this.designCollectionEditorService.GetUniqueFileNameAsync(this.Content.DesignControlCompositeKey.DesignKey.DesignCollectionUUID, $"~{Model.NewFileName}.{ImageExtensions.Png}"));
+        this.Model.NewFileName = this.persistenceService.GetSafeFileName(await this.designCollectionEditorService.GetUniqueFileNameAsync(this.Content.DesignControlCompositeKey.DesignKey.DesignCollectionUUID, $"~{Model.NewFileName}.{ImageExtensions.png}"));
 
         var sourceKey = await this.designCollectionEditorService.FastForwardDesignKeyContentAsync(this.Content.DesignControlCompositeKey);
 

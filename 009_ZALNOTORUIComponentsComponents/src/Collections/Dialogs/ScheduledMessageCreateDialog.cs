@@ -52,7 +52,7 @@ namespace ZALNOTOR.UI.Components.Components.Collections.Dialogs
             // ending in the Png extension, then swaps invalid characters for '_'. The result is
             // written back to Model.NewFileName so the placeholder below uses the final name, not
             // the typed one.
-            var safeName = this.persistenceService.GetSafeFileName(await this.designCollectionEditorService.GetUniqueFileNameAsync(Content.DesignControlCompositeKey.DesignKey.DesignCollectionUUID, $"~{Model.NewFileName}.{ZenroRo.Drawing.Abstractions.EliteExtensions.ImageExtensions.Png}"), '_');
+            var safeName = this.persistenceService.GetSafeFileName(await this.designCollectionEditorService.GetUniqueFileNameAsync(Content.DesignControlCompositeKey.DesignKey.DesignCollectionUUID, $"~{Model.NewFileName}.{ZenroRo.Drawing.Abstractions.EliteExtensions.ImageExtensions.png}"), '_');
             Model.NewFileName = safeName;
 
             // Same step as the content path: the key must be current before the append.

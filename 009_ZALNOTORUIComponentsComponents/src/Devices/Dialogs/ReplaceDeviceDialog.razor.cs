@@ -91,7 +91,7 @@ public partial class ReplaceDeviceDialog : ComponentBase, IDialogContentComponen
         // Each subnet maps to a pair of ports starting at 5120. For example, third octet 3 gives
         // 5120 + 2*2 = 5124 and 5125.
         var ports = new ushort[] { (ushort)(5120 + ((subnetBitField - 1) * 2)), (ushort)(5120 + ((subnetBitField - 1) * 2 + 1)) };
-        var scanResult = await ScanningService.ScanAsync(Content.ENet.IPAddress, ports, cancellationToken: this.dialogCancelSource.Token);
+        var scanResult = await ScanningService.ScanAsync(Content.ENet.IPAddress, ports, 20, cancellationToken: this.dialogCancelSource.Token);
         // Filter the devices here for existing ports, we don't really need this scan for other stuff so no need to do an additional GET on devices
         var availableDevices_Flat = await this._deviceService.GetDevicesAsync(this.dialogCancelSource.Token);
 
@@ -180,7 +180,7 @@ public partial class ReplaceDeviceDialog : ComponentBase, IDialogContentComponen
     }
     public void CopyDesign()
     {
-        LastRemoteTask = RemoteService.PublishDesignCollectionToDevicesAsync(selectedReplacement, Content.DesignCollectionUUID, cancellationToken: dialogCancelSource.Token).ContinueWith(async t =>
+        LastRemoteTask = RemoteService.PublishDesignCollectionToDevicesAsync(selectedReplacement, Content.DesignCollectionUUID, RemoteServiceDefaults.PublishDesignCollectionToDevicesTimeout, cancellationToken: dialogCancelSource.Token).ContinueWith(async t =>
         {
             await this.InvokeAsync(StateHasChanged);
         });

@@ -13,7 +13,9 @@ namespace ZenroRo.Elite.TotalClient.DAL.DeviceModel
         Online = 1,
         ScheduledMaintenance = 3,
         // Same value as DeviceStatusV2.Stale: a device not heard from for a long time.
-        Stale = 4
+        Stale = 4,
+        // The passing states DeviceStatusV2 names, stored with the same values.
+        Maintenance = 2, Restarting = 5, Uploading = 6, UpgradingSoftware = 7, Sleeping = 8, Testing = 9
     }
 
     public interface IDeviceUUID

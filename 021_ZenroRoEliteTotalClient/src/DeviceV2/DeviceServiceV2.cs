@@ -386,6 +386,7 @@ internal class DeviceServiceV2 : IDeviceServiceV2, ISimpleRefreshEvent, IDeviceA
             DeviceStatusV2.Offline => DeviceStatusDALV2.Offline,
             DeviceStatusV2.Online => DeviceStatusDALV2.Online,
             DeviceStatusV2.Stale => DeviceStatusDALV2.Stale,
+            _ when Enum.IsDefined((DeviceStatusDALV2)deviceStatusV2) => (DeviceStatusDALV2)deviceStatusV2,
             _ => throw new ArgumentOutOfRangeException()
         };
 
@@ -636,6 +637,7 @@ internal class DeviceServiceV2 : IDeviceServiceV2, ISimpleRefreshEvent, IDeviceA
             DeviceStatusDALV2.Online => DeviceStatusV2.Online,
             DeviceStatusDALV2.Offline => DeviceStatusV2.Offline,
             DeviceStatusDALV2.Stale => DeviceStatusV2.Stale,
+            var other when Enum.IsDefined((DeviceStatusV2)other) => (DeviceStatusV2)other,
             _ => throw new ArgumentOutOfRangeException(paramName: nameof(uptime.Status), actualValue: uptime?.Status, message: nameof(uptime.Status))
         };
 

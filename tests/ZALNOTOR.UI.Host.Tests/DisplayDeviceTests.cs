@@ -1,0 +1,65 @@
+using Microsoft.Extensions.DependencyInjection;
+using ZenroRo.Elite.TotalClient.Abstractions.DeviceV2;
+using ZenroRo.Elite.TotalClient.Abstractions.RemoteServicesV2;
+using ZenroRo.Elite.TotalClient.Abstractions.ScannerV2;
+using ZenroRo.NetworkDiscovery.Abstractions;
+
+namespace ZALNOTOR.UI.Host.Tests;
+
+/// <summary>
+/// The display jobs through <see cref="IRemoteServiceV2"/> as the host wires it, against the stand-in
+/// display device (stubs/EliteDevice, started by test.sh at ELITE_DEVICE_ADDRESS:ELITE_DEVICE_PORT).
+/// </summary>
+public class DisplayDeviceTests : IClassFixture<EcmHostFactory>
+{
+    private static readonly TimeSpan Timeout = TimeSpan.FromMinutes(2);
+    private readonly EcmHostFactory factory;
+
+    public DisplayDeviceTests(EcmHostFactory factory) => this.factory = factory;
+
+    [Fact]
+    public async Task A_display_found_by_a_scan_answers_pings_time_zones_screenshots_and_a_software_restart()
+    {
+        var address = Environment.GetEnvironmentVariable("ELITE_DEVICE_ADDRESS") ?? "127.0.0.1";
+        var port = ushort.Parse(Environment.GetEnvironmentVariable("ELITE_DEVICE_PORT") ?? "5120");
+        var scanner = factory.Services.GetRequiredService<IScanningServiceV2>();
+        var remote = factory.Services.GetRequiredService<IRemoteServiceV2>();
+        var scan = await scanner.ScanAsync(address, [port], 1);
+        var registered = await scanner.RegisterDevicesAsync([new ScanRegisterDeviceRequestDTOV2 { IPAddress = scan.IPAddress, PortsSSHOpened = scan.PortsSSHOpened }]);
+        var device = registered[0].NewDeviceUUIDs.Concat(registered[0].ExitingDeviceUUIDs).Single();
+
+        var ping = await remote.PingDeviceAsync(device, Timeout);
+        await remote.RefreshDeviceDetailsAsync(device, Timeout);
+        await remote.SetTimeZoneAsync(device, "Tokyo Standard Time", Timeout);
+        var zone = await remote.GetTimeZoneAsync(device, Timeout);
+        await remote.SetTimeZoneAsync(device, "W. Europe Standard Time", Timeout);
+        var screenshot = await remote.AquireNewScreenShotAsync(device, Timeout);
+        var restart = await remote.RestartSoftwareAsync(device, Timeout);
+        var pingAfterRestart = await remote.PingDeviceAsync(device, Timeout);
+
+        Assert.True(ping.Success, ping.Exception?.Message);
+        Assert.Equal("Tokyo Standard Time", zone.Id);
+        Assert.Equal("image/png", screenshot.ContentType);
+        var stored = await factory.Services.GetRequiredService<IDeviceServiceV2>().GetScreenShotAsync(screenshot.DeviceScreenShotUUID);
+        Assert.True(stored.Stream.Length > 0);
+        Assert.True(restart.Success, restart.Exception?.Message);
+        Assert.True(pingAfterRestart.Success, pingAfterRestart.Exception?.Message);
+    }
+
+    [Fact]
+    public async Task The_discovery_listener_publishes_the_stand_in_announcement()
+    {
+        var discovery = factory.Services.GetRequiredService<INetworkDiscoveryService>();
+        DiscoveryDTO? found = null;
+        // The stand-in announces itself every 5 seconds.
+        for (var wait = 0; found is null && wait < 30; wait++)
+        {
+            await Task.Delay(500);
+            found = (await discovery.GetDiscoveredAsync(default)).FirstOrDefault(x => x.MACAddress == "020000E11701");
+        }
+
+        Assert.NotNull(found);
+        Assert.Equal(Environment.GetEnvironmentVariable("ELITE_DEVICE_ADDRESS") ?? "127.0.0.1", found.IPv4Address);
+        Assert.Equal("StandIn", found.Identity);
+    }
+}

@@ -1,13 +1,28 @@
 // Stand-in display device (see EliteDevice.csproj). "shell -c <command>" is the login shell sshd runs
 // for each command; "serve" runs the port-9700 responder, the MNDP announcer and the watcher that
-// drops the SSH sessions when the display software restarts.
+// drops the SSH sessions when the display software restarts. "sign <key.xml> <file> <package.eep>"
+// makes a software package for it: a zip of the file and its RSA-SHA1 signature with the project's
+// private key (CodeUpdate.private.xml; the ECM checks it with CodeUpdate.upk).
+using System.IO.Compression;
+using System.Security.Cryptography;
 using EliteDevice;
 
 if (args is ["shell", "-c", var command])
     return DeviceShell.Run(command);
+if (args is ["sign", var keyFile, var file, var package])
+{
+    using var rsa = RSA.Create();
+    rsa.FromXmlString(File.ReadAllText(keyFile));
+    var content = File.ReadAllBytes(file);
+    using var zip = ZipFile.Open(package, ZipArchiveMode.Create);
+    using (var entry = zip.CreateEntry(Path.GetFileName(file)).Open()) entry.Write(content);
+    using (var entry = zip.CreateEntry(Path.GetFileName(file) + ".signature").Open())
+        entry.Write(rsa.SignData(content, HashAlgorithmName.SHA1, RSASignaturePadding.Pkcs1));
+    return 0;
+}
 if (args is not ["serve"])
 {
-    Console.Error.WriteLine("usage: EliteDevice serve | shell -c <command>");
+    Console.Error.WriteLine("usage: EliteDevice serve | shell -c <command> | sign <key.xml> <file> <package.eep>");
     return 2;
 }
 

@@ -2,6 +2,7 @@ using Microsoft.Extensions.DependencyInjection;
 using ZenroRo.Elite.TotalClient.Abstractions.DeviceV2;
 using ZenroRo.Elite.TotalClient.Abstractions.RemoteServicesV2;
 using ZenroRo.Elite.TotalClient.Abstractions.ScannerV2;
+using ZenroRo.Core.Tools.Collections;
 using ZenroRo.NetworkDiscovery.Abstractions;
 
 namespace ZALNOTOR.UI.Host.Tests;
@@ -10,7 +11,8 @@ namespace ZALNOTOR.UI.Host.Tests;
 /// The display jobs through <see cref="IRemoteServiceV2"/> as the host wires it, against the stand-in
 /// display device (stubs/EliteDevice, started by test.sh at ELITE_DEVICE_ADDRESS:ELITE_DEVICE_PORT).
 /// </summary>
-public class DisplayDeviceTests : IClassFixture<EcmHostFactory>
+[Collection("ECM host")]
+public class DisplayDeviceTests
 {
     private static readonly TimeSpan Timeout = TimeSpan.FromMinutes(2);
     private readonly EcmHostFactory factory;
@@ -18,15 +20,18 @@ public class DisplayDeviceTests : IClassFixture<EcmHostFactory>
     public DisplayDeviceTests(EcmHostFactory factory) => this.factory = factory;
 
     [Fact]
-    public async Task A_display_found_by_a_scan_answers_pings_time_zones_screenshots_and_a_software_restart()
+    public async Task A_display_found_by_a_scan_job_answers_pings_time_zones_screenshots_and_a_software_restart()
     {
         var address = Environment.GetEnvironmentVariable("ELITE_DEVICE_ADDRESS") ?? "127.0.0.1";
         var port = ushort.Parse(Environment.GetEnvironmentVariable("ELITE_DEVICE_PORT") ?? "5120");
         var scanner = factory.Services.GetRequiredService<IScanningServiceV2>();
         var remote = factory.Services.GetRequiredService<IRemoteServiceV2>();
-        var scan = await scanner.ScanAsync(address, [port], 1);
-        var registered = await scanner.RegisterDevicesAsync([new ScanRegisterDeviceRequestDTOV2 { IPAddress = scan.IPAddress, PortsSSHOpened = scan.PortsSSHOpened }]);
-        var device = registered[0].NewDeviceUUIDs.Concat(registered[0].ExitingDeviceUUIDs).Single();
+        var job = await scanner.CreateScanJobAsync("stand-in", "", [new CreateScanJobRequestItemDTO((ValueList<string>)new[] { address }, (ValueList<ushort>)new[] { port })]);
+        await scanner.StartScanJobAsync(job.ScanJobUUID);
+        for (var wait = 0; (await scanner.GetScanJobHistoryAsync(job.ScanJobUUID)).FinishedUTC is null && wait < 120; wait++)
+            await Task.Delay(500);
+        var found = Assert.Single(await scanner.GetScanJobDetailsAsync(job.ScanJobUUID));
+        var device = found.NewDeviceUUIDs.Concat(found.ExistingDeviceUUIDs).Single();
 
         var ping = await remote.PingDeviceAsync(device, Timeout);
         await remote.RefreshDeviceDetailsAsync(device, Timeout);
@@ -37,6 +42,7 @@ public class DisplayDeviceTests : IClassFixture<EcmHostFactory>
         var restart = await remote.RestartSoftwareAsync(device, Timeout);
         var pingAfterRestart = await remote.PingDeviceAsync(device, Timeout);
 
+        Assert.Equal([port], found.SSHPorts);
         Assert.True(ping.Success, ping.Exception?.Message);
         Assert.Equal("Tokyo Standard Time", zone.Id);
         Assert.Equal("image/png", screenshot.ContentType);

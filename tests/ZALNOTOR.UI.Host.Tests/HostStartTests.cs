@@ -20,9 +20,17 @@ public class EcmHostFactory : WebApplicationFactory<Program>
 }
 
 /// <summary>
+/// One ECM host for all tests, as in the program: Hangfire keeps its storage in a process-wide
+/// static, which a second host would take over and then dispose.
+/// </summary>
+[CollectionDefinition("ECM host")]
+public class EcmHostCollection : ICollectionFixture<EcmHostFactory>;
+
+/// <summary>
 /// Starts the ECM host and checks the page shell and the sign-in.
 /// </summary>
-public class HostStartTests : IClassFixture<EcmHostFactory>
+[Collection("ECM host")]
+public class HostStartTests
 {
     private readonly EcmHostFactory factory;
 

@@ -10,7 +10,8 @@ namespace ZALNOTOR.UI.Host.Tests;
 /// The network scan as the host registers it: finds the SSH port among the open ones and turns it
 /// into a display once.
 /// </summary>
-public class NetworkScanTests : IClassFixture<EcmHostFactory>
+[Collection("ECM host")]
+public class NetworkScanTests
 {
     private readonly EcmHostFactory factory;
 

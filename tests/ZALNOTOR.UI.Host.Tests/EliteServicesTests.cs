@@ -1,18 +1,72 @@
+using System.Collections.Concurrent;
 using System.IO.Compression;
 using System.Security.Cryptography;
 using Microsoft.Extensions.DependencyInjection;
+using ZenroRo.Elite.TotalClient.Abstractions.CommonV2;
 using ZenroRo.Elite.TotalClient.Abstractions.DeviceV2;
 using ZenroRo.Elite.TotalClient.Abstractions.ElitePlus.LiveData;
+using ZenroRo.Elite.TotalClient.Abstractions.GroupsV2;
+using ZenroRo.Elite.TotalClient.Abstractions.Networks;
 
 namespace ZALNOTOR.UI.Host.Tests;
 
 /// <summary>
-/// The ECM services as the host wires them: display software packages and the ElitePlus live-data
-/// feed (the stand-in feed, stubs/ElitePlusFeed, started by test.sh).
+/// The ECM services as the host wires them: devices, groups and network ranges with their change
+/// events, display software packages and the ElitePlus live-data feed (the stand-in feed,
+/// stubs/ElitePlusFeed, started by test.sh).
 /// </summary>
 [Collection("ECM host")]
 public class EliteServicesTests(EcmHostFactory factory)
 {
+    [Fact]
+    public async Task Groups_devices_and_network_ranges_are_added_changed_and_removed_with_their_change_events()
+    {
+        var groups = factory.Services.GetRequiredService<IDeviceGroupServiceV2>();
+        var devices = factory.Services.GetRequiredService<IDeviceServiceV2>();
+        var ranges = factory.Services.GetRequiredService<INetworkRangeServiceV2>();
+        var events = new ConcurrentQueue<(string, CrudOperations)>();
+        groups.DeviceGroupChanged += (_, e) => { foreach (var x in e) events.Enqueue((x.DeviceGroupUUID, x.Operations)); return Task.CompletedTask; };
+        devices.DevicesChanged += (_, e) => { foreach (var x in e) events.Enqueue((x.DisplayDeviceUUID, x.Operations)); return Task.CompletedTask; };
+        ranges.NetworkRangesChanged += (_, e) => { foreach (var x in e) events.Enqueue((x.NetworkRangeUUID, x.Operations)); return Task.CompletedTask; };
+
+        var group = await groups.CreateDeviceGroupAsync(g => { g.DeviceGroupName = "Lobby"; g.DeviceGroupCode = "L1"; });
+        await groups.UpdateDeviceGroupAsync(group.DeviceGroupUUID, g => g.DeviceGroupName = "Lobby west");
+        var device = await devices.CreateDeviceAsync(d =>
+        {
+            d.DeviceName = "Lift 1";
+            d.DeviceCode = "L1-1";
+            d.DeviceNotes = "";
+            d.DeviceGroupUUID = group.DeviceGroupUUID;
+            d.ENet = n => { n.IPAddress = "10.0.0.9"; n.Port = 5122; };
+        });
+        var renamed = await devices.UpdateDeviceAsync(device.DeviceUUID, d => d.DeviceName = "Lift one");
+        var range = await ranges.CreateNetworkRangeAsync(r =>
+        {
+            r.NetworkRangeName = "Floor 1";
+            r.NetworkRangeCode = "F1";
+            r.NetworkRangeNotes = "";
+            r.IPAddressStartScan = "10.0.0.1";
+            r.IPAddressEndScan = "10.0.0.20";
+            r.UseDefaultPorts = true;
+            r.ScanPorts = [];
+        });
+        await ranges.UpdateNetworkRangeAsync(range.NetworkRangeUUID, r => r.IPAddressEndScan = "10.0.0.30");
+        var widened = await ranges.GetNetworkRangeAsync(range.NetworkRangeUUID);
+        await devices.RemoveDevicesAsync([device.DeviceUUID]);
+        await groups.RemoveDeviceGroupsAsync([group.DeviceGroupUUID]);
+        await ranges.RemoveNetworkRangesAsync([range.NetworkRangeUUID]);
+
+        // One event for each add, change and removal (the services name a change Create or Update
+        // alike), passed on at most once a second.
+        string[] changed = [group.DeviceGroupUUID, device.DeviceUUID, range.NetworkRangeUUID];
+        for (var wait = 0; changed.Any(uuid => events.Count(e => e.Item1 == uuid) < 3) && wait < 50; wait++)
+            await Task.Delay(200);
+        Assert.All(changed, uuid => Assert.Equal([false, false, true], events.Where(e => e.Item1 == uuid).Select(e => e.Item2 == CrudOperations.Delete)));
+        Assert.Equal("Lift one", renamed.DeviceName);
+        Assert.Equal("10.0.0.30", widened.IPAddressEndScan);
+        Assert.DoesNotContain(await devices.GetDevicesAsync(), d => d.DeviceUUID == device.DeviceUUID);
+    }
+
     [Fact]
     public async Task The_built_in_package_passes_the_signature_check_and_a_changed_copy_fails()
     {

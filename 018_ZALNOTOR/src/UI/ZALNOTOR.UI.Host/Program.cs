@@ -114,6 +114,9 @@ app.Services.GetRequiredService<IPersistenceService>().InitializeDirectories();
 using (var deviceModel = app.Services.GetRequiredService<IDbContextFactory<DeviceModelContext>>().CreateDbContext())
 {
     deviceModel.Database.Migrate();
+    // The default groups, subscriptions and network range of a new database.
+    await deviceModel.SeedDatabaseAsync(app.Services);
+    await deviceModel.SaveChangesAsync();
 }
 using (var scope = app.Services.CreateScope())
 {

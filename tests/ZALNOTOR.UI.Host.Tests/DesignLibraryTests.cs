@@ -1,0 +1,68 @@
+using System.IO.Compression;
+using System.Text;
+using Microsoft.Extensions.DependencyInjection;
+using ZenroRo.Elite.TotalClient.Abstractions.DesignCollectionsV2;
+using ZenroRo.Elite.TotalClient.Abstractions.DesignCollectionsV2.EditorV2;
+using ZenroRo.ElitePI.DesignerV2.Abstractions.DesignElements;
+
+namespace ZALNOTOR.UI.Host.Tests;
+
+/// <summary>
+/// A design library through the services as the host wires them: imported from a zip, listed,
+/// read, edited in a new revision (a scheduled and a floor message) and exported again.
+/// </summary>
+[Collection("ECM host")]
+public class DesignLibraryTests(EcmHostFactory factory)
+{
+    private const string Clt = """
+        [Master]
+        BackgroundFileName=~bg.png
+        DesignWidth=800
+        DesignHeight=600
+        FloorNames0=G,1-3
+        ValidFloors=1
+
+        [0]
+        type=TFMTDisplay
+        Location=40,60,400,120,0,0,1,,,,Entrance
+        Font=Tahoma,18,$0000FF00,0
+        Effects=1,$00FFFFFF,$00000000,0,0,0,0,0,0
+        TMessage1-Font=Tahoma,16,$00FFFFFF,0
+        TMessage1-Text0="~bg.png"
+
+        """;
+
+    [Fact]
+    public async Task An_imported_library_is_listed_edited_in_a_new_revision_and_exported_with_the_edits()
+    {
+        var libraries = factory.Services.GetRequiredService<IDesignCollectionServiceV2>();
+        var editor = factory.Services.GetRequiredService<IDesignCollectionEditorServiceV2>();
+        var zip = new MemoryStream();
+        using (var archive = new ZipArchive(zip, ZipArchiveMode.Create, leaveOpen: true))
+        {
+            using (var writer = new StreamWriter(archive.CreateEntry("lobby.clt").Open(), Encoding.Latin1))
+                writer.Write(Clt);
+            using var background = archive.CreateEntry("bg.png").Open();
+            background.Write(Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8z8DwHwAFBQIAX8jx0gAAAABJRU5ErkJggg=="));
+        }
+        zip.Position = 0;
+
+        var imported = await libraries.CreateDesignCollectionFromZipAsync(zip, "lobby.zip", _ => { });
+        var revision = await libraries.CopyDesignAsync(imported);
+        var design = await editor.GetDesignAsync(revision.DesignCollectionUUID);
+        var messages = design.Controls.Single(c => c.ControlType == ControlTypesV2.Message);
+        await editor.AppendScheduledMessageAsync(messages, m => { m.DisplayElementType = DisplayElementTypes.Text; m.Text = ["Welcome"]; });
+        var latest = await editor.AppendFloorMessageAsync(await editor.FastForwardDesignKeyContentAsync(messages, default), m => { m.FloorOrdinal = 2; m.DisplayElementType = DisplayElementTypes.Text; m.Text = ["First floor"]; });
+        var scheduled = await editor.GetScheduledMessagesAsync(latest);
+        var floor = Assert.Single(await editor.GetFloorMessagesAsync(latest));
+        var exported = await libraries.DownloadDesignCollectionAsZipAsync(revision.DesignCollectionUUID);
+
+        Assert.Contains(await libraries.GetDesignCollectionsAsync(), c => c.DesignCollectionUUID == imported.DesignCollectionUUID);
+        Assert.Equal(["~bg.png", "Welcome"], scheduled.Select(m => m.Media?.MediaPath ?? m.Text.Single()));
+        Assert.Equal((2, "First floor"), (floor.FloorOrdinal, floor.Text.Single()));
+        using var export = new ZipArchive(exported.Stream);
+        var clt = new StreamReader(export.Entries.Single(e => e.Name.EndsWith(".clt")).Open(), Encoding.Latin1).ReadToEnd();
+        Assert.Contains("\"Welcome\"", clt);
+        Assert.Contains("\"First floor\"", clt);
+    }
+}

@@ -19,19 +19,26 @@ public class DisplayDeviceTests
 
     public DisplayDeviceTests(EcmHostFactory factory) => this.factory = factory;
 
-    [Fact]
-    public async Task A_display_found_by_a_scan_job_answers_pings_time_zones_screenshots_and_a_software_restart()
+    internal static string Address => Environment.GetEnvironmentVariable("ELITE_DEVICE_ADDRESS") ?? "127.0.0.1";
+    internal static ushort Port => ushort.Parse(Environment.GetEnvironmentVariable("ELITE_DEVICE_PORT") ?? "5120");
+
+    /// <summary>The stand-in display, registered by a scan job over its address and port, as the scan screens do.</summary>
+    internal static async Task<(string Device, GetScanJobDetailsResponseDTO Found)> RegisterStandInAsync(IServiceProvider services)
     {
-        var address = Environment.GetEnvironmentVariable("ELITE_DEVICE_ADDRESS") ?? "127.0.0.1";
-        var port = ushort.Parse(Environment.GetEnvironmentVariable("ELITE_DEVICE_PORT") ?? "5120");
-        var scanner = factory.Services.GetRequiredService<IScanningServiceV2>();
-        var remote = factory.Services.GetRequiredService<IRemoteServiceV2>();
-        var job = await scanner.CreateScanJobAsync("stand-in", "", [new CreateScanJobRequestItemDTO((ValueList<string>)new[] { address }, (ValueList<ushort>)new[] { port })]);
+        var scanner = services.GetRequiredService<IScanningServiceV2>();
+        var job = await scanner.CreateScanJobAsync("stand-in", "", [new CreateScanJobRequestItemDTO((ValueList<string>)new[] { Address }, (ValueList<ushort>)new[] { Port })]);
         await scanner.StartScanJobAsync(job.ScanJobUUID);
         for (var wait = 0; (await scanner.GetScanJobHistoryAsync(job.ScanJobUUID)).FinishedUTC is null && wait < 120; wait++)
             await Task.Delay(500);
         var found = Assert.Single(await scanner.GetScanJobDetailsAsync(job.ScanJobUUID));
-        var device = found.NewDeviceUUIDs.Concat(found.ExistingDeviceUUIDs).Single();
+        return (found.NewDeviceUUIDs.Concat(found.ExistingDeviceUUIDs).Single(), found);
+    }
+
+    [Fact]
+    public async Task A_display_found_by_a_scan_job_answers_pings_time_zones_screenshots_and_a_software_restart()
+    {
+        var remote = factory.Services.GetRequiredService<IRemoteServiceV2>();
+        var (device, found) = await RegisterStandInAsync(factory.Services);
 
         var ping = await remote.PingDeviceAsync(device, Timeout);
         await remote.RefreshDeviceDetailsAsync(device, Timeout);
@@ -42,7 +49,7 @@ public class DisplayDeviceTests
         var restart = await remote.RestartSoftwareAsync(device, Timeout);
         var pingAfterRestart = await remote.PingDeviceAsync(device, Timeout);
 
-        Assert.Equal([port], found.SSHPorts);
+        Assert.Equal([Port], found.SSHPorts);
         Assert.True(ping.Success, ping.Exception?.Message);
         Assert.Equal("Tokyo Standard Time", zone.Id);
         Assert.Equal("image/png", screenshot.ContentType);
@@ -65,7 +72,7 @@ public class DisplayDeviceTests
         }
 
         Assert.NotNull(found);
-        Assert.Equal(Environment.GetEnvironmentVariable("ELITE_DEVICE_ADDRESS") ?? "127.0.0.1", found.IPv4Address);
+        Assert.Equal(Address, found.IPv4Address);
         Assert.Equal("StandIn", found.Identity);
     }
 }

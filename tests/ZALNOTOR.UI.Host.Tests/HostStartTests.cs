@@ -68,6 +68,20 @@ public class HostStartTests
     }
 
     [Fact]
+    public async Task The_help_topics_and_the_documents_the_help_pages_load_are_served()
+    {
+        using var client = factory.CreateClient();
+
+        var topics = System.Text.Json.JsonDocument.Parse(await client.GetStringAsync("/_content/ZALNOTOR.UI.Pages/PageSettings.json"));
+
+        Assert.Contains(topics.RootElement.GetProperty("*").GetProperty("Topics").EnumerateArray(), t => t.GetProperty("Href").GetString() == "ECM/Docs/WhatsNew");
+        foreach (var document in new[] { "UserGuide", "WhatsNew", "SupportInfo", "ElitePlusInfo" })
+        {
+            Assert.StartsWith("# ", await client.GetStringAsync($"/_content/ZALNOTOR.UI.Pages/docs/{document}.md"));
+        }
+    }
+
+    [Fact]
     public async Task The_default_admin_signs_in_and_is_sent_to_change_its_password()
     {
         using var client = factory.CreateClient(new WebApplicationFactoryClientOptions { AllowAutoRedirect = false });

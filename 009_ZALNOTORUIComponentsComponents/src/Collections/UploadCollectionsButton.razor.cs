@@ -123,9 +123,9 @@ public class UploadCollectionsButton : ComponentBase
         var collectionName = Path.GetFileNameWithoutExtension(name);
 
         await CollectionService.CreateDesignCollectionFromZipAsync(
-            inputZipStream: stream,
-            collectionName: collectionName,
-            updateCollection: _ => { },
+            ZIPStream: stream,
+            ZIPName: collectionName,
+            updateaction: _ => { },
             cancellationToken: default);
     }
 

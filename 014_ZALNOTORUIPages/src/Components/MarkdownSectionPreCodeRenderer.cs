@@ -47,3 +47,26 @@ internal class MarkdownSectionPreCodeRendererOptions
 
     public string? CodeTagAttributes { get; set; }
 }
+
+/// <summary>
+/// Writes a code block as &lt;pre&gt;&lt;code&gt;, with the classes and id of the options'
+/// attribute texts (written as "{.class #id}") on the two tags.
+/// </summary>
+internal class MarkdownSectionPreCodeRenderer(MarkdownSectionPreCodeRendererOptions options) : HtmlObjectRenderer<CodeBlock>
+{
+    protected override void Write(HtmlRenderer renderer, CodeBlock obj)
+    {
+        renderer.EnsureLine();
+        renderer.Write("<pre").Write(ToHtmlAttributes(options.PreTagAttributes)).Write("><code").Write(ToHtmlAttributes(options.CodeTagAttributes)).Write(">");
+        renderer.WriteLeafRawLines(obj, true, true);
+        renderer.WriteLine("</code></pre>");
+    }
+
+    private static string ToHtmlAttributes(string? attributes)
+    {
+        var tokens = (attributes ?? string.Empty).Trim('{', '}').Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        var classes = string.Join(' ', tokens.Where(x => x.StartsWith('.')).Select(x => x[1..]));
+        var id = tokens.Where(x => x.StartsWith('#')).Select(x => x[1..]).FirstOrDefault();
+        return (classes.Length > 0 ? $" class=\"{classes}\"" : string.Empty) + (id is null ? string.Empty : $" id=\"{id}\"");
+    }
+}

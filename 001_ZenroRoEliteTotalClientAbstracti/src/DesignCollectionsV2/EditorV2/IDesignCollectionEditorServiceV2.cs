@@ -13,7 +13,7 @@ public interface IDesignCollectionEditorServiceV2 : ISimpleRefreshEvent
     /// The generic form returns the caller's own key subtype rather than a plain
     /// DesignCompositeKeyDTOV2.
     /// </summary>
-    Task<T> FastForwardDesignKeyContentAsync<T>(T keys, CancellationToken cancellationToken) where T : DesignCompositeKeyDTOV2;
+    Task<T> FastForwardDesignKeyContentAsync<T>(T keys, CancellationToken cancellationToken = default) where T : DesignCompositeKeyDTOV2;
 
     Task<DesignCompositeKeyDTOV2> FastForwardDesignKeyContentAsync(IDesignKey keys, CancellationToken cancellationToken = default);
 

@@ -88,24 +88,24 @@ namespace ZALNOTOR.UI.Components.Components.Collections.Dialogs
             // Set Model
             model = new DisplayElementModel
                         (
-                            TextLines: string.Join(WEBBROWSER_NEWLINE,Content!.MessageDTOV2.Text!),
+                            text: string.Join(WEBBROWSER_NEWLINE,Content!.MessageDTOV2.Text!),
 
-                            FontFace: Content!.MessageDTOV2.Font.Face,
-                            FontColorRGB: Content!.MessageDTOV2.Font.Color.AsHexRGB(),
-                            FontSize: Content!.MessageDTOV2.Font.Size,
-                            HighlightDirection: Content!.MessageDTOV2.Effects.Highlight.Direction.ToString(),
-                            HighlightStyle: Content!.MessageDTOV2.Effects.Highlight.Style.ToString(),
-                            HighlightDepth: Content!.MessageDTOV2.Effects.Highlight.Depth,
-                            HighlightColorRGB: Content!.MessageDTOV2.Effects.Highlight.Color.AsHexRGB(),
-                            ShadowDirection: Content!.MessageDTOV2.Effects.Shadow.Direction.ToString(),
-                            ShadowStyle: Content!.MessageDTOV2.Effects.Shadow.Style.ToString(),
-                            ShadowDepth: Content!.MessageDTOV2.Effects.Shadow.Depth,
-                            ShadowColorRGB: Content!.MessageDTOV2.Effects.Shadow.Color.AsHexRGB(),
+                            fontFace: Content!.MessageDTOV2.Font.Face,
+                            fontColorRGB: Content!.MessageDTOV2.Font.Color.AsHexRGB(),
+                            fontSize: Content!.MessageDTOV2.Font.Size,
+                            highlightDirection: Content!.MessageDTOV2.Effects.Highlight.Direction.ToString(),
+                            highlightStyle: Content!.MessageDTOV2.Effects.Highlight.Style.ToString(),
+                            highlightDepth: Content!.MessageDTOV2.Effects.Highlight.Depth,
+                            highlightColorRGB: Content!.MessageDTOV2.Effects.Highlight.Color.AsHexRGB(),
+                            shadowDirection: Content!.MessageDTOV2.Effects.Shadow.Direction.ToString(),
+                            shadowStyle: Content!.MessageDTOV2.Effects.Shadow.Style.ToString(),
+                            shadowDepth: Content!.MessageDTOV2.Effects.Shadow.Depth,
+                            shadowColorRGB: Content!.MessageDTOV2.Effects.Shadow.Color.AsHexRGB(),
 
-                            Bold: (Content.MessageDTOV2.Font.Style & DesignFontStyle.BOLD) == DesignFontStyle.BOLD,
-                            Italic: (Content.MessageDTOV2.Font.Style & DesignFontStyle.ITALIC) == DesignFontStyle.ITALIC,
-                            Underline: (Content.MessageDTOV2.Font.Style & DesignFontStyle.UNDERLINE) == DesignFontStyle.UNDERLINE,
-                            Alignment: Content.MessageDTOV2.Effects.Alignment.ToString()
+                            bold: (Content.MessageDTOV2.Font.Style & DesignFontStyle.BOLD) == DesignFontStyle.BOLD,
+                            italic: (Content.MessageDTOV2.Font.Style & DesignFontStyle.ITALIC) == DesignFontStyle.ITALIC,
+                            underline: (Content.MessageDTOV2.Font.Style & DesignFontStyle.UNDERLINE) == DesignFontStyle.UNDERLINE,
+                            alignment: Content.MessageDTOV2.Effects.Alignment.ToString()
                         );
             // Subscrive to updates
             model.PropertyChanged += OnDisplayElementModelChanged;

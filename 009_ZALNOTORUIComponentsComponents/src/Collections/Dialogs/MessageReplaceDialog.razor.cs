@@ -1,5 +1,6 @@
 using ZALNOTOR.UI.Components.Components.Collections.Dialogs;
 using ZenroRo.Core.Tools;
+using Constants = ZenroRo.Core.Tools.Constants;
 using ZenroRo.Drawing.Abstractions;
 using ZenroRo.Elite.TotalClient.Abstractions.CommonV2;
 using ZenroRo.Elite.TotalClient.Abstractions.DesignCollectionsV2.EditorV2;
@@ -215,7 +216,7 @@ public partial class MessageReplaceDialog : ComponentBase, IDialogContentCompone
         // Rewind so the upload reads the converted data from its first byte.
         newMemStr.Position = 0;
 
-        var newKey = Content.Key;
+        IDesignCompositeKey newKey = Content.Key;
 
 
         // The name is made unique within the design collection before it is compared with the
@@ -229,7 +230,7 @@ public partial class MessageReplaceDialog : ComponentBase, IDialogContentCompone
 
             //Rename Content
 
-            (var newContentKey, string newMediaPath) = await designCollectionEditorService.RenameContentAsync(Content.Key, Content.Media.MediaPath, Model.NewFileName);
+            (var newContentKey, _) = await designCollectionEditorService.RenameContentAsync(Content.Key, Content.Media.MediaPath, Model.NewFileName);
             newKey = newContentKey;
 
 

@@ -59,19 +59,8 @@ builder.Services.AddTransient<RestartSoftwareJobs>();
 builder.Services.AddTransient<ImportDesignCollectionsFromDevicesJobs>();
 builder.Services.AddTransient<ScanJobBackgoundTask>();
 
-// The pages' services. AddECMServerServices (014) registers these together with the dialog
-// factories of the screens; until those screens build, the services they do not need are
-// registered here.
-builder.Services.Configure<VersionCheckingService.Options>(builder.Configuration.GetSection("VersionCheckingService"));
-builder.Services.AddScoped<IVersionCheckingService, VersionCheckingService>();
-builder.Services.AddScoped<CEGlobalState>();
-builder.Services.AddScoped<ECMNavProvider>();
-builder.Services.AddSingleton<EliteNavigationServiceProviderFromPages>();
-builder.Services.AddSingleton<IEliteNavigationService>(x => x.GetRequiredService<EliteNavigationServiceProviderFromPages>());
-builder.Services.AddSingleton<IAreaNavigationService>(x => x.GetRequiredService<EliteNavigationServiceProviderFromPages>());
-builder.Services.AddSingleton<IUserGuideNavigationService>(x => x.GetRequiredService<EliteNavigationServiceProviderFromPages>());
-builder.Services.AddSingleton<IMediaNavigationService>(x => x.GetRequiredService<EliteNavigationServiceProviderFromPages>());
-builder.Services.AddSingleton<IBackendNavigationService>(x => x.GetRequiredService<EliteNavigationServiceProviderFromPages>());
+// The pages' services: dialog factories, version check, global state, navigation, static assets.
+builder.Services.AddECMServerServices(builder.Configuration);
 
 builder.Services.AddRazorComponents()
     .AddInteractiveServerComponents();

@@ -1,3 +1,4 @@
+using Microsoft.AspNetCore.Components;
 using ZenroRo.Elite.TotalClient.Abstractions.DesignCollectionsV2.EditorV2;
 
 using Microsoft.AspNetCore.Components.Rendering;

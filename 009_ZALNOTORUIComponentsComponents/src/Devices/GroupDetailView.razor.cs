@@ -5,7 +5,7 @@ using ZALNOTOR.UI.Components.Components.Devices.Dialogs;
 using ZALNOTOR.UI.Components.Components.Misc;
 using ZALNOTOR.UI.Components.Components.Misc.Dialogs;
 using ZALNOTOR.UI.Components.Components.Tasks;
-using CEGlobalState = ZALNOTOR.UI.Components.GlobalState.CEGlobalState;
+using CEGlobalState = ZALNOTOR.UI.Components.CEGlobalState;
 using ZenroRo.Drawing.Abstractions;
 using ZenroRo.Elite.TotalClient.Abstractions;
 using ZenroRo.Elite.TotalClient.Abstractions.DeviceV2;

@@ -6,7 +6,7 @@ using ZenroRo.Elite.TotalClient.Abstractions.ENETv2;
 using ZenroRo.FluentUI.Common;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
-using CEGlobalState = ZALNOTOR.UI.Components.Misc.CEGlobalState;
+using CEGlobalState = ZALNOTOR.UI.Components.CEGlobalState;
 using OverviewWidget = ZALNOTOR.UI.Components.Components.Misc.OverviewWidget;
 using Icons = Microsoft.FluentUI.AspNetCore.Components.Icons;
 using ZenroRo.Core.Tools.Abstractions;

@@ -2,6 +2,7 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.FluentUI.AspNetCore.Components;
 using static Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size20;
+using Color = Microsoft.FluentUI.AspNetCore.Components.Color;
 
 namespace ZALNOTOR.UI.Components.Components.Misc;
 

@@ -3,7 +3,7 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.FluentUI.AspNetCore.Components;
 
-using CEGlobalState = ZenroRo.Elite.DataServices.UI.Components.Models.CEGlobalState;
+using CEGlobalState = ZALNOTOR.UI.Components.CEGlobalState;
 
 using ZenroRo.Elite.TotalClient.Abstractions.RemoteServicesV2;
 using ZenroRo.Elite.TotalClient.Abstractions.Navigation;

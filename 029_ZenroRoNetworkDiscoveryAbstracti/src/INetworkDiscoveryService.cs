@@ -22,6 +22,6 @@ namespace ZenroRo.NetworkDiscovery.Abstractions
 		/// Get current queue of discovered nodes
 		/// </summary>
 		/// <returns>List of discovered nodes</returns>
-		public Task<ValueList<DiscoveryDTO>> GetDiscoveredAsync(CancellationToken cancellationToken);
+		public Task<ValueList<DiscoveryDTO>> GetDiscoveredAsync(CancellationToken cancellationToken = default);
 	}
 }

@@ -62,7 +62,7 @@ public interface IAreaNavigationService
     /// Generic over the filter element type so one method serves any list filter. The array values
     /// are carried under paramName in the URL.
     /// </summary>
-    string GetAreaListFilter<T>(string area, string paramName, T[] filter);
+    string GetAreaListFilter<T>(string area, string paramName, params T[] filter);
     string GetQuickSetupWizard();
     string GetUpdateHardwarePage();
     string GetHelpDocument(string documentName);

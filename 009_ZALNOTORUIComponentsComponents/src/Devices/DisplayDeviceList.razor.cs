@@ -722,7 +722,7 @@ namespace ZALNOTOR.UI.Components.Components.Devices
 
 					case "DeviceTags":
 						builder.OpenComponent<PropertyColumn<ModelWrapper, string>>(219);
-						builder.AddComponentParameter(220, "Property", (Expression<Func<ModelWrapper, string>>)(c => string.Join(", ", c.DeviceListModel.DeviceTags)));
+						builder.AddComponentParameter(220, "Property", (Expression<Func<ModelWrapper, string>>)(c => c.DeviceListModel.DeviceTags));
 						builder.AddComponentParameter(221, "Tooltip", true);
 						builder.AddComponentParameter(222, "Title", "Tags");
 						builder.CloseComponent();

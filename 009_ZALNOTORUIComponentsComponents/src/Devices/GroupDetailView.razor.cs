@@ -1,5 +1,6 @@
 using ZALNOTOR.UI.Components.Components.Common;
 using ZALNOTOR.UI.Components.Components.Common.Anchor;
+using FluentAnchorSubscription = ZALNOTOR.UI.Components.Components.Common.Anchor.FluentAnchorSubscription;
 using ZALNOTOR.UI.Components.Components.Collections;
 using ZALNOTOR.UI.Components.Components.Devices.Dialogs;
 using ZALNOTOR.UI.Components.Components.Misc;

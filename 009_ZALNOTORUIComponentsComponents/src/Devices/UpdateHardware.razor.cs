@@ -524,7 +524,7 @@ public class UpdateHardware : DataFetcherComponent<ValueList<UpdateHardware.Mode
                 case "DeviceTags":
                     AddColumn<PropertyColumn<ModelWrapper, string>>(builder, 180, new()
                     {
-                        ["Property"] = (Expression<Func<ModelWrapper, string>>)(c => string.Join(", ", c.DeviceListModel.DeviceTags)),
+                        ["Property"] = (Expression<Func<ModelWrapper, string>>)(c => c.DeviceListModel.DeviceTags),
                         ["Tooltip"] = true,
                         ["Title"] = "Tags",
                     });

@@ -8,6 +8,7 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.FluentUI.AspNetCore.Components;
 using static Microsoft.FluentUI.AspNetCore.Components.Icons.Regular.Size24;
+using Color = Microsoft.FluentUI.AspNetCore.Components.Color;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;

@@ -203,7 +203,7 @@ namespace ZALNOTOR.UI.Pages.Pages
         /// A null filter array and null elements are both skipped. Each remaining value adds a
         /// repeated paramName entry built from its ToString().
         /// </summary>
-        public string GetAreaListFilter<T>(string area, string paramName, T[] filter)
+        public string GetAreaListFilter<T>(string area, string paramName, params T[] filter)
         {
             var uri = GetAreaList(area);
 

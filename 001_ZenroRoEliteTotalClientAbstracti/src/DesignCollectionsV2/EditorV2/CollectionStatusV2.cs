@@ -5,5 +5,8 @@ namespace ZenroRo.Elite.TotalClient.Abstractions.DesignCollectionsV2.EditorV2;
 /// </summary>
 public enum CollectionStatusV2
 {
-    Published
+    Published,
+    // The list filters the collection screens name: published to displays, or the whole library.
+    Live = Published,
+    Library
 }

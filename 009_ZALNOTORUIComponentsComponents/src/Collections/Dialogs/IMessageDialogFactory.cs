@@ -11,9 +11,9 @@ namespace ZALNOTOR.UI.Components.Components.Collections.Dialogs
     {
 
 
-        Task<CEDialogResult<MessageDialogWrapper>> OpenAddScheduledDialogAsync(DesignControlCompositeKeyDTOV2 controlKey, RectDTO rect, CancellationToken cancellationToken);
+        Task<CEDialogResult<MessageDialogWrapper>> OpenAddScheduledDialogAsync(DesignControlCompositeKeyDTOV2 controlKey, RectDTO rect, CancellationToken cancellationToken = default);
 
-        Task<CEDialogResult<MessageDialogWrapper>> OpenAddFloorDialogAsync(DesignControlCompositeKeyDTOV2 controlKey, RectDTO rect, CancellationToken cancellationToken);
+        Task<CEDialogResult<MessageDialogWrapper>> OpenAddFloorDialogAsync(DesignControlCompositeKeyDTOV2 controlKey, RectDTO rect, CancellationToken cancellationToken = default);
 
 
         /// <summary>

@@ -57,7 +57,7 @@ public interface IAreaNavigationService
     /// address and ports.
     /// </summary>
     string GetUriManualScan(string? ip = null, string? ports = null);
-    string GetDeviceList(DeviceStatusV2[] deviceStatuses);
+    string GetDeviceList(params DeviceStatusV2[] deviceStatuses);
     /// <summary>
     /// Generic over the filter element type so one method serves any list filter. The array values
     /// are carried under paramName in the URL.

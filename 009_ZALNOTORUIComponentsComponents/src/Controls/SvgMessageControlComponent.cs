@@ -1,3 +1,4 @@
+using ZenroRo.Core.Tools.Tasks;
 using Microsoft.AspNetCore.Components;
 using ZenroRo.Elite.TotalClient.Abstractions.DesignCollectionsV2.EditorV2;
 

@@ -106,7 +106,7 @@ namespace ZALNOTOR.UI.Components.Components.ElitePlus
 
 				// The returned result is not inspected; the page navigates away whatever it
 				// reports.
-				var _ = await SubscriptionService.RemoveSubscriptionsAsync(new string[] { data.SubscriptionDetailsHeader.SubscriptionUUID }, CancellationToken.None);
+				await SubscriptionService.RemoveSubscriptionsAsync(new string[] { data.SubscriptionDetailsHeader.SubscriptionUUID }, CancellationToken.None);
 
 				// Return to previous page
 				NavigationManager.NavigateTo(NavigationService.GetAreaHistoryList("ScanReports"));

@@ -185,7 +185,7 @@ namespace ZALNOTOR.UI.Pages.Pages
         /// "/ECM/Displays/List?devicestatus=X&amp;devicestatus=Y". An empty array returns the plain
         /// list address. The array must not be null, since foreach over null throws.
         /// </summary>
-        public string GetDeviceList(DeviceStatusV2[] deviceStatuses)
+        public string GetDeviceList(params DeviceStatusV2[] deviceStatuses)
         {
             var uri = GetAreaList("Displays");
             foreach (var stat in deviceStatuses)

@@ -66,7 +66,7 @@ namespace ZenroRo.Core.Tools.Tasks
         {
             return _InternalContinueWithButThrowFaults2(parenttask, continuationFunction, continuationOptions, scheduler, cancellationToken);
         }
-        public static Task<TResult> ContinueWithButThrowFaults<TResult>(this Task parenttask, Func<Task, TResult> continuationFunction, CancellationToken cancellationToken)
+        public static Task<TResult> ContinueWithButThrowFaults<TResult>(this Task parenttask, Func<Task, TResult> continuationFunction, CancellationToken cancellationToken = default)
         {
             return _InternalContinueWithButThrowFaults2(parenttask, continuationFunction, default, TaskScheduler.Current, cancellationToken);
         }

@@ -39,7 +39,7 @@ public class BackgroundJobTests(EcmHostFactory factory)
     }
 
     [Fact]
-    public async Task Triggered_jobs_bring_the_stand_in_online_send_it_weather_and_take_its_screenshot()
+    public async Task Triggered_jobs_bring_the_stand_in_online_send_it_weather_set_its_clock_and_take_its_screenshot()
     {
         var devices = factory.Services.GetRequiredService<IDeviceServiceV2>();
         var (device, _) = await DisplayDeviceTests.RegisterStandInAsync(factory.Services);
@@ -55,18 +55,27 @@ public class BackgroundJobTests(EcmHostFactory factory)
         await devices.UpdateDeviceAsync(device, d => d.SubscriptionUUID = subscription.SubscriptionUUID);
         await factory.Services.GetRequiredService<IDeviceAdvancedServiceV2>().PushDeviceStatusAsync(device, DeviceStatusV2.Offline);
         var screenshots = (await devices.GetDeviceAsync(device)).DeviceScreenShotUUIDs.ToArray();
-        var liveData = Path.Combine(Environment.GetEnvironmentVariable("ELITE_DEVICE_ROOT") ?? "/srv/elite-device", "livedata.log");
+        var standIn = Environment.GetEnvironmentVariable("ELITE_DEVICE_ROOT") ?? "/srv/elite-device";
+        var liveData = Path.Combine(standIn, "livedata.log");
+        var clock = Path.Combine(standIn, "device.json");
         var sentBefore = File.Exists(liveData) ? File.ReadAllText(liveData).Length : 0;
 
         RecurringJob.TriggerJob("update-online-checker");
         var online = await WaitForAsync(async () => (await devices.GetDeviceAsync(device)).DeviceStatus == DeviceStatusV2.Online);
         RecurringJob.TriggerJob("weather");
         var weatherSent = await WaitForAsync(() => Task.FromResult(File.Exists(liveData) && File.ReadAllText(liveData)[sentBefore..].Contains("line 2: ^City^Berlin")));
+        // The stand-in's clock runs an hour fast until the date/time job sets it.
+        var state = File.Exists(clock) ? System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(clock))! : new System.Text.Json.Nodes.JsonObject();
+        state["ClockOffsetSeconds"] = 3600;
+        File.WriteAllText(clock, state.ToJsonString());
+        RecurringJob.TriggerJob("update-datetime-set");
+        var clockSet = await WaitForAsync(() => Task.FromResult(Math.Abs((double)System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(clock))!["ClockOffsetSeconds"]!) < 30));
         RecurringJob.TriggerJob("screen-shots");
         var screenshotTaken = await WaitForAsync(async () => !(await devices.GetDeviceAsync(device)).DeviceScreenShotUUIDs.SequenceEqual(screenshots));
 
         Assert.True(online);
         Assert.True(weatherSent);
+        Assert.True(clockSet);
         Assert.True(screenshotTaken);
     }
 

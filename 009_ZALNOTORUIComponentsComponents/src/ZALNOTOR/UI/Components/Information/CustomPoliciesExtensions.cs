@@ -31,6 +31,19 @@ namespace ZALNOTOR.UI.Components.Information
             {
                 policy.RequireRole("Admin", "Maintenance");
             });
+            // Policy names the screens use: device operations, design edits and the discovery warning.
+            options.AddPolicy("Manage device", policy =>
+            {
+                policy.RequireRole("Admin", "Maintenance");
+            });
+            options.AddPolicy("Create and Update Elite Designs", policy =>
+            {
+                policy.RequireRole("Design Editing Local", "Admin");
+            });
+            options.AddPolicy("WellKnownPolicies.Maintenance", policy =>
+            {
+                policy.RequireRole("Admin", "Maintenance");
+            });
             options.AddPolicy("Publish designs to devices", policy =>
             {
                 policy.RequireRole("Admin", "Design Editing Publishing");

@@ -46,7 +46,14 @@ public class HostStartTests
         Assert.Equal(System.Net.HttpStatusCode.OK, response.StatusCode);
         var html = await response.Content.ReadAsStringAsync();
         Assert.Contains("_framework/blazor.web.js", html);
-        foreach (var script in new[] { "_framework/blazor.web.js", "lib/Sortable/Sortable.min.js" })
+        foreach (var script in new[]
+        {
+            "_framework/blazor.web.js", "lib/Sortable/Sortable.min.js",
+            "_content/ZALNOTOR.UI.Components/css/site.css", "_content/ZALNOTOR.UI.Pages/css/site.css",
+            "_content/ZALNOTOR.UI.Pages/Shared/ECMMainLayout.razor.js", "_content/ZALNOTOR.UI.Pages/js/CacheStorageAccessor.js",
+            "_content/ZALNOTOR.UI.Components/Components/Misc/ClipboardService.razor.js",
+            "_content/ZALNOTOR.UI.Components/Components/Misc/InitializeTimeZone.razor.js",
+        })
         {
             Assert.Equal(System.Net.HttpStatusCode.OK, (await client.GetAsync(script)).StatusCode);
         }

@@ -10,5 +10,5 @@ dotnet build Program.sln --no-restore
 bash stubs/EliteDevice/start.sh
 (cd stubs/ElitePlusFeed/bin/Debug/net10.0 && exec dotnet ElitePlusFeed.dll > /dev/null) &
 feed=$!
-trap 'kill $feed; bash stubs/EliteDevice/stop.sh' EXIT
+trap 'kill $feed 2>/dev/null; bash stubs/EliteDevice/stop.sh' EXIT
 dotnet test Program.sln --no-build

@@ -89,23 +89,44 @@ public class HostStartTests
     }
 
     [Fact]
-    public async Task The_default_admin_signs_in_and_is_sent_to_change_its_password()
+    public async Task The_default_admin_signs_in_and_is_sent_to_change_its_password_and_a_wrong_password_is_refused()
     {
         using var client = factory.CreateClient(new WebApplicationFactoryClientOptions { AllowAutoRedirect = false });
 
-        var page = await client.GetStringAsync("/Account/Login");
-        var token = Regex.Match(page, "name=\"__RequestVerificationToken\"[^>]*value=\"([^\"]+)\"").Groups[1].Value;
-        var formName = Regex.Match(page, "name=\"_handler\" value=\"([^\"]+)\"").Groups[1].Value;
-        var response = await client.PostAsync("/Account/Login", new FormUrlEncodedContent(new Dictionary<string, string>
-        {
-            ["__RequestVerificationToken"] = token,
-            ["_handler"] = formName,
-            ["Input.Email"] = "Admin@ecm.local",
-            ["Input.Password"] = "admin",
-        }));
+        var wrong = await SignInAsync(client, "Admin@ecm.local", "not-the-password");
+        var response = await SignInAsync(client, "Admin@ecm.local", "admin");
 
+        Assert.Equal(System.Net.HttpStatusCode.OK, wrong.StatusCode);
+        Assert.Contains("Invalid login attempt", await wrong.Content.ReadAsStringAsync());
         Assert.Equal(System.Net.HttpStatusCode.Redirect, response.StatusCode);
         Assert.Equal("/Account/Manage/ChangePassword", response.Headers.Location!.AbsolutePath);
         Assert.True(File.Exists(Path.Combine(factory.DataFolder, "Security.db")));
+    }
+
+    [Fact]
+    public async Task The_endpoint_list_names_the_display_endpoints()
+    {
+        using var client = factory.CreateClient();
+
+        var endpoints = await client.GetStringAsync("/-/info/endpoints");
+
+        foreach (var route in new[] { "/api/display/render/text", "/api/display/device/screenshot/{uuid}", "/api/display/design/media/{mediauuid}" })
+        {
+            Assert.Contains(route, endpoints);
+        }
+    }
+
+    private static async Task<HttpResponseMessage> SignInAsync(HttpClient client, string email, string password)
+    {
+        var page = await client.GetStringAsync("/Account/Login");
+        var token = Regex.Match(page, "name=\"__RequestVerificationToken\"[^>]*value=\"([^\"]+)\"").Groups[1].Value;
+        var formName = Regex.Match(page, "name=\"_handler\" value=\"([^\"]+)\"").Groups[1].Value;
+        return await client.PostAsync("/Account/Login", new FormUrlEncodedContent(new Dictionary<string, string>
+        {
+            ["__RequestVerificationToken"] = token,
+            ["_handler"] = formName,
+            ["Input.Email"] = email,
+            ["Input.Password"] = password,
+        }));
     }
 }

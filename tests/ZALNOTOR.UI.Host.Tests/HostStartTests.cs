@@ -53,6 +53,7 @@ public class HostStartTests
             "_content/ZALNOTOR.UI.Pages/Shared/ECMMainLayout.razor.js", "_content/ZALNOTOR.UI.Pages/js/CacheStorageAccessor.js",
             "_content/ZALNOTOR.UI.Components/Components/Misc/ClipboardService.razor.js",
             "_content/ZALNOTOR.UI.Components/Components/Misc/InitializeTimeZone.razor.js",
+            "_content/ZenroRo.FluentUI.Common/ZenroRo.FluentUI.Common.lib.module.js",
         })
         {
             Assert.Equal(System.Net.HttpStatusCode.OK, (await client.GetAsync(script)).StatusCode);

@@ -32,4 +32,7 @@ app.MapGet("/liveData", (string? qk, string? fd) =>
     return Results.Text(new XElement("ElitePILiveData", line).ToString(SaveOptions.DisableFormatting), "text/xml");
 });
 
+// The list of ECM versions and what the ECM should tell its users about each.
+app.MapGet("/versions.json", () => Results.File(Path.Combine(AppContext.BaseDirectory, "versions.json"), "application/json"));
+
 app.Run();

@@ -87,6 +87,19 @@ public class EliteServicesTests(EcmHostFactory factory)
     }
 
     [Fact]
+    public async Task The_version_list_tells_a_current_version_from_one_that_must_be_updated()
+    {
+        using var scope = factory.Services.CreateScope();
+        var versions = scope.ServiceProvider.GetRequiredService<ZALNOTOR.UI.Components.Information.IVersionCheckingService>();
+
+        var current = await versions.CheckVersionAsync(new Version(1, 0, 0, 0));
+        var old = await versions.CheckVersionAsync(new Version(0, 5, 0, 0));
+
+        Assert.Equal(ZALNOTOR.UI.Components.Information.IVersionCheckingService.VersionCheckResult.Good, current.VersionCheckResult);
+        Assert.Equal(ZALNOTOR.UI.Components.Information.IVersionCheckingService.VersionCheckResult.UpdateRequired, old.VersionCheckResult);
+    }
+
+    [Fact]
     public async Task The_feed_answers_the_features_a_token_unlocks_and_refuses_the_rest()
     {
         var feed = factory.Services.GetRequiredService<ILiveDataAPI>();

@@ -1,6 +1,7 @@
 using System.Text.RegularExpressions;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.Extensions.DependencyInjection;
 
 namespace ZALNOTOR.UI.Host.Tests;
 
@@ -115,6 +116,34 @@ public class HostStartTests
         {
             Assert.Contains(route, endpoints);
         }
+    }
+
+    [Fact]
+    public async Task A_user_is_created_with_a_role_signs_in_and_is_locked_out_and_removed()
+    {
+        using var scope = factory.Services.CreateScope();
+        // As on the users screen, where the signed-in admin's circuit supplies the sign-in state.
+        var admin = new System.Security.Claims.ClaimsPrincipal(new System.Security.Claims.ClaimsIdentity([new(System.Security.Claims.ClaimTypes.Role, "Admin")], "test"));
+        ((Microsoft.AspNetCore.Components.Authorization.IHostEnvironmentAuthenticationStateProvider)scope.ServiceProvider.GetRequiredService<Microsoft.AspNetCore.Components.Authorization.AuthenticationStateProvider>())
+            .SetAuthenticationState(Task.FromResult(new Microsoft.AspNetCore.Components.Authorization.AuthenticationState(admin)));
+        var users = scope.ServiceProvider.GetRequiredService<ZenroRo.Elite.TotalClient.Abstractions.Identity.IIdentityInformationService>();
+        using var client = factory.CreateClient(new WebApplicationFactoryClientOptions { AllowAutoRedirect = false });
+
+        var user = await users.CreateUserAsync("maintainer@ecm.local", "maintainer@ecm.local", default, "Maint-Passw0rd!");
+        await users.AddRoleAsync(user.Id, "Maintenance");
+        var withRole = await users.GetIdentityUserOrDefaultAsync(user.Id);
+        var renamed = await users.UpdateUserAsyncA(user.Id, u => u.PhoneNumber = "555-0100");
+        var signedIn = await SignInAsync(client, "maintainer@ecm.local", "Maint-Passw0rd!");
+        await users.ToggleUserLockAsync(user.Id, true);
+        var locked = await SignInAsync(client, "maintainer@ecm.local", "Maint-Passw0rd!");
+        await users.DeleteUserAsync(user.Id);
+
+        Assert.Equal(["Maintenance"], withRole!.Roles);
+        Assert.Equal("555-0100", renamed.PhoneNumber);
+        Assert.Equal(System.Net.HttpStatusCode.Redirect, signedIn.StatusCode);
+        Assert.DoesNotContain("Login", signedIn.Headers.Location?.OriginalString);
+        Assert.Contains("Lockout", locked.Headers.Location?.OriginalString);
+        Assert.DoesNotContain(await users.GetIdentityUsersAsync(), u => u.Id == user.Id);
     }
 
     private static async Task<HttpResponseMessage> SignInAsync(HttpClient client, string email, string password)

@@ -12,5 +12,10 @@ public enum GraphContainment
     Collection = 5,
     All = 7,
     // A lift car seen as one channel of displays.
-    Channel = Car
+    Channel = Car,
+    // The groupings the graph screens name: displays by ENET and lift-car subnet, by ENET alone,
+    // and the design collections.
+    Subnets = Bank | Channel,
+    Networks = Bank,
+    Collections = Collection
 }

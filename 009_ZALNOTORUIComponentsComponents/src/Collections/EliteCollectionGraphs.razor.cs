@@ -71,7 +71,7 @@ namespace ZALNOTOR.UI.Components.Components.Collections
             sw.Start();
                  GraphContainment gc = GraphContainment.Collections;
                 CancellationTokenSource ct_timeout = new CancellationTokenSource();
-                graph  =  await graphService.GetCollectionGraphAsync(filter, containment: gc, ctToken: ct_timeout.Token, DiagramUUID: CollectionUUID);
+                graph  =  await graphService.GetCollectionGraphAsync(filter, graphContainment: gc, clt: ct_timeout.Token, startingCollectionUUID: CollectionUUID);
 
             StringBuilder definitionBuilder = new StringBuilder();
             MermaidRenderer merm = new MermaidRenderer();

@@ -54,6 +54,35 @@ public class UiComponentTests : IDisposable
     }
 
     [Fact]
+    public void The_main_menu_shows_an_entry_only_to_a_user_whose_role_meets_its_policy()
+    {
+        string[] MenuFor(string role)
+        {
+            var user = new ClaimsPrincipal(new ClaimsIdentity([new Claim(ClaimTypes.Name, "someone"), new Claim(ClaimTypes.Role, role)], "test"));
+            var menu = new ZALNOTOR.UI.Pages.Shared.ECMNavProvider(new ZALNOTOR.UI.Pages.Pages.EliteNavigationServiceProviderFromPages());
+            var items = context.Render<CascadingValue<Task<AuthenticationState>>>(cascade => cascade
+                .Add(c => c.Value, Task.FromResult(new AuthenticationState(user)))
+                .AddChildContent<FluentNavMenu>(m => m.AddChildContent(b =>
+                {
+                    foreach (var item in menu.NavMenuItems)
+                    {
+                        b.OpenComponent<ZALNOTOR.UI.Pages.Shared.ECMNavMenuItem>(0);
+                        b.AddComponentParameter(1, "Value", item);
+                        b.CloseComponent();
+                    }
+                })));
+            return items.FindAll(".positioning-region").Select(e => e.TextContent.Trim()).ToArray();
+        }
+
+        var maintenance = MenuFor("Maintenance");
+        var admin = MenuFor("Admin");
+
+        Assert.Contains("Update Hardware", maintenance);
+        Assert.DoesNotContain("Users", maintenance);
+        Assert.Contains("Users", admin);
+    }
+
+    [Fact]
     public async Task A_saved_column_layout_is_read_back_by_the_next_grid()
     {
         string? stored = null;

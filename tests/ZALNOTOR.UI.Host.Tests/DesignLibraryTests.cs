@@ -32,6 +32,8 @@ public class DesignLibraryTests(EcmHostFactory factory)
 
         """;
 
+    private const string Png = "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8z8DwHwAFBQIAX8jx0gAAAABJRU5ErkJggg==";
+
     [Fact]
     public async Task An_imported_library_is_listed_edited_in_a_new_revision_and_exported_with_the_edits()
     {
@@ -43,7 +45,7 @@ public class DesignLibraryTests(EcmHostFactory factory)
             using (var writer = new StreamWriter(archive.CreateEntry("lobby.clt").Open(), Encoding.Latin1))
                 writer.Write(Clt);
             using var background = archive.CreateEntry("bg.png").Open();
-            background.Write(Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8z8DwHwAFBQIAX8jx0gAAAABJRU5ErkJggg=="));
+            background.Write(Convert.FromBase64String(Png));
         }
         zip.Position = 0;
 
@@ -56,6 +58,9 @@ public class DesignLibraryTests(EcmHostFactory factory)
         var scheduled = await editor.GetScheduledMessagesAsync(latest);
         var floor = Assert.Single(await editor.GetFloorMessagesAsync(latest));
         var exported = await libraries.DownloadDesignCollectionAsZipAsync(revision.DesignCollectionUUID);
+        // The editor's text preview, drawn with the library's fonts.
+        using var client = factory.CreateClient();
+        var preview = await client.GetByteArrayAsync($"/api/display/render/text?DesignCollectionUUID={revision.DesignCollectionUUID}&FontFamily=Tahoma&Text=Welcome&FontSize=16&Width=200&Height=40&NormalColor=FFFFFFFF&HighlightColor=00000000&ShadowColor=80000000&ShadowTextEffectStyle=1&ShadowOffsetX=2&ShadowOffsetY=2");
 
         Assert.Contains(await libraries.GetDesignCollectionsAsync(), c => c.DesignCollectionUUID == imported.DesignCollectionUUID);
         Assert.Equal(["~bg.png", "Welcome"], scheduled.Select(m => m.Media?.MediaPath ?? m.Text.Single()));
@@ -64,5 +69,10 @@ public class DesignLibraryTests(EcmHostFactory factory)
         var clt = new StreamReader(export.Entries.Single(e => e.Name.EndsWith(".clt")).Open(), Encoding.Latin1).ReadToEnd();
         Assert.Contains("\"Welcome\"", clt);
         Assert.Contains("\"First floor\"", clt);
+        Assert.Equal("PNG"u8.ToArray(), preview[1..4]);
+        Assert.Equal("PNG"u8.ToArray(), (await client.GetByteArrayAsync($"/api/display/design/media/{scheduled[0].Media!.MediaUUID}"))[1..4]);
+        // As the slide editor links the media it paints on.
+        var editLink = factory.Services.GetRequiredService<ZenroRo.Elite.TotalClient.Abstractions.Navigation.IEliteNavigationService>().GetDesignMediaEdit(editor.EncodeDesignKey(latest), scheduled[0].Media!.MediaUUID);
+        Assert.Equal("PNG"u8.ToArray(), (await client.GetByteArrayAsync($"{editLink}.png"))[1..4]);
     }
 }

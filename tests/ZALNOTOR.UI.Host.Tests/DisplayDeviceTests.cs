@@ -53,8 +53,9 @@ public class DisplayDeviceTests
         Assert.True(ping.Success, ping.Exception?.Message);
         Assert.Equal("Tokyo Standard Time", zone.Id);
         Assert.Equal("image/png", screenshot.ContentType);
-        var stored = await factory.Services.GetRequiredService<IDeviceServiceV2>().GetScreenShotAsync(screenshot.DeviceScreenShotUUID);
-        Assert.True(stored.Stream.Length > 0);
+        using var served = await factory.CreateClient().GetAsync($"/api/display/device/screenshot/{screenshot.DeviceScreenShotUUID}");
+        Assert.Equal("image/png", served.Content.Headers.ContentType?.MediaType);
+        Assert.True((await served.Content.ReadAsByteArrayAsync()).Length > 0);
         Assert.True(restart.Success, restart.Exception?.Message);
         Assert.True(pingAfterRestart.Success, pingAfterRestart.Exception?.Message);
     }

@@ -49,7 +49,7 @@ public class HostStartTests
         Assert.Contains("_framework/blazor.web.js", html);
         foreach (var script in new[]
         {
-            "_framework/blazor.web.js", "lib/Sortable/Sortable.min.js",
+            "_framework/blazor.web.js", "lib/Sortable/Sortable.min.js", "favicon.ico",
             "_content/ZALNOTOR.UI.Components/css/site.css", "_content/ZALNOTOR.UI.Pages/css/site.css",
             "_content/ZALNOTOR.UI.Pages/Shared/ECMMainLayout.razor.js", "_content/ZALNOTOR.UI.Pages/js/CacheStorageAccessor.js",
             "_content/ZALNOTOR.UI.Components/Components/Misc/ClipboardService.razor.js",

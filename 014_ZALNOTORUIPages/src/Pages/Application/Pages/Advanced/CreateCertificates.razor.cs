@@ -78,7 +78,8 @@ namespace ZALNOTOR.UI.Pages.Pages.Application.Pages.Advanced
 
             // Valid from the current local time for 99 years.
             var idx = req.CreateSelfSigned(DateTimeOffset.Now, DateTimeOffset.Now.AddYears(99));
-            if(string.IsNullOrWhiteSpace(friendlyname)==false)
+            // The friendly name is a Windows certificate store property; other systems can't set it.
+            if(string.IsNullOrWhiteSpace(friendlyname)==false && OperatingSystem.IsWindows())
                 idx.FriendlyName=friendlyname;
             return idx;
 

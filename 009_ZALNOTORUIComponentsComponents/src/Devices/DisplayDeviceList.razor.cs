@@ -1,5 +1,6 @@
 #pragma warning disable CS0108 // Member hides inherited member; missing new keyword
 
+using ZALNOTOR.UI.Components.Components.Common;
 using ZALNOTOR.UI.Components.Components.Tasks;
 using ZenroRo.Core.Tools.Collections;
 using ZenroRo.Elite.TotalClient.Abstractions.CommonV2;

@@ -21,5 +21,7 @@ public enum ControlTypesV2
     Time = TimeDate,
     Generic = Other,
     Slides = Other,
-    Widget = Other
+    Widget = Other,
+    // The display that carries the scheduled and floor messages.
+    FloorMessageLandingDisplay = Message
 }

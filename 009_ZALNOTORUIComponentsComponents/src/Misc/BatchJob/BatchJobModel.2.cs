@@ -10,6 +10,8 @@ namespace ZALNOTOR.UI.Components.Components.Misc.BatchJob
         Completed,
         Error,
         Cancelled,
+        // A device already at the target version counts as updated.
+        UpdateComplete = Completed,
     }
 
     /// <summary>

@@ -225,23 +225,21 @@ namespace ZALNOTOR.UI.Components.Components.Misc.BatchJob
             }
             catch (OperationCanceledException)
             {
+                // Aborted: one unfinished task carrying the message, no steps.
                 item.BackgroundProgressDTOs = new BackgroundProgressDTOs
                 {
-                    Status = BackgroundProgressStatus.Aborted,
-                    Message = "Cancelled.",
-                    TotalProgress = 0,
-                    Progress = 0
+                    BackgroundProgresses = [new BackgroundTaskProgressDTO { IsCompleted = false, Message = "Cancelled.", Progress = 0 }],
+                    TotalSteps = 0
                 };
                 _logger.LogInformation("Cancelled by user for {UUID}", item.UUID);
             }
             catch (Exception ex)
             {
+                // Aborted: one unfinished task carrying the message, no steps.
                 item.BackgroundProgressDTOs = new BackgroundProgressDTOs
                 {
-                    Status = BackgroundProgressStatus.Aborted,
-                    Message = "Erred.",
-                    TotalProgress = 0,
-                    Progress = 0
+                    BackgroundProgresses = [new BackgroundTaskProgressDTO { IsCompleted = false, Message = "Erred.", Progress = 0 }],
+                    TotalSteps = 0
                 };
                 _logger.LogError(ex, "Batch job failed for {UUID}", item.UUID);
             }

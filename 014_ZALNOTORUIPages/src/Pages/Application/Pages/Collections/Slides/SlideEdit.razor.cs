@@ -89,7 +89,7 @@ public class SlideEdit : ComponentBase
         // design key and returns that message's media.
         GetMediaFunc = async (x) =>
         {    
-            var message = await designCollectionEditorService.GetScheduledMessageAsync(new DesignControlMessageCompositeKeyDTOV2() with { DesignKey = x.DesignKey });
+            var message = await designCollectionEditorService.GetScheduledMessageAsync(key with { DesignKey = x.DesignKey });
             return message.Media;
         };
 

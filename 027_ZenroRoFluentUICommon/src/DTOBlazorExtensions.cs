@@ -16,7 +16,7 @@ namespace ZenroRo.FluentUI.Common
                 return builder =>
                 {
                     builder.OpenElement(seq++, "ul");
-                    var properties = dto.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance);
+                    var properties = dto.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance).Where(p => p.GetIndexParameters().Length == 0); // indexers have no single value to show
                     foreach (var property in properties)
                     {
                         builder.OpenElement(seq++, "li");

@@ -89,9 +89,9 @@ public class DeviceGroupsList : DataFetcherComponent<ValueList<DeviceGroupsList.
     [Inject]
     private NavigationManager NavigationManager { get; set; } = default!;
     [Parameter]
-    public string? ColumnLayoutKey { get; set; }
+    public string? ColumnLayoutKey { get; set; } = nameof(DeviceGroupsList);
     [Parameter]
-    public Func<ColumnDTO, ColumnDTO>? ColumnLayoutTransformation { get; set; }
+    public Func<ColumnDTO, ColumnDTO>? ColumnLayoutTransformation { get; set; } = x => x;
     DownloadHidden? _downloadhiddencontrol { get; set; } = default!;
     /// <summary>
     /// Recomputed on every access from the current data snapshot. An empty filter string matches

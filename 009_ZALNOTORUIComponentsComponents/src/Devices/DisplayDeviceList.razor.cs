@@ -626,8 +626,8 @@ namespace ZALNOTOR.UI.Components.Components.Devices
 						builder.OpenComponent<ZALNOTOR.UI.Components.Components.Common.Property.PropertyColumnDeviceSubscription<ModelWrapper>>(127);
 						builder.AddComponentParameter(128, "Sortable", true);
 						builder.AddComponentParameter(129, "Title", "Subscription");
-						builder.AddComponentParameter(130, "Property", (Expression<Func<ModelWrapper, SubscriptionSourceObjectDTOV2>>)(c => c.DeviceListModel.SubscriptionSource));
-						builder.AddComponentParameter(131, "SubscriptionUUIDProperty", (Expression<Func<ModelWrapper, string>>)(c => c.DeviceListModel.SubscriptionUUID));
+						builder.AddComponentParameter(130, "SubscriptionSource", (Expression<Func<ModelWrapper, SubscriptionSourceObjectDTOV2>>)(c => c.DeviceListModel.SubscriptionSource));
+						builder.AddComponentParameter(131, "Property", (Expression<Func<ModelWrapper, string>>)(c => c.DeviceListModel.SubscriptionUUID));
 						builder.CloseComponent();
 						break;
 

@@ -419,8 +419,8 @@ public class UpdateHardware : DataFetcherComponent<ValueList<UpdateHardware.Mode
                     {
                         ["Sortable"] = true,
                         ["Title"] = "Subscription",
-                        ["Property"] = (Expression<Func<ModelWrapper, SubscriptionSourceObjectDTOV2>>)(c => c.DeviceListModel.SubscriptionSource),
-                        ["SubscriptionUUID"] = (Expression<Func<ModelWrapper, string>>)(c => c.DeviceListModel.SubscriptionUUID),
+                        ["SubscriptionSource"] = (Expression<Func<ModelWrapper, SubscriptionSourceObjectDTOV2>>)(c => c.DeviceListModel.SubscriptionSource),
+                        ["Property"] = (Expression<Func<ModelWrapper, string>>)(c => c.DeviceListModel.SubscriptionUUID),
                     });
                     break;
                 case "DeviceCode":

@@ -302,7 +302,7 @@ public class ECMLogList : DataFetcherComponent<ValueList<ECMLogList.ModelWrapper
                         builder.OpenComponent<PropertyColumnDateTimeUTC<ModelWrapper>>(48);
                         // Each row's date cell links to the details page for that entry, the same
                         // target as the UUID cell.
-                        builder.AddComponentParameter(49, "Href", (Expression<Func<ModelWrapper, string>>)(x => _eliteNavigationService.GetAreaDetails("Logs", x.LogListModel.LogEntryUUID)));
+                        builder.AddComponentParameter(49, "HrefProperty", (Expression<Func<ModelWrapper, string>>)(x => _eliteNavigationService.GetAreaDetails("Logs", x.LogListModel.LogEntryUUID)));
                         builder.AddComponentParameter(50, "Property", (Expression<Func<ModelWrapper, DateTime?>>)(c => c.LogListModel.WhenUTC));
                         builder.AddComponentParameter(51, "Sortable", (bool?)true);
                         builder.AddComponentParameter(52, "Tooltip", true);

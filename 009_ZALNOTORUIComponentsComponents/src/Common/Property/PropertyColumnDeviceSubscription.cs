@@ -24,7 +24,7 @@ namespace ZALNOTOR.UI.Components.Components.Common.Property
         IEliteNavigationService EliteNavigationService { get; set; } = null!;
 
         [Parameter]
-        public required Expression<Func<TGridItem, SubscriptionSourceObjectDTOV2>> Subscription { get; set; } = null!;
+        public required Expression<Func<TGridItem, SubscriptionSourceObjectDTOV2>> SubscriptionSource { get; set; } = null!;
 
         /// <summary>
         /// The expressions are recompiled on every parameter set so they always match the current
@@ -33,7 +33,7 @@ namespace ZALNOTOR.UI.Components.Components.Common.Property
         protected override Task OnParametersSetAsync()
         {
             compiledPropertyExpression = Property.Compile();
-            compiledSubscriptionExpression = Subscription.Compile();
+            compiledSubscriptionExpression = SubscriptionSource.Compile();
 
             return base.OnParametersSetAsync();
         }

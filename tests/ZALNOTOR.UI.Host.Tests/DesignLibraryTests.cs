@@ -34,11 +34,8 @@ public class DesignLibraryTests(EcmHostFactory factory)
 
     private const string Png = "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8z8DwHwAFBQIAX8jx0gAAAABJRU5ErkJggg==";
 
-    [Fact]
-    public async Task An_imported_library_is_listed_edited_in_a_new_revision_and_exported_with_the_edits()
+    private static Task<DesignCollectionDTOV2> ImportLobbyAsync(IDesignCollectionServiceV2 libraries)
     {
-        var libraries = factory.Services.GetRequiredService<IDesignCollectionServiceV2>();
-        var editor = factory.Services.GetRequiredService<IDesignCollectionEditorServiceV2>();
         var zip = new MemoryStream();
         using (var archive = new ZipArchive(zip, ZipArchiveMode.Create, leaveOpen: true))
         {
@@ -48,8 +45,36 @@ public class DesignLibraryTests(EcmHostFactory factory)
             background.Write(Convert.FromBase64String(Png));
         }
         zip.Position = 0;
+        return libraries.CreateDesignCollectionFromZipAsync(zip, "lobby.zip", _ => { });
+    }
 
-        var imported = await libraries.CreateDesignCollectionFromZipAsync(zip, "lobby.zip", _ => { });
+    [Fact]
+    public async Task A_library_published_to_the_stand_in_display_becomes_its_design_and_imports_back()
+    {
+        var libraries = factory.Services.GetRequiredService<IDesignCollectionServiceV2>();
+        var remote = factory.Services.GetRequiredService<ZenroRo.Elite.TotalClient.Abstractions.RemoteServicesV2.IRemoteServiceV2>();
+        var imported = await ImportLobbyAsync(libraries);
+        var (device, _) = await DisplayDeviceTests.RegisterStandInAsync(factory.Services);
+        await remote.RefreshDeviceDetailsAsync(device, TimeSpan.FromSeconds(30));
+
+        // As the publish results screen runs it for each chosen display.
+        await remote.PublishDesignCollectionToDevicesAsync2(device, imported.DesignCollectionUUID, _ => Task.CompletedTask, TimeSpan.FromSeconds(60));
+        await remote.RefreshDeviceDetailsAsync(device, TimeSpan.FromSeconds(30));
+        var shown = await factory.Services.GetRequiredService<ZenroRo.Elite.TotalClient.Abstractions.DeviceV2.IDeviceServiceV2>().GetDeviceAsync(device);
+        using var download = await remote.DownloadCollectionAsync(device, _ => Task.CompletedTask, TimeSpan.FromSeconds(60));
+        using var fromDevice = new ZipArchive(download.Stream);
+
+        Assert.Equal(imported.DesignCollectionUUID, shown.DesignCollectionUUID);
+        Assert.Contains(fromDevice.Entries, e => e.Name == "bg.png");
+        Assert.Contains("Entrance", new StreamReader(fromDevice.Entries.Single(e => e.Name.EndsWith(".clt")).Open(), Encoding.Latin1).ReadToEnd());
+    }
+
+    [Fact]
+    public async Task An_imported_library_is_listed_edited_in_a_new_revision_and_exported_with_the_edits()
+    {
+        var libraries = factory.Services.GetRequiredService<IDesignCollectionServiceV2>();
+        var editor = factory.Services.GetRequiredService<IDesignCollectionEditorServiceV2>();
+        var imported = await ImportLobbyAsync(libraries);
         var revision = await libraries.CopyDesignAsync(imported);
         var design = await editor.GetDesignAsync(revision.DesignCollectionUUID);
         var messages = design.Controls.Single(c => c.ControlType == ControlTypesV2.Message);

@@ -1,3 +1,4 @@
+using ZenroRo.Elite.TotalClient.Abstractions.ENETv2;
 using Microsoft.Extensions.DependencyInjection;
 using ZenroRo.Elite.TotalClient.Abstractions.DeviceV2;
 using ZenroRo.Elite.TotalClient.Abstractions.RemoteServicesV2;
@@ -61,7 +62,7 @@ public class DisplayDeviceTests
     }
 
     [Fact]
-    public async Task The_discovery_listener_publishes_the_stand_in_announcement()
+    public async Task The_stand_in_announcement_is_discovered_and_importing_it_makes_an_ENET_and_finds_its_display()
     {
         var discovery = factory.Services.GetRequiredService<INetworkDiscoveryService>();
         DiscoveryDTO? found = null;
@@ -75,5 +76,17 @@ public class DisplayDeviceTests
         Assert.NotNull(found);
         Assert.Equal(Address, found.IPv4Address);
         Assert.Equal("StandIn", found.Identity);
+
+        // As the discovery list's Import button does: an ENET for the announcement, then a scan of
+        // its address on the default ports.
+        var enets = factory.Services.GetRequiredService<IENETServiceV2>();
+        var scanner = factory.Services.GetRequiredService<IScanningServiceV2>();
+        var job = await enets.CreateOrUpdateFromDiscoveryAndScanAsync((ValueList<string>)new[] { found.MACAddress! });
+        for (var wait = 0; (await scanner.GetScanJobHistoryAsync(job.ScanJobUUID)).FinishedUTC is null && wait < 120; wait++)
+            await Task.Delay(500);
+
+        var enet = await enets.GetENETByIPAsync(Address);
+        Assert.Equal("DISCOVERY|020000E11701", enet.ENETOwner);
+        Assert.Equal([Port], Assert.Single(await scanner.GetScanJobDetailsAsync(job.ScanJobUUID)).SSHPorts);
     }
 }

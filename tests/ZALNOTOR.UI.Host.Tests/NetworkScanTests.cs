@@ -43,6 +43,19 @@ public class NetworkScanTests
         Assert.Equal([created], gone[0].MissingDeviceUUIDs);
     }
 
+    [Fact]
+    public async Task A_scan_of_an_address_with_nothing_listening_finds_no_display()
+    {
+        var closed = Listen("");
+        var port = (ushort)((IPEndPoint)closed.LocalEndpoint).Port;
+        closed.Stop();
+
+        var result = await factory.Services.GetRequiredService<IScanningServiceV2>().ScanAsync("127.0.0.1", [port], 2);
+
+        Assert.Empty(result.PortsOpened);
+        Assert.Empty(result.PortsSSHOpened);
+    }
+
     private static TcpListener Listen(string greeting)
     {
         var listener = new TcpListener(IPAddress.Loopback, 0);

@@ -60,9 +60,10 @@ namespace ZenroRo.Elite.TotalClient.ScannerV2
         }
 
         /// <summary>
-        /// SSH, and the ports an ENET forwards to the displays behind it (5121 for the first).
+        /// SSH, and the ports an ENET forwards to the displays behind it: 5120 + 2*(subnet - 1) and the next,
+        /// as the replace dialog works them out, for the first eight subnets.
         /// </summary>
-        public ushort[] GetDefaultPorts() => [22, .. Enumerable.Range(5121, 16).Select(x => (ushort)x)];
+        public ushort[] GetDefaultPorts() => [22, .. Enumerable.Range(5120, 16).Select(x => (ushort)x)];
 
         public async Task<ScanResultItemDTOV2> ScanAsync(string hostNameOrIPAddress, ushort[] ports, int MaxDegreeOfParallelism, CancellationToken cancellationToken = default)
         {

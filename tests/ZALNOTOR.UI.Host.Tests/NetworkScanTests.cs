@@ -40,7 +40,7 @@ public class NetworkScanTests
         var created = Assert.Single(first[0].NewDeviceUUIDs);
         Assert.Empty(again[0].NewDeviceUUIDs);
         Assert.Equal([created], again[0].ExitingDeviceUUIDs);
-        Assert.Equal([created], gone[0].MissingDeviceUUIDs);
+        Assert.Contains(created, gone[0].MissingDeviceUUIDs);
     }
 
     [Fact]

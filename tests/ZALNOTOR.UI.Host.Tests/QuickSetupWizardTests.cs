@@ -1,0 +1,71 @@
+using System.Security.Claims;
+using Bunit;
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Authorization;
+using Blazored.LocalStorage;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.FluentUI.AspNetCore.Components;
+using ZenroRo.FluentUI.Common.Concrete;
+using ZenroRo.FluentUI.Common.DataGrid.ColumnLayouts;
+using ZenroRo.FluentUI.Common.LocalStorage.Abstractions;
+using ZALNOTOR.UI.Components.Components.QuickSetupWizard;
+using ZenroRo.Elite.TotalClient.Abstractions.DeviceV2;
+using ZenroRo.Elite.TotalClient.Abstractions.ENETv2;
+
+namespace ZALNOTOR.UI.Host.Tests;
+
+/// <summary>
+/// The quick setup wizard as an admin walks it, on the ECM host's services: from the discovered
+/// stand-in display to a registered display whose design is imported.
+/// </summary>
+[Collection("ECM host")]
+public class QuickSetupWizardTests(EcmHostFactory factory) : IDisposable
+{
+    private readonly BunitContext context = new();
+
+    public void Dispose() => context.Dispose();
+
+    [Fact]
+    public async Task The_wizard_takes_a_discovered_display_to_a_registered_one_with_its_design()
+    {
+        using var scope = factory.Services.CreateScope();
+        var devices = scope.ServiceProvider.GetRequiredService<IDeviceServiceV2>();
+        var enets = scope.ServiceProvider.GetRequiredService<IENETServiceV2>();
+        // A first setup: the stand-in display and its ENET are not known yet.
+        await devices.RemoveDevicesAsync((await devices.GetDevicesAsync()).Select(d => d.DeviceUUID).ToArray());
+        await enets.RemoveENETsAsync((await enets.GetENETsAsync()).Select(e => e.ENETUUID).ToArray());
+        context.JSInterop.Mode = JSRuntimeMode.Loose;
+        context.Services.AddSingleton(scope.ServiceProvider.GetRequiredService<IAuthorizationPolicyProvider>());
+        context.Services.AddSingleton(scope.ServiceProvider.GetRequiredService<IAuthorizationService>());
+        // The browser-side services on bUnit's renderer; the rest from the host.
+        context.Services.AddFluentUIComponents();
+        context.Services.AddBlazoredLocalStorage();
+        context.Services.AddScoped<ILocalStorageServiceV2, LocalStorageServerProvider>();
+        context.Services.AddScoped<IColumnLayoutManagerFactory, ColumnLayoutManagerFactory>();
+        context.Services.AddScoped<ZALNOTOR.UI.Components.CEGlobalState>();
+        context.Services.AddFallbackServiceProvider(scope.ServiceProvider);
+        var admin = new ClaimsPrincipal(new ClaimsIdentity([new Claim(ClaimTypes.Name, "Admin@ecm.local"), new Claim(ClaimTypes.Role, "Admin")], "test"));
+
+        var wizard = context.Render<CascadingValue<Task<AuthenticationState>>>(cascade => cascade
+            .Add(c => c.Value, Task.FromResult(new AuthenticationState(admin)))
+            .AddChildContent<QuickSetupFluentWizard>());
+        void Next() => wizard.FindAll("fluent-button").Single(b => b.TextContent.Trim() == "Next").Click();
+
+        Next();
+        wizard.WaitForAssertion(() => Assert.Contains("StandIn", wizard.Markup), TimeSpan.FromSeconds(30));
+        wizard.FindAll("tr").First(r => r.TextContent.Contains("StandIn")).QuerySelector("td")!.Click();
+        wizard.FindAll("fluent-button").Single(b => b.TextContent.Trim() == "Import").Click();
+        for (var wait = 0; (await devices.GetDevicesAsync()).Length == 0 && wait < 60; wait++)
+            await Task.Delay(500);
+        Next();
+        Next();
+        Next();
+        wizard.WaitForAssertion(() => wizard.FindAll("fluent-button").Single(b => b.TextContent.Trim() == "Start Import").Click(), TimeSpan.FromSeconds(10));
+        wizard.WaitForAssertion(() => Assert.Contains("Import Successful!", wizard.Markup), TimeSpan.FromSeconds(60));
+        Next();
+
+        wizard.WaitForAssertion(() => Assert.Contains("Added 1 new devices", wizard.Markup), TimeSpan.FromSeconds(10));
+        Assert.Contains("Added 1 new designs", wizard.Markup);
+    }
+}

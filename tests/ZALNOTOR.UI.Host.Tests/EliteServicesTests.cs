@@ -1,3 +1,5 @@
+using Microsoft.Extensions.Logging;
+using ZenroRo.Elite.TotalClient.Abstractions.SubscriptionsV2;
 using System.Collections.Concurrent;
 using System.IO.Compression;
 using System.Security.Cryptography;
@@ -112,5 +114,48 @@ public class EliteServicesTests(EcmHostFactory factory)
         Assert.Equal(2, news.NewsItems!.Length);
         await Assert.ThrowsAsync<LiveDataInvalidCustomerIdException>(() => feed.GetStockDataAsync("DEMO-WEATHER"));
         await Assert.ThrowsAsync<LiveDataInvalidCustomerIdException>(() => feed.GetWeatherDataAsync("NOT-A-CUSTOMER"));
+    }
+
+    [Fact]
+    public async Task An_ElitePlus_customer_is_added_changed_made_the_default_and_removed()
+    {
+        using var scope = factory.Services.CreateScope();
+        var subscriptions = scope.ServiceProvider.GetRequiredService<ISubscriptionServiceV2>();
+        var firstDefault = await subscriptions.GetDefaultSubscriptionOrDefaultAsync();
+
+        var added = await subscriptions.CreateSubscriptionAsync(s => { s.SubscriptionName = "Hotel"; s.SubscriptionCode = "HTL"; s.SubscriptionNotes = ""; s.SubscriptionAccessToken = "DEMO-WEATHER"; s.SubscriptionFeatures = (ZenroRo.Core.Tools.Collections.ValueList<string>)new[] { SubscriptionFeatures.Weather }; });
+        var renamed = await subscriptions.UpdateSubscriptionAsync(added.SubscriptionUUID, s => s.SubscriptionName = "Hotel Berlin");
+        await subscriptions.UpdateSubscriptionAsync(added.SubscriptionUUID, s => s.SubscriptionIsDefault = true);
+        var newDefault = await subscriptions.GetDefaultSubscriptionOrDefaultAsync();
+        var oldDefault = await subscriptions.GetSubscriptionAsync(firstDefault.SubscriptionUUID);
+        await subscriptions.UpdateSubscriptionAsync(firstDefault.SubscriptionUUID, s => s.SubscriptionIsDefault = true);
+        await subscriptions.RemoveSubscriptionsAsync([added.SubscriptionUUID]);
+
+        Assert.Equal("Hotel Berlin", renamed.SubscriptionName);
+        Assert.Equal(added.SubscriptionUUID, newDefault.SubscriptionUUID);
+        Assert.False(oldDefault.SubscriptionIsDefault);
+        Assert.DoesNotContain(await subscriptions.GetSubscriptionsAsync(), s => s.SubscriptionUUID == added.SubscriptionUUID);
+    }
+
+    [Fact]
+    public async Task Notifications_logs_and_job_statistics_are_read_back_as_their_screens_list_them()
+    {
+        using var scope = factory.Services.CreateScope();
+        var notifications = scope.ServiceProvider.GetRequiredService<ZenroRo.Elite.TotalClient.Abstractions.NotificationV2.INotificationServiceV2>();
+        var logs = scope.ServiceProvider.GetRequiredService<ZenroRo.Elite.TotalClient.Abstractions.LoggingV2.ILogViewerServiceV2>();
+        var marker = Guid.NewGuid().ToString("N");
+
+        await notifications.PushNotificationAsync("Display check " + marker, ZenroRo.Elite.TotalClient.Abstractions.NotificationV2.MessageTypes.Warning);
+        scope.ServiceProvider.GetRequiredService<Microsoft.Extensions.Logging.ILogger<EliteServicesTests>>().LogWarning("Log line {Marker}", marker);
+        var listed = await notifications.GetAllNotificationsAsync();
+        var found = await logs.GetLogsOrderedByWhenDescendingAsync(0, 100, l => l.LogMessage.Contains(marker));
+        var filteredOut = await logs.GetLogsOrderedByWhenDescendingAsync(0, 100, l => l.LogMessage.Contains(marker) && l.LogLevel == Microsoft.Extensions.Logging.LogLevel.Error);
+        var stats = scope.ServiceProvider.GetRequiredService<ZenroRo.Elite.Jobs.Abstractions.IBackgroundJobStatsService>().GetBackgroundJobStats();
+
+        Assert.Contains(listed, n => n.NotificationMessage.Contains(marker) && n.NotificationType == ZenroRo.Elite.TotalClient.Abstractions.NotificationV2.MessageTypes.Warning);
+        Assert.Equal(Microsoft.Extensions.Logging.LogLevel.Warning, Assert.Single(found).LogLevel);
+        Assert.Empty(filteredOut);
+        Assert.Equal(9, stats.Recurring);
+        Assert.True(stats.Servers >= 1);
     }
 }

@@ -246,7 +246,7 @@ namespace ZenroRo.Elite.TotalClient
             cmdCancellationToken.ThrowIfCancellationRequested();
 
             TimeSpan duraction = DateTime.UtcNow - startdt;
-            return new _IRestartDeviceReponse() { Duration = duraction };
+            return new _IRestartDeviceReponse() { Success = true, Duration = duraction };
         }
 
         public Task<IUpdateSoftwareDeviceResponse> UpdateSoftwareDeviceAsync(Stream content, BackgroundProgressHelper backgroundProgressHelper, CancellationToken cancellationToken)

@@ -76,8 +76,17 @@ public sealed class PortResponder(Action dropSshSessions)
                 Unzip(text.Split(';'));
                 return null;
             case RunProgram:
+                // The updater's result; the ECM reads it over SFTP by its Windows name C:\Elite\eepresult.json.
                 if (!text.StartsWith("shutdown", StringComparison.OrdinalIgnoreCase))
-                    File.WriteAllText(DeviceState.MapPath("eepresult.json"), $$"""{"code":200,"message":"{{Path.GetFileName(text.Replace('\\', '/'))}} ran","error":"","exitCode":0,"timeStamp":"{{DateTime.UtcNow:s}}"}""");
+                    File.WriteAllText(Path.Combine(DeviceState.Root, DeviceState.BaseDirectory + "eepresult.json"), $$"""{"code":200,"message":"{{Path.GetFileName(text.Replace('\\', '/'))}} ran","error":"","exitCode":0,"timeStamp":"{{DateTime.UtcNow:s}}"}""");
+                // The orientation packages turn the screen: portrait is the taller side up.
+                if (text.Contains("Portrait") || text.Contains("Landscape"))
+                {
+                    var turned = DeviceState.Load();
+                    (turned.Width, turned.Height) = (text.Contains("Portrait") ? Math.Min(turned.Width, turned.Height) : Math.Max(turned.Width, turned.Height),
+                        text.Contains("Portrait") ? Math.Max(turned.Width, turned.Height) : Math.Min(turned.Width, turned.Height));
+                    turned.Save();
+                }
                 _ = Task.Delay(1000).ContinueWith(_ => dropSshSessions());
                 return Reply(seq, command, 0x00, "");
             case LiveData:

@@ -5,6 +5,10 @@ using ZenroRo.Elite.TotalClient.Abstractions.RemoteServicesV2;
 using ZenroRo.Elite.TotalClient.Abstractions.ScannerV2;
 using ZenroRo.Core.Tools.Collections;
 using ZenroRo.NetworkDiscovery.Abstractions;
+using System.Text.Json;
+using ZenroRo.Elite.TotalClient.Abstractions.CommonV2;
+using Bunit;
+using ZALNOTOR.UI.Components.Components.Devices;
 
 namespace ZALNOTOR.UI.Host.Tests;
 
@@ -13,8 +17,16 @@ namespace ZALNOTOR.UI.Host.Tests;
 /// display device (stubs/EliteDevice, started by test.sh at ELITE_DEVICE_ADDRESS:ELITE_DEVICE_PORT).
 /// </summary>
 [Collection("ECM host")]
-public class DisplayDeviceTests
+public class DisplayDeviceTests : IDisposable
 {
+    private readonly BunitContext context = new();
+
+    public void Dispose() => context.Dispose();
+
+    /// <summary>The stand-in's own record of its state (stubs/EliteDevice/DeviceState.cs).</summary>
+    private static JsonElement StandInState() => JsonDocument.Parse(File.ReadAllText(Path.Combine(
+        Environment.GetEnvironmentVariable("ELITE_DEVICE_ROOT") ?? "/srv/elite-device", "device.json"))).RootElement;
+
     private static readonly TimeSpan Timeout = TimeSpan.FromMinutes(2);
     private readonly EcmHostFactory factory;
 
@@ -88,5 +100,54 @@ public class DisplayDeviceTests
         var enet = await enets.GetENETByIPAsync(Address);
         Assert.Equal("DISCOVERY|020000E11701", enet.ENETOwner);
         Assert.Equal([Port], Assert.Single(await scanner.GetScanJobDetailsAsync(job.ScanJobUUID)).SSHPorts);
+    }
+
+    [Fact]
+    public async Task An_unknown_version_is_updated_with_the_signed_package_then_the_display_reboots_locates_and_turns()
+    {
+        var remote = factory.Services.GetRequiredService<IRemoteServiceV2>();
+        var versions = factory.Services.GetRequiredService<IDeviceVersionServiceV2>();
+        var (device, _) = await RegisterStandInAsync(factory.Services);
+        await factory.Services.GetRequiredService<IDeviceAdvancedServiceV2>().PushDeviceStatusAsync(device, DeviceStatusV2.Online);
+
+        var update = await remote.UpdateDeviceSoftwareFromStreamAsync(device, await versions.GetTargetVersionStreamAsync(), _ => Task.CompletedTask, Timeout);
+        Assert.True(update.Success, update.Exception?.Message);
+        Assert.Equal(versions.GetTargetVersion().ToString(), (await factory.Services.GetRequiredService<IDeviceServiceV2>().GetDeviceAsync(device)).ProductVersion);
+
+        await remote.ShowEliteIdentityOverlayAsync(device, TimeSpan.FromMinutes(5), Timeout);
+        Assert.NotEqual("", StandInState().GetProperty("Locator").GetString());
+        await remote.ClearEliteIdentityOverlayAsync(device, Timeout);
+        Assert.Equal("", StandInState().GetProperty("Locator").GetString());
+
+        var portrait = await remote.SetDeviceRotation(device, Orientations.Portait, _ => Task.CompletedTask, Timeout);
+        var state = StandInState();
+        Assert.True(portrait.Success, portrait.Exception?.Message);
+        Assert.True(state.GetProperty("Height").GetInt32() > state.GetProperty("Width").GetInt32());
+        var landscape = await remote.SetDeviceRotation(device, Orientations.Landscape, _ => Task.CompletedTask, Timeout);
+        Assert.True(landscape.Success, landscape.Exception?.Message);
+
+        var reboot = await remote.RebootHardwareSystemAsync(device, Timeout);
+        Assert.True(reboot.Success, reboot.Exception?.Message);
+    }
+
+    [Fact]
+    public async Task The_display_detail_syncs_the_stand_in_clock_and_takes_a_new_screenshot()
+    {
+        var (device, _) = await RegisterStandInAsync(factory.Services);
+        using var scope = factory.Services.CreateScope();
+        var devices = scope.ServiceProvider.GetRequiredService<IDeviceServiceV2>();
+        await scope.ServiceProvider.GetRequiredService<IRemoteServiceV2>().RefreshDeviceDetailsAsync(device, Timeout);
+        async Task<int> Logged(string start) => (await devices.GetDeviceLogsAsync(device)).Count(l => l.LogMessage.Contains(start));
+        var screenshots = await Logged("New Screenshot Acquired");
+
+        var detail = QuickSetupWizardTests.RenderAsAdmin<DisplayDeviceDetail>(context, scope.ServiceProvider, p => p.Add(d => d.DeviceUUID, device));
+        detail.WaitForAssertion(() => Assert.Contains("Sync Time", detail.Markup), TimeSpan.FromSeconds(30));
+        detail.FindAll("fluent-button").First(b => b.TextContent.Trim() == "Sync Time").Click();
+        detail.FindAll("fluent-button").First(b => b.TextContent.Trim() == "Refresh Screenshot").Click();
+
+        for (var wait = 0; wait < 60 && (await Logged("Device time is") == 0 || await Logged("New Screenshot Acquired") == screenshots); wait++)
+            await Task.Delay(500);
+        Assert.NotEqual(0, await Logged("Device time is"));
+        Assert.True(await Logged("New Screenshot Acquired") > screenshots);
     }
 }

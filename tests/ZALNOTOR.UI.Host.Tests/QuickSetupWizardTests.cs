@@ -26,6 +26,26 @@ public class QuickSetupWizardTests(EcmHostFactory factory) : IDisposable
 
     public void Dispose() => context.Dispose();
 
+    /// <summary>A component of the host as an admin sees it: the browser-side services on bUnit's renderer, the rest from the host.</summary>
+    internal static IRenderedComponent<CascadingValue<Task<AuthenticationState>>> RenderAsAdmin<TComponent>(BunitContext context, IServiceProvider host, Action<ComponentParameterCollectionBuilder<TComponent>>? parameters = null)
+        where TComponent : IComponent
+    {
+        context.JSInterop.Mode = JSRuntimeMode.Loose;
+        context.Services.AddSingleton(host.GetRequiredService<IAuthorizationPolicyProvider>());
+        context.Services.AddSingleton(host.GetRequiredService<IAuthorizationService>());
+        context.Services.AddFluentUIComponents();
+        context.Services.AddBlazoredLocalStorage();
+        context.Services.AddScoped<ILocalStorageServiceV2, LocalStorageServerProvider>();
+        context.Services.AddScoped<IColumnLayoutManagerFactory, ColumnLayoutManagerFactory>();
+        context.Services.AddScoped<ZALNOTOR.UI.Components.CEGlobalState>();
+        context.Services.AddFallbackServiceProvider(host);
+        var admin = new ClaimsPrincipal(new ClaimsIdentity([new Claim(ClaimTypes.Name, "Admin@ecm.local"), new Claim(ClaimTypes.Role, "Admin")], "test"));
+        return context.Render<CascadingValue<Task<AuthenticationState>>>(cascade => cascade
+            .Add(c => c.Value, Task.FromResult(new AuthenticationState(admin)))
+            .AddChildContent<FluentMenuProvider>()
+            .AddChildContent<TComponent>(parameters));
+    }
+
     [Fact]
     public async Task The_wizard_takes_a_discovered_display_to_a_registered_one_with_its_design()
     {
@@ -35,21 +55,7 @@ public class QuickSetupWizardTests(EcmHostFactory factory) : IDisposable
         // A first setup: the stand-in display and its ENET are not known yet.
         await devices.RemoveDevicesAsync((await devices.GetDevicesAsync()).Select(d => d.DeviceUUID).ToArray());
         await enets.RemoveENETsAsync((await enets.GetENETsAsync()).Select(e => e.ENETUUID).ToArray());
-        context.JSInterop.Mode = JSRuntimeMode.Loose;
-        context.Services.AddSingleton(scope.ServiceProvider.GetRequiredService<IAuthorizationPolicyProvider>());
-        context.Services.AddSingleton(scope.ServiceProvider.GetRequiredService<IAuthorizationService>());
-        // The browser-side services on bUnit's renderer; the rest from the host.
-        context.Services.AddFluentUIComponents();
-        context.Services.AddBlazoredLocalStorage();
-        context.Services.AddScoped<ILocalStorageServiceV2, LocalStorageServerProvider>();
-        context.Services.AddScoped<IColumnLayoutManagerFactory, ColumnLayoutManagerFactory>();
-        context.Services.AddScoped<ZALNOTOR.UI.Components.CEGlobalState>();
-        context.Services.AddFallbackServiceProvider(scope.ServiceProvider);
-        var admin = new ClaimsPrincipal(new ClaimsIdentity([new Claim(ClaimTypes.Name, "Admin@ecm.local"), new Claim(ClaimTypes.Role, "Admin")], "test"));
-
-        var wizard = context.Render<CascadingValue<Task<AuthenticationState>>>(cascade => cascade
-            .Add(c => c.Value, Task.FromResult(new AuthenticationState(admin)))
-            .AddChildContent<QuickSetupFluentWizard>());
+        var wizard = RenderAsAdmin<QuickSetupFluentWizard>(context, scope.ServiceProvider);
         void Next() => wizard.FindAll("fluent-button").Single(b => b.TextContent.Trim() == "Next").Click();
 
         Next();

@@ -45,6 +45,9 @@ public class CEDeviceStatusLabel : ComponentBase
                 RenderIcon(builder, 5, new Icons.Regular.Size20.Cloud().WithColor(Color.Success));
                 break;
             case DeviceStatusV2.Testing:
+            // The passing states the remote service sets while it works on a device.
+            case DeviceStatusV2.Maintenance or DeviceStatusV2.ScheduledMaintenance or DeviceStatusV2.Stale or DeviceStatusV2.Restarting
+                or DeviceStatusV2.Uploading or DeviceStatusV2.UpgradingSoftware or DeviceStatusV2.Sleeping:
                 RenderIcon(builder, 7, new Icons.Regular.Size20.CloudBeaker().WithColor(Color.Warning));
                 break;
             default:

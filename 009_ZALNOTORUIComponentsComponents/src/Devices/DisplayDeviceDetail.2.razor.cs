@@ -116,7 +116,7 @@ namespace ZALNOTOR.UI.Components.Components.Devices
                 builder.AddComponentParameter(181, "Appearance", Appearance.Accent);
                 builder.AddComponentParameter(182, "Policy", "Publish designs to devices");
                 builder.AddComponentParameter(183, "Loading", gju.RemoteImportTask?.IsCompleted == false);
-                builder.AddComponentParameter(184, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(gju, gju.ImportFromDevice));
+                builder.AddComponentParameter(184, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(gju, gju.ImportDevice));
                 builder.AddComponentParameter(185, "IconStart", (Icon)new Size16.FolderZip());
                 // Importing the active design needs a live device, so the button is disabled
                 // unless the status is Online.

@@ -47,7 +47,7 @@ public partial class
                 // changes the value it receives.
                 __builder6.AddComponentParameter(164, "Id",
                     Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(Orientations
-                        .Portrait.ToString()));
+                        .Portait.ToString()));
                 __builder6.AddAttribute(165, "ChildContent", new RenderFragment(__builder7 =>
                 {
                     __builder7.AddContent(166, "Portrait");
@@ -75,7 +75,7 @@ public partial class
         /// </summary>
         internal Task gmz(MenuChangeEventArgs x)
         {
-            return gju.HandleOnRotateMenuChanged(x);
+            return gju.ConfirmRotateChanged(x);
         }
 
         /// <summary>
@@ -159,7 +159,7 @@ public partial class
             __builder3.AddComponentParameter(581, "md",
                 Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<int?>(6));
             __builder3.AddAttribute(582, "ChildContent",
-                glx ?? (glx = goq));
+                glx ?? (glx = RenderResolutionSection));
             __builder3.CloseComponent();
             __builder3.AddMarkupContent(630, "\r\n            \r\n            ");
             __builder3.OpenComponent<FluentGridItem>(631);
@@ -168,14 +168,14 @@ public partial class
             __builder3.AddComponentParameter(633, "md",
                 Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<int?>(6));
             __builder3.AddAttribute(634, "ChildContent",
-                gmb ?? (gmb = got));
+                gmb ?? (gmb = RenderDesignLibrarySection));
             __builder3.CloseComponent();
             __builder3.AddMarkupContent(667, "\r\n            \r\n            ");
             __builder3.OpenComponent<FluentGridItem>(668);
             __builder3.AddComponentParameter(669, "xs",
                 Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<int?>(12));
             __builder3.AddAttribute(670, "ChildContent",
-                gmf ?? (gmf = gox));
+                gmf ?? (gmf = RenderTrailingStack));
             __builder3.CloseComponent();
         }
 
@@ -391,7 +391,7 @@ public partial class
             __builder7.AddComponentParameter(466, "md",
                 Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<int?>(6));
             __builder7.AddAttribute(467, "ChildContent",
-                glm ?? (glm = goj));
+                glm ?? (glm = RenderLocalNetworkSection));
             __builder7.CloseComponent();
             __builder7.AddMarkupContent(523, "\r\n                            \r\n                            ");
             __builder7.OpenComponent<FluentGridItem>(524);
@@ -400,7 +400,7 @@ public partial class
             __builder7.AddComponentParameter(526, "md",
                 Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<int?>(6));
             __builder7.AddAttribute(527, "ChildContent",
-                glq ?? (glq = gom));
+                glq ?? (glq = RenderExternalNetworkSection));
             __builder7.CloseComponent();
         }
 

@@ -330,7 +330,7 @@ public partial class DisplayDeviceDetail : DataFetcherComponent<DeviceDTOV2>
                 builder.AddComponentParameter(653, "Loading", gju.RemoteImportTask?.IsCompleted == false);
                 // The callback targets gju so that the outer component re-renders after
                 // ImportFromDevice, letting Loading and the design library link refresh.
-                builder.AddComponentParameter(654, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(gju, gju.ImportFromDevice));
+                builder.AddComponentParameter(654, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(gju, gju.ImportDevice));
                 builder.AddComponentParameter(655, "IconStart", (Icon)new FolderZip());
                 // Import is allowed only while the device reports Online; every other status
                 // disables the button.
@@ -372,7 +372,7 @@ public partial class DisplayDeviceDetail : DataFetcherComponent<DeviceDTOV2>
         {
             builder.OpenComponent<FluentStack>(671);
             builder.AddComponentParameter(672, "Orientation", Orientation.Vertical);
-            builder.AddAttribute(673, "ChildContent", gme ??= new RenderFragment(goy));
+            builder.AddAttribute(673, "ChildContent", gme ??= gju.DeviceNotesTemplate(_data));
             builder.CloseComponent();
         }
     }

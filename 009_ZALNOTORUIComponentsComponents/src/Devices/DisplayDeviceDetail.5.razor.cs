@@ -126,6 +126,7 @@ public partial class DisplayDeviceDetail : DataFetcherComponent<DeviceDTOV2>
         }
     }
 
+#if OTHER_VERSION // another version, kept out of the build (see README)
     private async Task ManualRefreshDataAsync()
     {
         var current = GetDataSnapshot();
@@ -145,6 +146,7 @@ public partial class DisplayDeviceDetail : DataFetcherComponent<DeviceDTOV2>
 
         _ = InvokeAsync(ManualRefreshDataAsync);
     }
+#endif
 
     /// <summary>
     /// Triggers the refresh of the time zone.
@@ -165,6 +167,7 @@ public partial class DisplayDeviceDetail : DataFetcherComponent<DeviceDTOV2>
         }, TaskContinuationOptions.None, LifetimeCancellationToken);
     }
 
+#if OTHER_VERSION // another version, kept out of the build (see README)
     /// <summary>
     /// Downloads the selected device as an CED file
     /// </summary>
@@ -267,6 +270,7 @@ public partial class DisplayDeviceDetail : DataFetcherComponent<DeviceDTOV2>
 
         LastRemoteTask = RemoteDownloadTask;
     }
+#endif
 
     /// <summary>
     /// Updates the timezone of the device

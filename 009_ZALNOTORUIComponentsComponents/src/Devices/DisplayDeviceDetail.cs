@@ -19,11 +19,13 @@ using ZenroRo.FluentUI.Common;
 using ZALNOTOR.UI.Components.Components.Common;
 using ZenroRo.Core.Tools;
 using Icons = Microsoft.FluentUI.AspNetCore.Components.Icons;
+using FluentAnchorSubscription = ZALNOTOR.UI.Components.Components.Common.Anchor.FluentAnchorSubscription;
 
 namespace ZALNOTOR.UI.Components.Components.Devices
 {
     public partial class DisplayDeviceDetail : DataFetcherComponent<DeviceDTOV2>
     {
+#if OTHER_VERSION // another version, kept out of the build (see README)
         /// <summary>
         /// Sync Time calls this with no null check on Model; any failure from the service is logged
         /// and shown as an error bar instead of propagating to the button.
@@ -222,6 +224,7 @@ namespace ZALNOTOR.UI.Components.Components.Devices
                 logger.LogWarning("Attempt to update a device when Model is not initialized");
             }
         }
+#endif
 
         private sealed partial class pm
         {
@@ -501,7 +504,7 @@ namespace ZALNOTOR.UI.Components.Components.Devices
                     builder.AddComponentParameter(453, "Policy", "Maintenance and Troubleshooting");
                     // The spinner tracks RemoteUpdateTask, separately from the Send Data button.
                     builder.AddComponentParameter(454, "Loading", gju.RemoteUpdateTask?.IsCompleted == false);
-                    builder.AddComponentParameter(455, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(gju, gju.UpdateSingleDevice));
+                    builder.AddComponentParameter(455, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(gju, gju.SoftwareUpdate));
                     builder.AddComponentParameter(456, "IconStart", new Icons.Regular.Size16.ArrowUpExclamation());
                     // Like Send Data, an update can only be started while the device is Online.
                     builder.AddComponentParameter(457, "Disabled", _data.DeviceStatus != DeviceStatusV2.Online);

@@ -199,7 +199,7 @@ public partial class DisplayDeviceDetail : DataFetcherComponent<DeviceDTOV2>
     ArgumentNullException.ThrowIfNull(data);
 
     // The edit result is kept only when the dialog was not cancelled.
-    var result = await DeviceDialogFactory.OpenEditDeviceDialogAsync(data.DeviceUUID, GetBackgroundCancellationToken());
+    var result = await DeviceDialogFactory.OpenEditDialogAsync(data.DeviceUUID, LifetimeCancellationToken);
 
     if (result.Cancelled == false)
     {
@@ -292,7 +292,7 @@ public partial class DisplayDeviceDetail : DataFetcherComponent<DeviceDTOV2>
     {
       // The reboot is started but not awaited, so the click handler returns at once. Storing the
       // task in LastRemoteTask lets the task message bar track its progress.
-      RemoteRebootTask = RemoteService.RebootPlayerAsync(DeviceUUID, RemoteServiceDefaults.RebootPlayerTimeout, GetBackgroundCancellationToken());
+      RemoteRebootTask = RemoteService.RebootHardwareSystemAsync(DeviceUUID, RemoteServiceDefaults.RebootHardwareSystemTimeout, LifetimeCancellationToken);
       LastRemoteTask = RemoteRebootTask;
     }
   }
@@ -320,7 +320,7 @@ public partial class DisplayDeviceDetail : DataFetcherComponent<DeviceDTOV2>
     {
       // Same pattern as reboot: the task is started without awaiting and tracked through
       // LastRemoteTask.
-      RemoteRestartTask = RemoteService.RestartPlayerAsync(DeviceUUID, RemoteServiceDefaults.RestartPlayerTimeout, GetBackgroundCancellationToken());
+      RemoteRestartTask = RemoteService.RestartSoftwareAsync(DeviceUUID, RemoteServiceDefaults.RestartSoftwareTimeout, LifetimeCancellationToken);
       LastRemoteTask = RemoteRestartTask;
     }
   }
@@ -332,7 +332,7 @@ public partial class DisplayDeviceDetail : DataFetcherComponent<DeviceDTOV2>
   {
     // The ping result only feeds the "Device Check" status bar. It is never assigned to
     // LastRemoteTask.
-    RemotePingDeviceStatusTask = RemoteService.PingDeviceAsync(DeviceUUID, RemoteServiceDefaults.PingDeviceStatusTimeout, GetBackgroundCancellationToken());
+    RemotePingDeviceStatusTask = RemoteService.PingDeviceAsync(DeviceUUID, RemoteServiceDefaults.PingDeviceTimeout, LifetimeCancellationToken);
   }
 
 
@@ -344,8 +344,8 @@ public partial class DisplayDeviceDetail : DataFetcherComponent<DeviceDTOV2>
   {
     // The data refetch runs after the screenshot request finishes, whether it succeeded or failed.
     // It is skipped only if the background token is cancelled first.
-    RemoteScreenshotTask = RemoteService.RefreshScreenshotAsync(DeviceUUID, RemoteServiceDefaults.RefreshScreenshotTimeout, GetBackgroundCancellationToken())
-        .ContinueWith(x => ManualRefreshDataAsync(), base.GetBackgroundCancellationToken());
+    RemoteScreenshotTask = RemoteService.AquireNewScreenShotAsync(DeviceUUID, RemoteServiceDefaults.AquireNewScreenShotTimeout, LifetimeCancellationToken)
+        .ContinueWith(x => ManualRefreshDataAsync(), LifetimeCancellationToken);
   }
 
   /// <summary>
@@ -356,7 +356,7 @@ public partial class DisplayDeviceDetail : DataFetcherComponent<DeviceDTOV2>
     var data = GetDataSnapshot();
     ArgumentNullException.ThrowIfNull(data);
     // Use this as a transistion check
-    var isActive = data.Capabilities.ContainsKey(DeviceCapabilities.MaintenanceMode);
+    var isActive = data.DeviceStatus == DeviceStatusV2.Maintenance;
 
     // show a confirm dialog
     DialogParameters newDialogParameters = new DialogParameters
@@ -377,8 +377,8 @@ public partial class DisplayDeviceDetail : DataFetcherComponent<DeviceDTOV2>
       // The presence of the MaintenanceMode capability is read as "currently active", so the
       // opposite state is requested. That state is taken from the snapshot read before the dialog
       // opened.
-      RemoteMaintTask = RemoteService.SetMaintenanceModeAsync(DeviceUUID, isActive == false, RemoteServiceDefaults.SetMaintenanceModeTimeout, GetBackgroundCancellationToken())
-        .ContinueWith(x => ManualRefreshDataAsync(), base.GetBackgroundCancellationToken());
+      RemoteMaintTask = ManuallySetMaintenanceMode()
+        .ContinueWith(x => ManualRefreshDataAsync(), LifetimeCancellationToken);
     }
 
   }
@@ -416,6 +416,7 @@ public partial class DisplayDeviceDetail : DataFetcherComponent<DeviceDTOV2>
     }
   }
 
+#if OTHER_VERSION // another version, kept out of the build (see README)
   /// <summary>
   /// Import from Device
   /// Navigates to the Import design collection dialog
@@ -434,6 +435,7 @@ public partial class DisplayDeviceDetail : DataFetcherComponent<DeviceDTOV2>
       Navigation.NavigateTo(eliteNavigationService.GetDeviceImportCollectionFiles(DeviceUUID, dialogResult.Data.UUID));
     }
   }
+#endif
 
   /// <summary>
   /// This method downloads a archive of the active device collection
@@ -481,7 +483,9 @@ public partial class DisplayDeviceDetail : DataFetcherComponent<DeviceDTOV2>
   private async Task LocateDevice(TimeSpan duration)
   {
     // A duration of TimeSpan.Zero clears an active locate instead of starting one.
-    RemoteLocationTask = RemoteService.LocateDeviceAsync(DeviceUUID, duration, RemoteServiceDefaults.LocateDeviceTimeout, LifetimeCancellationToken);
+    RemoteLocationTask = duration == TimeSpan.Zero
+      ? RemoteService.ClearEliteIdentityOverlayAsync(DeviceUUID, RemoteServiceDefaults.ClearEliteIdentityOverlayTimeout, LifetimeCancellationToken)
+      : RemoteService.ShowEliteIdentityOverlayAsync(DeviceUUID, duration, RemoteServiceDefaults.ShowEliteIdentityOverlayTimeout, LifetimeCancellationToken);
   }
 
   private async Task HandleOnLocateMenuChanged(MenuChangeEventArgs args)
@@ -511,6 +515,7 @@ public partial class DisplayDeviceDetail : DataFetcherComponent<DeviceDTOV2>
     }
   }
 
+#if OTHER_VERSION // another version, kept out of the build (see README)
   /// <summary>
   /// This method rotates a device by issuing a remote command
   /// </summary>
@@ -556,6 +561,7 @@ public partial class DisplayDeviceDetail : DataFetcherComponent<DeviceDTOV2>
       RemoteRotateTask = RemoteService.RotateScreenAsync(DeviceUUID, rotationAngle, RemoteServiceDefaults.RotateScreenTimeout, LifetimeCancellationToken);
     }
   }
+#endif
 
   /*
    * Time Zone
@@ -563,7 +569,7 @@ public partial class DisplayDeviceDetail : DataFetcherComponent<DeviceDTOV2>
   private async Task HandleOnTimeZoneMenuChanged(string args)
   {
     // Save Value
-    RemoteTimeZoneTask = RemoteService.SetTimezoneAsync(DeviceUUID, args, RemoteServiceDefaults.SetTimezoneTimeout, LifetimeCancellationToken);
+    RemoteTimeZoneTask = RemoteService.SetTimeZoneAsync(DeviceUUID, args, RemoteServiceDefaults.SetTimeZoneTimeout, LifetimeCancellationToken);
     // The data is refetched after the time zone request ends, whatever its outcome, so the shown
     // zone matches the device.
     RemoteTimeZoneTask.ContinueWith(x =>

@@ -109,6 +109,15 @@ public partial class DownloadHidden : ComponentBase
         }
     }
 
+    /// <summary>
+    /// Shows the progress bar while a background download reports its progress.
+    /// </summary>
+    public Task HandleBackgroundProgressChange(ZenroRo.Core.Tools.BackgroundProgress.BackgroundProgressDTOs progress)
+    {
+        isDownloading = true;
+        return InvokeAsync(this.StateHasChanged);
+    }
+
     #endregion
 
     #region Private Members

@@ -72,8 +72,9 @@ public class EliteRemotePathProvider : IEliteRemotePathProvider
 
     public async Task<string> GetResultJSONPathAsync()
     {
-        // GetFullPath resolves the ".\" segment against the base path.
-        return Path.GetFullPath(Path.Combine(await BASE_REMOTE_PATH_TASK.Value, @".\eepresult.json"));
+        // The file beside the base path, e.g. "C:\app\eepresult.json"; joined as text, since the
+        // host's Path.GetFullPath does not know the device's Windows paths off Windows.
+        return await BASE_REMOTE_PATH_TASK.Value + "eepresult.json";
     }
 
     public async Task<string?> ConvertToWindowsPathAsync(string? folder)

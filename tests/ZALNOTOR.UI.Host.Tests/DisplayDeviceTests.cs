@@ -6,6 +6,7 @@ using ZenroRo.Elite.TotalClient.Abstractions.ScannerV2;
 using ZenroRo.Core.Tools.Collections;
 using ZenroRo.NetworkDiscovery.Abstractions;
 using System.Text.Json;
+using ZenroRo.Elite.TotalClient.Abstractions.GroupsV2;
 using ZenroRo.Elite.TotalClient.Abstractions.CommonV2;
 using Bunit;
 using ZALNOTOR.UI.Components.Components.Devices;
@@ -149,5 +150,39 @@ public class DisplayDeviceTests : IDisposable
             await Task.Delay(500);
         Assert.NotEqual(0, await Logged("Device time is"));
         Assert.True(await Logged("New Screenshot Acquired") > screenshots);
+    }
+
+    [Fact]
+    public async Task A_group_is_created_renamed_and_deleted_through_its_dialog()
+    {
+        using var scope = factory.Services.CreateScope();
+        var groups = scope.ServiceProvider.GetRequiredService<IDeviceGroupServiceV2>();
+        // The list's dialogs on bUnit's dialog service, as the host registers the factory.
+        context.Services.AddScoped<ZALNOTOR.UI.Components.Components.Devices.Dialogs.IDeviceGroupDialogFactory>(bunit =>
+            new ZALNOTOR.UI.Components.Components.Devices.Dialogs.DeviceGroupDialogFactory(groups, bunit.GetRequiredService<Microsoft.FluentUI.AspNetCore.Components.IDialogService>()));
+        var list = QuickSetupWizardTests.RenderAsAdmin<DeviceGroupsList>(context, scope.ServiceProvider);
+        void Press(string text, string within = "") => list.WaitForAssertion(() => list.FindAll(within + " fluent-button").First(b => b.TextContent.Trim() == text).Click(), TimeSpan.FromSeconds(10));
+        const string Dialog = "fluent-dialog:not([hidden])";
+        void Select(string name) => list.WaitForAssertion(() => list.FindAll("tr").Single(r => r.TextContent.Contains(name)).Click(), TimeSpan.FromSeconds(10));
+        async Task<DeviceGroupDTOV2?> Group(string code) => (await groups.GetDeviceGroupsAsync()).SingleOrDefault(g => g.DeviceGroupCode == code);
+
+        Press("Create");
+        list.WaitForAssertion(() => list.FindAll(Dialog + " fluent-text-field")[0].Change("Dialog Group"), TimeSpan.FromSeconds(10));
+        list.FindAll(Dialog + " fluent-text-field")[1].Change("DLG");
+        Press("Add", Dialog);
+        for (var wait = 0; await Group("DLG") is null && wait < 20; wait++) await Task.Delay(250);
+        Assert.Equal("Dialog Group", (await Group("DLG"))?.DeviceGroupName);
+
+        Select("Dialog Group");
+        Press("Edit");
+        list.WaitForAssertion(() => list.FindAll(Dialog + " fluent-text-field")[0].Change("Dialog Group Renamed"), TimeSpan.FromSeconds(10));
+        Press("Ok", Dialog);
+        for (var wait = 0; (await Group("DLG"))?.DeviceGroupName != "Dialog Group Renamed" && wait < 20; wait++) await Task.Delay(250);
+        Assert.Equal("Dialog Group Renamed", (await Group("DLG"))?.DeviceGroupName);
+
+        Press("Delete");
+        Press("OK", Dialog);
+        for (var wait = 0; await Group("DLG") is not null && wait < 20; wait++) await Task.Delay(250);
+        Assert.Null(await Group("DLG"));
     }
 }

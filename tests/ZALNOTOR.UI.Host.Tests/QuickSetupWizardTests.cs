@@ -43,6 +43,7 @@ public class QuickSetupWizardTests(EcmHostFactory factory) : IDisposable
         return context.Render<CascadingValue<Task<AuthenticationState>>>(cascade => cascade
             .Add(c => c.Value, Task.FromResult(new AuthenticationState(admin)))
             .AddChildContent<FluentMenuProvider>()
+            .AddChildContent<FluentDialogProvider>()
             .AddChildContent<TComponent>(parameters));
     }
 

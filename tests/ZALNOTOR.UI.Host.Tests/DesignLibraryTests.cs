@@ -1,5 +1,9 @@
 using System.IO.Compression;
 using System.Text;
+using Bunit;
+using Microsoft.FluentUI.AspNetCore.Components;
+using ZALNOTOR.UI.Components.Components.Collections;
+using ZALNOTOR.UI.Components.Components.Collections.Dialogs;
 using Microsoft.Extensions.DependencyInjection;
 using ZenroRo.Elite.TotalClient.Abstractions.DesignCollectionsV2;
 using ZenroRo.Elite.TotalClient.Abstractions.DesignCollectionsV2.EditorV2;
@@ -99,5 +103,49 @@ public class DesignLibraryTests(EcmHostFactory factory)
         // As the slide editor links the media it paints on.
         var editLink = factory.Services.GetRequiredService<ZenroRo.Elite.TotalClient.Abstractions.Navigation.IEliteNavigationService>().GetDesignMediaEdit(editor.EncodeDesignKey(latest), scheduled[0].Media!.MediaUUID);
         Assert.Equal("PNG"u8.ToArray(), (await client.GetByteArrayAsync($"{editLink}.png"))[1..4]);
+    }
+
+    [Fact]
+    public async Task An_uploaded_library_is_listed_opened_edited_and_given_a_scheduled_message_through_its_dialog()
+    {
+        using var scope = factory.Services.CreateScope();
+        var libraries = scope.ServiceProvider.GetRequiredService<IDesignCollectionServiceV2>();
+        var editor = scope.ServiceProvider.GetRequiredService<IDesignCollectionEditorServiceV2>();
+        // As the upload button hands the zip on.
+        var imported = await ImportLobbyAsync(libraries);
+        using BunitContext listContext = new(), detailContext = new(), editContext = new(), slidesContext = new();
+
+        var list = QuickSetupWizardTests.RenderAsAdmin<CollectionsList>(listContext, scope.ServiceProvider);
+        list.WaitForAssertion(() => Assert.Contains($"/ECM/DesignLibraries/Details/{imported.DesignCollectionUUID}", list.Markup), TimeSpan.FromSeconds(20));
+        detailContext.Services.AddScoped<ICollectionEditDialogFactory>(bunit => new CollectionEditDialogFactory(bunit.GetRequiredService<IDialogService>(), libraries,
+            scope.ServiceProvider.GetRequiredService<ZenroRo.Elite.TotalClient.Abstractions.Navigation.IEliteNavigationService>(), editor, bunit.GetRequiredService<Microsoft.AspNetCore.Components.NavigationManager>()));
+        var detail = QuickSetupWizardTests.RenderAsAdmin<CollectionDetail>(detailContext, scope.ServiceProvider, p => p.Add(c => c.DesignCollectionUUID, imported.DesignCollectionUUID));
+        // An imported library is kept as it came; its edits go to a new revision, which the
+        // details page then shows.
+        detail.WaitForAssertion(() => detail.FindAll("fluent-button").First(b => b.TextContent.Trim() == "Make New Revision").Click(), TimeSpan.FromSeconds(20));
+        detail.WaitForAssertion(() => detail.FindAll("fluent-dialog:not([hidden]) fluent-button").First(b => b.TextContent.Trim() == "Save").Click(), TimeSpan.FromSeconds(10));
+        var navigation = detailContext.Services.GetRequiredService<Microsoft.AspNetCore.Components.NavigationManager>();
+        detail.WaitForAssertion(() => Assert.Matches("/ECM/DesignLibraries/Details/(?!" + imported.DesignCollectionUUID + ")", navigation.Uri), TimeSpan.FromSeconds(20));
+        var revision = navigation.Uri.Split('/').Last();
+        var edit = QuickSetupWizardTests.RenderAsAdmin<CollectionEdit>(editContext, scope.ServiceProvider, p => p.Add(c => c.DesignCollectionUUID, revision));
+        // The message display is offered for editing by name.
+        edit.WaitForAssertion(() => Assert.Contains("Entrance", edit.Markup), TimeSpan.FromSeconds(20));
+
+        var design = await editor.GetDesignAsync(revision);
+        var messages = design.Controls.Single(c => c.ControlType == ControlTypesV2.Slides);
+        // The slide list's dialogs on bUnit's dialog service, as the host registers the factory.
+        slidesContext.Services.AddScoped<IMessageDialogFactory>(bunit => new MessageDialogFactory(
+            scope.ServiceProvider.GetRequiredService<ZenroRo.Elite.TotalClient.Abstractions.ENETv2.IENETServiceV2>(), bunit.GetRequiredService<IDialogService>(), editor));
+        var slides = QuickSetupWizardTests.RenderAsAdmin<CollectionSlides>(slidesContext, scope.ServiceProvider, p => p
+            .Add(c => c.Design, design).Add(c => c.DesignControlCompositeKey, messages).Add(c => c.ShowScheduledMessages, true));
+        slides.WaitForAssertion(() => slides.FindAll("fluent-button").First(b => b.TextContent.Trim() == "Add New Scheduled Message").Click(), TimeSpan.FromSeconds(20));
+        slides.WaitForAssertion(() => slides.Find("fluent-dialog:not([hidden]) fluent-switch").TriggerEvent("onswitchcheckedchange", new CheckboxChangeEventArgs { Checked = true }), TimeSpan.FromSeconds(10));
+        slides.WaitForAssertion(() => slides.FindAll("fluent-dialog:not([hidden]) fluent-text-field").Single().Change("Welcome"), TimeSpan.FromSeconds(10));
+        slides.FindAll("fluent-dialog:not([hidden]) fluent-button").First(b => b.TextContent.Trim() == "Ok").Click();
+
+        // The dialog closes once the message is appended and its picture uploaded to it.
+        slides.WaitForAssertion(() => Assert.Empty(slides.FindAll("fluent-dialog:not([hidden])")), TimeSpan.FromSeconds(20));
+        var added = await editor.GetScheduledMessagesAsync((await editor.GetDesignAsync(revision)).Controls.Single(c => c.ControlType == ControlTypesV2.Slides));
+        Assert.Equal(2, added.Length);
     }
 }

@@ -16,12 +16,12 @@ public enum ControlTypesV2
     ArrowDisplay = Arrow,
     TimeAndDate = TimeDate,
     MessageDisplay = Other,
-    // The names the screens use: the time display, and the other displays, whose slides the user
-    // edits and picks in the design viewer.
+    // The names the screens use: the time display, the other displays, and the display that
+    // carries the scheduled and floor messages, whose slides the user edits and picks in the
+    // design viewer.
     Time = TimeDate,
     Generic = Other,
-    Slides = Other,
-    Widget = Other,
-    // The display that carries the scheduled and floor messages.
+    Slides = Message,
+    Widget = Message,
     FloorMessageLandingDisplay = Message
 }

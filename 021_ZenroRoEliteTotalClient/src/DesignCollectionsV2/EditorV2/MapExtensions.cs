@@ -43,7 +43,7 @@ namespace ZenroRo.Elite.TotalClient.DesignCollectionsV2.EditorV2
             {
                 // Every individual day flag, leaving out the None and EveryDay combinations so
                 // that MapOne only ever gets a single-day value.
-                var AllDays = ExtensionsEnums.EnumAsOptions<ScheduleDays>().Where(x => x.Value switch { ScheduleDays.None or ScheduleDays.EveryDay => false, _ => true }).ToList();
+                var AllDays = ExtensionsEnums.EnumAsOptions<ScheduleDays>().Where(x => x.Value switch { ScheduleDays.None or ScheduleDays.EveryDay or ScheduleDays.All => false, _ => true }).ToList();
 
                 // Days come out in the order EnumAsOptions lists them, and only the flags set in
                 // days are kept.

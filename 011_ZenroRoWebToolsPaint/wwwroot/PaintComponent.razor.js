@@ -27,7 +27,9 @@ export function update_image() {
 }
 
 export async function save_image() {
-    return store(await paint().toPng());
+    // Copied into this window's Uint8Array: Blazor hands only those on as byte arrays, and the
+    // frame's own is another realm's.
+    return store(new Uint8Array(await paint().toPng()));
 }
 
 export function save_json() {

@@ -130,6 +130,8 @@ public class DesignLibraryTests(EcmHostFactory factory)
         var edit = QuickSetupWizardTests.RenderAsAdmin<CollectionEdit>(editContext, scope.ServiceProvider, p => p.Add(c => c.DesignCollectionUUID, revision));
         // The message display is offered for editing by name.
         edit.WaitForAssertion(() => Assert.Contains("Entrance", edit.Markup), TimeSpan.FromSeconds(20));
+        // The pages are left before the message is added, as a person moving on would.
+        listContext.Dispose(); detailContext.Dispose(); editContext.Dispose();
 
         var design = await editor.GetDesignAsync(revision);
         var messages = design.Controls.Single(c => c.ControlType == ControlTypesV2.Slides);

@@ -374,9 +374,7 @@ public partial class DisplayDeviceDetail : DataFetcherComponent<DeviceDTOV2>
 
     if (dialogResult.Cancelled == false)
     {
-      // The presence of the MaintenanceMode capability is read as "currently active", so the
-      // opposite state is requested. That state is taken from the snapshot read before the dialog
-      // opened.
+      // A display in maintenance is checked back (pinged); any other is put into maintenance.
       RemoteMaintTask = ManuallySetMaintenanceMode()
         .ContinueWith(x => ManualRefreshDataAsync(), LifetimeCancellationToken);
     }

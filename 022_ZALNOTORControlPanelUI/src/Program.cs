@@ -43,11 +43,6 @@ builder.Services.AddScoped<IIdentityInformationControlPanelServiceV2, IdentityIn
 
 var app = builder.Build();
 
-if (!app.Environment.IsDevelopment())
-{
-    app.UseExceptionHandler("/Error", createScopeForErrors: true);
-}
-
 app.UseStaticFiles();
 app.UseAntiforgery();
 

@@ -43,7 +43,6 @@ public class BackgroundJobTests(EcmHostFactory factory)
     {
         var devices = factory.Services.GetRequiredService<IDeviceServiceV2>();
         var (device, _) = await DisplayDeviceTests.RegisterStandInAsync(factory.Services);
-        await factory.Services.GetRequiredService<IRemoteServiceV2>().RefreshDeviceDetailsAsync(device, TimeSpan.FromMinutes(1));
         var subscription = await factory.Services.GetRequiredService<ISubscriptionServiceV2>().CreateSubscriptionAsync(s =>
         {
             s.SubscriptionName = "Weather customer";

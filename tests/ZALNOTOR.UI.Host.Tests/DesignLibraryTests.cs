@@ -38,13 +38,14 @@ public class DesignLibraryTests(EcmHostFactory factory)
 
     private const string Png = "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8z8DwHwAFBQIAX8jx0gAAAABJRU5ErkJggg==";
 
-    private static Task<DesignCollectionDTOV2> ImportLobbyAsync(IDesignCollectionServiceV2 libraries)
+    /// <summary>The lobby library as the upload button hands its zip on; another label makes it another design.</summary>
+    internal static Task<DesignCollectionDTOV2> ImportLobbyAsync(IDesignCollectionServiceV2 libraries, string label = "Entrance")
     {
         var zip = new MemoryStream();
         using (var archive = new ZipArchive(zip, ZipArchiveMode.Create, leaveOpen: true))
         {
             using (var writer = new StreamWriter(archive.CreateEntry("lobby.clt").Open(), Encoding.Latin1))
-                writer.Write(Clt);
+                writer.Write(Clt.Replace("Entrance", label));
             using var background = archive.CreateEntry("bg.png").Open();
             background.Write(Convert.FromBase64String(Png));
         }
@@ -59,11 +60,9 @@ public class DesignLibraryTests(EcmHostFactory factory)
         var remote = factory.Services.GetRequiredService<ZenroRo.Elite.TotalClient.Abstractions.RemoteServicesV2.IRemoteServiceV2>();
         var imported = await ImportLobbyAsync(libraries);
         var (device, _) = await DisplayDeviceTests.RegisterStandInAsync(factory.Services);
-        await remote.RefreshDeviceDetailsAsync(device, TimeSpan.FromSeconds(30));
 
         // As the publish results screen runs it for each chosen display.
         await remote.PublishDesignCollectionToDevicesAsync2(device, imported.DesignCollectionUUID, _ => Task.CompletedTask, TimeSpan.FromSeconds(60));
-        await remote.RefreshDeviceDetailsAsync(device, TimeSpan.FromSeconds(30));
         var shown = await factory.Services.GetRequiredService<ZenroRo.Elite.TotalClient.Abstractions.DeviceV2.IDeviceServiceV2>().GetDeviceAsync(device);
         using var download = await remote.DownloadCollectionAsync(device, _ => Task.CompletedTask, TimeSpan.FromSeconds(60));
         using var fromDevice = new ZipArchive(download.Stream);

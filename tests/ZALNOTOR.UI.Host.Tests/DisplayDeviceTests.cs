@@ -52,10 +52,13 @@ public class DisplayDeviceTests : IDisposable
     public async Task A_display_found_by_a_scan_job_answers_pings_time_zones_screenshots_and_a_software_restart()
     {
         var remote = factory.Services.GetRequiredService<IRemoteServiceV2>();
+        var devices = factory.Services.GetRequiredService<IDeviceServiceV2>();
+        // A display the ECM does not know yet.
+        await devices.RemoveDevicesAsync((await devices.GetDevicesAsync()).Select(d => d.DeviceUUID).ToArray());
         var (device, found) = await RegisterStandInAsync(factory.Services);
 
+        var registered = await devices.GetDeviceAsync(device);
         var ping = await remote.PingDeviceAsync(device, Timeout);
-        await remote.RefreshDeviceDetailsAsync(device, Timeout);
         await remote.SetTimeZoneAsync(device, "Tokyo Standard Time", Timeout);
         var zone = await remote.GetTimeZoneAsync(device, Timeout);
         await remote.SetTimeZoneAsync(device, "W. Europe Standard Time", Timeout);
@@ -64,6 +67,9 @@ public class DisplayDeviceTests : IDisposable
         var pingAfterRestart = await remote.PingDeviceAsync(device, Timeout);
 
         Assert.Equal([Port], found.SSHPorts);
+        // Registering reads the display's details, so the remote calls take it as supported.
+        Assert.Equal("1.8.0.24", registered.ProductVersion);
+        Assert.False(registered.IsUnsupportedVersion);
         Assert.True(ping.Success, ping.Exception?.Message);
         Assert.Equal("Tokyo Standard Time", zone.Id);
         Assert.Equal("image/png", screenshot.ContentType);
@@ -104,7 +110,7 @@ public class DisplayDeviceTests : IDisposable
     }
 
     [Fact]
-    public async Task An_unknown_version_is_updated_with_the_signed_package_then_the_display_reboots_locates_and_turns()
+    public async Task The_display_is_updated_with_the_signed_package_then_the_display_reboots_locates_and_turns()
     {
         var remote = factory.Services.GetRequiredService<IRemoteServiceV2>();
         var versions = factory.Services.GetRequiredService<IDeviceVersionServiceV2>();
@@ -137,7 +143,6 @@ public class DisplayDeviceTests : IDisposable
         var (device, _) = await RegisterStandInAsync(factory.Services);
         using var scope = factory.Services.CreateScope();
         var devices = scope.ServiceProvider.GetRequiredService<IDeviceServiceV2>();
-        await scope.ServiceProvider.GetRequiredService<IRemoteServiceV2>().RefreshDeviceDetailsAsync(device, Timeout);
         async Task<int> Logged(string start) => (await devices.GetDeviceLogsAsync(device)).Count(l => l.LogMessage.Contains(start));
         var screenshots = await Logged("New Screenshot Acquired");
 

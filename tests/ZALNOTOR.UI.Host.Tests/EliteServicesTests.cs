@@ -146,15 +146,19 @@ public class EliteServicesTests(EcmHostFactory factory)
         var marker = Guid.NewGuid().ToString("N");
 
         await notifications.PushNotificationAsync("Display check " + marker, ZenroRo.Elite.TotalClient.Abstractions.NotificationV2.MessageTypes.Warning);
-        scope.ServiceProvider.GetRequiredService<Microsoft.Extensions.Logging.ILogger<EliteServicesTests>>().LogWarning("Log line {Marker}", marker);
+        var logger = scope.ServiceProvider.GetRequiredService<Microsoft.Extensions.Logging.ILogger<EliteServicesTests>>();
+        logger.LogWarning("Log line {Marker}", marker);
+        logger.LogError("Log line {Marker}", marker);
+        logger.LogInformation("Another line");
         var listed = await notifications.GetAllNotificationsAsync();
         var found = await logs.GetLogsOrderedByWhenDescendingAsync(0, 100, l => l.LogMessage.Contains(marker));
-        var filteredOut = await logs.GetLogsOrderedByWhenDescendingAsync(0, 100, l => l.LogMessage.Contains(marker) && l.LogLevel == Microsoft.Extensions.Logging.LogLevel.Error);
+        var errors = await logs.GetLogsOrderedByWhenDescendingAsync(0, 100, l => l.LogMessage.Contains(marker) && l.LogLevel == Microsoft.Extensions.Logging.LogLevel.Error);
         var stats = scope.ServiceProvider.GetRequiredService<ZenroRo.Elite.Jobs.Abstractions.IBackgroundJobStatsService>().GetBackgroundJobStats();
 
         Assert.Contains(listed, n => n.NotificationMessage.Contains(marker) && n.NotificationType == ZenroRo.Elite.TotalClient.Abstractions.NotificationV2.MessageTypes.Warning);
-        Assert.Equal(Microsoft.Extensions.Logging.LogLevel.Warning, Assert.Single(found).LogLevel);
-        Assert.Empty(filteredOut);
+        // The log keeps its entries, not only the newest one.
+        Assert.Equal([LogLevel.Warning, LogLevel.Error], found.Select(l => l.LogLevel).Order());
+        Assert.Single(errors);
         Assert.Equal(9, stats.Recurring);
         Assert.True(stats.Servers >= 1);
     }

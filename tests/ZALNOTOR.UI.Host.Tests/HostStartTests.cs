@@ -1,4 +1,5 @@
 using System.Text.RegularExpressions;
+using Bunit;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.DependencyInjection;
@@ -122,11 +123,7 @@ public class HostStartTests
     public async Task A_user_is_created_with_a_role_signs_in_and_is_locked_out_and_removed()
     {
         using var scope = factory.Services.CreateScope();
-        // As on the users screen, where the signed-in admin's circuit supplies the sign-in state.
-        var admin = new System.Security.Claims.ClaimsPrincipal(new System.Security.Claims.ClaimsIdentity([new(System.Security.Claims.ClaimTypes.Role, "Admin")], "test"));
-        ((Microsoft.AspNetCore.Components.Authorization.IHostEnvironmentAuthenticationStateProvider)scope.ServiceProvider.GetRequiredService<Microsoft.AspNetCore.Components.Authorization.AuthenticationStateProvider>())
-            .SetAuthenticationState(Task.FromResult(new Microsoft.AspNetCore.Components.Authorization.AuthenticationState(admin)));
-        var users = scope.ServiceProvider.GetRequiredService<ZenroRo.Elite.TotalClient.Abstractions.Identity.IIdentityInformationService>();
+        var users = UsersAsAdmin(scope);
         using var client = factory.CreateClient(new WebApplicationFactoryClientOptions { AllowAutoRedirect = false });
 
         var user = await users.CreateUserAsync("maintainer@ecm.local", "maintainer@ecm.local", default, "Maint-Passw0rd!");
@@ -144,6 +141,40 @@ public class HostStartTests
         Assert.DoesNotContain("Login", signedIn.Headers.Location?.OriginalString);
         Assert.Contains("Lockout", locked.Headers.Location?.OriginalString);
         Assert.DoesNotContain(await users.GetIdentityUsersAsync(), u => u.Id == user.Id);
+    }
+
+    [Fact]
+    public async Task The_add_user_dialog_refuses_an_e_mail_that_another_user_has_and_stays_open()
+    {
+        using var scope = factory.Services.CreateScope();
+        var users = UsersAsAdmin(scope);
+        var taken = await users.CreateUserAsync("frontdesk", "frontdesk@ecm.local", default, "Front-Passw0rd!");
+        using BunitContext context = new();
+        // The list's dialogs on bUnit's dialog service, as the host registers the factory.
+        context.Services.AddScoped<ZALNOTOR.UI.Components.Components.Users.Dialogs.IUserDialogFactory>(bunit =>
+            new ZALNOTOR.UI.Components.Components.Users.Dialogs.UserDialogFactory(users, bunit.GetRequiredService<Microsoft.FluentUI.AspNetCore.Components.IDialogService>()));
+        var list = QuickSetupWizardTests.RenderAsAdmin<ZALNOTOR.UI.Components.Components.Users.UserListComponent>(context, scope.ServiceProvider);
+        const string Dialog = "fluent-dialog:not([hidden])";
+
+        list.WaitForAssertion(() => list.FindAll("fluent-button").First(b => b.TextContent.Trim() == "Create User").Click(), TimeSpan.FromSeconds(20));
+        list.WaitForAssertion(() => Assert.Equal(5, list.FindAll(Dialog + " fluent-text-field").Count), TimeSpan.FromSeconds(10));
+        string[] typed = ["frontdesk2", "", "frontdesk@ecm.local", "Front-Passw0rd!", "Front-Passw0rd!"];
+        for (var field = 0; field < typed.Length; field++)
+            list.FindAll(Dialog + " fluent-text-field")[field].Change(typed[field]);
+        list.FindAll(Dialog + " fluent-button").First(b => b.TextContent.Trim() == "Create").Click();
+
+        list.WaitForAssertion(() => Assert.Contains("User with email frontdesk@ecm.local already exists.", list.Find(Dialog).TextContent), TimeSpan.FromSeconds(10));
+        Assert.Contains("Create User", list.Markup);
+        Assert.Equal([taken.Id], (await users.GetIdentityUsersAsync()).Where(u => u.Email == "frontdesk@ecm.local").Select(u => u.Id));
+    }
+
+    /// <summary>The users service as on the users screen, where the signed-in admin's circuit supplies the sign-in state.</summary>
+    private static ZenroRo.Elite.TotalClient.Abstractions.Identity.IIdentityInformationService UsersAsAdmin(IServiceScope scope)
+    {
+        var admin = new System.Security.Claims.ClaimsPrincipal(new System.Security.Claims.ClaimsIdentity([new(System.Security.Claims.ClaimTypes.Role, "Admin")], "test"));
+        ((Microsoft.AspNetCore.Components.Authorization.IHostEnvironmentAuthenticationStateProvider)scope.ServiceProvider.GetRequiredService<Microsoft.AspNetCore.Components.Authorization.AuthenticationStateProvider>())
+            .SetAuthenticationState(Task.FromResult(new Microsoft.AspNetCore.Components.Authorization.AuthenticationState(admin)));
+        return scope.ServiceProvider.GetRequiredService<ZenroRo.Elite.TotalClient.Abstractions.Identity.IIdentityInformationService>();
     }
 
     private static async Task<HttpResponseMessage> SignInAsync(HttpClient client, string email, string password)

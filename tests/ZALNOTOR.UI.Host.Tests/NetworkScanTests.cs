@@ -3,6 +3,9 @@ using System.Net.Sockets;
 using System.Text;
 using Microsoft.Extensions.DependencyInjection;
 using ZenroRo.Elite.TotalClient.Abstractions.ScannerV2;
+using ZenroRo.Elite.TotalClient.Abstractions.ENETv2;
+using ZALNOTOR.UI.Components.Components.ENETs;
+using Bunit;
 
 namespace ZALNOTOR.UI.Host.Tests;
 
@@ -54,6 +57,30 @@ public class NetworkScanTests
 
         Assert.Empty(result.PortsOpened);
         Assert.Empty(result.PortsSSHOpened);
+    }
+
+    [Fact]
+    public async Task An_ENET_opened_by_its_address_is_deleted_from_its_details_page()
+    {
+        using var scope = factory.Services.CreateScope();
+        var enets = scope.ServiceProvider.GetRequiredService<IENETServiceV2>();
+        var enet = await enets.CreateENETAsync(e =>
+        {
+            e.ENETName = "Lobby ENET";
+            e.ENETCode = "LOBBY";
+            e.ENETIPAddress = "127.0.0.3";
+            e.ENETPhysicalAddress = "020000E11703";
+            e.ENETOwner = "MANUAL";
+        });
+        using BunitContext context = new();
+        // As the list links it: /ECM/ENETs/Details/127.0.0.3.
+        var detail = QuickSetupWizardTests.RenderAsAdmin<ENETDetail>(context, scope.ServiceProvider, p => p.Add(d => d.ENETUUID, enet.ENETIPAddress));
+
+        detail.WaitForAssertion(() => detail.FindAll("fluent-button").First(b => b.TextContent.Trim() == "Delete").Click(), TimeSpan.FromSeconds(20));
+        detail.WaitForAssertion(() => detail.FindAll("fluent-dialog:not([hidden]) fluent-button").First(b => b.TextContent.Trim() == "OK").Click(), TimeSpan.FromSeconds(10));
+
+        for (var wait = 0; (await enets.GetENETsAsync()).Any(e => e.ENETUUID == enet.ENETUUID) && wait < 20; wait++) await Task.Delay(250);
+        Assert.DoesNotContain(await enets.GetENETsAsync(), e => e.ENETUUID == enet.ENETUUID);
     }
 
     private static TcpListener Listen(string greeting)

@@ -12,6 +12,8 @@ using ZenroRo.FluentUI.Common.LocalStorage.Abstractions;
 using ZALNOTOR.UI.Components.Components.QuickSetupWizard;
 using ZenroRo.Elite.TotalClient.Abstractions.DeviceV2;
 using ZenroRo.Elite.TotalClient.Abstractions.ENETv2;
+using ZenroRo.Elite.TotalClient.Abstractions.DesignCollectionsV2;
+using ZenroRo.Elite.TotalClient.Abstractions.RemoteServicesV2;
 
 namespace ZALNOTOR.UI.Host.Tests;
 
@@ -53,9 +55,15 @@ public class QuickSetupWizardTests(EcmHostFactory factory) : IDisposable
         using var scope = factory.Services.CreateScope();
         var devices = scope.ServiceProvider.GetRequiredService<IDeviceServiceV2>();
         var enets = scope.ServiceProvider.GetRequiredService<IENETServiceV2>();
-        // A first setup: the stand-in display and its ENET are not known yet.
+        var libraries = scope.ServiceProvider.GetRequiredService<IDesignCollectionServiceV2>();
+        // The display shows a design of its own: one published to it, that the ECM then forgets.
+        var (standIn, _) = await DisplayDeviceTests.RegisterStandInAsync(scope.ServiceProvider);
+        var shown = await DesignLibraryTests.ImportLobbyAsync(libraries, $"Lobby {Guid.NewGuid():N}");
+        await scope.ServiceProvider.GetRequiredService<IRemoteServiceV2>().PublishDesignCollectionToDevicesAsync2(standIn, shown.DesignCollectionUUID, _ => Task.CompletedTask, TimeSpan.FromSeconds(60));
+        // A first setup: the stand-in display, its ENET and its design are not known yet.
         await devices.RemoveDevicesAsync((await devices.GetDevicesAsync()).Select(d => d.DeviceUUID).ToArray());
         await enets.RemoveENETsAsync((await enets.GetENETsAsync()).Select(e => e.ENETUUID).ToArray());
+        await libraries.RemoveDesignCollectionsAsync([shown.DesignCollectionUUID]);
         var wizard = RenderAsAdmin<QuickSetupFluentWizard>(context, scope.ServiceProvider);
         void Next() => wizard.FindAll("fluent-button").Single(b => b.TextContent.Trim() == "Next").Click();
 

@@ -375,9 +375,8 @@ string[] DesignCollectionUUIDs);
             }
 
 
-            // The route value ENETUUID is sent here rather than _data.enet.ENETUUID; when the page
-            // was reached by IP address, these two differ.
-            await enetService.RemoveENETsAsync(new[] { ENETUUID }, CancellationToken.None);
+            // The loaded ENET's own UUID: the route value may be its IP address.
+            await enetService.RemoveENETsAsync(new[] { _data.enet.ENETUUID }, CancellationToken.None);
 
             NavigationManager.NavigateTo(_eliteNavigationService.GetAreaList("ENETs"));
         }

@@ -159,7 +159,7 @@ public partial class ScanReportDetailsComponent : DataFetcherComponent<ScanRepor
             details.Select(x => x.IPAddressOrHostName).Distinct().Count(),
             details.SelectMany(x => x.NewDeviceUUIDs.Concat(x.ExistingDeviceUUIDs)).Count(),
             history.Name ?? string.Empty,
-            history.PercentComplete,
+            history.PercentComplete / 100,
             history.Notes ?? string.Empty,
             details.Select(x => x.Ports.Count).Sum(),
             details.SelectMany(x => x.NewDeviceUUIDs).Distinct().Count(),

@@ -206,7 +206,7 @@ public partial class ScanReportHistoryList
                                            Notes = d.Notes,
                                            CreatedUTC = d.CreatedUTC,
                                            FinishedUTC = d.FinishedUTC,
-                                           PercentComplete = d.PercentComplete,
+                                           PercentComplete = d.PercentComplete / 100,
                                            NumberOfAddresses = d.NumberOfAddresses,
                                            NumberOfPorts = d.NumberOfPorts,
                                            NumberOfNewDevices = d.NumberOfNewDevices,

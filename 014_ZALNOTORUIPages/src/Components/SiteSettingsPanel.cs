@@ -1,6 +1,7 @@
 using ZALNOTOR.UI.Components;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
+using Microsoft.AspNetCore.Components.Web;
 using Microsoft.FluentUI.AspNetCore.Components;
 
 namespace ZALNOTOR.UI.Pages.Components;
@@ -45,7 +46,7 @@ public class SiteSettingsPanel : ComponentBase, IDialogContentComponent<object?>
             AddNumber(stack, 14, "Concurrent remote tasks", CEGlobalState.ConcurrentRemoteTasks, CEGlobalState.SetConcurrentRemoteTasksAsync);
 
             stack.OpenComponent<FluentButton>(20);
-            stack.AddComponentParameter(21, "OnClick", EventCallback.Factory.Create(this, CEGlobalState.ResetAsync));
+            stack.AddComponentParameter(21, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, CEGlobalState.ResetAsync));
             stack.AddComponentParameter(22, "ChildContent", (RenderFragment)(b => b.AddContent(0, "Reset to defaults")));
             stack.CloseComponent();
         }));

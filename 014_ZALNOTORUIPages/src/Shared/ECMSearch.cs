@@ -29,6 +29,8 @@ public class ECMSearch : ComponentBase
         builder.AddComponentParameter(3, "Value", text);
         builder.AddComponentParameter(4, "ValueChanged", EventCallback.Factory.Create<string?>(this, value => text = value));
         builder.AddAttribute(5, "onkeydown", EventCallback.Factory.Create<KeyboardEventArgs>(this, OnKeyDown));
+        // The value is passed on as it is typed, so it is there when Enter goes down.
+        builder.AddComponentParameter(6, "Immediate", true);
         builder.CloseComponent();
     }
 

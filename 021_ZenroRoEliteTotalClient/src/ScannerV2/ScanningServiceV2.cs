@@ -9,6 +9,7 @@ using ZenroRo.Core.Tools.AsyncEventWithThrottle;
 using ZenroRo.Core.Tools.Collections;
 using ZenroRo.Elite.TotalClient.Abstractions.CommonV2;
 using ZenroRo.Elite.TotalClient.Abstractions.DeviceV2;
+using ZenroRo.Elite.TotalClient.Abstractions.RemoteServicesV2;
 using ZenroRo.Elite.TotalClient.Abstractions.ScannerV2;
 using ZenroRo.Elite.TotalClient.DAL.DeviceModel;
 using Microsoft.EntityFrameworkCore;
@@ -216,6 +217,15 @@ namespace ZenroRo.Elite.TotalClient.ScannerV2
                         };
                     }, cancellationToken);
                     created.Add(device.DeviceUUID);
+                    try
+                    {
+                        // A new display's version, resolution, MAC and time zone, as the remote calls need them.
+                        await serviceProvider.GetRequiredService<IRemoteServiceV2>().RefreshDeviceDetailsAsync(device.DeviceUUID, RemoteServiceDefaults.RefreshDeviceDetailsTimeout, cancellationToken);
+                    }
+                    catch (Exception ex) when (!cancellationToken.IsCancellationRequested)
+                    {
+                        logger.LogWarning(ex, "Details of the new display {DeviceUUID} could not be read", device.DeviceUUID);
+                    }
                 }
 
                 results.Add(new ScanRegisterDeviceResponseDTOV2

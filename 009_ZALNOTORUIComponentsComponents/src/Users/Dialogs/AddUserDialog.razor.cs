@@ -123,10 +123,10 @@ public class AddUserDialog : ComponentBase, IDialogContentComponent<IdentityUser
                 await Dialog.CloseAsync(Content);
             }
         }
-        catch (UserUpdateFailedException ex)
+        catch (Exception ex) when (ex is UserUpdateFailedException or ArgumentException)
         {
-            // Only UserUpdateFailedException is shown in the header label. The dialog stays open,
-            // so the user can correct the input and retry.
+            // A refused user (a taken user name, or an e-mail that another user has) is shown in
+            // the header label. The dialog stays open, so the user can correct the input and retry.
             errorMessage = ex.Message;
         }
     }

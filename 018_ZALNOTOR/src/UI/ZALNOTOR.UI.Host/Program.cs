@@ -116,11 +116,6 @@ _ = app.Services.GetRequiredService<IIPCListener>().StartListeningAsync(PipeName
 app.Services.AddEliteBackgroundJobActivator();
 app.Lifetime.AddEliteBackgroundJobLifetimeEvents(app.Services);
 
-if (!app.Environment.IsDevelopment())
-{
-    app.UseExceptionHandler("/Error", createScopeForErrors: true);
-}
-
 app.UseStaticFiles();
 app.UseAuthentication();
 app.UseAuthorization();

@@ -1,0 +1,42 @@
+using ZALNOTOR.UI.Components.Components.Networks;
+using ZALNOTOR.UI.Pages.Components;
+using ZALNOTOR.UI.Pages.Components.Breadcrumbs;
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Rendering;
+using Microsoft.AspNetCore.Components.Web;
+using Microsoft.FluentUI.AspNetCore.Components;
+
+namespace ZALNOTOR.UI.Pages.Pages.Application.Pages.Network;
+
+/// <summary>
+/// Both the explicit Overview path and the area root open this page.
+/// </summary>
+[Route("/ECM/Networks/Overview")]
+[Route("/ECM/Networks")]
+[Authorize("Maintenance and Troubleshooting")]
+public class NetworksOverview : ComponentBase
+{
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
+    {
+        builder.OpenComponent<PageTitle>(0);
+        builder.AddAttribute(1, "ChildContent", (RenderFragment)(title => title.AddContent(2, UIApp.PageTitle("Network Ranges Overview"))));
+        builder.CloseComponent();
+
+        builder.OpenElement(3, "div");
+        builder.OpenComponent<FluentBreadcrumb>(4);
+        builder.AddAttribute(5, "ChildContent", (RenderFragment)(crumbs =>
+        {
+            crumbs.OpenComponent<HomeBreadcrumbItem>(6);
+            crumbs.CloseComponent();
+        }));
+        builder.CloseComponent();
+        builder.CloseElement();
+
+        builder.AddMarkupContent(7, "<br>");
+        builder.AddMarkupContent(8, "<h1>Network Ranges Overview</h1>\r\n<br>\r\n");
+
+        builder.OpenComponent<NetworkRangesOverview>(9);
+        builder.CloseComponent();
+    }
+}

@@ -10,6 +10,7 @@ using ZenroRo.Elite.TotalClient.Abstractions.GroupsV2;
 using ZenroRo.Elite.TotalClient.Abstractions.CommonV2;
 using Bunit;
 using ZALNOTOR.UI.Components.Components.Devices;
+using ZALNOTOR.UI.Components.Components.Misc.BatchJob;
 
 namespace ZALNOTOR.UI.Host.Tests;
 
@@ -122,9 +123,12 @@ public class DisplayDeviceTests : IDisposable
         Assert.Equal(versions.GetTargetVersion().ToString(), (await factory.Services.GetRequiredService<IDeviceServiceV2>().GetDeviceAsync(device)).ProductVersion);
 
         await remote.ShowEliteIdentityOverlayAsync(device, TimeSpan.FromMinutes(5), Timeout);
-        Assert.NotEqual("", StandInState().GetProperty("Locator").GetString());
+        // The display keeps the code the device shows.
+        var locator = (await factory.Services.GetRequiredService<IDeviceServiceV2>().GetDeviceAsync(device)).LastLocatorCode;
+        Assert.Equal("CE " + locator?.ToString("##-###"), StandInState().GetProperty("Locator").GetString());
         await remote.ClearEliteIdentityOverlayAsync(device, Timeout);
         Assert.Equal("", StandInState().GetProperty("Locator").GetString());
+        Assert.Null((await factory.Services.GetRequiredService<IDeviceServiceV2>().GetDeviceAsync(device)).LastLocatorCode);
 
         var portrait = await remote.SetDeviceRotation(device, Orientations.Portait, _ => Task.CompletedTask, Timeout);
         var state = StandInState();
@@ -155,6 +159,28 @@ public class DisplayDeviceTests : IDisposable
             await Task.Delay(500);
         Assert.NotEqual(0, await Logged("Device time is"));
         Assert.True(await Logged("New Screenshot Acquired") > screenshots);
+    }
+
+    [Fact]
+    public void A_batch_run_marks_an_item_that_finishes_completed_and_one_that_throws_as_an_error_each_with_its_times()
+    {
+        BatchJobModel done = new() { UUID = "done" }, fails = new() { UUID = "fails" };
+        using var scope = factory.Services.CreateScope();
+        // As the update hardware page hands the runner its items and its per-item update.
+        var runner = QuickSetupWizardTests.RenderAsAdmin<BatchJobRunner<BatchJobModel>>(context, scope.ServiceProvider, p => p
+            .Add(r => r.UUIDs, ["done", "fails"])
+            .Add(r => r.GetDataFunc, (previous, _) => Task.FromResult(previous.Count > 0 ? previous : (ValueList<BatchJobModel>)new[] { done, fails }))
+            .Add(r => r.DoBatchJobFuncSingle, async (item, _, _) => { await Task.Delay(50); if (item == fails) throw new InvalidOperationException("Patch file is invalid"); })
+            .Add(r => r.NameColumn, item => name => name.AddContent(0, item.UUID))
+            .Add(r => r.GridSortFunc, Microsoft.FluentUI.AspNetCore.Components.GridSort<BatchJobModel>.ByAscending(x => x.UUID))
+            .Add(r => r.Policy, "Maintenance and Troubleshooting")
+            .Add(r => r.Title, "Device Update"));
+
+        runner.WaitForAssertion(() => runner.FindAll("fluent-button").First(b => b.TextContent.Trim() == "Start").Click(), TimeSpan.FromSeconds(20));
+
+        runner.WaitForAssertion(() => Assert.Equal((BatchJobStatus.Completed, BatchJobStatus.Error), (done.BatchJobStatus, fails.BatchJobStatus)), TimeSpan.FromSeconds(20));
+        Assert.All([done, fails], item => Assert.True(item.StartedAt <= item.CompletedAt));
+        Assert.IsType<InvalidOperationException>(fails.Exception);
     }
 
     [Fact]

@@ -59,7 +59,7 @@ public partial class DisplayDeviceDetail
         builder.AddComponentParameter(14, "IconStart", (Icon)new Icons.Regular.Size16.SlideSearch());
         builder.AddComponentParameter(15, "Loading", RemotePingDeviceStatusTask?.IsCompleted == false);
         builder.AddComponentParameter(16, "Title", "Check to see if the device is on-line and updates its status");
-        builder.AddComponentParameter(17, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, PingDeviceOnClick));
+        builder.AddComponentParameter(17, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, PingDeviceStatus));
         builder.AddAttribute(18, "ChildContent", (RenderFragment)(b => b.AddContent(19, "Check Status")));
         builder.CloseComponent();
 

@@ -33,11 +33,8 @@ public async System.Threading.Tasks.Task ShowEliteIdentityOverlayAsync(string de
                 // logged at debug level and never reach the caller.
                 var locatorCode = rnd.Next(10000, 99999); var op = await NetworkOperationWrapperNoLoggingThrowsAsync(deviceUUID, async (uuid) =>
                 {
-                    using (var context = await GetElitePITotalClientAsync(uuid, cancellationToken))
-                    {
-                        await context.CommandSet1.LocatorMessageShowAsync(new[] {locatorCode.ToString()}, duration, cancellationToken);
-                        return true;
-                    }
+                    // Shown through the member that also keeps the code on the display.
+                    return await LocatorMessageShowAsync(uuid, locatorCode, duration, cancellationToken);
 
                 }, cancellationToken); await AquireNewScreenShotAsync(deviceUUID, RemoteServiceDefaults.AquireNewScreenShotTimeout, cancellationToken); } catch (Exception ex) { logger.LogDebug(ex, nameof(ShowEliteIdentityOverlayAsync)); } }
 
@@ -91,10 +88,8 @@ public async System.Threading.Tasks.Task ShowEliteIdentityOverlayAsync(string de
         /// </summary>
         public async System.Threading.Tasks.Task ClearEliteIdentityOverlayAsync(string deviceUUID, System.TimeSpan timeout, System.Threading.CancellationToken cancellationToken_outer) { using var linkedCts = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken_outer); System.Threading.CancellationToken cancellationToken; linkedCts.CancelAfter(timeout); cancellationToken = linkedCts.Token; await BlockUnsupportedAsync(deviceUUID, cancellationToken); await NetworkOperationWrapperNoLoggingThrowsAsync(deviceUUID, async (uuid) =>
             {
-                using var context = await GetElitePITotalClientAsync(uuid, cancellationToken);
-                // An empty message list with a zero duration is what clears the overlay.
-                await context.CommandSet1.LocatorMessageShowAsync(Array.Empty<string>(), TimeSpan.Zero, cancellationToken);
-                return true;
+                // A zero duration clears the overlay and the code kept on the display.
+                return await LocatorMessageShowAsync(uuid, 0, TimeSpan.Zero, cancellationToken);
             }, cancellationToken); await AquireNewScreenShotAsync(deviceUUID, RemoteServiceDefaults.AquireNewScreenShotTimeout, cancellationToken); }
         private async Task<IContext> GetElitePITotalClientAsync(string uuid, CancellationToken cancelationToken)
         {

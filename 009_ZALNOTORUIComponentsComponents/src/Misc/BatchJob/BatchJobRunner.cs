@@ -219,12 +219,19 @@ namespace ZALNOTOR.UI.Components.Components.Misc.BatchJob
                     return Task.CompletedTask;
                 });
 
+                item.BatchJobStatus = BatchJobStatus.Running;
+                item.StartedAt = DateTimeOffset.UtcNow;
+                item.CompletedAt = null;
+                _ = InvokeAsync(StateHasChanged);
+
                 // pass the per-device token to the job function
                 await DoBatchJobFuncSingle(item, progress, cts.Token);
+                item.BatchJobStatus = BatchJobStatus.Completed;
 
             }
             catch (OperationCanceledException)
             {
+                item.BatchJobStatus = BatchJobStatus.Cancelled;
                 // Aborted: one unfinished task carrying the message, no steps.
                 item.BackgroundProgressDTOs = new BackgroundProgressDTOs
                 {
@@ -235,6 +242,8 @@ namespace ZALNOTOR.UI.Components.Components.Misc.BatchJob
             }
             catch (Exception ex)
             {
+                item.BatchJobStatus = BatchJobStatus.Error;
+                item.Exception = ex;
                 // Aborted: one unfinished task carrying the message, no steps.
                 item.BackgroundProgressDTOs = new BackgroundProgressDTOs
                 {
@@ -247,7 +256,9 @@ namespace ZALNOTOR.UI.Components.Components.Misc.BatchJob
             {
                 // This runs on every exit path, so the row's Retry button and the Start button
                 // become enabled again even after a failure.
+                item.CompletedAt = DateTimeOffset.UtcNow;
                 runningTable[item.UUID] = false;
+                _ = InvokeAsync(StateHasChanged);
                 // TryRemove before Dispose means CancelDevice can no longer find this source once
                 // it has been cleaned up. A Cancel that grabbed it just before removal is covered
                 // by the ObjectDisposedException catch there.

@@ -123,6 +123,8 @@ public partial class UpdateHardwareJob : IDisposable
             {
                 await UpdateHardwareBuiltinVersion(item, backgroundprogress, cancellationToken);
             }
+            // The update runs in the task each method starts; the runner's item ends with it.
+            await item.BatchJobTask!;
 
             // InvokeAsync is needed because the update may finish off the render thread, and
             // per-device state changes must be shown.

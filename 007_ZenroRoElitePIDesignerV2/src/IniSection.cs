@@ -95,9 +95,15 @@ public class IniSection
         Items.Where(x => filter($"{x.Name}={x.Value}"))
             .Select(x => Unquote(x.Value).Trim())
             .Where(x => x.StartsWith('~') && x.Length > 1)
-            .Where(x => !ExternalMediaPrefixes.Any(prefix => x.StartsWith(prefix, StringComparison.OrdinalIgnoreCase)))
+            .Where(NamesFile)
             .Distinct()
             .ToList();
+
+    /// <summary>
+    /// Whether a media placeholder names a file: live and streamed video name none.
+    /// </summary>
+    public static bool NamesFile(string placeholder) =>
+        !ExternalMediaPrefixes.Any(prefix => placeholder.StartsWith(prefix, StringComparison.OrdinalIgnoreCase));
 
     private static bool TryParseBoolean(string text, out bool value)
     {

@@ -39,13 +39,13 @@ public class DesignLibraryTests(EcmHostFactory factory)
     private const string Png = "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8z8DwHwAFBQIAX8jx0gAAAABJRU5ErkJggg==";
 
     /// <summary>The lobby library as the upload button hands its zip on; another label makes it another design.</summary>
-    internal static Task<DesignCollectionDTOV2> ImportLobbyAsync(IDesignCollectionServiceV2 libraries, string label = "Entrance")
+    internal static Task<DesignCollectionDTOV2> ImportLobbyAsync(IDesignCollectionServiceV2 libraries, string label = "Entrance", string moreMessageLines = "")
     {
         var zip = new MemoryStream();
         using (var archive = new ZipArchive(zip, ZipArchiveMode.Create, leaveOpen: true))
         {
             using (var writer = new StreamWriter(archive.CreateEntry("lobby.clt").Open(), Encoding.Latin1))
-                writer.Write(Clt.Replace("Entrance", label));
+                writer.Write(Clt.Replace("Entrance", label) + moreMessageLines);
             using var background = archive.CreateEntry("bg.png").Open();
             background.Write(Convert.FromBase64String(Png));
         }
@@ -82,9 +82,11 @@ public class DesignLibraryTests(EcmHostFactory factory)
         var design = await editor.GetDesignAsync(revision.DesignCollectionUUID);
         var messages = design.Controls.Single(c => c.ControlType == ControlTypesV2.Message);
         await editor.AppendScheduledMessageAsync(messages, m => { m.DisplayElementType = DisplayElementTypes.Text; m.Text = ["Welcome"]; });
-        var latest = await editor.AppendFloorMessageAsync(await editor.FastForwardDesignKeyContentAsync(messages, default), m => { m.FloorOrdinal = 2; m.DisplayElementType = DisplayElementTypes.Text; m.Text = ["First floor"]; });
+        // As the floor message dialog appends a text message and a picture message.
+        await editor.AppendFloorMessageAsync(await editor.FastForwardDesignKeyContentAsync(messages, default), m => { m.FloorOrdinal = 2; m.Text = ["First floor"]; });
+        var latest = await editor.AppendFloorMessageAsync(await editor.FastForwardDesignKeyContentAsync(messages, default), m => { m.FloorOrdinal = 1; m.DisplayElementType = DisplayElementTypes.Media; m.Media = new() { Placeholder = "~bg.png" }; });
         var scheduled = await editor.GetScheduledMessagesAsync(latest);
-        var floor = Assert.Single(await editor.GetFloorMessagesAsync(latest));
+        var floor = (await editor.GetFloorMessagesAsync(latest)).Single(f => f.FloorOrdinal == 2);
         var exported = await libraries.DownloadDesignCollectionAsZipAsync(revision.DesignCollectionUUID);
         // The editor's text preview, drawn with the library's fonts.
         using var client = factory.CreateClient();
@@ -96,7 +98,8 @@ public class DesignLibraryTests(EcmHostFactory factory)
         using var export = new ZipArchive(exported.Stream);
         var clt = new StreamReader(export.Entries.Single(e => e.Name.EndsWith(".clt")).Open(), Encoding.Latin1).ReadToEnd();
         Assert.Contains("\"Welcome\"", clt);
-        Assert.Contains("\"First floor\"", clt);
+        Assert.Contains("FMessage2-Text0=\"First floor\"", clt);
+        Assert.Contains("FMessage1-Text0=\"~bg.png\"", clt);
         Assert.Equal("PNG"u8.ToArray(), preview[1..4]);
         Assert.Equal("PNG"u8.ToArray(), (await client.GetByteArrayAsync($"/api/display/design/media/{scheduled[0].Media!.MediaUUID}"))[1..4]);
         // As the slide editor links the media it paints on.
@@ -148,5 +151,51 @@ public class DesignLibraryTests(EcmHostFactory factory)
         slides.WaitForAssertion(() => Assert.Empty(slides.FindAll("fluent-dialog:not([hidden])")), TimeSpan.FromSeconds(20));
         var added = await editor.GetScheduledMessagesAsync((await editor.GetDesignAsync(revision)).Controls.Single(c => c.ControlType == ControlTypesV2.Slides));
         Assert.Equal(2, added.Length);
+        // The solid colour slide keeps its picture.
+        Assert.Equal("~Welcome.png", added[1].Media?.MediaPath);
+    }
+
+    [Fact]
+    public async Task Renamed_media_moves_its_file_and_every_reference_follows_it()
+    {
+        var libraries = factory.Services.GetRequiredService<IDesignCollectionServiceV2>();
+        var editor = factory.Services.GetRequiredService<IDesignCollectionEditorServiceV2>();
+        var revision = await libraries.CopyDesignAsync(await ImportLobbyAsync(libraries));
+        var messages = (await editor.GetDesignAsync(revision.DesignCollectionUUID)).Controls.Single(c => c.ControlType == ControlTypesV2.Message);
+
+        // As the rename dialog and the paint tool's save rename a picture.
+        var (_, count) = await editor.RenameContentAsync(messages, "~bg.png", "~lobby.png");
+
+        using var export = new ZipArchive((await libraries.DownloadDesignCollectionAsZipAsync(revision.DesignCollectionUUID)).Stream);
+        var clt = new StreamReader(export.Entries.Single(e => e.Name.EndsWith(".clt")).Open(), Encoding.Latin1).ReadToEnd();
+        Assert.Equal(2, count);
+        Assert.Contains(export.Entries, e => e.Name == "lobby.png");
+        Assert.DoesNotContain(export.Entries, e => e.Name == "bg.png");
+        Assert.Contains("BackgroundFileName=~lobby.png", clt);
+        Assert.Contains("TMessage1-Text0=\"~lobby.png\"", clt);
+    }
+
+    [Fact]
+    public async Task A_library_with_a_stream_message_imports_and_its_stream_address_is_changed()
+    {
+        var libraries = factory.Services.GetRequiredService<IDesignCollectionServiceV2>();
+        var editor = factory.Services.GetRequiredService<IDesignCollectionEditorServiceV2>();
+        var imported = await ImportLobbyAsync(libraries, "Camera", """
+            TMessage2-Font=Tahoma,16,$00FFFFFF,0
+            TMessage2-Text0="~StreamingVideo"
+            TMessage2-Text1="rtsp://lobby-camera/live"
+
+            """);
+        var revision = await libraries.CopyDesignAsync(imported);
+        var messages = (await editor.GetDesignAsync(revision.DesignCollectionUUID)).Controls.Single(c => c.ControlType == ControlTypesV2.Message);
+        // As the slide list and the stream's details page read it.
+        var listed = (await editor.GetScheduledMessagesAsync(messages)).Single(m => m.DisplayElementType == DisplayElementTypes.Stream);
+        var stream = await editor.GetScheduledMessageAsync(listed);
+
+        // As the Edit Stream dialog saves a new address.
+        var edited = await editor.UpdateScheduledMessageAsync(stream, m => m.Media = new() { Placeholder = stream.Media!.MediaPath, Parameters = ["rtmp://lobby-camera/live2"] });
+
+        Assert.Equal(["rtsp://lobby-camera/live"], stream.Media!.MediaParameters);
+        Assert.Equal(["rtmp://lobby-camera/live2"], (await editor.GetScheduledMessagesAsync(edited)).Single(m => m.DisplayElementType == DisplayElementTypes.Stream).Media!.MediaParameters);
     }
 }

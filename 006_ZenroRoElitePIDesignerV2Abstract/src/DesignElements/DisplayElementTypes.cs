@@ -25,11 +25,13 @@ public enum DisplayElementTypes
     Unknown = None,
     Empty = None,
     AliveTestMessage = 7,
-    FloorMessage = 8,
+    // A floor message is written as text, unless it is given media; media and transparent media
+    // (the solid colour slides) are pictures.
+    FloorMessage = TextOnly,
     TScheduledDisplay = 9,
     Background = 10,
-    Media = 11,
-    TransparentMedia = 12,
+    Media = LocalImage,
+    TransparentMedia = LocalImage,
     Interactive = 13,
     CIFS = 14,
     VLC = 15,

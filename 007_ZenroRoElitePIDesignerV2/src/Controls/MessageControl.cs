@@ -123,7 +123,7 @@ public class MessageControl : Control
         }
         result.AddRange(ScheduledMessages.Where(x => x.Media != null).Select(x => x.Media.Placeholder));
         result.AddRange(FloorMessages.Where(x => x.Media != null).Select(x => x.Media.Placeholder));
-        return result;
+        return result.Where(IniSection.NamesFile).ToList();
     }
 
     public override List<string> GetFontFamilies(Func<string, bool>[] omitfuncs)

@@ -249,6 +249,8 @@ namespace ZenroRo.Elite.TotalClient.DesignCollectionsV2.EditorV2
             // the read provider.
             if (string.IsNullOrWhiteSpace(elitepath)) return "00";
             if (elitepath == "\"\"") return "00";
+            // Live and streamed video name no file, so they have nothing to hash either.
+            if (!IniSection.NamesFile(elitepath)) return "00";
             // The cache key includes the collection hash, so a changed collection never reuses
             // hashes from an older one.
             var hash = await cache.GetOrCreateAsync((designKey.DesignCollectionUUID, designKey.DesignCollectionHash, elitepath), async (entry) =>

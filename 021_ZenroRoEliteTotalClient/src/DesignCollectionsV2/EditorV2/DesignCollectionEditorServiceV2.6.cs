@@ -117,60 +117,11 @@ namespace ZenroRo.Elite.TotalClient.DesignCollectionsV2.EditorV2
             int tally = 0;
             var designkey = key.DesignKey;
 
-            var result = await ReadWriteDesignAsync(designkey, (design, provider) =>
+            var result = await ReadWriteDesignAsync(designkey, async (design, provider) =>
             {
-                // Every control is scanned, and tally counts each reference that was rewritten, so
-                // one file used by several controls or messages adds one per use.
-                for (int c = 0; c < design.Controls.Count; c++)
-                {
-                    Control cntrl = design.Controls[c];
-                    switch (cntrl)
-                    {
-                        case FloorControl fc:
-                            for (int i = 0; i < fc.FloorMessages.Count; i++)
-                            {
-                                string? o = fc.FloorMessages[i].Media?.Placeholder;
-                                if (o is not null && o == targetpath_orginalext)
-                                {
-                                    fc.FloorMessages[i].Media = fc.FloorMessages[i].Media with { Placeholder = targetpath };
-                                    tally++;
-                                }
-                            }
-                            design.Controls[c] = fc;
-                            break;
-                        // A message control carries both scheduled messages and floor messages;
-                        // both lists are searched for media placeholders.
-                        case MessageControl mc:
-
-                            for (int i = 0; i < mc.ScheduledMessages.Count; i++)
-                            {
-                                string? o = mc.ScheduledMessages[i].Media?.Placeholder;
-                                if (o is not null && o == targetpath_orginalext)
-                                {
-                                    mc.ScheduledMessages[i].Media = mc.ScheduledMessages[i].Media with { Placeholder = targetpath };
-                                    tally++;
-                                }
-                            }
-
-
-                            for (int i = 0; i < mc.FloorMessages.Count; i++)
-                            {
-                                string? o = mc.FloorMessages[i].Media?.Placeholder;
-                                if (o is not null && o == targetpath_orginalext)
-                                {
-                                    mc.FloorMessages[i].Media = mc.FloorMessages[i].Media with { Placeholder = targetpath };
-                                    tally++;
-                                }
-                            }
-                            design.Controls[c] = mc;
-                            break;
-                        // Control types that hold no file references are left as they are.
-                        default: continue;
-                    }
-                }
-
-                return Task.CompletedTask;
-
+                // The file moves with its table of contents entry, and every reference of the
+                // design (background, scheduled and floor messages) follows it.
+                tally = await RenameDesignMediaAsync(design, provider, targetpath_orginalext, targetpath, cancellationToken);
             }, CancellationToken.None);
             // The update notification is sent even when tally is 0.
             designcollectionpublisher.OnDesignCollectionChanged(key.DesignKey.DesignCollectionUUID, CrudOperations.Update);

@@ -237,9 +237,9 @@ namespace ZenroRo.Elite.TotalClient.DesignCollectionsV2.EditorV2
             };
             if ( control is MessageControl mc ) {
                 // Only the first scheduled message is previewed. With none, or with the first one
-                // Empty, the control keeps the nothing-to-show preview.
+                // Empty or without media (text), the control keeps the nothing-to-show preview.
                 var sm = mc.ScheduledMessages.FirstOrDefault();// EExpressV2 doesn't handle multiple yet.
-                if ( sm != null && sm.DisplayElementType != DisplayElementTypes.Empty ) {
+                if ( sm != null && sm.DisplayElementType != DisplayElementTypes.Empty && sm.Media != null ) {
                     string hash;
                     // A hash failure for one message is logged and an empty hash is used instead,
                     // so one bad media file does not fail the whole design preview.

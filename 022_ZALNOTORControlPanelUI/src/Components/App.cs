@@ -16,7 +16,7 @@ public class App : ComponentBase
         builder.OpenElement(1, "html");
         builder.AddAttribute(2, "lang", "en");
         builder.OpenElement(3, "head");
-        builder.AddMarkupContent(4, "<meta charset=\"utf-8\" /><meta name=\"viewport\" content=\"width=device-width, initial-scale=1.0\" /><base href=\"/\" /><title>ECM Control Panel</title>");
+        builder.AddMarkupContent(4, "<meta charset=\"utf-8\" /><meta name=\"viewport\" content=\"width=device-width, initial-scale=1.0\" /><base href=\"/\" /><title>ECM Control Panel</title><link href=\"css/site.css\" rel=\"stylesheet\" /><link href=\"ZALNOTOR.ControlPanel.UI.styles.css\" rel=\"stylesheet\" />");
         builder.OpenComponent<HeadOutlet>(5);
         builder.AddComponentRenderMode(RenderMode.InteractiveServer);
         builder.CloseComponent();

@@ -9,6 +9,7 @@ using Microsoft.FluentUI.AspNetCore.Components;
 using ZenroRo.FluentUI.Common.Concrete;
 using ZenroRo.FluentUI.Common.DataGrid.ColumnLayouts;
 using ZenroRo.FluentUI.Common.LocalStorage.Abstractions;
+using ZALNOTOR.UI.Components.Components.Collections;
 using ZALNOTOR.UI.Components.Components.QuickSetupWizard;
 using ZenroRo.Elite.TotalClient.Abstractions.DeviceV2;
 using ZenroRo.Elite.TotalClient.Abstractions.ENETv2;
@@ -76,7 +77,9 @@ public class QuickSetupWizardTests(EcmHostFactory factory) : IDisposable
         Next();
         Next();
         Next();
-        wizard.WaitForAssertion(() => wizard.FindAll("fluent-button").Single(b => b.TextContent.Trim() == "Start Import").Click(), TimeSpan.FromSeconds(10));
+        // Start Import acts on the rows loaded so far, so the display's row (its Import button) comes first.
+        wizard.WaitForAssertion(() => Assert.Contains(wizard.FindComponent<DesignImportResults>().FindAll("fluent-button"), b => b.TextContent.Trim() == "Import"), TimeSpan.FromSeconds(30));
+        wizard.FindAll("fluent-button").Single(b => b.TextContent.Trim() == "Start Import").Click();
         wizard.WaitForAssertion(() => Assert.Contains("Import Successful!", wizard.Markup), TimeSpan.FromSeconds(60));
         Next();
 

@@ -176,7 +176,9 @@ public class DisplayDeviceTests : IDisposable
             .Add(r => r.Policy, "Maintenance and Troubleshooting")
             .Add(r => r.Title, "Device Update"));
 
-        runner.WaitForAssertion(() => runner.FindAll("fluent-button").First(b => b.TextContent.Trim() == "Start").Click(), TimeSpan.FromSeconds(20));
+        // Start runs the rows loaded so far, so both items' rows come first.
+        runner.WaitForAssertion(() => Assert.Contains(runner.FindAll("tr"), r => r.TextContent.Contains("fails")), TimeSpan.FromSeconds(20));
+        runner.FindAll("fluent-button").First(b => b.TextContent.Trim() == "Start").Click();
 
         runner.WaitForAssertion(() => Assert.Equal((BatchJobStatus.Completed, BatchJobStatus.Error), (done.BatchJobStatus, fails.BatchJobStatus)), TimeSpan.FromSeconds(20));
         Assert.All([done, fails], item => Assert.True(item.StartedAt <= item.CompletedAt));

@@ -3,6 +3,7 @@ using Bunit;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Hosting;
 
 namespace ZALNOTOR.UI.Host.Tests;
 
@@ -18,6 +19,22 @@ public class EcmHostFactory : WebApplicationFactory<Program>
         builder.UseSetting("PersistenceServiceOptions:BasePath", DataFolder);
         // As the README's start command runs it.
         builder.UseEnvironment("Production");
+    }
+
+    /// <summary>
+    /// Program.cs's app.Run() stops the host itself once its lifetime stops; that stop ends before
+    /// the base class stops the host again, so the two never run at once.
+    /// </summary>
+    public override async ValueTask DisposeAsync()
+    {
+        var lifetime = Services.GetRequiredService<IHostApplicationLifetime>();
+        var stopped = new TaskCompletionSource();
+        using (lifetime.ApplicationStopped.Register(() => stopped.TrySetResult()))
+        {
+            lifetime.StopApplication();
+            await stopped.Task.WaitAsync(TimeSpan.FromSeconds(60));
+        }
+        await base.DisposeAsync();
     }
 }
 

@@ -6,8 +6,8 @@ using Microsoft.JSInterop;
 namespace MermaidJS.Blazor;
 
 /// <summary>
-/// Shows <see cref="SvgContent"/>; a click on a node raises <see cref="OnClick"/> with the node's id
-/// under the key "id".
+/// Shows <see cref="SvgContent"/>; a click on a node raises <see cref="OnClick"/> with the node's id,
+/// as the definition wrote it, under the key "id".
 /// </summary>
 public class MermaidDiagramSvgControl : ComponentBase, IAsyncDisposable
 {
@@ -44,7 +44,7 @@ public class MermaidDiagramSvgControl : ComponentBase, IAsyncDisposable
     }
 
     [JSInvokable]
-    public Task NodeClickedAsync(string id) => OnClick.InvokeAsync(new Dictionary<string, string> { ["id"] = id });
+    public Task NodeClickedAsync(string id) => OnClick.InvokeAsync(new Dictionary<string, string> { ["id"] = MermaidDiagramDraw.FromMermaiderId(id) });
 
     public async ValueTask DisposeAsync()
     {

@@ -13,9 +13,9 @@ public enum GraphContainment
     All = 7,
     // A lift car seen as one channel of displays.
     Channel = Car,
-    // The groupings the graph screens name: displays by ENET and lift-car subnet, by ENET alone,
-    // and the design collections.
-    Subnets = Bank | Channel,
+    // The groupings the graph screens name: displays by device group, ENET and lift-car subnet
+    // ("Organize by Device Groups"), by ENET alone, and the design collections.
+    Subnets = Bank | Group | Channel,
     Networks = Bank,
     Collections = Collection
 }

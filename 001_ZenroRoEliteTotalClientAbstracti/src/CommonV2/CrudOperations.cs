@@ -3,8 +3,8 @@ namespace ZenroRo.Elite.TotalClient.Abstractions.CommonV2;
 [Flags]
 public enum CrudOperations
 {
-    Create,
-    Update,
-    Delete,
+    Create = 1,
+    Update = 2,
+    Delete = 4,
     Insert = Create
 }

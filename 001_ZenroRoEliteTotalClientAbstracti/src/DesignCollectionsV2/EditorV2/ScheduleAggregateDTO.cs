@@ -58,7 +58,7 @@ public static class ScheduleAggregateDTOExtensions
     /// <returns></returns>
     public static DateTime[] GetFilteredDateRange(this ScheduleAggregateDTO scheduleAggregateDTO)
         => GetUnfilteredDateRange(scheduleAggregateDTO)
-            .Where(date => !IsDateValid(scheduleAggregateDTO, date))
+            .Where(date => IsDateValid(scheduleAggregateDTO, date))
             .ToArray();
         
 

@@ -127,22 +127,25 @@ public class Graph
 
     /// <summary>
     /// Each call copies into a new list, so callers get a snapshot that later changes do not
-    /// affect. These readers do not take the lock.
+    /// affect. These readers take the lock while copying.
     /// </summary>
-    public IReadOnlyList<Node> GetNodes() => Nodes.Values.ToList().AsReadOnly();
-    public IReadOnlyList<Edge> GetEdges() => GraphEdges.Values.ToList().AsReadOnly();
-    public IReadOnlyList<SubGraph> GetSubGraphs() => SubGraphs.Values.ToList().AsReadOnly();
+    public IReadOnlyList<Node> GetNodes() { lock (semaphore) { return Nodes.Values.ToList().AsReadOnly(); } }
+    public IReadOnlyList<Edge> GetEdges() { lock (semaphore) { return GraphEdges.Values.ToList().AsReadOnly(); } }
+    public IReadOnlyList<SubGraph> GetSubGraphs() { lock (semaphore) { return SubGraphs.Values.ToList().AsReadOnly(); } }
 
     /// <summary>
     /// Searches only Nodes, so a subgraph id returns null just like an unknown id.
     /// </summary>
     public Node? GetNodeOrDefault(DiagramUUID diagramUUID)
     {
-        if (!Nodes.TryGetValue(diagramUUID, out Node? node))
+        lock (semaphore)
         {
-            return null;
+            if (!Nodes.TryGetValue(diagramUUID, out Node? node))
+            {
+                return null;
+            }
+            return node;
         }
-        return node;
     }
 
     /// <summary>
@@ -150,10 +153,13 @@ public class Graph
     /// </summary>
     public Edge? GetEdgeOrDefault(DiagramUUID lNode, DiagramUUID rNode)
     {
-        if (!GraphEdges.TryGetValue((lNode,rNode), out Edge? edge))
+        lock (semaphore)
         {
-            return null;
+            if (!GraphEdges.TryGetValue((lNode,rNode), out Edge? edge))
+            {
+                return null;
+            }
+            return edge;
         }
-        return edge;
     }
 }

@@ -29,8 +29,9 @@ public record SubGraph : Node
 
 			if (!nodes.Contains(uuid))
 			{
-				// Only the local set is updated here; the shared SubGraphMap entry is not added.
+				// The local set and the shared SubGraphMap entry are both updated here.
 				_ = nodes.Add(uuid);
+				contextMUTEX.SubGraphMap[uuid] = DiagramUUID;
 			}
 		}
 	}

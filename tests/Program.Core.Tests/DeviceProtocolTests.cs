@@ -29,6 +29,14 @@ public class DeviceProtocolTests
     }
 
     [Fact]
+    public void Live_data_of_500_characters_is_compressed_into_one_chunk_marked_last_and_compressed()
+    {
+        var frames = new SshNetDisplayCommandBuilder().LiveData(3, new string('a', 500)).ToArray();
+
+        Assert.Equal(0xA0 | 3, Assert.Single(frames)[8]);
+    }
+
+    [Fact]
     public async Task Run_program_succeeds_only_on_the_bare_eleven_byte_reply_and_otherwise_reports_the_text()
     {
         using var ok = new ScriptedPeer(_ => Reply(0x05, ""));

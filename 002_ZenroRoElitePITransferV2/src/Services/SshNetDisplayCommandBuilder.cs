@@ -172,7 +172,7 @@ namespace ZenroRo.ElitePI.TransferV2.Services
                     // Upper bits of the flag byte mark position: 0x20 first chunk, 0x40 middle,
                     // 0x60 last uncompressed, 0xA0 last compressed. Line numbers up to 18 fit in
                     // the low five bits.
-                    if (i == 0)
+                    if (i == 0 && i + 200 < dataBytes.Length)
                     {
                         chunk[0] = (byte)(lineNumber | 0b00100000);
                     }
@@ -182,9 +182,9 @@ namespace ZenroRo.ElitePI.TransferV2.Services
                     }
                     else
                     {
-                        // Exactly 500 characters are compressed yet still marked 0x60 here,
-                        // because this test uses <= while compression uses >=.
-                        chunk[0] = (byte)(lineNumber | (data.Length <= 500 ? 0b01100000 : 0b10100000));
+                        // Marked 0x60 only when the text was not compressed, matching the
+                        // compression test above.
+                        chunk[0] = (byte)(lineNumber | (data.Length < 500 ? 0b01100000 : 0b10100000));
                     }
                     global::System.Array.Copy(dataBytes, i, chunk, 1, chunk.Length - 1);
                     i += chunk.Length - 1;

@@ -13,7 +13,15 @@ public class VideoProcessor : IDisposable
     public static async Task<VideoProcessor> CreateFromStreamAsync(Stream stream, string extension, CancellationToken cancellationToken)
     {
         var result = new VideoProcessor();
-        await result.InitializeAsyc(stream, extension, cancellationToken);
+        try
+        {
+            await result.InitializeAsyc(stream, extension, cancellationToken);
+        }
+        catch
+        {
+            result.Dispose();
+            throw;
+        }
         return result;
     }
 
@@ -23,7 +31,15 @@ public class VideoProcessor : IDisposable
         // The source file is only read to copy it into a temp file, so it is closed once
         // initialization returns.
         using var stream = File.Open(path, FileMode.Open, FileAccess.Read, FileShare.Read);
-        await result.InitializeAsyc(stream, Path.GetExtension(path), cancellationToken);
+        try
+        {
+            await result.InitializeAsyc(stream, Path.GetExtension(path), cancellationToken);
+        }
+        catch
+        {
+            result.Dispose();
+            throw;
+        }
         return result;
     }
 
@@ -97,7 +113,7 @@ public class VideoProcessor : IDisposable
                 args.ProcessId));
         };
 
-        await ffmpeg.Start();
+        await ffmpeg.Start(cancellationToken);
 
         // Closing the returned stream deletes its temp file; the stream is also tracked for
         // Dispose.
@@ -174,8 +190,9 @@ public class VideoProcessor : IDisposable
                 break;
             case OutputVideoFormats.WMV1_AVI:
                 exten = ".avi";
-                // This changes the stream object shared through InputMediaInfo, so later
-                // conversions from this processor reuse the wmv1 codec.
+                // A separate stream object is read so the one shared through InputMediaInfo keeps
+                // its original codec and bitrate for later conversions.
+                videoStream = (await FFmpeg.GetMediaInfo(this.inputfile.FileInfo.FullName, cancellationToken)).VideoStreams.First();
                 videoStream.SetBitrate(long.MaxValue).SetCodec(VideoCodec.wmv1);
                 break;
         }
@@ -207,7 +224,7 @@ public class VideoProcessor : IDisposable
 
         ffmpeg.Build();
 
-        await ffmpeg.Start();
+        await ffmpeg.Start(cancellationToken);
 
         var result = new OnEventStream(outputTempFile.FileInfo.Open(FileMode.Open, System.IO.FileAccess.Read, FileShare.Read), x =>
         {

@@ -52,7 +52,7 @@ namespace Xabe.FFmpeg
         IConversion UseMultiThread(bool multiThread);
         IConversion SetOutputFormat(Format format);
         string Build();
-        Task<IConversionResult> Start();
+        Task<IConversionResult> Start(CancellationToken cancellationToken);
     }
 
     /// <summary>
@@ -177,13 +177,14 @@ namespace Xabe.FFmpeg
 
         public string Build() => $"-i \"{streams.Single().Path}\" {OutputArguments} \"{output}\"";
 
-        public async Task<IConversionResult> Start()
+        public async Task<IConversionResult> Start(CancellationToken cancellationToken)
         {
             var input = streams.Single();
             var started = DateTime.UtcNow;
             var arguments = FFMpegArguments.FromFileInput(input.Path)
                 .OutputToFile(output!, overwrite, options => options.WithCustomArgument(OutputArguments))
-                .NotifyOnProgress((TimeSpan position) => OnProgress?.Invoke(this, new ConversionProgressEventArgs(position, input.Duration, Environment.ProcessId)));
+                .NotifyOnProgress((TimeSpan position) => OnProgress?.Invoke(this, new ConversionProgressEventArgs(position, input.Duration, Environment.ProcessId)))
+                .CancellableThrough(cancellationToken);
             if (!(await arguments.ProcessAsynchronously(throwOnError: true)).Success)
             {
                 throw new InvalidOperationException($"ffmpeg failed: {Build()}");

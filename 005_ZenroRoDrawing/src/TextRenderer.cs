@@ -158,6 +158,7 @@ namespace ZenroRo.Drawing
         /// </summary>
         private void ApplyTextEffect(SixLabors.ImageSharp.Image image, string text, TextEffect effect, Font font, TextEffect normalEffect, TextDecorations decorations)
         {
+            if (effect == null) { return; }
             var changedEffect = effect with { };
             MutateMe(image, text, changedEffect, font, decorations);
 
@@ -197,7 +198,7 @@ namespace ZenroRo.Drawing
                         changedEffect = changedEffect with { Color = newColorArgb };
                     }
 
-                    changedEffect = changedEffect with { OffsetX = changedEffect.OffsetX + nextStepX, OffsetY = changedEffect.OffsetY + nextStepY };
+                    changedEffect = changedEffect with { OffsetX = changedEffect.OffsetX + (currentStep <= to ? nextStepX : 0), OffsetY = changedEffect.OffsetY + (currentStep <= from ? nextStepY : 0) };
                     MutateMe(image, text, changedEffect, font, decorations);
                 }
             }

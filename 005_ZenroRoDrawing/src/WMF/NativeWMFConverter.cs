@@ -58,6 +58,7 @@ namespace ZenroRo.Drawing.WMF
 
             using var process = new Process { StartInfo = processStartInfo };
             process.Start();
+            var errorTask = process.StandardError.ReadToEndAsync();
 
             // Stdin must be closed after writing so convert sees end of input and produces output.
             using (var standardInput = process.StandardInput.BaseStream)
@@ -67,12 +68,12 @@ namespace ZenroRo.Drawing.WMF
 
             using (var memoryStream = new MemoryStream())
             {
-                // Stdout is drained fully before stderr is read. A large stderr output could fill
-                // its pipe while this waits on stdout.
+                // Stderr is read concurrently while stdout is drained, so neither pipe can fill
+                // and block the converter.
                 process.StandardOutput.BaseStream.CopyTo(memoryStream);
                 outputBytes = memoryStream.ToArray();
 
-                string error = process.StandardError.ReadToEnd();
+                string error = await errorTask;
                 await process.WaitForExitAsync(cancellationToken);
 
                 // Any text on stderr counts as failure, including warnings, even when PNG bytes

@@ -269,7 +269,7 @@ namespace ZenroRo.Drawing
                 else
                 {
                     if (cropX > 0) image.Mutate(x => x.Crop(new Rectangle(cropX, 0, width, height)));
-                    else image.Mutate(x => x.Pad(width, height, Color.Black));
+                    else image.Mutate(x => x.Pad(width, image.Height, Color.Black));
 
                     // When cropY is zero or less, Pad only grows the canvas to width by height; it
                     // does not crop any surplus.
@@ -522,11 +522,11 @@ namespace ZenroRo.Drawing
 
         public byte[] CreateColorOrTransparentImage(int width, int height, string? colorhex, float alpha)
         {
-            // A null colour becomes an empty string before parsing; the alpha is then applied to
-            // the parsed colour.
+            // A null colour gives a fully transparent background; otherwise the alpha is applied
+            // to the parsed colour.
             var bakclorstring = colorhex ?? "";
-            Color backgroundcolor = Color.ParseHex(bakclorstring);
-            backgroundcolor = backgroundcolor.WithAlpha(alpha);
+            Color backgroundcolor = colorhex == null ? Color.Transparent : Color.ParseHex(bakclorstring);
+            backgroundcolor = colorhex == null ? backgroundcolor : backgroundcolor.WithAlpha(alpha);
 
             using Image<Rgba32> destination = new(width, height);
             destination.Mutate(x => x.Fill(backgroundcolor));

@@ -80,7 +80,7 @@ namespace ZenroRo.ElitePI.DesignerV2
         {
             return new DemoProperties()
             {
-                FloorAccelerationTime = section.GetValueAsTimeSpanSingleOrDefault("FloorAcDcTime", FloorAcDcTimeDefault),
+                FloorAccelerationTime = TimeSpan.FromSeconds(section.GetValueAsInt32SingleOrDefault("FloorAcDcTime", (int)FloorAcDcTimeDefault.TotalSeconds)),
                 FloorRunTime = section.GetValueAsTimeSpanSingleOrDefault("FloorRunTime", FloorRunTimeDefault),
                 Floors = section.GetValueAsRawStringSingleOrDefault("ValidFloors", ValidFloorsDefault),
                 FloorStopTime = section.GetValueAsTimeSpanSingleOrDefault("FloorStopTime", FloorStopTimeDefault),

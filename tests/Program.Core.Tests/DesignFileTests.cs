@@ -114,6 +114,17 @@ public class DesignFileTests : IDisposable
     }
 
     [Fact]
+    public async Task The_floor_acceleration_time_reads_back_in_the_seconds_it_is_written_in()
+    {
+        var sections = await new IniFileParser(new MemoryStream(Encoding.Latin1.GetBytes("[Master]\r\nFloorAcDcTime=2\r\n"))).ReadSectionsAsync();
+
+        var demo = DemoProperties.Parse(sections[0]);
+
+        Assert.Equal(TimeSpan.FromSeconds(2), demo.FloorAccelerationTime);
+        Assert.Contains("FloorAcDcTime=2", demo.ToIni());
+    }
+
+    [Fact]
     public void Schedule_periods_and_fonts_read_and_write_the_design_file_format()
     {
         var (period, ordinal) = SchedulePeriod.Parse("01/01/2024,08:00,12/31/2030,17:30,62,10,1,3", new SchedulePeriod());

@@ -97,11 +97,17 @@ public class CollectionPublish : ComponentBase
         await base.OnAfterRenderAsync(firstRender);
     }
 
-    void HandleSelectedDevicesChanged(string[] uuids)
+    string[] fittingSelection = [];
+    string[] nonFittingSelection = [];
+
+    /// <summary>
+    /// Each list reports its whole selection, so the selection is the union of the two lists' latest
+    /// reports.
+    /// </summary>
+    void HandleSelectedDevicesChanged(string[] uuids, bool fitting)
     {
-        var list = selectedDeviceUUIDs.ToList();
-        list.AddRange(uuids);
-        selectedDeviceUUIDs = list.ToArray();
+        if (fitting) fittingSelection = uuids; else nonFittingSelection = uuids;
+        selectedDeviceUUIDs = fittingSelection.Union(nonFittingSelection).ToArray();
         StateHasChanged();
     }
 
@@ -207,7 +213,7 @@ public class CollectionPublish : ComponentBase
                 item.CloseComponent();
 
                 item.OpenComponent<DisplayDeviceList>(25);
-                item.AddComponentParameter(26, "OnSelectedItemsChanged", EventCallback.Factory.Create<string[]>(this, HandleSelectedDevicesChanged));
+                item.AddComponentParameter(26, "OnSelectedItemsChanged", EventCallback.Factory.Create<string[]>(this, uuids => HandleSelectedDevicesChanged(uuids, true)));
                 item.AddComponentParameter(27, "ShowToolBar", false);
                 // This filter and the one on the non-fitting list are exact complements. Every
                 // device appears in exactly one of the two lists.
@@ -239,7 +245,7 @@ public class CollectionPublish : ComponentBase
                 item.AddComponentParameter(42, "Alignment", (HorizontalAlignment?)HorizontalAlignment.Center);
                 // Shown as "Name (Code)".
                 item.AddAttribute(43, "ChildContent", (RenderFragment)(label =>
-                    label.AddContent(44, DesignCollectionDTOV2.DesignCollectionName + " (" + DesignCollectionDTOV2.DesignCollectionCode + ")")));
+                    label.AddContent(44, DesignCollectionDTOV2?.DesignCollectionName + " (" + DesignCollectionDTOV2?.DesignCollectionCode + ")")));
                 item.CloseComponent();
 
                 item.OpenComponent<DesignViewerComponent>(45);
@@ -262,7 +268,7 @@ public class CollectionPublish : ComponentBase
                 item.CloseComponent();
 
                 item.OpenComponent<DisplayDeviceList>(55);
-                item.AddComponentParameter(56, "OnSelectedItemsChanged", EventCallback.Factory.Create<string[]>(this, HandleSelectedDevicesChanged));
+                item.AddComponentParameter(56, "OnSelectedItemsChanged", EventCallback.Factory.Create<string[]>(this, uuids => HandleSelectedDevicesChanged(uuids, false)));
                 item.AddComponentParameter(57, "ShowToolBar", false);
                 // Complement of the fitting filter: devices whose resolution differs from the
                 // collection's.

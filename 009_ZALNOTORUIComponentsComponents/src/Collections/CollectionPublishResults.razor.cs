@@ -113,7 +113,7 @@ public class CollectionPublishResults : DataFetcherComponent<ValueList<Collectio
     /// Rebuilds one row per device whose UUID is in DeviceUUIDs; devices not in the list are
     /// dropped. A row's status, exception and publish task come from the previous snapshot with the
     /// same UUID, so a refetch keeps in-flight and finished results. A device whose current
-    /// collection is already this one is shown as Completed whatever the earlier status was.
+    /// collection is already this one is shown as Completed unless its publish is still pending or running.
     /// </summary>
     protected override async Task<ValueList<DesignPublishResultsModel>?> GetDataBackgroundAsync(CancellationToken cancellationToken)
     {
@@ -130,11 +130,23 @@ public class CollectionPublishResults : DataFetcherComponent<ValueList<Collectio
         // resolution. It decides whether the row goes to the normal section or the forced section.
         // A device with no current design gets DesignCollectionMiniDTOV2.Default so the Current
         // Design column always has a value.
-        return targetedData.Select(d => new DesignPublishResultsModel(d.DeviceName, d.DeviceCode, d.DesignCollectionMiniDTOV2 ?? DesignCollectionMiniDTOV2.Default, d.DeviceUUID, d.Resolution == DesignCollectionDTOV2.DesignCollectionResolution)
+        return targetedData.Select(d =>
         {
-            DesignPublishStatus = DesignCollectionUUID == d.DesignCollectionUUID ? DesignPublishStatus.Completed : dataLookup[d.DeviceUUID].Select(x => x.DesignPublishStatus).FirstOrDefault(),
-            Exception = dataLookup[d.DeviceUUID].Select(x => x.Exception).FirstOrDefault(),
-            PublishTask = dataLookup[d.DeviceUUID].Select(x => x.PublishTask).FirstOrDefault()
+            var previous = dataLookup[d.DeviceUUID].FirstOrDefault();
+            if (previous is { DesignPublishStatus: DesignPublishStatus.Pending or DesignPublishStatus.Running })
+            {
+                // An in-flight row keeps its instance so its publish keeps updating the shown row.
+                previous.Design = d.DesignCollectionMiniDTOV2 ?? DesignCollectionMiniDTOV2.Default;
+                previous.FittingResolution = d.Resolution == DesignCollectionDTOV2.DesignCollectionResolution;
+                return previous;
+            }
+
+            return new DesignPublishResultsModel(d.DeviceName, d.DeviceCode, d.DesignCollectionMiniDTOV2 ?? DesignCollectionMiniDTOV2.Default, d.DeviceUUID, d.Resolution == DesignCollectionDTOV2.DesignCollectionResolution)
+            {
+                DesignPublishStatus = DesignCollectionUUID == d.DesignCollectionUUID ? DesignPublishStatus.Completed : dataLookup[d.DeviceUUID].Select(x => x.DesignPublishStatus).FirstOrDefault(),
+                Exception = dataLookup[d.DeviceUUID].Select(x => x.Exception).FirstOrDefault(),
+                PublishTask = dataLookup[d.DeviceUUID].Select(x => x.PublishTask).FirstOrDefault()
+            };
         }).ToArray();
     }
 
@@ -378,7 +390,7 @@ public class CollectionPublishResults : DataFetcherComponent<ValueList<Collectio
                 item.OpenElement(4, "div");
                 item.OpenComponent<FluentLabel>(5);
                 item.AddComponentParameter(6, "Alignment", (HorizontalAlignment?)HorizontalAlignment.Center);
-                item.AddAttribute(7, "ChildContent", (RenderFragment)(label => label.AddContent(8, $"{DesignCollectionDTOV2.DesignCollectionName} ({DesignCollectionDTOV2.DesignCollectionCode})")));
+                item.AddAttribute(7, "ChildContent", (RenderFragment)(label => label.AddContent(8, $"{DesignCollectionDTOV2?.DesignCollectionName} ({DesignCollectionDTOV2?.DesignCollectionCode})")));
                 item.CloseComponent();
                 item.OpenComponent<DesignViewerComponent>(9);
                 item.AddComponentParameter(10, "Design", DesignDTOV2);

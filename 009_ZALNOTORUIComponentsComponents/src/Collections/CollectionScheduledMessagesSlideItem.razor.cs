@@ -85,7 +85,7 @@ public class CollectionSlideItem : ComponentBase
         // after the removal request.
         if (!result.Cancelled)
         {
-            this.designCollectionEditorServiceV2!.RemoveMessagesAsync([Item!]);
+            await this.designCollectionEditorServiceV2!.RemoveMessagesAsync([Item!]);
             await OnItemDeleted.InvokeAsync(true);
         }
     }

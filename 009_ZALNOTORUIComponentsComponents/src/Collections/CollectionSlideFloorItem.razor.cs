@@ -92,10 +92,9 @@ namespace ZALNOTOR.UI.Components.Components.Collections
             // leaves the message in place.
             if (!resultcost.Cancelled)
             {
-                // The removal task is discarded rather than awaited, so OnItemDeleted fires as
-                // soon as the call starts and the parent is told about the deletion before the
-                // removal finishes.
-                _ = DesignCollectionEditorServiceV2.RemoveMessagesAsync([(IDesignControlMessageCompositeKey)Item]);
+                // The removal task is awaited, so OnItemDeleted fires only after the removal
+                // finishes and the parent is told about the deletion once it is done.
+                await DesignCollectionEditorServiceV2.RemoveMessagesAsync([(IDesignControlMessageCompositeKey)Item]);
                 // The callback always passes true, since this path runs only after a confirmed
                 // delete.
                 await OnItemDeleted.InvokeAsync(true);

@@ -46,6 +46,8 @@ namespace ZALNOTOR.UI.Components.Components.Collections
 
         private ValueList<ScheduledMessageDTOV2> _scheduledItems = new ValueList<ScheduledMessageDTOV2>();
         private ValueList<FloorMessageDTOV2> _floorItems = new ValueList<FloorMessageDTOV2>();
+        private ValueList<ScheduledMessageDTOV2> _lastScheduledItems = new ValueList<ScheduledMessageDTOV2>();
+        private ValueList<FloorMessageDTOV2> _lastFloorItems = new ValueList<FloorMessageDTOV2>();
 
         private Task ChangePageToFloorLandingMessages(MouseEventArgs mouseEventArgs)
         {
@@ -68,9 +70,9 @@ namespace ZALNOTOR.UI.Components.Components.Collections
         protected override Task OnParametersSetAsync()
         {
             // Rebuilds the local lists only when the scheduled or floor items in Items differ in
-            // order or content from the copies held here, so a parent re-render with the same
+            // order or content from those last received from the parent, so a parent re-render with the same
             // items keeps the current order. SequenceEqual uses each item's default equality.
-            if(!(Items.OfType<ScheduledMessageDTOV2>().SequenceEqual(_scheduledItems)) || !(Items.OfType<FloorMessageDTOV2>().SequenceEqual(_floorItems)))
+            if(!(Items.OfType<ScheduledMessageDTOV2>().SequenceEqual(_lastScheduledItems)) || !(Items.OfType<FloorMessageDTOV2>().SequenceEqual(_lastFloorItems)))
             {    
                 _scheduledItems.Clear();
                 _floorItems.Clear();
@@ -79,6 +81,8 @@ namespace ZALNOTOR.UI.Components.Components.Collections
                 // reorder here does not change the parent's collection.
                 _scheduledItems = Items.OfType<ScheduledMessageDTOV2>().ToList();
                 _floorItems = Items.OfType<FloorMessageDTOV2>().ToList();
+                _lastScheduledItems = Items.OfType<ScheduledMessageDTOV2>().ToList();
+                _lastFloorItems = Items.OfType<FloorMessageDTOV2>().ToList();
             }    
 
             return base.OnParametersSetAsync();

@@ -65,7 +65,7 @@ public class EditStreamingDialog : ComponentBase, IDialogContentComponent<Messag
         await base.OnInitializedAsync();
     }
 
-    private readonly string[] validschemes = ["rtmp", "rtsp", "hls"];
+    private readonly string[] validschemes = ["rtmp", "rtsp", "hls", "http", "https"];
     private void HandleValidationRequested(object? sender, ValidationRequestedEventArgs e)
     {
         // Clearing first stops a message from an earlier attempt from staying once the address has

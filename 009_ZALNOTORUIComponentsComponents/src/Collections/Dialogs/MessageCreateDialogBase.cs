@@ -63,6 +63,7 @@ public abstract class MessageCreateDialogBase : ComponentBase, IDialogContentCom
     protected float placeholderAlphaHex = 1.0f;
     private string? centerURL;
     private string? fillScreenURL;
+    private FileStream? tempFileStream;
 
     protected override async Task OnInitializedAsync()
     {
@@ -222,6 +223,7 @@ public abstract class MessageCreateDialogBase : ComponentBase, IDialogContentCom
 
     public void Dispose()
     {
+        tempFileStream?.Dispose();
     }
 
     protected async Task OnFileUploadedAsync(FluentInputFileEventArgs file)
@@ -232,8 +234,12 @@ public abstract class MessageCreateDialogBase : ComponentBase, IDialogContentCom
         // The original file name is appended to the temp path so its extension survives. For
         // example, a temp file ending "tmp1A.tmp" plus "clip.mp4" still gives ".mp4" from
         // Path.GetExtension.
-        string tempFilePath = Path.GetTempFileName() + Path.GetFileName(file.Name);
-        FileStream fs = new FileStream(tempFilePath, FileMode.Create);
+        string tempBasePath = Path.GetTempFileName();
+        File.Delete(tempBasePath);
+        string tempFilePath = tempBasePath + Path.GetFileName(file.Name);
+        tempFileStream?.Dispose();
+        FileStream fs = new FileStream(tempFilePath, new FileStreamOptions { Mode = FileMode.Create, Access = FileAccess.ReadWrite, Options = FileOptions.DeleteOnClose });
+        tempFileStream = fs;
 
         await file.Stream!.CopyToAsync(fs);
 

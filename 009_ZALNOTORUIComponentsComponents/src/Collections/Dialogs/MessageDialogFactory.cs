@@ -218,10 +218,13 @@ public class MessageDialogFactory(
         if (cedr.Data != null && !result.Cancelled)
         {
             // When the media has no parameter list, a new one is made holding just the edited
-            // address, so the index-0 write below always has a slot. An existing list keeps its
+            // address. An empty list gets the address added. An existing list keeps its
             // other entries and only its first is replaced.
             var mediaParameters = streamingMedia.MediaParameters ?? new ValueList<string> {cedr.Data.ElitePath};
-            mediaParameters[0] = cedr.Data.ElitePath;
+            if (mediaParameters.Any())
+                mediaParameters[0] = cedr.Data.ElitePath;
+            else
+                mediaParameters.Add(cedr.Data.ElitePath);
 
             // The key's runtime type picks the save path. A key that is neither a scheduled nor a
             // floor message is not saved, but the dialog result is still returned.

@@ -49,16 +49,17 @@ public class MessageRenameDialog : ComponentBase, IDialogContentComponent<Messag
   {
     // The extension is kept apart so the user edits only the core name, and it is added back
     // unchanged on save.
-    ext = Path.GetExtension(Content.ElitePath);
-    // Strips surrounding quotes and a leading '~', then cuts the extension using an index taken
-    // from the untrimmed path; TrimEnd('.') removes the dot left over. Example: "~report.msg"
-    // gives ext ".msg" and index 7, the trimmed "report.msg" cut to 7 chars is "report.", and the
-    // result is "report".
-    originalNameCore = Content.ElitePath
+    var trimmedPath = Content.ElitePath
       .TrimStart('"')
       .TrimEnd('"')
-      .TrimStart('~')
-      .Substring(0, Content.ElitePath.LastIndexOf(ext))
+      .TrimStart('~');
+    ext = Path.GetExtension(trimmedPath);
+    // Strips surrounding quotes and a leading '~', then cuts the extension using an index taken
+    // from the trimmed path; TrimEnd('.') removes any trailing dot. Example: "~report.msg"
+    // gives ext ".msg" and index 6, the trimmed "report.msg" cut to 6 chars is "report", and the
+    // result is "report".
+    originalNameCore = trimmedPath
+      .Substring(0, trimmedPath.LastIndexOf(ext))
       .TrimEnd('.');
 
     Model = new()

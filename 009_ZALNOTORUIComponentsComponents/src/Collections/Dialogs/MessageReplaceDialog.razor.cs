@@ -49,6 +49,8 @@ public partial class MessageReplaceDialog : ComponentBase, IDialogContentCompone
 
     private FluentInputFile? myFileByStream;
 
+    private FileStream? tempFileStream;
+
 
     private int? progressPercent = null;
     private int? conversionPercent = null;
@@ -249,7 +251,8 @@ public partial class MessageReplaceDialog : ComponentBase, IDialogContentCompone
 
     public void Dispose()
     {
-
+        tempFileStream?.Dispose();
+        tempFileStream = null;
     }
 
     private async Task OnFileUploadedAsync(FluentInputFileEventArgs file)
@@ -268,10 +271,20 @@ public partial class MessageReplaceDialog : ComponentBase, IDialogContentCompone
         // GetTempFileName creates an empty temp file. The original file name is appended to that
         // path, so a second, separate file is written and its extension comes from the picked
         // file.
-        var localFile = Path.GetTempFileName() + Path.GetFileName(file.Name);
+        var tempPath = Path.GetTempFileName();
+        var localFile = tempPath + Path.GetFileName(file.Name);
 
-        // The FileStream is kept open as Model.NewFileStream and is closed only in SaveAsync.
-        var fs = new FileStream(localFile, FileMode.Create);
+        // The FileStream is kept open as Model.NewFileStream until SaveAsync, a new pick or
+        // Dispose closes it, and the file is deleted when it closes.
+        tempFileStream?.Dispose();
+        var fs = new FileStream(localFile, new FileStreamOptions
+        {
+            Mode = FileMode.Create,
+            Access = FileAccess.ReadWrite,
+            Options = FileOptions.DeleteOnClose,
+        });
+        tempFileStream = fs;
+        File.Delete(tempPath);
         await file.Stream.CopyToAsync(fs);
         await file.Stream.DisposeAsync();
 

@@ -98,8 +98,8 @@ namespace ZALNOTOR.UI.Components.Components.Collections.Dialogs.Schedules
                 {
                     Items.Clear();
                 }
-                // Blocks on the callback because a property setter cannot be awaited.
-                OnItemsChanged(new() { Value = Items }).GetAwaiter().GetResult();
+                // Starts the callback without waiting on it because a property setter cannot be awaited.
+                _ = OnItemsChanged(new() { Value = Items });
             }
         }
 

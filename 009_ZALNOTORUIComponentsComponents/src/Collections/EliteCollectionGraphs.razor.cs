@@ -102,7 +102,7 @@ namespace ZALNOTOR.UI.Components.Components.Collections
                 if(graph != null)
                 {
                      // If no node matches, nothing happens and the page stays where it is.
-                     var n = graph?.GetNodes().Where(n => n is CollectionNode && n.DiagramUUID.UUID == nodeID).FirstOrDefault();
+                     var n = graph?.GetNodes().Where(n => (n is CollectionNode || n is ENetNode) && n.DiagramUUID.UUID == nodeID).FirstOrDefault();
                      if(n != null)
                      {
                         CollectionNode? cn = n as CollectionNode;

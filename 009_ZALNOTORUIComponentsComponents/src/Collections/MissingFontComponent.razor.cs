@@ -59,7 +59,7 @@ public class MissingFontComponent : ComponentBase
         // user's name and extension while the path stays unique.
         var path = Path.GetTempFileName() + Path.GetFileName(file.Name);
         var fileName = file.Name;
-        var fs = new FileStream(path, FileMode.Create);
+        await using var fs = new FileStream(path, FileMode.Create);
         await file.Stream.CopyToAsync(fs);
         await file.Stream.DisposeAsync();
         // Rewind after the copy so the upload reads the file from the beginning.

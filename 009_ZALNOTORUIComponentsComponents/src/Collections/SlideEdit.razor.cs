@@ -224,7 +224,7 @@ public class SlideEdit: DataFetcherComponent<SlideEdit.SlideDetailDTO>
                 {
                     // Only the extension changes; the name without its extension is kept. For
                     // example, slide1.png becomes slide1.tga.
-                    var innerfilename = PlatformSanitizer.GetFileNameWithoutExtension(targetpath);
+                    var innerfilename = Path.ChangeExtension(targetpath, null);
 
                     targetpath = innerfilename + tga_ext_with_dot;
                     // The content is renamed to the new extension before uploading so the new
@@ -252,7 +252,7 @@ public class SlideEdit: DataFetcherComponent<SlideEdit.SlideDetailDTO>
                 // rename if needed
                 if (false == model.inputMedia.MediaExt.Equals(".jpg", StringComparison.OrdinalIgnoreCase))
                 {
-                    var innerfilename = PlatformSanitizer.GetFileNameWithoutExtension(targetpath);
+                    var innerfilename = Path.ChangeExtension(targetpath, null);
 
                     targetpath = innerfilename + ".jpg";
                     // Same order as the TGA branch: rename first, then upload using the key the

@@ -55,8 +55,8 @@ public partial class DesignViewerComponent : ComponentBase
 			}
 
 
-			//Ensure that the new value is one of the selectable components
-			if (value is not null)
+			//Ensure that the new value is one of the selectable components once the list has been built
+			if (value is not null && lastdesign is not null)
 			{
 				// Equality here is record value equality, so an equal copy of a listed selector is
 				// accepted too.

@@ -138,14 +138,18 @@ public class SvgMessageViewer : ComponentBase
     }
 
     /// <summary>
-    /// The text preview is set only when the message has text; otherwise the previous value stays
-    /// and is still rendered.
+    /// The text preview is set only when the message has text; otherwise it is cleared so nothing
+    /// is rendered.
     /// </summary>
     private void SetTextClipPath()
     {
         if (Message.Text.Count > 0)
         {
             textimagesrc = Message.PreviewTextURL;
+        }
+        else
+        {
+            textimagesrc = string.Empty;
         }
     }
 

@@ -111,9 +111,8 @@ namespace ZALNOTOR.UI.Components.Components.Controls
 					__builder.AddAttribute(11, "loop", "loop");
 					__builder.AddAttribute(12, "muted", "muted");
 					__builder.OpenElement(13, "source");
-					// The video and image sources come from the control's preview media, not from
-					// the message's own media.
-					__builder.AddAttribute(14, "src", eliteNavigationService.GetDesignCollectionMedia(Control.PreviewMedia.MediaUUID));
+					// The video and image sources come from the message's own media.
+					__builder.AddAttribute(14, "src", backgroundimagesrc);
 					__builder.CloseElement(); // Close source element
 					__builder.AddMarkupContent(15, "\r\n\t\t\t\tYour browser does not support HTML video.\r\n\t\t\t");
 					__builder.CloseElement(); // Close video element
@@ -143,7 +142,7 @@ namespace ZALNOTOR.UI.Components.Components.Controls
 				{
 					__builder.OpenElement(27, "g");
 					__builder.OpenElement(28, "image");
-					__builder.AddAttribute(29, "href", eliteNavigationService.GetDesignCollectionMedia(Control.PreviewMedia.MediaUUID));
+					__builder.AddAttribute(29, "href", backgroundimagesrc);
 					__builder.AddAttribute(30, "width", Control.Location.Width);
 					__builder.AddAttribute(31, "height", Control.Location.Height);
 

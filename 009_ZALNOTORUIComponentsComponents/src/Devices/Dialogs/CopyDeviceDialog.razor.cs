@@ -86,10 +86,11 @@ public partial class CopyDeviceDialog: ComponentBase, IDialogContentComponent<De
         // The suffix starts at 1 and rises by one for each selected device.
         int suffix = 1;
         foreach (var item in SelectedItems) {
+            var itemSuffix = suffix;
             tasks.Add(_deviceService.UpdateDeviceAsync(item.DeviceUUID, x => {
                 x.DeviceNotes = Content.DeviceNotes;
                 x.DeviceCode = Content.DeviceCode;
-                x.DeviceName = $"{Content.DeviceName}_{suffix}";
+                x.DeviceName = $"{Content.DeviceName}_{itemSuffix}";
                 x.DeviceGroupUUID = Content.DeviceGroupUUID;
                 // ToArray gives each target its own tag array rather than the source's sequence.
                 x.DeviceTags = Content.DeviceTags.ToArray();

@@ -144,7 +144,7 @@ public partial class DisplayDeviceDetail : DataFetcherComponent<DeviceDTOV2>
 
         _ = editResult.Data;
 
-        _ = InvokeAsync(ManualRefreshDataAsync);
+        _ = InvokeAsync(base.ManualRefreshDataAsync);
     }
 #endif
 

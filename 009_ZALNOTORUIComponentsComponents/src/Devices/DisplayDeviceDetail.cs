@@ -122,7 +122,7 @@ namespace ZALNOTOR.UI.Components.Components.Devices
                 RemoteSendDataTask = deviceService.SendRemoteRefreshAsync(Model, token);
                 // The continuation is not awaited, so SendData returns at once and the outcome is
                 // reported later through a message bar rather than to the click handler.
-                RemoteSendDataTask.ContinueWith(async task =>
+                RemoteSendDataTask.ContinueWith(task => InvokeAsync(() =>
                 {
                     // A faulted task carries its exception here; it is logged and shown, so the
                     // fault is treated as handled.
@@ -159,7 +159,8 @@ namespace ZALNOTOR.UI.Components.Components.Devices
                             });
                         }
                     }
-                }, TaskScheduler.Current);
+                    StateHasChanged();
+                }), TaskScheduler.Current);
             }
             else
             {
@@ -180,7 +181,7 @@ namespace ZALNOTOR.UI.Components.Components.Devices
                 // Stored before the continuation is attached so the update button's Loading flag
                 // reflects the running request.
                 RemoteUpdateTask = deviceService.UpdateRemoteDeviceAsync(Model, token);
-                RemoteUpdateTask.ContinueWith(async task =>
+                RemoteUpdateTask.ContinueWith(task => InvokeAsync(() =>
                 {
                     if (task.Exception != null)
                     {
@@ -217,7 +218,8 @@ namespace ZALNOTOR.UI.Components.Components.Devices
                             });
                         }
                     }
-                }, TaskScheduler.Current);
+                    StateHasChanged();
+                }), TaskScheduler.Current);
             }
             else
             {

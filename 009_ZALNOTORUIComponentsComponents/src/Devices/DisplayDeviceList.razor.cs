@@ -851,7 +851,6 @@ namespace ZALNOTOR.UI.Components.Components.Devices
 			builder.AddComponentParameter(sequence + 9, "ValueChanged", EventCallback.Factory.Create<string>(this, (string newValue) =>
 			{
 				setValue(newValue);
-				setValue(string.Empty);
 			}));
 			builder.AddComponentParameter(sequence + 10, "ValueExpression", valueExpression);
 			builder.CloseComponent();

@@ -89,15 +89,22 @@ public partial class EliteDeviceGraphs : ComponentBase, IDisposable
 
         // True groups by subnet, false by network.
         var networkContainment = UseGroups == true ? GraphContainment.Subnets : GraphContainment.Networks;
+        var token = cancelRender.Token;
 
-        graph = await graphService.GetDeviceGraphAsync(filter, networkContainment, cancelRender.Token);
+        var fetched = await graphService.GetDeviceGraphAsync(filter, networkContainment, token);
+        if (token.IsCancellationRequested)
+            return;
+        graph = fetched;
 
         var sb = new StringBuilder();
         var mr = new MermaidRenderer();
         mr.RenderGraph(sb, graph);
         Definition = sb.ToString();
 
-        SvgContent = await mermaidDiagramDraw.GetSVG(Definition, cancelRender.Token);
+        var svg = await mermaidDiagramDraw.GetSVG(Definition, token);
+        if (token.IsCancellationRequested)
+            return;
+        SvgContent = svg;
 
         IsLoading = false;
         sw.Stop();

@@ -208,6 +208,12 @@ public class UpdateHardware : DataFetcherComponent<ValueList<UpdateHardware.Mode
             source = source.Where(c => c.DeviceListModel.IPAddress.Contains(iPFilter, StringComparison.CurrentCultureIgnoreCase));
         }
 
+        var statuses = _deviceStatusFilterCopy;
+        if (source is not null && statuses is { Count: > 0 })
+        {
+            source = source.Where(c => statuses.Contains(c.DeviceListModel.DeviceStatus));
+        }
+
         // A null source yields an empty query, so the grid always gets a non-null Items value.
         return source ?? Enumerable.Empty<ModelWrapper>().AsQueryable();
     }
@@ -629,7 +635,6 @@ public class UpdateHardware : DataFetcherComponent<ValueList<UpdateHardware.Mode
         builder.AddComponentParameter(9, "ValueChanged", EventCallback.Factory.Create<string>(this, newValue =>
         {
             setValue(newValue);
-            setValue(string.Empty);
         }));
         builder.AddComponentParameter(10, "ValueExpression", valueExpression);
         builder.CloseComponent();

@@ -144,6 +144,7 @@ public class DiscoveryList : DataFetcherComponent<ValueList<DiscoveryList.ModelW
         if (disposing)
         {
             columnLayoutManager.SomethingChanged -= ColumnLayoutManager_SomethingChanged;
+            scanningService.ScanJobContentChanged -= ScanJobService_ScanJobContentChanged;
         }
         base.Dispose(disposing);
     }
@@ -445,7 +446,6 @@ public class DiscoveryList : DataFetcherComponent<ValueList<DiscoveryList.ModelW
         builder.AddComponentParameter(9, "ValueChanged", EventCallback.Factory.Create<string>(this, value =>
         {
             setValue(value);
-            setValue(string.Empty);
         }));
         builder.AddComponentParameter(10, "ValueExpression", valueExpression);
         builder.CloseComponent();

@@ -109,7 +109,7 @@ namespace ZALNOTOR.UI.Components.Components.ElitePlus
 				await SubscriptionService.RemoveSubscriptionsAsync(new string[] { data.SubscriptionDetailsHeader.SubscriptionUUID }, CancellationToken.None);
 
 				// Return to previous page
-				NavigationManager.NavigateTo(NavigationService.GetAreaHistoryList("ScanReports"));
+				NavigationManager.NavigateTo(NavigationService.GetAreaList("EPlusSubs"));
 			}
 		}
 

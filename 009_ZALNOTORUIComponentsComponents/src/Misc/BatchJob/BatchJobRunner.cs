@@ -204,6 +204,7 @@ namespace ZALNOTOR.UI.Components.Components.Misc.BatchJob
         protected async Task DoBatchJobForItem(ResultModel item)
         {
             var cts = new CancellationTokenSource();
+            runningTable[item.UUID] = true;
             // A second run for the same UUID replaces the entry here. Cancel then only reaches the
             // newer run.
             perDeviceCts[item.UUID] = cts;

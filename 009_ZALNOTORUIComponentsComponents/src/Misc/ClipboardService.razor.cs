@@ -32,7 +32,11 @@ public class ClipboardService : ComponentBase, ZenroRo.Elite.TotalClient.Abstrac
     /// <summary>
     /// The function name is resolved from the browser's global scope, not from the imported module.
     /// </summary>
-    public async Task<string> ReadTextAsync() => await (await this.JSRuntime.InvokeAsync<IJSObjectReference>("import", JAVASCRIPT_FILE)).InvokeAsync<string>("navigator.clipboard.readText");
+    public async Task<string> ReadTextAsync()
+    {
+        _ = await this.JSRuntime.InvokeAsync<IJSObjectReference>("import", JAVASCRIPT_FILE);
+        return await this.JSRuntime.InvokeAsync<string>("navigator.clipboard.readText");
+    }
 
     public async Task WriteTextAsync(string text)
     {

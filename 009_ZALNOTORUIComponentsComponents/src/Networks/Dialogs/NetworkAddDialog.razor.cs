@@ -175,7 +175,13 @@ public class NetworkAddDialog :
         {
             // Manual ports are a comma-separated list, so "22,80,443" becomes [22, 80, 443].
             // ushort.Parse accepts leading and trailing spaces, so "22, 80" gives the same values
-            // as "22,80".
+            // as "22,80". A list that does not parse is refused with a message.
+            if (Model.NewRange.Split(",").Any(x => !ushort.TryParse(x, out _)))
+            {
+                messageStore.Add(() => Model.NewRange, "Invalid port list.");
+                editContext.NotifyValidationStateChanged();
+                return;
+            }
             tempPorts = Model.NewRange.Split(",").Select(x => ushort.Parse(x)).ToArray();
         }
         else if (Model.NewAutoPorts)

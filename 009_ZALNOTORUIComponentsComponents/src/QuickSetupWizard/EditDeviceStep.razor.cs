@@ -169,6 +169,7 @@ public class EditDeviceStep : DataFetcherComponent<ValueList<EditDeviceStep.Devi
                     cell.AddAttribute(29, "ChildContent", (RenderFragment)(label => label.AddContent(30, context.main.DeviceName)));
                     cell.CloseComponent();
                 }));
+                columns.AddComponentParameter(31, "SortBy", sortMaker(x => x.main.DeviceName));
                 columns.CloseComponent();
             }));
             content.CloseComponent();

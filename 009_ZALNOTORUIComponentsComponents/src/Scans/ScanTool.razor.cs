@@ -250,7 +250,6 @@ public class ScanTool : ComponentBase, IDisposable, IDialogContentComponent
                     var portstext = string.Join(",", portinfobatch.Select(x => x.Port).ToArray());
                     await this.Notifications.PushNotificationAsync($"An error occurred during the registe {portstext}", MessageTypes.Error, CancellationToken.None);
                     Logger.LogError(ex, "An error occurred during the register");
-                    throw;
                 }
             }
         }

@@ -24,7 +24,7 @@ public partial class UploadCollectionButton : ComponentBase
     private bool Hidden { get; set; } = true;
 
     /// <summary>
-    /// Only files the browser reports with this exact zip MIME type are accepted. The content type
+    /// Files the browser reports with this zip MIME type or with application/zip are accepted. The content type
     /// comes from the browser, so some zip files may carry a different value.
     /// </summary>
     private readonly string mimeType = "application/x-zip-compressed";
@@ -93,7 +93,7 @@ public partial class UploadCollectionButton : ComponentBase
         }
 
         // A missing file and a wrong file type both show the same error dialog.
-        if (selectedFile.ContentType != mimeType)
+        if (selectedFile.ContentType != mimeType && selectedFile.ContentType != "application/zip")
         {
             Logger.LogWarning("Invalid file type.");
             ShowDialogBox();

@@ -88,9 +88,10 @@ public partial class EditPasswordDialog : IDialogContentComponent<IdentityUserDT
             return;
         }
 
+        IdentityUserDTO? updated;
         try
         {
-            Content = await IDService!.UpdateUserPasswordAsync(Content!.Id, this.Model.Password, CancellationToken.None);
+            updated = await IDService!.UpdateUserPasswordAsync(Content!.Id, this.Model.Password, CancellationToken.None);
         }
         catch (UserUpdateFailedException ex)
         {
@@ -98,8 +99,9 @@ public partial class EditPasswordDialog : IDialogContentComponent<IdentityUserDT
             return;
         }
         // The dialog closes only when the service returns a user; a null result leaves it open.
-        if(this.Content is not null)
+        if(updated is not null)
         {
+            Content = updated;
             await this.Dialog!.CloseAsync(Content);
         }
     }

@@ -91,6 +91,7 @@ public class EditUserDialog : ComponentBase, IDisposable, IDialogContentComponen
                 // An empty field name attaches the exception text to the model as a whole, so it
                 // appears in the validation summary rather than under a single field.
                 messageStore?.Add(new FieldIdentifier(Model, string.Empty), e.Message);
+                editContext.NotifyValidationStateChanged();
             }
         }
     }

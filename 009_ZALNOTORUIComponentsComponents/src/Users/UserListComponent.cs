@@ -110,6 +110,8 @@ namespace ZALNOTOR.UI.Components.Components.Users
                     EmailConfirmed = x.EmailConfirmed,
                     PhoneNumber = x.PhoneNumber,
                     LockoutEnabled = x.LockoutEnabled,
+                    LockoutEnd = x.LockoutEnd,
+                    AccessFailedCount = x.AccessFailedCount,
                     Roles = x.Roles
                 };
             }).ToList();

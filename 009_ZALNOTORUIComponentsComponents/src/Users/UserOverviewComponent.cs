@@ -98,7 +98,7 @@ public class UserOverviewComponent
                 gridBuilder.AddAttribute(8, "ChildContent", (RenderFragment)(itemBuilder =>
                     BuildOverviewWidget(
                         itemBuilder,
-                        _data.Where(n => n.LockoutEnabled).Count().ToString("N0"),
+                        _data.Where(n => n.LockoutEnabled && n.LockoutEnd > DateTimeOffset.UtcNow).Count().ToString("N0"),
                         "Users locked",
                         new Size24.PersonLock())));
                 gridBuilder.CloseComponent();

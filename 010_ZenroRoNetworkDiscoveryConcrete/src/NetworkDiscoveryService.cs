@@ -187,6 +187,7 @@ public class NetworkDiscoveryService : BackgroundService, INetworkDiscoveryServi
                     catch (Exception ex)
                     {
                         logger.LogWarning(ex, "FindMikrotikNeighbors");
+                        throw;
                     }
 
                 }, stoppingToken);

@@ -67,14 +67,15 @@ namespace ZenroRo.Web.Tools.Paint
                using (MemoryStream tempms = new MemoryStream()) {
                     foreach (var k in keys)
                    {
-                        // A failed chunk is logged and skipped, so the bytes handed on can be
-                        // incomplete without the host being told.
+                        // A failed chunk is logged and the error is passed on, so incomplete
+                        // bytes are never handed on.
                         try {
                             byte[] finalFileChunk = await this.module.InvokeAsync<byte[]>("getByteChucks", k);
                             tempms.Write(finalFileChunk, 0, finalFileChunk.Length);
                         }
                         catch (Exception ex) {
                             Console.WriteLine(ex.Message);
+                            throw;
                         }
                    }
 
@@ -106,6 +107,7 @@ namespace ZenroRo.Web.Tools.Paint
                         }
                         catch (Exception ex) {
                             Console.WriteLine(ex.Message);
+                            throw;
                         }
                    }
 

@@ -323,13 +323,13 @@ namespace ZALNOTOR.ControlPanel.Concrete
             return task;
         }
 
-        public Task ResetAndCreateSecurityDBAsync(CancellationToken cancellationToken)
+        public async Task ResetAndCreateSecurityDBAsync(CancellationToken cancellationToken)
         {
-            StopServiceAsync(cancellationToken);
+            await StopServiceAsync(cancellationToken);
 
             Task task = _identityInformationControlPanelServiceV2.ResetSecurityDBAsync(cancellationToken);
-            task.ContinueWith((_) => StartServiceAsync(cancellationToken));
-            return task;
+            await task;
+            await StartServiceAsync(cancellationToken);
         }
 
         public (string?, string?, string[] roles) GetAdminInformation()

@@ -23,6 +23,7 @@ namespace ZALNOTOR.UI.Pages.Components.Breadcrumbs
         /// <summary>
         /// Identifier of the device group whose details are linked
         /// </summary>
+        [Parameter]
         public string DeviceGroupUUID { get; set; }
         protected override void BuildRenderTree(RenderTreeBuilder __builder)
         {

@@ -11,8 +11,10 @@ namespace ZALNOTOR.UI.Pages.Shared
             // Re-renders only when the value actually changes; the comparison must precede the
             // assignment.
             if (DisableInteractiveElements != val)
+            {
+                DisableInteractiveElements = val;
                 InvokeAsync(StateHasChanged);
-            DisableInteractiveElements = val;
+            }
         }
 
     }

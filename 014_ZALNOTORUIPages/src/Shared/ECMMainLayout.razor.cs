@@ -22,7 +22,7 @@ namespace ZALNOTOR.UI.Pages.Shared;
 /// Page frame for the app: header, collapsible menu, content area with an optional aside, and
 /// footer. Subscribes to navigation and global-state events, which DisposeAsync removes again.
 /// </summary>
-public class ECMMainLayout : ECMLayoutComponentBase
+public class ECMMainLayout : ECMLayoutComponentBase, IAsyncDisposable
 {
     [Inject]
     private NavigationManager NavigationManager { get; set; } = default!;

@@ -31,7 +31,13 @@ namespace ZALNOTOR.UI.Pages.Shared
             {
                 var path = $"./_content/{Assembly.GetExecutingAssembly().GetName().Name}/PageSettings.json";
 
-                return JsonSerializer.Deserialize<Dictionary<string, HelpDataJson?>>(await StaticAssetService.GetAsync(path, true) ?? string.Empty) ?? [];
+                var content = await StaticAssetService.GetAsync(path, true);
+                if (string.IsNullOrWhiteSpace(content))
+                {
+                    return [];
+                }
+
+                return JsonSerializer.Deserialize<Dictionary<string, HelpDataJson?>>(content) ?? [];
             });
         }
 

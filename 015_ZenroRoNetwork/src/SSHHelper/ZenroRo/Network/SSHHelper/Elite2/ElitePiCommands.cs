@@ -60,13 +60,14 @@ namespace ZenroRo.Network.SSHHelper.ZenroRo.Network.SSHHelper.Elite2
 
         /// <summary>
         /// Sends the command, then polls device status every 10 ms until byte 2 of the status data
-        /// equals 50, giving up silently after 30000 polls (about five minutes plus request time).
-        /// The command result is returned whether or not completion was seen.
+        /// equals 50, throwing a SerialProtocolException after 30000 polls (about five minutes plus
+        /// request time). The command result is returned only when completion was seen.
         /// </summary>
         private async Task<T> GetCmdWithCompletionAsync<T>(Func<ElitePI.TransferV2.Services.SshNetDisplayCommandBuilder, Socket, CancellationToken, Task<T>> func, CancellationToken cancellationToken)
         {
             float MaxPollCount = 30e3f;
             var retVal = await GetCmdAsync(func, cancellationToken);
+            bool completed = false;
             for (int i = 0; i < MaxPollCount; i++)
             {
                 // Each poll opens its own connection through RequestStatusAsync, separate from the
@@ -77,10 +78,16 @@ namespace ZenroRo.Network.SSHHelper.ZenroRo.Network.SSHHelper.Elite2
                 // default reply from RequestStatusAsync also keeps polling.
                 if (statusResponse.Data.ElementAtOrDefault(2) == 50)
                 {
+                    completed = true;
                     break;
                 }
                 await Task.Delay(10, cancellationToken);
 
+            }
+
+            if (!completed)
+            {
+                throw new SerialProtocolException("Device did not report completion", null);
             }
 
 
@@ -100,12 +107,10 @@ namespace ZenroRo.Network.SSHHelper.ZenroRo.Network.SSHHelper.Elite2
                     await soc.SendAsync(reply, SocketFlags.None, cancellationToken);
                     var in_buffer = new byte[1024];
                     int bytesReceived = await soc.ReceiveAsync(in_buffer, SocketFlags.None, cancellationToken);
-                    // A zero-byte receive is retried once a second until data arrives or the token
-                    // is cancelled.
-                    while (bytesReceived == 0)
+                    // A zero-byte receive means the device closed the connection without a reply.
+                    if (bytesReceived == 0)
                     {
-                        await Task.Delay(1000, cancellationToken);
-                        bytesReceived = await soc.ReceiveAsync(in_buffer, SocketFlags.None, cancellationToken);
+                        throw new SerialProtocolException($"Connection closed before a reply in '{nameof(GetCurrentParams)}'", null);
                     }
 
                     // Replies carry a 10-byte header and one trailing byte; the text payload lies
@@ -310,7 +315,7 @@ namespace ZenroRo.Network.SSHHelper.ZenroRo.Network.SSHHelper.Elite2
             try
             {
                 // Only the send happens on this socket; success is reported once completion
-                // polling ends, even if it timed out.
+                // polling sees the device finish.
                 return await GetCmdWithCompletionAsync(async (cmdbuilder, soc, a) =>
                 {
                     var reply = cmdbuilder.UnzipFile(remoteFileName, destination, restoreDirectories);

@@ -27,9 +27,17 @@ namespace ZenroRo.Core.Tools.BackgroundProgress
 
         public BackgroundTaskProgressDTO GetTaskByUUID(string uuid)
         {
-            // Throws InvalidOperationException when no entry has this uuid; reads without taking
+            // Throws InvalidOperationException when no entry has this uuid; reads while holding
             // the semaphore.
-            return currenttasks.First(x => x.TaskUUID == uuid);
+            semaphoreSlim.Wait();
+            try
+            {
+                return currenttasks.First(x => x.TaskUUID == uuid);
+            }
+            finally
+            {
+                semaphoreSlim.Release();
+            }
         }
 
         public void UpsertTask(BackgroundTaskProgressDTO[] items)

@@ -73,8 +73,16 @@ public class BackgroundProgressHelper(Func<BackgroundProgressDTOs, Task>? backgr
     /// <returns>The <see cref="BackgroundTaskProgressDTO"/> object corresponding to the specified UUID.</returns>
     public BackgroundTaskProgressDTO GetTaskByUUID(string uuid)
     {
-        // Reads the list without taking the semaphore; First throws when no task has this id.
-        return currenttasks.First(x => x.TaskUUID == uuid);
+        // Reads the list under the semaphore; First throws when no task has this id.
+        semaphoreSlim.Wait();
+        try
+        {
+            return currenttasks.First(x => x.TaskUUID == uuid);
+        }
+        finally
+        {
+            semaphoreSlim.Release();
+        }
     }
 
     /// <summary>

@@ -47,7 +47,7 @@ public class EvictingConcurrentQueue<T> : IProducerConsumerCollection<T>, IEnume
     {
         // The count check and the eviction are separate steps, so concurrent Enqueue calls can
         // briefly push the count above _maxSize.
-        if (_queue.Count >= _maxSize)
+        while (_queue.Count >= _maxSize)
         {
             // TryDequeue may find nothing if another thread emptied the queue in between, and the
             // result is ignored.
@@ -74,7 +74,11 @@ public class EvictingConcurrentQueue<T> : IProducerConsumerCollection<T>, IEnume
     /// </summary>
     /// <param name="item">The object to add to the <see cref="IProducerConsumerCollection{T}"/>. The value can be null for reference types.</param>
     /// <returns>true if the object was added successfully; otherwise, false.</returns>
-    public bool TryAdd(T item) => ((IProducerConsumerCollection<T>)_queue).TryAdd(item);
+    public bool TryAdd(T item)
+    {
+        Enqueue(item);
+        return true;
+    }
 
     /// <summary>
     /// Attempts to remove and return an object from the <see cref="ConcurrentQueue{T}"/>.

@@ -147,6 +147,7 @@ public class KeyedSemaphore(ILogger<KeyedSemaphore> logger) : IDisposable, IKeye
         /// </summary>
         private readonly TimeSpan           WARN_TIMESPAN         = TimeSpan.FromMinutes(3);
         readonly         DateTime           _created              = DateTime.UtcNow;
+        private          int                _disposed;
 
         public SemaphoreLock(KeyedSemaphore keyedSemaphore, string key, string trace, ILogger logger)
         {
@@ -159,11 +160,11 @@ public class KeyedSemaphore(ILogger<KeyedSemaphore> logger) : IDisposable, IKeye
 
         public void Dispose()
         {
+            if (Interlocked.Exchange(ref _disposed, 1) != 0) return;
             var he = DateTime.UtcNow - _created;
             LogLevel level = he> WARN_TIMESPAN ? LogLevel.Warning : LogLevel.Information;
             logger.Log(level, $"Held:{he} \t Releasing lock for key '{_key}' \t Trace: {trace}");
-            // SemaphoreLock has no guard against repeat calls, so each Dispose releases the
-            // semaphore again.
+            // Only the first Dispose reaches this point, so the semaphore is released once.
             _keyedSemaphore.Release(_key);
         }
     }

@@ -71,6 +71,7 @@ namespace ZenroRo.Core.Tools.Throttling
         public ThrottleV2(TimeSpan throttlerate, Func<T[], Task> OnRunAsync, bool FireOnFirst = true)
         {
             this.throttlerate = throttlerate;
+            this.runonfirstmessage = FireOnFirst;
 
             this.onRunAsync = OnRunAsync ?? throw new ArgumentNullException(nameof(OnRunAsync));
         }

@@ -10,8 +10,10 @@ namespace ZenroRo.Core.Tools.Versions
         const int EightShortHashStringLength = 9;
 
         AssemblyInformationalVersionAttribute? versionAttribute;
+        readonly Assembly assembly;
         public AppVersionService(Assembly assembly)
         {
+            this.assembly = assembly;
             versionAttribute = assembly.GetCustomAttribute<AssemblyInformationalVersionAttribute>();
         }
 
@@ -43,8 +45,8 @@ namespace ZenroRo.Core.Tools.Versions
         }
 
         /// <summary>
-        /// Reads the assembly containing this class, not the one passed to the constructor.
+        /// Reads the assembly passed to the constructor.
         /// </summary>
-        public Version? GetVersion() => Assembly.GetExecutingAssembly().GetName().Version;
+        public Version? GetVersion() => assembly.GetName().Version;
     }
 }

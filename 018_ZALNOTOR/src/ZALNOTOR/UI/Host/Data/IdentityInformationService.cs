@@ -318,12 +318,16 @@ namespace ZALNOTOR.UI.Host.Data
                 var roles = roleManager.Roles.ToArray();
 
 
-                // All users are processed concurrently against a single scoped UserManager and
+                // Users are processed one at a time against a single scoped UserManager and
                 // therefore one DbContext. The roledata computed here is not used; the roles in
                 // the returned DTO come from UserDTOFromAppUser.
                 var taskuserdto = users.Select(async u =>
                 {
-                    string?[] roledata = await Task.WhenAll(roles.Select(async r => await userManager.IsInRoleAsync(u, r.Name ?? string.Empty) ? r.Name : default));
+                    var roledata = new List<string?>();
+                    foreach (var r in roles)
+                    {
+                        roledata.Add(await userManager.IsInRoleAsync(u, r.Name ?? string.Empty) ? r.Name : default);
+                    }
 
                     var roleSelected = roledata
                         .Where(r => !string.IsNullOrWhiteSpace(r))
@@ -334,7 +338,12 @@ namespace ZALNOTOR.UI.Host.Data
                     return user;
                 });
 
-                result = await Task.WhenAll(taskuserdto);
+                var userdtos = new List<IdentityUserDTO>();
+                foreach (var t in taskuserdto)
+                {
+                    userdtos.Add(await t);
+                }
+                result = userdtos.ToArray();
 
                 return result;
             }
@@ -390,8 +399,8 @@ namespace ZALNOTOR.UI.Host.Data
         }
 
         /// <summary>
-        /// Collects pending changes from the caller's update action. Each setter starts its store
-        /// call immediately and keeps the task; ExecuteAsync only awaits them all. InitializeAsync
+        /// Collects pending changes from the caller's update action. Each setter queues its store
+        /// call; ExecuteAsync runs them one after another. InitializeAsync
         /// must run before any setter, otherwise existingUser is null and the setter throws.
         /// </summary>
         private class userUpdateModel : IIDUserUpdateV2a
@@ -399,7 +408,7 @@ namespace ZALNOTOR.UI.Host.Data
             private readonly UserManager<ApplicationUser> userManager;
             private readonly string existinguserid;
             private ApplicationUser? existingUser;
-            private readonly List<Task<IdentityResult>> tasks = new List<Task<IdentityResult>>();
+            private readonly List<Func<Task<IdentityResult>>> tasks = new List<Func<Task<IdentityResult>>>();
             private readonly List<IdentityResult> results = new List<IdentityResult>();
 
             public userUpdateModel(UserManager<ApplicationUser> userManager, string existinguserid)
@@ -416,8 +425,12 @@ namespace ZALNOTOR.UI.Host.Data
 
             public async Task<List<IdentityResult>> ExecuteAsync()
             {
-                IdentityResult[] results = await Task.WhenAll(tasks);
-                return results.ToList();
+                var results = new List<IdentityResult>();
+                foreach (var task in tasks)
+                {
+                    results.Add(await task());
+                }
+                return results;
             }
 
             public string? UserName
@@ -428,7 +441,7 @@ namespace ZALNOTOR.UI.Host.Data
                     // Null means "leave unchanged", and an equal value queues nothing, so an
                     // update with no real change produces no store call.
                     if (value is null || value == existingUser.UserName) return;
-                    tasks.Add(userManager.SetUserNameAsync(existingUser, value));
+                    tasks.Add(() => userManager.SetUserNameAsync(existingUser!, value));
                 }
             }
 
@@ -439,15 +452,15 @@ namespace ZALNOTOR.UI.Host.Data
                     ArgumentNullException.ThrowIfNull(existingUser);
                     if (value is null || value == existingUser.Email) return;
 
-                    // Runs the token generation and email change on the thread pool. The token is
+                    // Queues the token generation and email change. The token is
                     // generated and consumed at once, so the email change needs no confirmation
                     // round trip.
-                    tasks.Add(Task.Run(async () =>
+                    tasks.Add(async () =>
                     {
-                        string changeEmailToken = await userManager.GenerateChangeEmailTokenAsync(existingUser, value);
-                        IdentityResult result = await userManager.ChangeEmailAsync(existingUser, value, changeEmailToken);
+                        string changeEmailToken = await userManager.GenerateChangeEmailTokenAsync(existingUser!, value);
+                        IdentityResult result = await userManager.ChangeEmailAsync(existingUser!, value, changeEmailToken);
                         return result;
-                    }));
+                    });
                 }
             }
 
@@ -457,13 +470,13 @@ namespace ZALNOTOR.UI.Host.Data
                 {
                     ArgumentNullException.ThrowIfNull(existingUser);
                     if (value is null || value == existingUser.PhoneNumber) return;
-                    tasks.Add(userManager.SetPhoneNumberAsync(existingUser, value));
+                    tasks.Add(() => userManager.SetPhoneNumberAsync(existingUser!, value));
                 }
             }
         }
 
         /// <summary>
-        /// Changes are applied in the order the caller sets properties, but they run concurrently
+        /// Changes are applied in the order the caller sets properties, one after another
         /// on one UserManager. Any error from any change aborts with UserUpdateFailedException,
         /// though changes that already succeeded are kept. No change event is raised here.
         /// </summary>

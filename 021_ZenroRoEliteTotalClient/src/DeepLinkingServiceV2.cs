@@ -23,7 +23,7 @@ public class DeepLinkingServiceV2
 
     public string? DecodeDeviceLinkOrDefault(string uri)
     {
-        var pattern = @"ECM:\/\/Device\/(?<DeviceUUID>\w+)";
+        var pattern = @"ECM:\/\/Device\/(?<DeviceUUID>[\w-]+)";
         var m = Regex.Match(uri, pattern);
         return m.Success ? m.Groups["DeviceUUID"].Value : null;
     }
@@ -47,6 +47,7 @@ public class DeepLinkingServiceV2
 
     public string GetAsHTML(string input)
     {
+        input = System.Net.WebUtility.HtmlEncode(input);
         List<string> Urls = new();
 
         const string linkPattern = @"(ECM?:\/\/[^\s]+)";

@@ -712,9 +712,11 @@ namespace ZenroRo.Elite.TotalClient.DesignCollectionsV2
 
             (resultDTO, _) = await BackingLogic_UpdatePropertiesAfterWritingAsync(resultDTO.DesignCollectionUUID, CancellationToken.None);
 
-            // After a copy the source becomes read-only, so edits go to the copy. Only this step
-            // raises an event, an Update for the source; the new collection raises no Create.
+            // After a copy the source becomes read-only, so edits go to the copy. This step
+            // raises an Update for the source; the new collection raises a Create below.
             await this.UpdateDesignCollectionAsync(design.DesignCollectionUUID, x => { x.DesignCollectionReadonly = true; }, cancellationToken);
+
+            this.OnDesignCollectionChanged(resultDTO.DesignCollectionUUID, CrudOperations.Create);
 
             return resultDTO;
 

@@ -101,14 +101,14 @@ namespace ZenroRo.Elite.TotalClient.DesignCollectionsV2.EditorV2
                 // leaves no partial cache entry; a missing json file alone makes the next read
                 // skip the cache.
                 var json = JsonSerializer.Serialize(temp_dto);
-                using (var outstream = File.OpenWrite(targetpath_stream))
+                using (var outstream = File.Create(targetpath_stream))
                 {
                     tempresult.Stream.CopyTo(outstream);
                     // The stream is rewound after copying so the caller reads the media from its
                     // start; this requires a seekable stream from GetMediaNoCacheAsync.
                     tempresult.Stream.Seek(0, SeekOrigin.Begin);
                 }
-                using (var jsonstream = File.OpenWrite(targetpath_json))
+                using (var jsonstream = File.Create(targetpath_json))
                 {
                     jsonstream.Write(Encoding.UTF8.GetBytes(json));
                 }

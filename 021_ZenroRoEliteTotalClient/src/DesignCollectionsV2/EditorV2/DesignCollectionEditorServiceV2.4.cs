@@ -134,6 +134,8 @@ partial class DesignCollectionEditorServiceV2 : ZenroRo.Elite.TotalClient.Abstra
             return Task.CompletedTask;
         }, CancellationToken.None);
 
+        designcollectionpublisher.OnDesignCollectionChanged(key.DesignKey.DesignCollectionUUID, CrudOperations.Update);
+
         // The message key names a position in the list, so a later removal of an earlier message
         // shifts what this key points to.
         if (messageordinal == null)
@@ -177,14 +179,15 @@ partial class DesignCollectionEditorServiceV2 : ZenroRo.Elite.TotalClient.Abstra
                     throw new InvalidOperationException($"Floor ordinal {fm.FloorOrdinal} already exists");
 
                 messagecontrol.FloorMessages.Add(fm);
-                // Unlike the content and removal paths, neither append method notifies the
-                // publisher.
+                // Like the content and removal paths, both append methods notify the publisher.
                 messageordinal = messagecontrol.FloorMessages.Count - 1;
             }
             else
                 throw new ZenroRo.Elite.TotalClient.Abstractions.CommonV2.EntityNotFoundException<IDesignControlMessageCompositeKey>($"Control {key.ControlKey} is not a MessageControl");
             return Task.CompletedTask;
         }, CancellationToken.None);
+
+        designcollectionpublisher.OnDesignCollectionChanged(key.DesignKey.DesignCollectionUUID, CrudOperations.Update);
 
         if (messageordinal == null)
             throw new InvalidOperationException("Failed to add message");
@@ -213,6 +216,10 @@ partial class DesignCollectionEditorServiceV2 : ZenroRo.Elite.TotalClient.Abstra
             throw new ArgumentException("All keys must be from the same design");
 
         DesignKeyDTO designkey = keys.Select(x => x.DesignKey).First();
+
+        DesignCollectionDTOV2 collection = await designCollectionServiceV2.GetDesignCollectionAsync(designkey.DesignCollectionUUID, CancellationToken.None);
+        if (collection.DesignCollectionReadonly)
+            throw new ApplicationExceptionAttemptToEditReadOnlyDesign(@$"Attempt to edit read-only collection: {collection.DesignCollectionName}");
 
         DesignCompositeKeyDTOV2 result = await this.ReadWriteDesignAsync(designkey, (design, provider) =>
         {

@@ -36,8 +36,8 @@ using AsyncEventHandlerDeviceDTOV2 = AsyncEventHandlerWithThrottle<DeviceChanged
 internal class DeviceServiceV2 : IDeviceServiceV2, ISimpleRefreshEvent, IDeviceAdvancedServiceV2, IDeviceEventPublisherServiceV2, IDisposable
 {
     /// <summary>
-    /// Write-only adapter that applies network fields to the device entity. IP, port and physical
-    /// address go to EnetDevice, and the gateway goes to LocalNet.
+    /// Write-only adapter that applies network fields to the device entity. IP, port, physical
+    /// address and gateway all go to LocalNet.
     /// </summary>
     public class ApplyUpdateFunctionWithGateway : IDeviceUpdateV2.NetworkInfoUpdateWithGatewayDALV2, IDeviceUpdateV2.NetworkInfoUpdateDALV2
     {
@@ -48,11 +48,11 @@ internal class DeviceServiceV2 : IDeviceServiceV2, ISimpleRefreshEvent, IDeviceA
             this.targetitem = item;
         }
 
-        public string IPAddress { set => targetitem.EnetDevice.IPAddress = value; }
+        public string IPAddress { set => targetitem.LocalNet.IPAddress = value; }
 
-        public ushort Port { set => targetitem.EnetDevice.Port = value; }
+        public ushort Port { set => targetitem.LocalNet.Port = value; }
 
-        public string PhysicalAddress { set => targetitem.EnetDevice.PhysicalAddress = value; }
+        public string PhysicalAddress { set => targetitem.LocalNet.PhysicalAddress = value; }
 
         public string GatewayIPAddress { set => targetitem.LocalNet.GatewayIPAddress = value; }
 
@@ -139,8 +139,8 @@ internal class DeviceServiceV2 : IDeviceServiceV2, ISimpleRefreshEvent, IDeviceA
 
         /// <summary>
         /// Setting LocalNet runs the nested action at once against the same entity. The action is
-        /// typed for the gateway adapter, whose address, port and physical-address setters write
-        /// EnetDevice, not LocalNet.
+        /// typed for the gateway adapter, whose address, port, physical-address and gateway setters
+        /// write LocalNet.
         /// </summary>
         public Action<IDeviceUpdateV2.NetworkInfoUpdateWithGatewayDALV2> LocalNet { set => ApplyUpdateFunctionWithGateway.UpdateWith(targetitem, value); }
 

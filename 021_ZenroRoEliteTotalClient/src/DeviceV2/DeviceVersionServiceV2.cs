@@ -56,7 +56,7 @@ internal class DeviceVersionServiceV2 : IDeviceVersionServiceV2 {
 		}
 
 		// Compare to same build - should be enough like this, but if there's some indication that there may have been bad previous builds which need updating again in the future, we need to add some kind of flag or whatever somewhere !
-		var reportedVersion_same_build_number_but_no_revision = new Version(reportedVersion.Major, reportedVersion.Minor, 0, reportedVersion.MinorRevision);
+		var reportedVersion_same_build_number_but_no_revision = new Version(reportedVersion.Major, reportedVersion.Minor, 0, Math.Max(reportedVersion.MinorRevision, (short)0));
 		if (target_version > reportedVersion_same_build_number_but_no_revision) {
 			return (true, false);
 		}

@@ -23,7 +23,7 @@ namespace ZenroRo.Elite.TotalClient
         {
             ArgumentNullException.ThrowIfNull(content);
 
-            var originalPosition = content.Position;
+            var originalPosition = content.CanSeek ? content.Position : 0;
             try
             {
                 return await DecodeAsync(content, cancellationToken).ConfigureAwait(false);

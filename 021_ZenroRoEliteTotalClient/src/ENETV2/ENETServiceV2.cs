@@ -383,9 +383,9 @@ namespace ZenroRo.Elite.TotalClient.ENETV2
             }
             if (savechangescount > 0)
             {
-                // Announced with CrudOperations.Create, so listeners cannot tell an update from a
+                // Announced with CrudOperations.Update, so listeners can tell an update from a
                 // creation by the operation value.
-                OnENETChanged(result.ENETUUID, CrudOperations.Create);
+                OnENETChanged(result.ENETUUID, CrudOperations.Update);
 
             }
             return result;
@@ -629,9 +629,9 @@ namespace ZenroRo.Elite.TotalClient.ENETV2
                     }
                     else
                     {
-                        // Found by the stored MAC; this throws if the MAC is only device-reported
-                        // and not the entry's own stored MAC.
-                        var exist = await GetENETByAutoMACAsync(i.MACAddress, cancellationToken);
+                        // Found among the discovery entries listing this MAC, whether stored on the
+                        // entry or device-reported.
+                        var exist = existingEnets.First(e => e.ENETOwner.Contains("DISCOVERY") && e.ENETPhysicalAddresses.Contains(i.MACAddress));
                         var res = await UpdateENETAsync(exist.ENETUUID, x =>
                         {
                             x.ENETOwner = "DISCOVERY|" + i.MACAddress;

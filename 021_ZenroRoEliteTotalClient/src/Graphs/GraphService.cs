@@ -162,9 +162,10 @@ public class GraphService : IGraphService {
             var channel = x.LocalNet.IPAddress.Split('.').Skip(2).FirstOrDefault();
             if (channel == default) return default;
             if (x.LocalNet.IPAddress == x.ENet.IPAddress) return default;
-            // This blocks on the async lookup, once per device. The null-forgiving operator means
-            // a missing controller causes a NullReferenceException on the next line.
-            var enet = enetService.GetENETByIPAsync(x.ENet.IPAddress, clt).Result!;
+            // This blocks on the async lookup, once per device. A missing controller gives no
+            // controller node.
+            var enet = enetService.GetENETByIPAsync(x.ENet.IPAddress, clt).Result;
+            if (enet == null) return default;
 
             var diagramuuid = $"ENET{x.ENet.IPAddress}";
             return new ENetNode() {
@@ -181,7 +182,8 @@ public class GraphService : IGraphService {
             var channel = x.LocalNet.IPAddress.Split('.').Skip(2).FirstOrDefault();
             if (channel == default) return default;
             if (x.LocalNet.IPAddress == x.ENet.IPAddress) return default;
-            var enet = enetService.GetENETByIPAsync(x.ENet.IPAddress, clt).Result!;
+            var enet = enetService.GetENETByIPAsync(x.ENet.IPAddress, clt).Result;
+            if (enet == null) return default;
 
             // The group code is part of the id, so the same controller shows up as a separate node
             // in each group that uses it. This lets every copy sit inside its own group.
@@ -201,7 +203,8 @@ public class GraphService : IGraphService {
             var channel = x.LocalNet.IPAddress.Split('.').Skip(2).FirstOrDefault();
             if (channel == default) return default;
             if (x.LocalNet.IPAddress == x.ENet.IPAddress) return default;
-            var enet = enetService.GetENETByIPAsync(x.ENet.IPAddress, clt).Result!;
+            var enet = enetService.GetENETByIPAsync(x.ENet.IPAddress, clt).Result;
+            if (enet == null) return default;
 
             var diagramuuid = $"ENET{x.ENet.IPAddress}";
             return new BankSubGraph(ContextMutuallyExclusive) {

@@ -195,9 +195,10 @@ internal class DeviceGroupServiceV2 : IDeviceGroupServiceV2, ISimpleRefreshEvent
 
 		using (DeviceModelContext db = this.dbFactory.CreateDbContext())
 		{
-			string[] temp = devicegroupUUID.Distinct().ToArray();
+			string[] temp = devicegroupUUID.Distinct().Where(x => x != membersretarget_devicegroupUUID).ToArray();
 			// Only devices whose group is in the requested set move to the retarget group;
-			// duplicates in the input were collapsed above so each UUID is matched once.
+			// duplicates in the input were collapsed above so each UUID is matched once, and the
+			// retarget group itself is kept so its members and the moved devices stay valid.
 			var members = await db.DisplayDevices.Where(x => temp.Any(y => y == x.DeviceGroupUUID)).ToArrayAsync(cancellationToken);
 			foreach (var item in members)
 			{
@@ -329,6 +330,7 @@ internal class DeviceGroupServiceV2 : IDeviceGroupServiceV2, ISimpleRefreshEvent
 			return item.Select(c => new DeviceGroupDTOV2()
 			{
 				SubscriptionSource = dictionary[c.DeviceGroupUUID],
+				SubscriptionUUID = c.SubscriptionUUID,
 				DeviceGroupUUID = c.DeviceGroupUUID,
 				DeviceGroupName = c.DeviceGroupName,
 				DeviceGroupCode = c.DeviceGroupCode,

@@ -30,6 +30,7 @@ namespace ZenroRo.Elite.TotalClient.Manager
         public event AsyncEventHandler? SomethingChanged = null;
 
         private readonly SemaphoreSlim semaphoreSlim = new(1, 1);
+        private readonly object _queueLock = new();
 
         public LoggerServiceV2(IOptions<PersistenceServiceOptions> options)
         {
@@ -49,15 +50,18 @@ namespace ZenroRo.Elite.TotalClient.Manager
             await semaphoreSlim.WaitAsync();
             try
             {
-                _logger.Enqueue(log);
-
-                logEntryDTOs.Add(log);
-                // Trims down to the limit, not by one, so the queue stays at most V_LOGLIMIT
-                // entries; evicted entries are also reported to subscribers.
-                while (_logger.Count > V_LOGLIMIT)
+                lock (_queueLock)
                 {
-                    var oldlogentrydto = _logger.Dequeue();
-                    logEntryDTOs.Add(oldlogentrydto);
+                    _logger.Enqueue(log);
+
+                    logEntryDTOs.Add(log);
+                    // Trims down to the limit, not by one, so the queue stays at most V_LOGLIMIT
+                    // entries; evicted entries are also reported to subscribers.
+                    while (_logger.Count > V_LOGLIMIT)
+                    {
+                        var oldlogentrydto = _logger.Dequeue();
+                        logEntryDTOs.Add(oldlogentrydto);
+                    }
                 }
             }
             finally
@@ -75,9 +79,12 @@ namespace ZenroRo.Elite.TotalClient.Manager
         public event AsyncEventHandler<ILogEntryChanged[]>? LogEntriesChanged;
         public Task<List<LogEntryDTOV2>> GetLogsOrderedByWhenDescendingAsync(Int32 skip, Int32 take, Func<LogEntryDTOV2, Boolean> predicate, CancellationToken cancellationToken)
         {
-            // Reads the queue without taking the semaphore; skip and take apply after filtering
-            // and newest-first ordering.
-            return Task.FromResult(_logger.Where(predicate).OrderByDescending(x => x.WhenUTC).Skip(skip).Take(take).ToList());
+            // Reads the queue under the queue lock rather than the semaphore; skip and take apply
+            // after filtering and newest-first ordering.
+            lock (_queueLock)
+            {
+                return Task.FromResult(_logger.Where(predicate).OrderByDescending(x => x.WhenUTC).Skip(skip).Take(take).ToList());
+            }
         }
 
         public async Task ClearBeforeAsync(DateTime when, CancellationToken cancellationToken)
@@ -103,7 +110,11 @@ namespace ZenroRo.Elite.TotalClient.Manager
 
         public Task<LogEntryDTOV2> GetLogEntryAsync(String LogEntryUUID, CancellationToken cancellationToken)
         {
-            var result = _logger.Where(x => x.LogEntryUUID == LogEntryUUID).FirstOrDefault();
+            LogEntryDTOV2? result;
+            lock (_queueLock)
+            {
+                result = _logger.Where(x => x.LogEntryUUID == LogEntryUUID).FirstOrDefault();
+            }
 
             // Throws rather than returning null when no entry has that UUID.
             return Task.FromResult(result ?? throw new EntityNotFoundException<LogEntryDTOV2>("Log Entry with UUID " + LogEntryUUID + " not found"));

@@ -44,11 +44,14 @@ namespace ZenroRo.Elite.TotalClient.NetworksV2
 
             var ipBytes = (byte[])startBytes.Clone();
 
-            // If End is the highest address, the increment wraps to all zeros, which is still less
-            // than or equal to End, so the loop never stops.
+            // Stop once End has been yielded, so the increment never wraps past the highest address.
             while (CompareIPAddresses(ipBytes, endBytes) <= 0)
             {
                 yield return new IPAddress(ipBytes);
+                if (CompareIPAddresses(ipBytes, endBytes) == 0)
+                {
+                    yield break;
+                }
                 IncrementIP(ipBytes);
             }
         }

@@ -71,6 +71,10 @@ namespace ZenroRo.Elite.TotalClient.NetworksV2
 
             // The loop indexes the other arrays by the length of the first address, so all three
             // must be the same size.
+            if (addressBytes.Length != networkAddressBytes.Length || addressBytes.Length != maskBytes.Length)
+            {
+                return false;
+            }
             for (int i = 0; i < addressBytes.Length; i++)
             {
                 if ((addressBytes[i] & maskBytes[i]) != (networkAddressBytes[i] & maskBytes[i]))

@@ -240,7 +240,7 @@ namespace ZenroRo.Elite.TotalClient.NetworksV2
 
             if (savechangescount > 0)
             {
-                this.OnNetworkRangeChanged(temp.NetworkRangeUUID, CrudOperations.Create);
+                this.OnNetworkRangeChanged(temp.NetworkRangeUUID, CrudOperations.Update);
             }
             return temp;
         }

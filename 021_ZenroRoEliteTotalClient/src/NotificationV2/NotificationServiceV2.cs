@@ -36,7 +36,7 @@ namespace ZenroRo.Elite.TotalClient.NotificationV2
             // Every batch of changed alerts is forwarded as a plain SomethingChanged notification
             // with empty arguments.
             this.NotificationsChanged += (a, b) =>
-                this.SomethingChanged?.InvokeAsync(a, EventArgs.Empty)!;
+                this.SomethingChanged?.InvokeAsync(a, EventArgs.Empty) ?? Task.CompletedTask;
             // Calls made within a 1000 ms window are collected, and their arrays are flattened
             // into one batch for listeners.
             this.throtler = new ThrottleV2<Abstractions.NotificationV2.NotificationDTOV2[]>(

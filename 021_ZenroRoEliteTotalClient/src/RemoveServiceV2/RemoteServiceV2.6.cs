@@ -164,9 +164,9 @@ namespace ZenroRo.Elite.TotalClient.RemoveServiceV2
             {
 
                 logger.LogError(ex, $"Failed to publish design {designCollectionUUID} to {deviceUUID}");
-                // The cancellation token may already be cancelled here, in which case this push
-                // can throw and replace the wrapped exception.
-                await deviceServiceV2.PushDeviceLogAsync(ex, "Failed to publish design", LogLevel.Error, deviceUUID, $"Failed to publish design {designCollectionUUID}", null, cancellationToken);
+                // The cancellation token may already be cancelled here, so this push does not
+                // take it and cannot be cancelled by it.
+                await deviceServiceV2.PushDeviceLogAsync(ex, "Failed to publish design", LogLevel.Error, deviceUUID, $"Failed to publish design {designCollectionUUID}", null, CancellationToken.None);
 
                 throw new Exception($"Failed to publish design {designCollectionUUID} to {deviceUUID}",ex);
             }

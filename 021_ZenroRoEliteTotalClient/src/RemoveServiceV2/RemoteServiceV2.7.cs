@@ -59,7 +59,7 @@ public partial class RemoteServiceV2 : IRemoteServiceV2
         }
         catch (Exception hsk)
         {
-            await deviceServiceV2.PushDeviceLogAsync(hsk, "Failed to update device time", LogLevel.Error, deviceUUID, "Failed to update device time", logger, cancellationToken2);
+            await deviceServiceV2.PushDeviceLogAsync(hsk, "Failed to update device time", LogLevel.Error, deviceUUID, "Failed to update device time", logger, cancellationToken);
             // A bare throw keeps the original stack trace after the failure is logged.
             throw;
         }
@@ -119,7 +119,7 @@ public partial class RemoteServiceV2 : IRemoteServiceV2
         {
             // The exception message is put into the log title so the reason shows without opening
             // the details.
-            await deviceServiceV2.PushDeviceLogAsync(ex, $"Design Failed to Publish", LogLevel.Error, deviceUUID, $"Design Publish failed with {ex.Message}", logger, cancellationToken2);
+            await deviceServiceV2.PushDeviceLogAsync(ex, $"Design Failed to Publish", LogLevel.Error, deviceUUID, $"Design Publish failed with {ex.Message}", logger, cancellationToken);
             throw;
         }
     }

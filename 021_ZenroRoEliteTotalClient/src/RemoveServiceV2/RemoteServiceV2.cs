@@ -230,9 +230,9 @@ namespace ZenroRo.Elite.TotalClient.RemoveServiceV2
                 {
                     using var context = await GetElitePITotalClientAsync(uuid, cancellationToken);
                     var utcNow = DateTime.UtcNow;
-                    // Uses 24-hour "HH" together with "tt", so the AM/PM marker appears alongside
-                    // a 24-hour hour.
-                    var formattedDate = utcNow.ToString("MMMM dd, yyyy HH:mm:ss tt");
+                    // Uses 12-hour "hh" with "tt" for the AM/PM marker, matching the local-time
+                    // format.
+                    var formattedDate = utcNow.ToString("MMMM dd, yyyy hh:mm:ss tt");
                     return await context.CommandSet1.UpdateTimeAsync(formattedDate, cancellationToken);
                 }, cancellationToken);
 

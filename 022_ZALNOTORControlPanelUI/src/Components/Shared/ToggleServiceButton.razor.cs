@@ -130,15 +130,19 @@ public class ToggleServiceButton : ComponentBase
         }));
         builder.CloseComponent();
 
-        // A faulted start or stop task is rethrown here so its exception surfaces through
+        // A faulted start or stop task has its exception shown here so it surfaces through
         // rendering; without this the failure stays on the task and is never observed.
         if (StartingServiceTask.Status == TaskStatus.Faulted)
         {
-            StartingServiceTask.GetAwaiter().GetResult();
+            builder.OpenElement(24, "div");
+            builder.AddContent(25, StartingServiceTask.Exception?.GetBaseException().Message);
+            builder.CloseElement();
         }
         if (StopingServiceTask.Status == TaskStatus.Faulted)
         {
-            StopingServiceTask.GetAwaiter().GetResult();
+            builder.OpenElement(26, "div");
+            builder.AddContent(27, StopingServiceTask.Exception?.GetBaseException().Message);
+            builder.CloseElement();
         }
     }
 }

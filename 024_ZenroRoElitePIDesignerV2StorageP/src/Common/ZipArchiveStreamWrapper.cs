@@ -177,9 +177,9 @@ public class ZipArchiveStreamImpl : ILowLevelProvider, IDisposable
 
     public Task EraseAllContentAsync(CancellationToken cancellationToken)
     {
-        // Entries are deleted while this collection is being walked; ZipArchive may reject
-        // changing it mid-enumeration.
-        foreach (var e in zipArchive.Entries)
+        // Entries are deleted from a snapshot copy, so the archive's collection is not changed
+        // mid-enumeration.
+        foreach (var e in zipArchive.Entries.ToList())
         {
             e.Delete();
         }

@@ -39,18 +39,18 @@ public class ScheduedJobService
         runningScheduleJobOptions = sjoboptions;
 
         // The null! argument is a placeholder; Hangfire substitutes its own token for a
-        // CancellationToken parameter when the job runs. A disabled job is not removed here, so a
-        // schedule registered earlier keeps running.
-        if (sjoboptions.Weather.enabled) { RecurringJob.AddOrUpdate<Weather>("weather", x => x.Job(null!), sjoboptions.Weather.cron); }
-        if (sjoboptions.Stocks.enabled) { RecurringJob.AddOrUpdate<Stocks>("stocks", x => x.Job(null!), sjoboptions.Stocks.cron); }
-        if (sjoboptions.News.enabled) { RecurringJob.AddOrUpdate<News>("news", x => x.Job(null!), sjoboptions.News.cron); }
+        // CancellationToken parameter when the job runs. A disabled job is removed here, so a
+        // schedule registered earlier stops running.
+        if (sjoboptions.Weather.enabled) { RecurringJob.AddOrUpdate<Weather>("weather", x => x.Job(null!), sjoboptions.Weather.cron); } else { RecurringJob.RemoveIfExists("weather"); }
+        if (sjoboptions.Stocks.enabled) { RecurringJob.AddOrUpdate<Stocks>("stocks", x => x.Job(null!), sjoboptions.Stocks.cron); } else { RecurringJob.RemoveIfExists("stocks"); }
+        if (sjoboptions.News.enabled) { RecurringJob.AddOrUpdate<News>("news", x => x.Job(null!), sjoboptions.News.cron); } else { RecurringJob.RemoveIfExists("news"); }
 
-        if (sjoboptions.OnlineChecker.enabled) { RecurringJob.AddOrUpdate<UpdatePingPongJobs>("update-online-checker", x => x.OnlineChecker(null!), sjoboptions.OnlineChecker.cron); }
-        if (sjoboptions.UpdateDateTime.enabled) { RecurringJob.AddOrUpdate<UpdateDateTimeJobs>("update-datetime-set", x => x.BackgroundStep(null!), sjoboptions.UpdateDateTime.cron); }
-        if (sjoboptions.RestartHW.enabled) { RecurringJob.AddOrUpdate<RestartHardwareJobs>("restart-display-hardware", x => x.BackgroundStep(null!), sjoboptions.RestartHW.cron); }
-        if (sjoboptions.RestartSW.enabled) { RecurringJob.AddOrUpdate<RestartSoftwareJobs>("restart-display-software", x => x.BackgroundStep(null!), sjoboptions.RestartSW.cron); }
-        if (sjoboptions.ImportDesigns.enabled) { RecurringJob.AddOrUpdate<ImportDesignCollectionsFromDevicesJobs>("import-design-collections-From-Devices", x => x.BackgroundStep(null!), sjoboptions.ImportDesigns.cron); }
+        if (sjoboptions.OnlineChecker.enabled) { RecurringJob.AddOrUpdate<UpdatePingPongJobs>("update-online-checker", x => x.OnlineChecker(null!), sjoboptions.OnlineChecker.cron); } else { RecurringJob.RemoveIfExists("update-online-checker"); }
+        if (sjoboptions.UpdateDateTime.enabled) { RecurringJob.AddOrUpdate<UpdateDateTimeJobs>("update-datetime-set", x => x.BackgroundStep(null!), sjoboptions.UpdateDateTime.cron); } else { RecurringJob.RemoveIfExists("update-datetime-set"); }
+        if (sjoboptions.RestartHW.enabled) { RecurringJob.AddOrUpdate<RestartHardwareJobs>("restart-display-hardware", x => x.BackgroundStep(null!), sjoboptions.RestartHW.cron); } else { RecurringJob.RemoveIfExists("restart-display-hardware"); }
+        if (sjoboptions.RestartSW.enabled) { RecurringJob.AddOrUpdate<RestartSoftwareJobs>("restart-display-software", x => x.BackgroundStep(null!), sjoboptions.RestartSW.cron); } else { RecurringJob.RemoveIfExists("restart-display-software"); }
+        if (sjoboptions.ImportDesigns.enabled) { RecurringJob.AddOrUpdate<ImportDesignCollectionsFromDevicesJobs>("import-design-collections-From-Devices", x => x.BackgroundStep(null!), sjoboptions.ImportDesigns.cron); } else { RecurringJob.RemoveIfExists("import-design-collections-From-Devices"); }
 
-        if (sjoboptions.ScreenShots.enabled) { RecurringJob.AddOrUpdate<ZenroRo.Elite.Jobs.ScreenShots>("screen-shots", x => x.Job(null!), sjoboptions.ScreenShots.cron); }
+        if (sjoboptions.ScreenShots.enabled) { RecurringJob.AddOrUpdate<ZenroRo.Elite.Jobs.ScreenShots>("screen-shots", x => x.Job(null!), sjoboptions.ScreenShots.cron); } else { RecurringJob.RemoveIfExists("screen-shots"); }
     }
 }

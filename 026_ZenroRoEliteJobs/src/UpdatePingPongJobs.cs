@@ -188,12 +188,13 @@ public class UpdatePingPongJobs
         foreach (string device in newlyonline)
         {
             context.WriteLine($"Device {device} is now online.  ⬆️");
-            await notifications.PushNotificationAsync(BuildNotificationText(device), MessageTypes.PingDeviceOnline, context.CancellationToken.ShutdownToken);
+            await notifications.PushNotificationAsync(BuildOnlineNotificationText(device), MessageTypes.PingDeviceOnline, context.CancellationToken.ShutdownToken);
         }
     }
     /// <summary>
-    /// The same text is used for both offline and back-online notifications; only the message type
-    /// differs.
+    /// Text used for offline notifications; back-online notifications use their own text.
     /// </summary>
     internal static string BuildNotificationText(string device) => $"Device {device} is now offline. <a href=\"/ECM/Displays/Details/{device}\"> View Details </a> ";
+
+    private static string BuildOnlineNotificationText(string device) => $"Device {device} is now online. <a href=\"/ECM/Displays/Details/{device}\"> View Details </a> ";
 }

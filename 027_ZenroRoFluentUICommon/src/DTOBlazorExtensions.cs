@@ -34,7 +34,7 @@ namespace ZenroRo.FluentUI.Common
                                     builder.OpenElement(seq++, "li");
                                     // Complex items recurse into a nested list; simple items print
                                     // with a running index such as "[0]: 5".
-                                    if (IsComplexType(item.GetType()))
+                                    if (item != null && IsComplexType(item.GetType()))
                                         builder.AddContent(seq++, RenderDTONested(item));
                                     else
                                         builder.AddContent(seq++, $"[{lineno++}]: {item}");

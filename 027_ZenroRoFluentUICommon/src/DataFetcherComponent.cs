@@ -201,6 +201,10 @@ namespace ZenroRo.FluentUI.Common
                         succefulldatafetches++;
                         InvokeAsync(this.StateHasChanged);
                     }
+                    else
+                    {
+                        InvokeAsync(this.StateHasChanged);
+                    }
                 }
             });
 

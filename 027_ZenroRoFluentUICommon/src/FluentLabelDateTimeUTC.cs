@@ -8,8 +8,14 @@ using Microsoft.FluentUI.AspNetCore.Components;
 
 namespace ZenroRo.FluentUI.Common
 {
-    public class FluentLabelDateTimeUTC : FluentLabel
+    public class FluentLabelDateTimeUTC : FluentLabel, IDisposable
     {
+        private volatile bool disposed;
+
+        public void Dispose()
+        {
+            disposed = true;
+        }
 
         [Inject] private IBrowserTimeProvider BrowserTimeProvider { get; set; }
 
@@ -42,6 +48,10 @@ namespace ZenroRo.FluentUI.Common
                     // default.
                     Task.Delay(1000).ContinueWith(x =>
                     {
+                        if (disposed)
+                        {
+                            return;
+                        }
                         throttleV2.RaiseAsync(CancellationToken.None);
                     });
                     UpdateContentIfNeeded();

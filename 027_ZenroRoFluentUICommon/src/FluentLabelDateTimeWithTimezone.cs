@@ -13,7 +13,7 @@ namespace ZenroRo.FluentUI.Common;
 /// Label that shows DateTimeUTC in the browser's local time and, when AutomaticUpdateInterval is
 /// non-zero, refreshes itself on a timer.
 /// </summary>
-public class FluentLabelDateTimeWithTimezone : FluentLabel
+public class FluentLabelDateTimeWithTimezone : FluentLabel, IDisposable
 {
 	[Parameter]
 	public TimeSpan AutomaticUpdateInterval { get; set; } = TimeSpan.FromSeconds(10); // Default value
@@ -30,6 +30,8 @@ public class FluentLabelDateTimeWithTimezone : FluentLabel
 	private (string Title, string ContentText) _content = (null, null);
 
 	private Core.Tools.Throttling.ThrottleV2 throttleV2;
+
+	private volatile bool _disposed;
 
 	[Parameter]
 	public DateTime Version { get; set; }
@@ -48,7 +50,8 @@ public class FluentLabelDateTimeWithTimezone : FluentLabel
 			throttleV2 = new Core.Tools.Throttling.ThrottleV2(AutomaticUpdateInterval, () => {
 				Task.Delay(1000).ContinueWith(x =>
 				{
-					throttleV2.RaiseAsync();
+					if (!_disposed)
+						throttleV2.RaiseAsync();
 				});
 				UpdateContentIfNeeded();
 				return Task.CompletedTask;
@@ -66,6 +69,10 @@ public class FluentLabelDateTimeWithTimezone : FluentLabel
 			throttleV2.RaiseAsync();
 		}
 		await base.OnAfterRenderAsync(firstRender);
+	}
+	public void Dispose()
+	{
+		_disposed = true;
 	}
 	private void UpdateContentIfNeeded()
 	{

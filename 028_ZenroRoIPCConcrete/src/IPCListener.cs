@@ -33,7 +33,7 @@ public class IPCListener : IIPCListener
                         pipeName, PipeDirection.In);
 
                     // Connect to the pipe or wait until the pipe is available.
-                    pipeClient.Connect();
+                    await pipeClient.ConnectAsync(cts.Token);
 
                     _logger.LogInformation($"RPC pipe:{pipeName} ready.");
                     using StreamReader sr = new(pipeClient);

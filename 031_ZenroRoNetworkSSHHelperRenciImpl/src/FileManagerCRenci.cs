@@ -108,13 +108,13 @@ public class FileManagerCRenci : IFileManagerCWithDospose
 
         if (!this.sftp.Exists(directorypath))
         {
-            // Splitting on the local separator drops the leading root, so a path like "/a/b"
-            // becomes "a" then "a/b", relative to the remote working directory, on a host whose
-            // separator is '/'.
-            string[] subPaths = directorypath.Split(Path.DirectorySeparatorChar, StringSplitOptions.RemoveEmptyEntries);
+            // Splits on either separator and keeps a leading root, so a path like "/a/b" becomes
+            // "/a" then "/a/b".
+            string[] subPaths = directorypath.Split(new[] { NONWINDOWSDIRSEP, WINDOWSDIRSEP }, StringSplitOptions.RemoveEmptyEntries);
+            string root = directorypath.StartsWith(NONWINDOWSDIRSEP) || directorypath.StartsWith(WINDOWSDIRSEP) ? NONWINDOWSDIRSEP.ToString() : string.Empty;
             for (int i = 0; i < subPaths.Length; i++)
             {
-                string currentDirectory = string.Join(Path.DirectorySeparatorChar, subPaths.Take(i + 1));
+                string currentDirectory = root + string.Join(NONWINDOWSDIRSEP, subPaths.Take(i + 1));
                 if (!this.sftp.Exists(currentDirectory))
                 {
                     this.sftp.CreateDirectory(currentDirectory);

@@ -44,6 +44,15 @@ namespace ZenroRo.Network.SSHHelper.RenciImpl
                 _lazyElitePiCommands = null; //Reset Pipelines!
                 var pipeline = new ResiliencePipelineBuilder().AddRetry(optionsComplexSystemNotSupportedException).Build();
 
+                foreach (var c in sshclient?.ForwardedPorts ?? [])
+                {
+                    c.Stop();
+                    c.Dispose();
+                }
+                FileManager?.Dispose();
+                FileManager = null;
+                sshclient?.Disconnect();
+                sshclient?.Dispose();
                 sshclient = new SshClient(ConnectionInfo);
                 // Only the connect call is retried; the later steps run once and any failure is
                 // rethrown by the catch below.

@@ -283,7 +283,7 @@ namespace ZenroRo.Elite.TotalClient.RemoveServiceV2
                         $"Failed to rotate display for device {this.deepLinking.GenerateDeviceLink(deviceUUID)}");
                     await deviceServiceV2.PushDeviceLogAsync(ex, "Screen Rotation Failed", LogLevel.Error,
                         deviceUUID, $"Successfully retrieved orientation patch, failed to apply.",
-                        cancellationToken: cancellationToken);
+                        cancellationToken: CancellationToken.None);
                     return new RemoteOperationResultDTOV2(false, TimeSpan.Zero,
                         new ErrorDTO(ex));
                 }
@@ -293,7 +293,7 @@ namespace ZenroRo.Elite.TotalClient.RemoveServiceV2
                 logger.LogError(ex,
                     $"Failed to rotate display for device {this.deepLinking.GenerateDeviceLink(deviceUUID)}");
                 await deviceServiceV2.PushDeviceLogAsync(ex, "Screen Rotation Failed", LogLevel.Error,
-                    deviceUUID, $"Failed to retrieve orientation patch", cancellationToken: cancellationToken);
+                    deviceUUID, $"Failed to retrieve orientation patch", cancellationToken: CancellationToken.None);
                 return new RemoteOperationResultDTOV2(false, TimeSpan.Zero,
                     new ErrorDTO(ex));
             }

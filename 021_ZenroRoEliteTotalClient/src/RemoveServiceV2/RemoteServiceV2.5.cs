@@ -107,9 +107,9 @@ public partial class RemoteServiceV2 : ZenroRo.Elite.TotalClient.Abstractions.Re
         }
         catch (Exception ex)
         {
-            // The same linked token is passed to the log push, so after a timeout this call may
-            // itself be cancelled before the original exception is rethrown.
-            await this.deviceServiceV2.PushDeviceLogAsync(ex, "Download Design Library Failed", LogLevel.Error, deviceUUID, $"Design Library download failed with {ex.Message}",logger, cancellationToken: cancellationToken);
+            // The log push does not take the linked token, so after a timeout it still runs before
+            // the original exception is rethrown.
+            await this.deviceServiceV2.PushDeviceLogAsync(ex, "Download Design Library Failed", LogLevel.Error, deviceUUID, $"Design Library download failed with {ex.Message}",logger, cancellationToken: CancellationToken.None);
             throw;
         }
 
@@ -160,7 +160,7 @@ public partial class RemoteServiceV2 : ZenroRo.Elite.TotalClient.Abstractions.Re
         catch (Exception ex)
         {
             logger.LogError(ex, $"Failed to get time zone for device {deepLinking.GenerateDeviceLink(deviceUUID)}");
-            await this.deviceServiceV2.PushDeviceLogAsync(ex, "Failed to get timezone", LogLevel.Error, deviceUUID, string.Empty, null, cancellationToken: cancellationToken);
+            await this.deviceServiceV2.PushDeviceLogAsync(ex, "Failed to get timezone", LogLevel.Error, deviceUUID, string.Empty, null, cancellationToken: CancellationToken.None);
             throw;
         }
     }

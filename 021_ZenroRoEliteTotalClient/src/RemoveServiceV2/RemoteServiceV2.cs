@@ -335,7 +335,7 @@ namespace ZenroRo.Elite.TotalClient.RemoveServiceV2
                         }
                         catch (Exception ex)
                         {
-                            await deviceServiceV2.PushDeviceLogAsync(ex, "Hardware Restart Failed", LogLevel.Error, deviceUUID, $"Hardware restart failed with error {ex.Message}", logger, cancellationToken);
+                            await deviceServiceV2.PushDeviceLogAsync(ex, "Hardware Restart Failed", LogLevel.Error, deviceUUID, $"Hardware restart failed with error {ex.Message}", logger, CancellationToken.None);
                             // Rethrows after logging so the wrapper still sees the failure.
                             throw;
                         }

@@ -1,4 +1,4 @@
-// Stand-in for SixLabors.ImageSharp.Drawing (not to use here): the drawing calls 005 makes inside
+// Stand-in for SixLabors.ImageSharp.Drawing (not to use here): the drawing calls ZenroRo.Drawing makes inside
 // Mutate, each run as a processor that draws with Skia onto the image's pixels.
 using SixLabors.Fonts;
 using SixLabors.ImageSharp.PixelFormats;

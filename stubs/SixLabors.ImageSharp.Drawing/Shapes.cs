@@ -1,4 +1,4 @@
-// Stand-in for SixLabors.ImageSharp.Drawing (not to use here): the shapes 005 draws.
+// Stand-in for SixLabors.ImageSharp.Drawing (not to use here): the shapes ZenroRo.Drawing draws.
 using SkiaSharp;
 
 namespace SixLabors.ImageSharp.Drawing;

@@ -1,5 +1,6 @@
 // Another version's members of RemoteServiceV2, kept out of the build: they call device commands and
-// response members that this version does not have. The built copies are in RemoteServiceV2.5.cs and .7.cs.
+// response members that this version does not have. The built copies are in RemoteServiceV2.DesignDownloadAndTimeZone.cs and
+// RemoteServiceV2.TimeAndUpload.cs.
         /// <summary>
         /// The order is: auto-adjust time, refresh the stored device details, then ping again to
         /// read the zone as it stands after the adjustment.

@@ -13,7 +13,7 @@ namespace ZenroRo.Elite.TotalClient.DAL.Migrations
     public partial class Initial : Migration
     {
         /// <summary>
-        /// Creates the tables of the model in Initial.2's BuildTargetModel; the later migrations
+        /// Creates the tables of the model in Initial.Designer.cs's BuildTargetModel; the later migrations
         /// build on them.
         /// </summary>
         protected override void Up(MigrationBuilder migrationBuilder)

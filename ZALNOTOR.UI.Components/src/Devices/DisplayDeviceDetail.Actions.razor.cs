@@ -15,7 +15,7 @@ namespace ZALNOTOR.UI.Components.Components.Devices
     public partial class DisplayDeviceDetail
         : DataFetcherComponent<DeviceDTOV2>
     {
-        private sealed partial class pm
+        private sealed partial class DetailFragments
         {
             /// <summary>
             /// Renders the action bar in display order. Each number passed to the builder is a
@@ -27,30 +27,30 @@ namespace ZALNOTOR.UI.Components.Components.Devices
             {
                 builder.OpenComponent<FluentSecureButton>(61);
                 builder.AddComponentParameter(62, "Policy", "Write access on device screens");
-                builder.AddComponentParameter(63, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(gju, gju.CopyDevice));
+                builder.AddComponentParameter(63, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(owner, owner.CopyDevice));
                 builder.AddComponentParameter(64, "IconStart", (Icon)new Size16.Copy());
                 builder.AddComponentParameter(65, "Appearance", Appearance.Accent);
                 // The ??= builds the label fragment once and reuses the same delegate on every
                 // later render.
-                builder.AddAttribute(66, "ChildContent", pl.gfx ??= new RenderFragment(pl.gfp.ghz));
+                builder.AddAttribute(66, "ChildContent", labels.copyCaptionFragment ??= new RenderFragment(labels.captionSet.CopyCaption));
                 builder.CloseComponent();
                 builder.AddMarkupContent(68, "\r\n                ");
 
                 builder.OpenComponent<FluentSecureButton>(69);
                 builder.AddComponentParameter(70, "Policy", "Maintenance and Troubleshooting");
-                builder.AddComponentParameter(71, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(gju, gju.ReplaceDevice));
+                builder.AddComponentParameter(71, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(owner, owner.ReplaceDevice));
                 builder.AddComponentParameter(72, "IconStart", (Icon)new Size16.ArrowSwap());
                 builder.AddComponentParameter(73, "Appearance", Appearance.Accent);
-                builder.AddAttribute(74, "ChildContent", pl.gfy ??= new RenderFragment(pl.gfp.gia));
+                builder.AddAttribute(74, "ChildContent", labels.replaceCaptionFragment ??= new RenderFragment(labels.captionSet.ReplaceCaption));
                 builder.CloseComponent();
                 builder.AddMarkupContent(76, "\r\n                ");
 
                 builder.OpenComponent<FluentSecureButton>(77);
                 builder.AddComponentParameter(78, "Policy", "Admin");
-                builder.AddComponentParameter(79, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(gju, gju.DeleteDevice));
+                builder.AddComponentParameter(79, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(owner, owner.DeleteDevice));
                 builder.AddComponentParameter(80, "IconStart", (Icon)new Size16.Delete());
                 builder.AddComponentParameter(81, "Appearance", Appearance.Accent);
-                builder.AddAttribute(82, "ChildContent", pl.gfz ??= new RenderFragment(pl.gfp.gib));
+                builder.AddAttribute(82, "ChildContent", labels.deleteCaptionFragment ??= new RenderFragment(labels.captionSet.DeleteCaption));
                 builder.CloseComponent();
                 builder.AddMarkupContent(84, "\r\n                ");
 
@@ -59,38 +59,38 @@ namespace ZALNOTOR.UI.Components.Components.Devices
                 builder.AddComponentParameter(87, "Policy", "Maintenance and Troubleshooting");
                 // A null task reads as not loading. Only a task that exists and has not completed
                 // shows the spinner, and the same holds for the other Loading flags below.
-                builder.AddComponentParameter(88, "Loading", gju.RemoteMaintTask?.IsCompleted == false);
+                builder.AddComponentParameter(88, "Loading", owner.RemoteMaintTask?.IsCompleted == false);
                 builder.AddComponentParameter(89, "IconStart", (Icon)new Size16.Toolbox());
-                builder.AddComponentParameter(90, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(gju, gju.ToggleMaintenance));
+                builder.AddComponentParameter(90, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(owner, owner.ToggleMaintenance));
                 builder.AddComponentParameter(91, "Appearance", Appearance.Accent);
                 // The label is chosen on each render by BuildMaintenanceButtonContent, so one
                 // button and one handler serve both starting and ending maintenance.
-                builder.AddAttribute(92, "ChildContent", gjv ??= new RenderFragment(BuildMaintenanceButtonContent));
+                builder.AddAttribute(92, "ChildContent", maintenanceButtonContentFragment ??= new RenderFragment(BuildMaintenanceButtonContent));
                 builder.CloseComponent();
                 builder.AddMarkupContent(95, "\r\n                ");
 
                 builder.OpenComponent<FluentSecureButton>(96);
                 builder.AddComponentParameter(97, "Policy", "Maintenance and Troubleshooting");
-                builder.AddComponentParameter(98, "Loading", gju.RemoteRebootTask?.IsCompleted == false);
-                builder.AddComponentParameter(99, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(gju, gju.RebootDevice));
+                builder.AddComponentParameter(98, "Loading", owner.RemoteRebootTask?.IsCompleted == false);
+                builder.AddComponentParameter(99, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(owner, owner.RebootDevice));
                 builder.AddComponentParameter(100, "IconStart", (Icon)new Size20.Power());
                 // Any status other than Online disables reboot, including Maintenance.
                 builder.AddComponentParameter(101, "Disabled", _data.DeviceStatus != DeviceStatusV2.Online);
                 builder.AddComponentParameter(102, "Appearance", Appearance.Accent);
-                builder.AddAttribute(103, "ChildContent", pl.gga ??= new RenderFragment(pl.gfp.gic));
+                builder.AddAttribute(103, "ChildContent", labels.rebootCaptionFragment ??= new RenderFragment(labels.captionSet.RebootCaption));
                 builder.CloseComponent();
                 builder.AddMarkupContent(105, "\r\n                ");
 
                 builder.OpenComponent<FluentSecureButton>(106);
                 builder.AddComponentParameter(107, "Policy", "Maintenance and Troubleshooting");
-                builder.AddComponentParameter(108, "Loading", gju.RemoteRestartTask?.IsCompleted == false);
-                builder.AddComponentParameter(109, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(gju, gju.RestartDevice));
+                builder.AddComponentParameter(108, "Loading", owner.RemoteRestartTask?.IsCompleted == false);
+                builder.AddComponentParameter(109, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(owner, owner.RestartDevice));
                 builder.AddComponentParameter(110, "IconStart", (Icon)new Size16.BranchCompare());
                 // Restart has an extra condition: it also stays disabled for a device whose
                 // version is flagged unsupported, even when the device is online.
                 builder.AddComponentParameter(111, "Disabled", _data.DeviceStatus != DeviceStatusV2.Online || _data.IsUnsupportedVersion);
                 builder.AddComponentParameter(112, "Appearance", Appearance.Accent);
-                builder.AddAttribute(113, "ChildContent", pl.ggb ??= new RenderFragment(pl.gfp.gid));
+                builder.AddAttribute(113, "ChildContent", labels.restartSoftwareCaptionFragment ??= new RenderFragment(labels.captionSet.RestartSoftwareCaption));
                 builder.CloseComponent();
                 builder.AddMarkupContent(115, "\r\n\r\n                ");
 
@@ -98,31 +98,31 @@ namespace ZALNOTOR.UI.Components.Components.Devices
                 // Locate button bound to the "No Access" policy instead.
                 builder.OpenComponent<AuthorizeView>(116);
                 builder.AddComponentParameter(117, "Policy", "Maintenance and Troubleshooting");
-                builder.AddAttribute(118, "Authorized", gjz ??= new RenderFragment<AuthenticationState>(BuildLocateAuthorized));
+                builder.AddAttribute(118, "Authorized", locateAuthorizedFragment ??= new RenderFragment<AuthenticationState>(BuildLocateAuthorized));
                 // Sequence 147 follows the 118-146 range that the Authorized fragment's nested
                 // frames use.
-                builder.AddAttribute(147, "NotAuthorized", gkb ??= new RenderFragment<AuthenticationState>(BuildLocateNotAuthorized));
+                builder.AddAttribute(147, "NotAuthorized", locateNotAuthorizedFragment ??= new RenderFragment<AuthenticationState>(BuildLocateNotAuthorized));
                 builder.CloseComponent();
                 builder.AddMarkupContent(154, "\r\n                ");
 
                 builder.OpenComponent<AuthorizeView>(155);
                 builder.AddComponentParameter(156, "Policy", "Maintenance and Troubleshooting");
-                builder.AddAttribute(157, "Authorized", gke ??= new RenderFragment<AuthenticationState>(BuildSecondAuthorized));
-                builder.AddAttribute(172, "NotAuthorized", gkg ??= new RenderFragment<AuthenticationState>(gna));
+                builder.AddAttribute(157, "Authorized", secondAuthorizedFragment ??= new RenderFragment<AuthenticationState>(BuildSecondAuthorized));
+                builder.AddAttribute(172, "NotAuthorized", locateButtonForUserFragment ??= new RenderFragment<AuthenticationState>(LocateButtonForUser));
                 builder.CloseComponent();
                 builder.AddMarkupContent(179, "\r\n                ");
 
                 builder.OpenComponent<FluentSecureButton>(180);
                 builder.AddComponentParameter(181, "Appearance", Appearance.Accent);
                 builder.AddComponentParameter(182, "Policy", "Publish designs to devices");
-                builder.AddComponentParameter(183, "Loading", gju.RemoteImportTask?.IsCompleted == false);
-                builder.AddComponentParameter(184, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(gju, gju.ImportDevice));
+                builder.AddComponentParameter(183, "Loading", owner.RemoteImportTask?.IsCompleted == false);
+                builder.AddComponentParameter(184, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(owner, owner.ImportDevice));
                 builder.AddComponentParameter(185, "IconStart", (Icon)new Size16.FolderZip());
                 // Importing the active design needs a live device, so the button is disabled
                 // unless the status is Online.
                 builder.AddComponentParameter(186, "Disabled", _data.DeviceStatus != DeviceStatusV2.Online);
                 builder.AddComponentParameter(187, "Title", "Retrieve and register active design");
-                builder.AddAttribute(188, "ChildContent", pl.ggl ??= new RenderFragment(pl.gfp.gin));
+                builder.AddAttribute(188, "ChildContent", labels.importDesignCaptionFragment ??= new RenderFragment(labels.captionSet.ImportDesignCaption));
                 builder.CloseComponent();
                 builder.AddMarkupContent(190, "\r\n                \r\n\r\n                ");
 
@@ -131,7 +131,7 @@ namespace ZALNOTOR.UI.Components.Components.Devices
                 // rendering.
                 builder.AddComponentParameter(192, "InitialValue", _data.TimeZone.Id);
                 builder.AddComponentParameter(193, "Appearance", Appearance.Accent);
-                builder.AddComponentParameter(194, "TZChanged", EventCallback.Factory.Create<string>(gju, gju.HandleOnTimeZoneMenuChanged));
+                builder.AddComponentParameter(194, "TZChanged", EventCallback.Factory.Create<string>(owner, owner.HandleOnTimeZoneMenuChanged));
                 builder.AddComponentParameter(195, "Label", "Set Time Zone");
                 builder.AddComponentParameter(196, "Policy", "Maintenance and Troubleshooting");
                 builder.CloseComponent();
@@ -153,7 +153,7 @@ namespace ZALNOTOR.UI.Components.Components.Devices
 
             internal RenderFragment BuildLocateAuthorized(AuthenticationState context)
             {
-                return gjy ??= new RenderFragment(BuildLocateMenuButton);
+                return locateMenuButtonFragment ??= new RenderFragment(BuildLocateMenuButton);
             }
 
             internal void BuildLocateMenuButton(RenderTreeBuilder builder)
@@ -162,15 +162,15 @@ namespace ZALNOTOR.UI.Components.Components.Devices
                 builder.AddComponentParameter(120, "Text", "Locate");
                 // The handler delegate is cached with ??=, so the callback wraps the same instance
                 // on each render.
-                builder.AddComponentParameter(121, "OnMenuChanged", EventCallback.Factory.Create<MenuChangeEventArgs>(gju, gjw ??= new Func<MenuChangeEventArgs, Task>(OnLocateMenuChanged)));
+                builder.AddComponentParameter(121, "OnMenuChanged", EventCallback.Factory.Create<MenuChangeEventArgs>(owner, onLocateMenuChanged ??= new Func<MenuChangeEventArgs, Task>(OnLocateMenuChanged)));
                 builder.AddComponentParameter(122, "ButtonAppearance", Appearance.Accent);
-                builder.AddAttribute(123, "ChildContent", gjx ??= new RenderFragment(BuildLocateMenuItems));
+                builder.AddAttribute(123, "ChildContent", locateMenuItemsFragment ??= new RenderFragment(BuildLocateMenuItems));
                 builder.CloseComponent();
             }
 
             internal Task OnLocateMenuChanged(MenuChangeEventArgs args)
             {
-                return gju.HandleOnLocateMenuChanged(args);
+                return owner.HandleOnLocateMenuChanged(args);
             }
 
             internal void BuildLocateMenuItems(RenderTreeBuilder builder)
@@ -179,7 +179,7 @@ namespace ZALNOTOR.UI.Components.Components.Devices
                 // online device before any locate has run. While a locate request is in flight,
                 // every item is disabled, Clear included, which blocks a second request until the
                 // first finishes.
-                bool locateDisabled = _data.DeviceStatus != DeviceStatusV2.Online || !(gju.RemoteLocationTask?.IsCompleted ?? true);
+                bool locateDisabled = _data.DeviceStatus != DeviceStatusV2.Online || !(owner.RemoteLocationTask?.IsCompleted ?? true);
 
                 builder.OpenComponent<FluentMenuItem>(124);
                 // The Id is what the menu-change handler receives to tell the choices apart.
@@ -216,7 +216,7 @@ namespace ZALNOTOR.UI.Components.Components.Devices
 
             internal RenderFragment BuildLocateNotAuthorized(AuthenticationState context)
             {
-                return gka ??= new RenderFragment(BuildLocateDisabledButton);
+                return locateDisabledButtonFragment ??= new RenderFragment(BuildLocateDisabledButton);
             }
 
             internal void BuildLocateDisabledButton(RenderTreeBuilder builder)
@@ -237,7 +237,7 @@ namespace ZALNOTOR.UI.Components.Components.Devices
             /// </summary>
             internal RenderFragment BuildSecondAuthorized(AuthenticationState context)
             {
-                return gkd ??= new RenderFragment(gmy);
+                return rotateMenuButtonFragment ??= new RenderFragment(BuildRotateMenuButton);
             }
         }
     }

@@ -14,7 +14,7 @@ using Icons = Microsoft.FluentUI.AspNetCore.Components.Icons;
 namespace ZALNOTOR.UI.Components.Components.Devices;
 
 /// <summary>
-/// The builders the top-level render tree calls, and the state of the render closure <c>pm</c>.
+/// The builders the top-level render tree calls, and the state of the render closure <c>DetailFragments</c>.
 /// </summary>
 public partial class DisplayDeviceDetail
 {
@@ -104,33 +104,49 @@ public partial class DisplayDeviceDetail
         builder.AddAttribute(58, "ChildContent", (RenderFragment)(itemBuilder =>
         {
             itemBuilder.OpenComponent<FluentToolbar>(59);
-            itemBuilder.AddAttribute(60, "ChildContent", (RenderFragment)new pm(this, data).BuildDeviceActions);
+            itemBuilder.AddAttribute(60, "ChildContent", (RenderFragment)new DetailFragments(this, data).BuildDeviceActions);
             itemBuilder.CloseComponent();
         }));
         builder.CloseComponent();
     }
 
-    private void BuildDeviceCardContent(RenderTreeBuilder builder, DeviceDTOV2 data) => new pm(this, data).gnc(builder);
+    private void BuildDeviceCardContent(RenderTreeBuilder builder, DeviceDTOV2 data) => new DetailFragments(this, data).BuildPageGrid(builder);
 
     private void BuildTabsContent(RenderTreeBuilder builder, DeviceDTOV2 data) => DeviceTabsTemplate(data)(builder);
 
-    private sealed partial class pm
+    private sealed partial class DetailFragments
     {
-        private static readonly Labels pl = new Labels();
+        private static readonly Labels labels = new Labels();
 
-        private readonly DisplayDeviceDetail gju;
+        private readonly DisplayDeviceDetail owner;
         private readonly DeviceDTOV2 _data;
 
-        private RenderFragment? gjv, gjx, gjy, gka, gkf, gkj, gkk, gkl, gkm, gkn, gko, gkp, gkq, gkr, gks, gkt, gku, gkv, gkw, gkx, gky, gkz,
-            gla, glb, glc, gld, gle, glf, glg, glh, gli, glj, glk, gll, glm, gln, glo, glp, glq, glr, gls, glt, glu, glv, glw, glx, gly, glz,
-            gma, gmb, gme, gmf, gmg;
-        private RenderFragment<AuthenticationState>? gjz, gkb, gke, gkg;
-        private RenderFragment? gkd;
-        private Func<MenuChangeEventArgs, Task>? gjw, gkc;
+        private RenderFragment? maintenanceButtonContentFragment, locateMenuItemsFragment, locateMenuButtonFragment,
+            locateDisabledButtonFragment, locateButtonFragment, titleTextFragment, titleFragment,
+            screenshotAreaFragment, screenshotStackFragment, deviceGroupContentFragment,
+            deviceGroupLinkFragment, groupCardFragment, groupBlockFragment, timeZoneActionsFragment,
+            timeZoneContentFragment, timeZoneCardFragment, timeZoneColumnFragment,
+            timeZoneCellFragment, subscriptionContentFragment, subscriptionColumnFragment,
+            subscriptionCellFragment, locatorCodeContentFragment, locatorCodeColumnFragment,
+            locatorCodeCellFragment, statusContentFragment, statusCardFragment,
+            statusColumnFragment, statusCellFragment, updateButtonContentFragment,
+            productContentFragment, productColumnFragment, productCellFragment,
+            localNetworkTableFragment, localNetworkContentFragment, localNetworkSectionFragment,
+            externalNetworkAddressFragment, externalNetworkTableFragment,
+            externalNetworkContentFragment, externalNetworkSectionFragment, detailGridFragment,
+            detailHalfFragment, screenshotAndInfoHalvesFragment, screenshotAndInfoGridFragment,
+            resolutionTableFragment, resolutionContentFragment, resolutionSectionFragment,
+            designCollectionNameFragment, designLibraryLinkFragment, designLibraryContentFragment,
+            designLibrarySectionFragment, deviceNotesFragment, trailingStackFragment,
+            pageSectionsFragment;
+        private RenderFragment<AuthenticationState>? locateAuthorizedFragment, locateNotAuthorizedFragment, secondAuthorizedFragment,
+            locateButtonForUserFragment;
+        private RenderFragment? rotateMenuButtonFragment;
+        private Func<MenuChangeEventArgs, Task>? onLocateMenuChanged, onRotateMenuChanged;
 
-        internal pm(DisplayDeviceDetail component, DeviceDTOV2 data)
+        internal DetailFragments(DisplayDeviceDetail component, DeviceDTOV2 data)
         {
-            gju = component;
+            owner = component;
             _data = data;
         }
 
@@ -139,26 +155,30 @@ public partial class DisplayDeviceDetail
         /// </summary>
         private sealed class Labels
         {
-            internal RenderFragment? gfx, gfy, gfz, gga, ggb, ggl, ggt, ggy, ghb, ghh, ghi, ghj, ghk, ghp;
-            internal readonly Captions gfp = new Captions();
+            internal RenderFragment? copyCaptionFragment, replaceCaptionFragment, deleteCaptionFragment,
+                rebootCaptionFragment, restartSoftwareCaptionFragment, importDesignCaptionFragment,
+                deviceTimeZoneCaptionFragment, statusCaptionFragment, localNetworkCaptionFragment,
+                ipCaptionFragment, macCaptionFragment, portCaptionFragment,
+                resolutionCaptionFragment, designLibraryImportCaptionFragment;
+            internal readonly Captions captionSet = new Captions();
         }
 
         private sealed class Captions
         {
-            internal void ghz(RenderTreeBuilder builder) => builder.AddContent(67, "Copy");
-            internal void gia(RenderTreeBuilder builder) => builder.AddContent(75, "Replace");
-            internal void gib(RenderTreeBuilder builder) => builder.AddContent(83, "Delete");
-            internal void gic(RenderTreeBuilder builder) => builder.AddContent(104, "Reboot");
-            internal void gid(RenderTreeBuilder builder) => builder.AddContent(114, "Restart Software");
-            internal void gin(RenderTreeBuilder builder) => builder.AddContent(189, "Import Design");
-            internal void giv(RenderTreeBuilder builder) => builder.AddContent(311, "Device Time Zone: ");
-            internal void gja(RenderTreeBuilder builder) => builder.AddContent(405, "Status:");
-            internal void gjd(RenderTreeBuilder builder) => builder.AddContent(476, "Local Network:");
-            internal void gjj(RenderTreeBuilder builder) => builder.AddContent(549, "IP:");
-            internal void gjk(RenderTreeBuilder builder) => builder.AddContent(564, "MAC:");
-            internal void gjl(RenderTreeBuilder builder) => builder.AddContent(574, "Port:");
-            internal void gjm(RenderTreeBuilder builder) => builder.AddContent(591, "Resolution:");
-            internal void gjr(RenderTreeBuilder builder) => builder.AddContent(659, "Import Design");
+            internal void CopyCaption(RenderTreeBuilder builder) => builder.AddContent(67, "Copy");
+            internal void ReplaceCaption(RenderTreeBuilder builder) => builder.AddContent(75, "Replace");
+            internal void DeleteCaption(RenderTreeBuilder builder) => builder.AddContent(83, "Delete");
+            internal void RebootCaption(RenderTreeBuilder builder) => builder.AddContent(104, "Reboot");
+            internal void RestartSoftwareCaption(RenderTreeBuilder builder) => builder.AddContent(114, "Restart Software");
+            internal void ImportDesignCaption(RenderTreeBuilder builder) => builder.AddContent(189, "Import Design");
+            internal void DeviceTimeZoneCaption(RenderTreeBuilder builder) => builder.AddContent(311, "Device Time Zone: ");
+            internal void StatusCaption(RenderTreeBuilder builder) => builder.AddContent(405, "Status:");
+            internal void LocalNetworkCaption(RenderTreeBuilder builder) => builder.AddContent(476, "Local Network:");
+            internal void IpCaption(RenderTreeBuilder builder) => builder.AddContent(549, "IP:");
+            internal void MacCaption(RenderTreeBuilder builder) => builder.AddContent(564, "MAC:");
+            internal void PortCaption(RenderTreeBuilder builder) => builder.AddContent(574, "Port:");
+            internal void ResolutionCaption(RenderTreeBuilder builder) => builder.AddContent(591, "Resolution:");
+            internal void DesignLibraryImportCaption(RenderTreeBuilder builder) => builder.AddContent(659, "Import Design");
         }
     }
 }

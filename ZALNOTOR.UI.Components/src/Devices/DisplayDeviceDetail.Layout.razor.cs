@@ -15,27 +15,27 @@ namespace ZALNOTOR.UI.Components.Components.Devices;
 public partial class
     DisplayDeviceDetail : DataFetcherComponent<ZenroRo.Elite.TotalClient.Abstractions.DeviceV2.DeviceDTOV2>
 {
-    private sealed partial class pm
+    private sealed partial class DetailFragments
     {
         /// <summary>
         /// Emits the "Rotate Screen" menu button. The Portrait and Landscape items below are its
         /// only children, so every menu change refers to one of those two orientations.
         /// </summary>
-        internal void gmy(RenderTreeBuilder __builder5)
+        internal void BuildRotateMenuButton(RenderTreeBuilder __builder5)
         {
             // Sequence numbers 158 to 171 let the renderer match this subtree across renders.
             // Changing, reusing or reordering them makes the diff treat the nodes as new, which
             // rebuilds the components and drops their state.
             __builder5.OpenComponent<FluentMenuButton>(158);
             __builder5.AddComponentParameter(159, "Text", "Rotate Screen");
-            // gju is the callback receiver, so after the handler's task completes, gju re-renders
-            // and can show the new orientation. The delegate is cached in gkc on first use, so
+            // owner is the callback receiver, so after the handler's task completes, owner re-renders
+            // and can show the new orientation. The delegate is cached in onRotateMenuChanged on first use, so
             // each render passes the same instance and the parameter is not counted as changed.
             __builder5.AddComponentParameter(160, "OnMenuChanged",
                 Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers
                     .TypeCheck<EventCallback<MenuChangeEventArgs>>(EventCallback.Factory
-                        .Create<MenuChangeEventArgs>(gju,
-                            gkc ?? (gkc = gmz))));
+                        .Create<MenuChangeEventArgs>(owner,
+                            onRotateMenuChanged ?? (onRotateMenuChanged = ForwardRotateMenuChanged))));
             __builder5.AddComponentParameter(161, "ButtonAppearance",
                 Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers
                     .TypeCheck<Appearance>(Appearance.Accent));
@@ -70,22 +70,22 @@ public partial class
         }
 
         /// <summary>
-        /// Forwards the menu selection to gju unchanged. Any async work or errors are handled
+        /// Forwards the menu selection to owner unchanged. Any async work or errors are handled
         /// inside HandleOnRotateMenuChanged.
         /// </summary>
-        internal Task gmz(MenuChangeEventArgs x)
+        internal Task ForwardRotateMenuChanged(MenuChangeEventArgs x)
         {
-            return gju.ConfirmRotateChanged(x);
+            return owner.ConfirmRotateChanged(x);
         }
 
         /// <summary>
         /// The authentication state is not read here. Every caller gets the same cached fragment
-        /// from gkf, so the Locate button's content does not depend on who is signed in. Access is
+        /// from locateButtonFragment, so the Locate button's content does not depend on who is signed in. Access is
         /// left to the button's Policy.
         /// </summary>
-        internal RenderFragment gna(AuthenticationState context)
+        internal RenderFragment LocateButtonForUser(AuthenticationState context)
         {
-            return gkf ?? (gkf = gnb);
+            return locateButtonFragment ?? (locateButtonFragment = BuildLocateButton);
         }
 
         /// <summary>
@@ -93,7 +93,7 @@ public partial class
         /// offline device has no live target. Any other status, including an unknown one, disables
         /// it.
         /// </summary>
-        internal void gnb(RenderTreeBuilder __builder5)
+        internal void BuildLocateButton(RenderTreeBuilder __builder5)
         {
             __builder5.OpenComponent<FluentSecureButton>(173);
             __builder5.AddComponentParameter(174, "Appearance",
@@ -114,9 +114,9 @@ public partial class
 
         /// <summary>
         /// Root page grid. Items start at the left with spacing 1. Its children are built once into
-        /// the cached fragment gmg and reused on later renders.
+        /// the cached fragment pageSectionsFragment and reused on later renders.
         /// </summary>
-        internal void gnc(RenderTreeBuilder __builder2)
+        internal void BuildPageGrid(RenderTreeBuilder __builder2)
         {
             __builder2.OpenComponent<FluentGrid>(219);
             __builder2.AddComponentParameter(220, "Spacing",
@@ -125,7 +125,7 @@ public partial class
                 Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<JustifyContent>(
                     JustifyContent.FlexStart));
             __builder2.AddAttribute(222, "ChildContent",
-                gmg ?? (gmg = gnd));
+                pageSectionsFragment ?? (pageSectionsFragment = BuildPageSections));
             __builder2.CloseComponent();
         }
 
@@ -134,20 +134,20 @@ public partial class
         /// from md up, then one full-width panel. Items with xs 12 and md 6 sit side by side on
         /// medium screens and stack on small ones.
         /// </summary>
-        internal void gnd(RenderTreeBuilder __builder3)
+        internal void BuildPageSections(RenderTreeBuilder __builder3)
         {
             __builder3.OpenComponent<FluentGridItem>(223);
             __builder3.AddComponentParameter(224, "xs",
                 Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<int?>(12));
             __builder3.AddAttribute(225, "ChildContent",
-                gkk ?? (gkk = gne));
+                titleFragment ?? (titleFragment = BuildTitle));
             __builder3.CloseComponent();
             __builder3.AddMarkupContent(233, "\r\n            ");
             __builder3.OpenComponent<FluentGridItem>(234);
             __builder3.AddComponentParameter(235, "xs",
                 Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<int?>(12));
             __builder3.AddAttribute(236, "ChildContent",
-                glu ?? (glu = gng));
+                screenshotAndInfoGridFragment ?? (screenshotAndInfoGridFragment = BuildScreenshotAndInfoGrid));
             __builder3.CloseComponent();
             // The jump in sequence numbers from 236 to 579 and from 582 to 630 reflects the nested
             // content built under the preceding items. Keep these numbers in ascending order when
@@ -159,7 +159,7 @@ public partial class
             __builder3.AddComponentParameter(581, "md",
                 Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<int?>(6));
             __builder3.AddAttribute(582, "ChildContent",
-                glx ?? (glx = RenderResolutionSection));
+                resolutionSectionFragment ?? (resolutionSectionFragment = RenderResolutionSection));
             __builder3.CloseComponent();
             __builder3.AddMarkupContent(630, "\r\n            \r\n            ");
             __builder3.OpenComponent<FluentGridItem>(631);
@@ -168,25 +168,25 @@ public partial class
             __builder3.AddComponentParameter(633, "md",
                 Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<int?>(6));
             __builder3.AddAttribute(634, "ChildContent",
-                gmb ?? (gmb = RenderDesignLibrarySection));
+                designLibrarySectionFragment ?? (designLibrarySectionFragment = RenderDesignLibrarySection));
             __builder3.CloseComponent();
             __builder3.AddMarkupContent(667, "\r\n            \r\n            ");
             __builder3.OpenComponent<FluentGridItem>(668);
             __builder3.AddComponentParameter(669, "xs",
                 Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<int?>(12));
             __builder3.AddAttribute(670, "ChildContent",
-                gmf ?? (gmf = RenderTrailingStack));
+                trailingStackFragment ?? (trailingStackFragment = RenderTrailingStack));
             __builder3.CloseComponent();
         }
 
-        internal void gne(RenderTreeBuilder __builder4)
+        internal void BuildTitle(RenderTreeBuilder __builder4)
         {
             __builder4.OpenComponent<FluentLabel>(226);
             __builder4.AddComponentParameter(227, "Typo",
                 Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers
                     .TypeCheck<Typography>(Typography.PageTitle));
             __builder4.AddAttribute(228, "ChildContent",
-                gkj ?? (gkj = gnf));
+                titleTextFragment ?? (titleTextFragment = BuildTitleText));
             __builder4.CloseComponent();
         }
 
@@ -195,7 +195,7 @@ public partial class
         /// renders empty. For example, a device named Lobby with code 042 shows "Lobby (042)", and
         /// a device with no data shows " ()".
         /// </summary>
-        internal void gnf(RenderTreeBuilder __builder5)
+        internal void BuildTitleText(RenderTreeBuilder __builder5)
         {
             __builder5.AddContent(229, _data?.DeviceName ?? string.Empty);
             __builder5.AddContent(230, " (");
@@ -203,11 +203,11 @@ public partial class
             __builder5.AddContent(232, ")");
         }
 
-        internal void gng(RenderTreeBuilder __builder4)
+        internal void BuildScreenshotAndInfoGrid(RenderTreeBuilder __builder4)
         {
             __builder4.OpenComponent<FluentGrid>(237);
             __builder4.AddAttribute(238, "ChildContent",
-                glt ?? (glt = gnh));
+                screenshotAndInfoHalvesFragment ?? (screenshotAndInfoHalvesFragment = BuildScreenshotAndInfoHalves));
             __builder4.CloseComponent();
         }
 
@@ -215,7 +215,7 @@ public partial class
         /// Two halves that sit side by side only from xl up: screenshot controls on the left and
         /// detail grid on the right. Below xl each takes the full width.
         /// </summary>
-        internal void gnh(RenderTreeBuilder __builder5)
+        internal void BuildScreenshotAndInfoHalves(RenderTreeBuilder __builder5)
         {
             __builder5.OpenComponent<FluentGridItem>(239);
             __builder5.AddComponentParameter(240, "xs",
@@ -223,7 +223,7 @@ public partial class
             __builder5.AddComponentParameter(241, "xl",
                 Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<int?>(6));
             __builder5.AddAttribute(242, "ChildContent",
-                gkm ?? (gkm = gni));
+                screenshotStackFragment ?? (screenshotStackFragment = BuildScreenshotStack));
             __builder5.CloseComponent();
             __builder5.AddMarkupContent(264, "\r\n                    ");
             __builder5.OpenComponent<FluentGridItem>(265);
@@ -232,11 +232,11 @@ public partial class
             __builder5.AddComponentParameter(267, "xl",
                 Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<int?>(6));
             __builder5.AddAttribute(268, "ChildContent",
-                gls ?? (gls = gnk));
+                detailHalfFragment ?? (detailHalfFragment = BuildDetailHalf));
             __builder5.CloseComponent();
         }
 
-        internal void gni(RenderTreeBuilder __builder6)
+        internal void BuildScreenshotStack(RenderTreeBuilder __builder6)
         {
             __builder6.OpenComponent<FluentStack>(243);
             __builder6.AddComponentParameter(244, "Orientation",
@@ -246,7 +246,7 @@ public partial class
                 Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<HorizontalAlignment>(
                     HorizontalAlignment.Center));
             __builder6.AddAttribute(246, "ChildContent",
-                gkl ?? (gkl = gnj));
+                screenshotAreaFragment ?? (screenshotAreaFragment = BuildScreenshotArea));
             __builder6.CloseComponent();
         }
 
@@ -254,18 +254,18 @@ public partial class
         /// Screenshot area. The image button and the explicit refresh button call the same
         /// RefreshScreenshot handler, so both start the same capture.
         /// </summary>
-        internal void gnj(RenderTreeBuilder __builder7)
+        internal void BuildScreenshotArea(RenderTreeBuilder __builder7)
         {
             __builder7.OpenComponent<FluentImageSecureButton>(247);
             __builder7.AddComponentParameter(248, "ImgSrc",
-                Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(gju
+                Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(owner
                     .screenshotUUIDURL));
             // Shows the spinner only while a capture task exists and has not finished. A null
             // task, meaning no capture was ever started, compares as null and not false, so no
             // spinner appears. A completed or faulted task also shows no spinner.
             __builder7.AddComponentParameter(249, "Loading",
                 Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(
-                    gju.RemoteScreenshotTask?.IsCompleted == false));
+                    owner.RemoteScreenshotTask?.IsCompleted == false));
             __builder7.AddComponentParameter(250, "IconStart",
                 Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers
                     .TypeCheck<Microsoft.FluentUI.AspNetCore.Components.Icon>(
@@ -273,7 +273,7 @@ public partial class
             __builder7.AddComponentParameter(251, "OnClick",
                 Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers
                     .TypeCheck<EventCallback<MouseEventArgs>>(EventCallback.Factory
-                        .Create<MouseEventArgs>(gju, gju.RefreshScreenshot)));
+                        .Create<MouseEventArgs>(owner, owner.RefreshScreenshot)));
             // The image button depends only on Online status. The text button below is also
             // disabled for unsupported versions, so the two buttons can differ in enabled state
             // for the same device.
@@ -291,7 +291,7 @@ public partial class
             // together during one capture.
             __builder7.AddComponentParameter(257, "Loading",
                 Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(
-                    gju.RemoteScreenshotTask?.IsCompleted == false));
+                    owner.RemoteScreenshotTask?.IsCompleted == false));
             __builder7.AddComponentParameter(258, "IconStart",
                 Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers
                     .TypeCheck<Microsoft.FluentUI.AspNetCore.Components.Icon>(
@@ -302,7 +302,7 @@ public partial class
             __builder7.AddComponentParameter(260, "OnClick",
                 Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers
                     .TypeCheck<EventCallback<MouseEventArgs>>(EventCallback.Factory
-                        .Create<MouseEventArgs>(gju, gju.RefreshScreenshot)));
+                        .Create<MouseEventArgs>(owner, owner.RefreshScreenshot)));
             // Refresh Screenshot also requires a supported device version. An Online device with
             // IsUnsupportedVersion set keeps this button disabled.
             __builder7.AddComponentParameter(261, "Disabled",
@@ -317,26 +317,26 @@ public partial class
             __builder7.CloseComponent();
         }
 
-        internal void gnk(RenderTreeBuilder __builder6)
+        internal void BuildDetailHalf(RenderTreeBuilder __builder6)
         {
             __builder6.OpenComponent<FluentGrid>(269);
             __builder6.AddAttribute(270, "ChildContent",
-                glr ?? (glr = gnl));
+                detailGridFragment ?? (detailGridFragment = BuildDetailGrid));
             __builder6.CloseComponent();
         }
 
         /// <summary>
         /// Detail grid. The first two cells are half width at every size. The remaining six are
         /// full width on small screens and half width from md up. Each cell's content is cached in
-        /// its own field, so these fragments are created only once per pm instance.
+        /// its own field, so these fragments are created only once per DetailFragments instance.
         /// </summary>
-        internal void gnl(RenderTreeBuilder __builder7)
+        internal void BuildDetailGrid(RenderTreeBuilder __builder7)
         {
             __builder7.OpenComponent<FluentGridItem>(271);
             __builder7.AddComponentParameter(272, "xs",
                 Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<int?>(6));
             __builder7.AddAttribute(273, "ChildContent",
-                gkq ?? (gkq = gnm));
+                groupBlockFragment ?? (groupBlockFragment = BuildGroupBlock));
             __builder7.CloseComponent();
             // This whitespace between the cells only affects spacing. The sequence numbers around
             // it jump, from 273 to 299 for example, because the nested fragments use the numbers
@@ -346,7 +346,7 @@ public partial class
             __builder7.AddComponentParameter(301, "xs",
                 Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<int?>(6));
             __builder7.AddAttribute(302, "ChildContent",
-                gkv ?? (gkv = gnq));
+                timeZoneCellFragment ?? (timeZoneCellFragment = BuildTimeZoneCell));
             __builder7.CloseComponent();
             __builder7.AddMarkupContent(335, "\r\n\r\n                            \r\n                            ");
             __builder7.OpenComponent<FluentGridItem>(336);
@@ -355,7 +355,7 @@ public partial class
             __builder7.AddComponentParameter(338, "md",
                 Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<int?>(6));
             __builder7.AddAttribute(339, "ChildContent",
-                gky ?? (gky = gnv));
+                subscriptionCellFragment ?? (subscriptionCellFragment = BuildSubscriptionCell));
             __builder7.CloseComponent();
             __builder7.AddMarkupContent(369, "\r\n\r\n                            \r\n                            ");
             __builder7.OpenComponent<FluentGridItem>(370);
@@ -364,7 +364,7 @@ public partial class
             __builder7.AddComponentParameter(372, "md",
                 Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<int?>(6));
             __builder7.AddAttribute(373, "ChildContent",
-                glb ?? (glb = gny));
+                locatorCodeCellFragment ?? (locatorCodeCellFragment = BuildLocatorCodeCell));
             __builder7.CloseComponent();
             __builder7.AddMarkupContent(392, "\r\n\r\n                            \r\n                            ");
             __builder7.OpenComponent<FluentGridItem>(393);
@@ -373,7 +373,7 @@ public partial class
             __builder7.AddComponentParameter(395, "md",
                 Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<int?>(6));
             __builder7.AddAttribute(396, "ChildContent",
-                glf ?? (glf = gob));
+                statusCellFragment ?? (statusCellFragment = BuildStatusCell));
             __builder7.CloseComponent();
             __builder7.AddMarkupContent(422, "\r\n                            \r\n                            ");
             __builder7.OpenComponent<FluentGridItem>(423);
@@ -382,7 +382,7 @@ public partial class
             __builder7.AddComponentParameter(425, "md",
                 Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<int?>(6));
             __builder7.AddAttribute(426, "ChildContent",
-                glj ?? (glj = gof));
+                productCellFragment ?? (productCellFragment = BuildProductCell));
             __builder7.CloseComponent();
             __builder7.AddMarkupContent(463, "\r\n                            \r\n                            ");
             __builder7.OpenComponent<FluentGridItem>(464);
@@ -391,7 +391,7 @@ public partial class
             __builder7.AddComponentParameter(466, "md",
                 Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<int?>(6));
             __builder7.AddAttribute(467, "ChildContent",
-                glm ?? (glm = RenderLocalNetworkSection));
+                localNetworkSectionFragment ?? (localNetworkSectionFragment = RenderLocalNetworkSection));
             __builder7.CloseComponent();
             __builder7.AddMarkupContent(523, "\r\n                            \r\n                            ");
             __builder7.OpenComponent<FluentGridItem>(524);
@@ -400,7 +400,7 @@ public partial class
             __builder7.AddComponentParameter(526, "md",
                 Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<int?>(6));
             __builder7.AddAttribute(527, "ChildContent",
-                glq ?? (glq = RenderExternalNetworkSection));
+                externalNetworkSectionFragment ?? (externalNetworkSectionFragment = RenderExternalNetworkSection));
             __builder7.CloseComponent();
         }
 
@@ -408,7 +408,7 @@ public partial class
         /// The group block fills the full cell height, so it lines up with the neighbouring cell in
         /// the same row.
         /// </summary>
-        internal void gnm(RenderTreeBuilder __builder8)
+        internal void BuildGroupBlock(RenderTreeBuilder __builder8)
         {
             __builder8.OpenComponent<FluentStack>(274);
             __builder8.AddComponentParameter(275, "Style", "height:100%;");
@@ -416,14 +416,14 @@ public partial class
                 Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Orientation>(
                     Orientation.Vertical));
             __builder8.AddAttribute(277, "ChildContent",
-                gkp ?? (gkp = gnn));
+                groupCardFragment ?? (groupCardFragment = BuildGroupCard));
             __builder8.CloseComponent();
         }
 
         /// <summary>
-        /// Label, then card. The group's own content comes from gno and is cached in gko.
+        /// Label, then card. The group's own content comes from RenderDeviceGroupLink and is cached in deviceGroupLinkFragment.
         /// </summary>
-        internal void gnn(RenderTreeBuilder __builder9)
+        internal void BuildGroupCard(RenderTreeBuilder __builder9)
         {
             __builder9.OpenComponent<FluentLabel>(278);
             // The right margin separates the label from the card that follows.
@@ -445,7 +445,7 @@ public partial class
             __builder9.AddComponentParameter(286, "MinimalStyle",
                 Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers
                     .TypeCheck<bool>(true));
-            __builder9.AddAttribute(287, "ChildContent", gko ?? (gko = gno));
+            __builder9.AddAttribute(287, "ChildContent", deviceGroupLinkFragment ?? (deviceGroupLinkFragment = RenderDeviceGroupLink));
             __builder9.CloseComponent();
         }
     }

@@ -12,7 +12,7 @@ namespace ZALNOTOR.UI.Components.Components.Devices;
 
 public partial class DisplayDeviceDetail : DataFetcherComponent<DeviceDTOV2>
 {
-    private sealed partial class pm
+    private sealed partial class DetailFragments
     {
         internal void RenderLocalNetworkSection(RenderTreeBuilder builder)
         {
@@ -22,9 +22,9 @@ public partial class DisplayDeviceDetail : DataFetcherComponent<DeviceDTOV2>
             builder.AddComponentParameter(469, "Style", "height:100%;");
             builder.AddComponentParameter(470, "Orientation", Orientation.Vertical);
             builder.AddComponentParameter(471, "VerticalAlignment", VerticalAlignment.Bottom);
-            // The child fragment is created once and cached in gll, so repeated renders hand the
+            // The child fragment is created once and cached in localNetworkContentFragment, so repeated renders hand the
             // FluentStack the same delegate instead of allocating a new one each time.
-            builder.AddAttribute(472, "ChildContent", gll ??= new RenderFragment(RenderLocalNetworkContent));
+            builder.AddAttribute(472, "ChildContent", localNetworkContentFragment ??= new RenderFragment(RenderLocalNetworkContent));
             builder.CloseComponent();
         }
 
@@ -32,9 +32,9 @@ public partial class DisplayDeviceDetail : DataFetcherComponent<DeviceDTOV2>
         {
             builder.OpenComponent<FluentLabel>(473);
             builder.AddComponentParameter(474, "Typo", Typography.H4);
-            // The heading fragment is shared through the outer pl instance, so all copies of this
+            // The heading fragment is shared through the outer labels instance, so all copies of this
             // component reuse a single delegate.
-            builder.AddAttribute(475, "ChildContent", pl.ghb ??= new RenderFragment(pl.gfp.gjd));
+            builder.AddAttribute(475, "ChildContent", labels.localNetworkCaptionFragment ??= new RenderFragment(labels.captionSet.LocalNetworkCaption));
             builder.CloseComponent();
             // The whitespace markup reproduces the spacing between the heading and the card;
             // removing it changes the inline spacing.
@@ -43,9 +43,9 @@ public partial class DisplayDeviceDetail : DataFetcherComponent<DeviceDTOV2>
             builder.AddComponentParameter(479, "Height", "100%");
             builder.AddComponentParameter(480, "MinimalStyle", true);
             builder.AddComponentParameter(481, "Style", "background-color: var(--neutral-layer-1)");
-            // Cached in glk for the same reason; each section below caches its own fragments in
+            // Cached in localNetworkTableFragment for the same reason; each section below caches its own fragments in
             // separate fields.
-            builder.AddAttribute(482, "ChildContent", glk ??= new RenderFragment(RenderLocalNetworkTable));
+            builder.AddAttribute(482, "ChildContent", localNetworkTableFragment ??= new RenderFragment(RenderLocalNetworkTable));
             builder.CloseComponent();
         }
 
@@ -123,7 +123,7 @@ public partial class DisplayDeviceDetail : DataFetcherComponent<DeviceDTOV2>
             builder.AddComponentParameter(529, "Style", "height:100%;");
             builder.AddComponentParameter(530, "Orientation", Orientation.Vertical);
             builder.AddComponentParameter(531, "VerticalAlignment", VerticalAlignment.Bottom);
-            builder.AddAttribute(532, "ChildContent", glp ??= new RenderFragment(RenderExternalNetworkContent));
+            builder.AddAttribute(532, "ChildContent", externalNetworkContentFragment ??= new RenderFragment(RenderExternalNetworkContent));
             builder.CloseComponent();
         }
 
@@ -138,7 +138,7 @@ public partial class DisplayDeviceDetail : DataFetcherComponent<DeviceDTOV2>
             builder.AddComponentParameter(539, "Height", "100%");
             builder.AddComponentParameter(540, "MinimalStyle", true);
             builder.AddComponentParameter(541, "Style", "background-color: var(--neutral-layer-1)");
-            builder.AddAttribute(542, "ChildContent", glo ??= new RenderFragment(RenderExternalNetworkTable));
+            builder.AddAttribute(542, "ChildContent", externalNetworkTableFragment ??= new RenderFragment(RenderExternalNetworkTable));
             builder.CloseComponent();
         }
 
@@ -150,7 +150,7 @@ public partial class DisplayDeviceDetail : DataFetcherComponent<DeviceDTOV2>
             builder.OpenElement(545, "td");
             builder.OpenComponent<FluentLabel>(546);
             builder.AddComponentParameter(547, "Typo", Typography.H6);
-            builder.AddAttribute(548, "ChildContent", pl.ghh ??= new RenderFragment(pl.gfp.gjj));
+            builder.AddAttribute(548, "ChildContent", labels.ipCaptionFragment ??= new RenderFragment(labels.captionSet.IpCaption));
             builder.CloseComponent();
             builder.CloseElement();
             builder.AddMarkupContent(550, "\r\n                                                ");
@@ -162,8 +162,8 @@ public partial class DisplayDeviceDetail : DataFetcherComponent<DeviceDTOV2>
             builder.AddComponentParameter(554, "Appearance", (Appearance?)Appearance.Hypertext);
             // The external controller link uses the ENET IP address as its detail key; when _data
             // is null the key becomes an empty string instead of throwing.
-            builder.AddComponentParameter(555, "Href", gju.eliteNavigationService.GetAreaDetails("ENETs", _data?.ENet.IPAddress ?? string.Empty));
-            builder.AddAttribute(556, "ChildContent", gln ??= new RenderFragment(RenderExternalNetworkAddress));
+            builder.AddComponentParameter(555, "Href", owner.eliteNavigationService.GetAreaDetails("ENETs", _data?.ENet.IPAddress ?? string.Empty));
+            builder.AddAttribute(556, "ChildContent", externalNetworkAddressFragment ??= new RenderFragment(RenderExternalNetworkAddress));
             builder.CloseComponent();
             builder.CloseElement();
             builder.CloseElement();
@@ -173,7 +173,7 @@ public partial class DisplayDeviceDetail : DataFetcherComponent<DeviceDTOV2>
             builder.OpenElement(560, "td");
             builder.OpenComponent<FluentLabel>(561);
             builder.AddComponentParameter(562, "Typo", Typography.H6);
-            builder.AddAttribute(563, "ChildContent", pl.ghi ??= new RenderFragment(pl.gfp.gjk));
+            builder.AddAttribute(563, "ChildContent", labels.macCaptionFragment ??= new RenderFragment(labels.captionSet.MacCaption));
             builder.CloseComponent();
             builder.CloseElement();
             builder.AddMarkupContent(565, "\r\n                                                ");
@@ -189,7 +189,7 @@ public partial class DisplayDeviceDetail : DataFetcherComponent<DeviceDTOV2>
             builder.OpenElement(570, "td");
             builder.OpenComponent<FluentLabel>(571);
             builder.AddComponentParameter(572, "Typo", Typography.H6);
-            builder.AddAttribute(573, "ChildContent", pl.ghj ??= new RenderFragment(pl.gfp.gjl));
+            builder.AddAttribute(573, "ChildContent", labels.portCaptionFragment ??= new RenderFragment(labels.captionSet.PortCaption));
             builder.CloseComponent();
             builder.CloseElement();
             builder.AddMarkupContent(575, "\r\n                                                ");
@@ -215,7 +215,7 @@ public partial class DisplayDeviceDetail : DataFetcherComponent<DeviceDTOV2>
             builder.AddComponentParameter(584, "Style", "height:100%;");
             builder.AddComponentParameter(585, "Orientation", Orientation.Vertical);
             builder.AddComponentParameter(586, "VerticalAlignment", VerticalAlignment.Bottom);
-            builder.AddAttribute(587, "ChildContent", glw ??= new RenderFragment(RenderResolutionContent));
+            builder.AddAttribute(587, "ChildContent", resolutionContentFragment ??= new RenderFragment(RenderResolutionContent));
             builder.CloseComponent();
         }
 
@@ -223,14 +223,14 @@ public partial class DisplayDeviceDetail : DataFetcherComponent<DeviceDTOV2>
         {
             builder.OpenComponent<FluentLabel>(588);
             builder.AddComponentParameter(589, "Typo", Typography.H4);
-            builder.AddAttribute(590, "ChildContent", pl.ghk ??= new RenderFragment(pl.gfp.gjm));
+            builder.AddAttribute(590, "ChildContent", labels.resolutionCaptionFragment ??= new RenderFragment(labels.captionSet.ResolutionCaption));
             builder.CloseComponent();
             builder.AddMarkupContent(592, "\r\n                    ");
             builder.OpenComponent<FluentCard>(593);
             builder.AddComponentParameter(594, "Height", "100%");
             builder.AddComponentParameter(595, "MinimalStyle", true);
             builder.AddComponentParameter(596, "Style", "background-color: var(--neutral-layer-1)");
-            builder.AddAttribute(597, "ChildContent", glv ??= new RenderFragment(RenderResolutionTable));
+            builder.AddAttribute(597, "ChildContent", resolutionTableFragment ??= new RenderFragment(RenderResolutionTable));
             builder.CloseComponent();
         }
 
@@ -295,7 +295,7 @@ public partial class DisplayDeviceDetail : DataFetcherComponent<DeviceDTOV2>
             builder.AddComponentParameter(636, "Style", "height:100%;");
             builder.AddComponentParameter(637, "Orientation", Orientation.Vertical);
             builder.AddComponentParameter(638, "VerticalAlignment", VerticalAlignment.Bottom);
-            builder.AddAttribute(639, "ChildContent", gma ??= new RenderFragment(RenderDesignLibraryContent));
+            builder.AddAttribute(639, "ChildContent", designLibraryContentFragment ??= new RenderFragment(RenderDesignLibraryContent));
             builder.CloseComponent();
         }
 
@@ -310,7 +310,7 @@ public partial class DisplayDeviceDetail : DataFetcherComponent<DeviceDTOV2>
             builder.AddComponentParameter(646, "Height", "100%");
             builder.AddComponentParameter(647, "MinimalStyle", true);
             builder.AddComponentParameter(648, "Style", "background-color: var(--neutral-layer-1)");
-            builder.AddAttribute(649, "ChildContent", glz ??= new RenderFragment(RenderDesignLibraryLink));
+            builder.AddAttribute(649, "ChildContent", designLibraryLinkFragment ??= new RenderFragment(RenderDesignLibraryLink));
             builder.CloseComponent();
         }
 
@@ -327,16 +327,16 @@ public partial class DisplayDeviceDetail : DataFetcherComponent<DeviceDTOV2>
                 // Loading is true only while an import task exists and has not finished; a null
                 // task gives null, which is not equal to false, so the spinner is hidden before
                 // the first import.
-                builder.AddComponentParameter(653, "Loading", gju.RemoteImportTask?.IsCompleted == false);
-                // The callback targets gju so that the outer component re-renders after
+                builder.AddComponentParameter(653, "Loading", owner.RemoteImportTask?.IsCompleted == false);
+                // The callback targets owner so that the outer component re-renders after
                 // ImportFromDevice, letting Loading and the design library link refresh.
-                builder.AddComponentParameter(654, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(gju, gju.ImportDevice));
+                builder.AddComponentParameter(654, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(owner, owner.ImportDevice));
                 builder.AddComponentParameter(655, "IconStart", (Icon)new FolderZip());
                 // Import is allowed only while the device reports Online; every other status
                 // disables the button.
                 builder.AddComponentParameter(656, "Disabled", _data.DeviceStatus != DeviceStatusV2.Online);
                 builder.AddComponentParameter(657, "Title", "Retrieve and register active design");
-                builder.AddAttribute(658, "ChildContent", pl.ghp ??= new RenderFragment(pl.gfp.gjr));
+                builder.AddAttribute(658, "ChildContent", labels.designLibraryImportCaptionFragment ??= new RenderFragment(labels.captionSet.DesignLibraryImportCaption));
                 builder.CloseComponent();
                 // Returning here keeps the button and the design library anchor mutually exclusive
                 // within the card.
@@ -346,9 +346,9 @@ public partial class DisplayDeviceDetail : DataFetcherComponent<DeviceDTOV2>
             builder.OpenComponent<FluentAnchor>(660);
             // The UUID was already checked as non-empty above, so the empty-string fallback only
             // satisfies the nullable type.
-            builder.AddComponentParameter(661, "Href", gju.eliteNavigationService.GetAreaDetails("DesignLibraries", _data.DesignCollectionMiniDTOV2.DesignCollectionUUID ?? string.Empty));
+            builder.AddComponentParameter(661, "Href", owner.eliteNavigationService.GetAreaDetails("DesignLibraries", _data.DesignCollectionMiniDTOV2.DesignCollectionUUID ?? string.Empty));
             builder.AddComponentParameter(662, "Appearance", (Appearance?)Appearance.Hypertext);
-            builder.AddAttribute(663, "ChildContent", gly ??= new RenderFragment(RenderDesignCollectionName));
+            builder.AddAttribute(663, "ChildContent", designCollectionNameFragment ??= new RenderFragment(RenderDesignCollectionName));
             builder.CloseComponent();
         }
 
@@ -372,7 +372,7 @@ public partial class DisplayDeviceDetail : DataFetcherComponent<DeviceDTOV2>
         {
             builder.OpenComponent<FluentStack>(671);
             builder.AddComponentParameter(672, "Orientation", Orientation.Vertical);
-            builder.AddAttribute(673, "ChildContent", gme ??= gju.DeviceNotesTemplate(_data));
+            builder.AddAttribute(673, "ChildContent", deviceNotesFragment ??= owner.DeviceNotesTemplate(_data));
             builder.CloseComponent();
         }
     }

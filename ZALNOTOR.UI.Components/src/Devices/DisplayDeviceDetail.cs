@@ -228,21 +228,21 @@ namespace ZALNOTOR.UI.Components.Components.Devices
         }
 #endif
 
-        private sealed partial class pm
+        private sealed partial class DetailFragments
         {
             /// <summary>
             /// Renders the device group link; with no group UUID an empty string is passed to the
             /// area lookup.
             /// </summary>
-            internal void gno(RenderTreeBuilder builder)
+            internal void RenderDeviceGroupLink(RenderTreeBuilder builder)
             {
                 builder.OpenComponent<FluentSecureAnchor>(288);
                 builder.AddComponentParameter(289, "Policy", "Read access for device groups screens");
-                builder.AddComponentParameter(290, "Href", gju.eliteNavigationService.GetAreaDetails("Groups", _data?.DeviceGroupUUID ?? string.Empty));
+                builder.AddComponentParameter(290, "Href", owner.eliteNavigationService.GetAreaDetails("Groups", _data?.DeviceGroupUUID ?? string.Empty));
                 builder.AddComponentParameter(291, "Appearance", Appearance.Hypertext);
                 // The child fragment is cached in a field on first render and reused on later
                 // renders.
-                builder.AddAttribute(292, "ChildContent", gkn ??= new RenderFragment(RenderDeviceGroupContent));
+                builder.AddAttribute(292, "ChildContent", deviceGroupContentFragment ??= new RenderFragment(RenderDeviceGroupContent));
                 builder.CloseComponent();
             }
 
@@ -259,12 +259,12 @@ namespace ZALNOTOR.UI.Components.Components.Devices
                 builder.CloseComponent();
             }
 
-            internal void gnq(RenderTreeBuilder builder)
+            internal void BuildTimeZoneCell(RenderTreeBuilder builder)
             {
                 builder.OpenComponent<FluentStack>(303);
                 builder.AddComponentParameter(304, "Style", "height:100%;");
                 builder.AddComponentParameter(305, "Orientation", Orientation.Vertical);
-                builder.AddAttribute(306, "ChildContent", gku ??= new RenderFragment(RenderTimeZoneColumn));
+                builder.AddAttribute(306, "ChildContent", timeZoneColumnFragment ??= new RenderFragment(RenderTimeZoneColumn));
                 builder.CloseComponent();
             }
 
@@ -273,21 +273,21 @@ namespace ZALNOTOR.UI.Components.Components.Devices
                 builder.OpenComponent<FluentLabel>(307);
                 builder.AddComponentParameter(308, "Style", "margin-right: 5px");
                 builder.AddComponentParameter(309, "Typo", Typography.H4);
-                builder.AddAttribute(310, "ChildContent", pl.ggt ??= new RenderFragment(pl.gfp.giv));
+                builder.AddAttribute(310, "ChildContent", labels.deviceTimeZoneCaptionFragment ??= new RenderFragment(labels.captionSet.DeviceTimeZoneCaption));
                 builder.CloseComponent();
                 builder.AddMarkupContent(312, "\r\n                                    ");
                 builder.OpenComponent<FluentCard>(313);
                 builder.AddComponentParameter(314, "Style", "background-color: var(--neutral-layer-1)");
                 builder.AddComponentParameter(315, "AreaRestricted", false);
                 builder.AddComponentParameter(316, "MinimalStyle", true);
-                builder.AddAttribute(317, "ChildContent", gkt ??= new RenderFragment(RenderTimeZoneCard));
+                builder.AddAttribute(317, "ChildContent", timeZoneCardFragment ??= new RenderFragment(RenderTimeZoneCard));
                 builder.CloseComponent();
             }
 
             private void RenderTimeZoneCard(RenderTreeBuilder builder)
             {
                 builder.OpenComponent<FluentStack>(318);
-                builder.AddAttribute(319, "ChildContent", gks ??= new RenderFragment(RenderTimeZoneContent));
+                builder.AddAttribute(319, "ChildContent", timeZoneContentFragment ??= new RenderFragment(RenderTimeZoneContent));
                 builder.CloseComponent();
             }
 
@@ -298,7 +298,7 @@ namespace ZALNOTOR.UI.Components.Components.Devices
                 builder.AddContent(320, _data?.TimeZone.DisplayName ?? string.Empty);
                 builder.AddMarkupContent(321, "\r\n                                        ");
                 builder.OpenComponent<FluentStack>(322);
-                builder.AddAttribute(323, "ChildContent", gkr ??= new RenderFragment(RenderTimeZoneActions));
+                builder.AddAttribute(323, "ChildContent", timeZoneActionsFragment ??= new RenderFragment(RenderTimeZoneActions));
                 builder.CloseComponent();
             }
 
@@ -308,24 +308,24 @@ namespace ZALNOTOR.UI.Components.Components.Devices
                 builder.AddComponentParameter(325, "Appearance", Appearance.Accent);
                 // Clicking Sync Time sends a sync with the zone already stored on the device,
                 // without changing it.
-                builder.AddComponentParameter(326, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(gju, gju.DoSyncTime));
+                builder.AddComponentParameter(326, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(owner, owner.DoSyncTime));
                 builder.AddAttribute(327, "ChildContent", new RenderFragment(buttonBuilder => buttonBuilder.AddContent(328, "Sync Time")));
                 builder.CloseComponent();
                 builder.AddMarkupContent(329, "\r\n                                                ");
                 builder.OpenComponent<TimeZonePicker>(330);
                 builder.AddComponentParameter(331, "Appearance", Appearance.Accent);
                 // Choosing a zone in the picker saves it to the device and then syncs the clock.
-                builder.AddComponentParameter(332, "TZChanged", EventCallback.Factory.Create<string>(gju, gju.HandleOnTimeZoneMenuChanged));
+                builder.AddComponentParameter(332, "TZChanged", EventCallback.Factory.Create<string>(owner, owner.HandleOnTimeZoneMenuChanged));
                 builder.AddComponentParameter(333, "Label", "Set Time Zone");
                 builder.AddComponentParameter(334, "Policy", "Maintenance and Troubleshooting");
                 builder.CloseComponent();
             }
 
-            internal void gnv(RenderTreeBuilder builder)
+            internal void BuildSubscriptionCell(RenderTreeBuilder builder)
             {
                 builder.OpenComponent<FluentStack>(340);
                 builder.AddComponentParameter(341, "Orientation", Orientation.Vertical);
-                builder.AddAttribute(342, "ChildContent", gkx ??= new RenderFragment(RenderSubscriptionColumn));
+                builder.AddAttribute(342, "ChildContent", subscriptionColumnFragment ??= new RenderFragment(RenderSubscriptionColumn));
                 builder.CloseComponent();
             }
 
@@ -340,7 +340,7 @@ namespace ZALNOTOR.UI.Components.Components.Devices
                 builder.OpenComponent<FluentCard>(349);
                 builder.AddComponentParameter(350, "Style", "background-color: var(--neutral-layer-1)");
                 builder.AddComponentParameter(351, "MinimalStyle", true);
-                builder.AddAttribute(352, "ChildContent", gkw ??= new RenderFragment(RenderSubscriptionContent));
+                builder.AddAttribute(352, "ChildContent", subscriptionContentFragment ??= new RenderFragment(RenderSubscriptionContent));
                 builder.CloseComponent();
             }
 
@@ -349,7 +349,7 @@ namespace ZALNOTOR.UI.Components.Components.Devices
                 builder.OpenComponent<FluentAnchorSubscription>(353);
                 // _data is dereferenced without a null check in this card, unlike the group and
                 // time zone cards.
-                builder.AddComponentParameter(354, "Href", gju.eliteNavigationService.GetAreaDetails("EPlusSubs", _data.OverriddenSubscriptionUUID ?? string.Empty));
+                builder.AddComponentParameter(354, "Href", owner.eliteNavigationService.GetAreaDetails("EPlusSubs", _data.OverriddenSubscriptionUUID ?? string.Empty));
                 builder.AddComponentParameter(355, "Typo", Typography.Body);
                 builder.AddComponentParameter(356, "Appearance", Appearance.Hypertext);
                 builder.AddComponentParameter(357, "SubscriptionUUID", _data.OverriddenSubscriptionUUID);
@@ -363,20 +363,20 @@ namespace ZALNOTOR.UI.Components.Components.Devices
                 builder.AddComponentParameter(363, "Disabled", _data.DeviceStatus != DeviceStatusV2.Online);
                 // Shows a spinner while the last send request is still running; a null task counts
                 // as not loading.
-                builder.AddComponentParameter(364, "Loading", gju.RemoteSendDataTask?.IsCompleted == false);
-                builder.AddComponentParameter(365, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(gju, gju.SendData));
+                builder.AddComponentParameter(364, "Loading", owner.RemoteSendDataTask?.IsCompleted == false);
+                builder.AddComponentParameter(365, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(owner, owner.SendData));
                 builder.AddComponentParameter(366, "IconStart", new Icons.Regular.Size16.WeatherPartlyCloudyDay());
                 builder.AddAttribute(367, "ChildContent", new RenderFragment(buttonBuilder => buttonBuilder.AddContent(368, "Send Data")));
                 builder.CloseComponent();
             }
 
-            internal void gny(RenderTreeBuilder builder)
+            internal void BuildLocatorCodeCell(RenderTreeBuilder builder)
             {
                 builder.OpenComponent<FluentStack>(374);
                 builder.AddComponentParameter(375, "Style", "height:100%;");
                 builder.AddComponentParameter(376, "Orientation", Orientation.Vertical);
                 builder.AddComponentParameter(377, "VerticalAlignment", VerticalAlignment.Top);
-                builder.AddAttribute(378, "ChildContent", gla ??= new RenderFragment(RenderLocatorCodeColumn));
+                builder.AddAttribute(378, "ChildContent", locatorCodeColumnFragment ??= new RenderFragment(RenderLocatorCodeColumn));
                 builder.CloseComponent();
             }
 
@@ -392,7 +392,7 @@ namespace ZALNOTOR.UI.Components.Components.Devices
                 builder.AddComponentParameter(386, "Height", "100%");
                 builder.AddComponentParameter(387, "Style", "background-color: var(--neutral-layer-1)");
                 builder.AddComponentParameter(388, "MinimalStyle", true);
-                builder.AddAttribute(389, "ChildContent", gkz ??= new RenderFragment(RenderLocatorCodeContent));
+                builder.AddAttribute(389, "ChildContent", locatorCodeContentFragment ??= new RenderFragment(RenderLocatorCodeContent));
                 builder.CloseComponent();
             }
 
@@ -409,13 +409,13 @@ namespace ZALNOTOR.UI.Components.Components.Devices
                 }
             }
 
-            internal void gob(RenderTreeBuilder builder)
+            internal void BuildStatusCell(RenderTreeBuilder builder)
             {
                 builder.OpenComponent<FluentStack>(397);
                 builder.AddComponentParameter(398, "Style", "height:100%;");
                 builder.AddComponentParameter(399, "Orientation", Orientation.Vertical);
                 builder.AddComponentParameter(400, "VerticalAlignment", VerticalAlignment.Bottom);
-                builder.AddAttribute(401, "ChildContent", gle ??= new RenderFragment(RenderStatusColumn));
+                builder.AddAttribute(401, "ChildContent", statusColumnFragment ??= new RenderFragment(RenderStatusColumn));
                 builder.CloseComponent();
             }
 
@@ -423,14 +423,14 @@ namespace ZALNOTOR.UI.Components.Components.Devices
             {
                 builder.OpenComponent<FluentLabel>(402);
                 builder.AddComponentParameter(403, "Typo", Typography.H4);
-                builder.AddAttribute(404, "ChildContent", pl.ggy ??= new RenderFragment(pl.gfp.gja));
+                builder.AddAttribute(404, "ChildContent", labels.statusCaptionFragment ??= new RenderFragment(labels.captionSet.StatusCaption));
                 builder.CloseComponent();
                 builder.AddMarkupContent(406, "\r\n                                    ");
                 builder.OpenComponent<FluentCard>(407);
                 builder.AddComponentParameter(408, "Height", "100%");
                 builder.AddComponentParameter(409, "Style", "background-color: var(--neutral-layer-1)");
                 builder.AddComponentParameter(410, "MinimalStyle", true);
-                builder.AddAttribute(411, "ChildContent", gld ??= new RenderFragment(RenderStatusCard));
+                builder.AddAttribute(411, "ChildContent", statusCardFragment ??= new RenderFragment(RenderStatusCard));
                 builder.CloseComponent();
             }
 
@@ -439,7 +439,7 @@ namespace ZALNOTOR.UI.Components.Components.Devices
                 builder.OpenComponent<FluentStack>(412);
                 builder.AddComponentParameter(413, "Orientation", Orientation.Horizontal);
                 builder.AddComponentParameter(414, "VerticalAlignment", VerticalAlignment.Bottom);
-                builder.AddAttribute(415, "ChildContent", glc ??= new RenderFragment(RenderStatusContent));
+                builder.AddAttribute(415, "ChildContent", statusContentFragment ??= new RenderFragment(RenderStatusContent));
                 builder.CloseComponent();
             }
 
@@ -458,13 +458,13 @@ namespace ZALNOTOR.UI.Components.Components.Devices
                 builder.CloseComponent();
             }
 
-            internal void gof(RenderTreeBuilder builder)
+            internal void BuildProductCell(RenderTreeBuilder builder)
             {
                 builder.OpenComponent<FluentStack>(427);
                 builder.AddComponentParameter(428, "Style", "height:100%;");
                 builder.AddComponentParameter(429, "Orientation", Orientation.Vertical);
                 builder.AddComponentParameter(430, "VerticalAlignment", VerticalAlignment.Bottom);
-                builder.AddAttribute(431, "ChildContent", gli ??= new RenderFragment(RenderProductColumn));
+                builder.AddAttribute(431, "ChildContent", productColumnFragment ??= new RenderFragment(RenderProductColumn));
                 builder.CloseComponent();
             }
 
@@ -479,7 +479,7 @@ namespace ZALNOTOR.UI.Components.Components.Devices
                 builder.AddComponentParameter(438, "Height", "100%");
                 builder.AddComponentParameter(439, "MinimalStyle", true);
                 builder.AddComponentParameter(440, "Style", "background-color: var(--neutral-layer-1)");
-                builder.AddAttribute(441, "ChildContent", glh ??= new RenderFragment(RenderProductContent));
+                builder.AddAttribute(441, "ChildContent", productContentFragment ??= new RenderFragment(RenderProductContent));
                 builder.CloseComponent();
             }
 
@@ -505,14 +505,14 @@ namespace ZALNOTOR.UI.Components.Components.Devices
                     builder.OpenComponent<FluentSecureButton>(452);
                     builder.AddComponentParameter(453, "Policy", "Maintenance and Troubleshooting");
                     // The spinner tracks RemoteUpdateTask, separately from the Send Data button.
-                    builder.AddComponentParameter(454, "Loading", gju.RemoteUpdateTask?.IsCompleted == false);
-                    builder.AddComponentParameter(455, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(gju, gju.SoftwareUpdate));
+                    builder.AddComponentParameter(454, "Loading", owner.RemoteUpdateTask?.IsCompleted == false);
+                    builder.AddComponentParameter(455, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(owner, owner.SoftwareUpdate));
                     builder.AddComponentParameter(456, "IconStart", new Icons.Regular.Size16.ArrowUpExclamation());
                     // Like Send Data, an update can only be started while the device is Online.
                     builder.AddComponentParameter(457, "Disabled", _data.DeviceStatus != DeviceStatusV2.Online);
                     builder.AddComponentParameter(458, "Title", "Update this device's software");
                     builder.AddComponentParameter(459, "Appearance", Appearance.Accent);
-                    builder.AddAttribute(460, "ChildContent", glg ??= new RenderFragment(RenderUpdateButtonContent));
+                    builder.AddAttribute(460, "ChildContent", updateButtonContentFragment ??= new RenderFragment(RenderUpdateButtonContent));
                     builder.CloseComponent();
                 }
             }
@@ -522,7 +522,7 @@ namespace ZALNOTOR.UI.Components.Components.Devices
                 builder.AddContent(461, "Update Device to ");
                 // The button text names the version the device will be updated to, taken from the
                 // version service.
-                builder.AddContent(462, gju.DeviceVersionService.GetTargetVersion().ToString());
+                builder.AddContent(462, owner.DeviceVersionService.GetTargetVersion().ToString());
             }
         }
     }

@@ -80,7 +80,7 @@ public class MessageControl : Control
 
         // Periods past the fourth of every message are numbered in one running sequence from here,
         // in message order. Each still carries its own message ordinal.
-        int periodslinesoverflow_ordinal = (BASIC_PERIODSLINE_COUNT + 1) * 4;
+        int periodslinesoverflow_ordinal = 605;
 
         foreach (var message in ScheduledMessages.Take(BASIC_PERIODSLINE_COUNT).Select((x, i) => new { x, i }))
         {

@@ -1,3 +1,4 @@
+using Bunit;
 using Microsoft.Extensions.Logging;
 using ZenroRo.Elite.TotalClient.Abstractions.SubscriptionsV2;
 using System.Collections.Concurrent;
@@ -134,6 +135,23 @@ public class EliteServicesTests(EcmHostFactory factory)
         Assert.Equal("Hotel Berlin", renamed.SubscriptionName);
         Assert.Equal(added.SubscriptionUUID, newDefault.SubscriptionUUID);
         Assert.False(oldDefault.SubscriptionIsDefault);
+        Assert.DoesNotContain(await subscriptions.GetSubscriptionsAsync(), s => s.SubscriptionUUID == added.SubscriptionUUID);
+    }
+
+    [Fact]
+    public async Task A_customer_deleted_on_its_details_page_is_removed_and_the_page_returns_to_the_customer_list()
+    {
+        using var scope = factory.Services.CreateScope();
+        var subscriptions = scope.ServiceProvider.GetRequiredService<ISubscriptionServiceV2>();
+        var added = await subscriptions.CreateSubscriptionAsync(s => { s.SubscriptionName = "Lobby"; s.SubscriptionCode = "LBY"; s.SubscriptionNotes = ""; s.SubscriptionAccessToken = "DEMO-WEATHER"; s.SubscriptionFeatures = (ZenroRo.Core.Tools.Collections.ValueList<string>)new[] { SubscriptionFeatures.Weather }; });
+        using var context = new BunitContext();
+
+        var details = QuickSetupWizardTests.RenderAsAdmin<ZALNOTOR.UI.Components.Components.ElitePlus.SubscriptionDetailsComponent>(context, scope.ServiceProvider, p => p.Add(c => c.SubscriptionUUID, added.SubscriptionUUID));
+        details.WaitForAssertion(() => details.FindAll("fluent-button").First(b => b.TextContent.Trim() == "Delete").Click(), TimeSpan.FromSeconds(10));
+        details.WaitForAssertion(() => details.FindAll("fluent-dialog:not([hidden]) fluent-button").First(b => b.TextContent.Trim() == "OK").Click(), TimeSpan.FromSeconds(10));
+
+        var navigation = context.Services.GetRequiredService<Microsoft.AspNetCore.Components.NavigationManager>();
+        details.WaitForAssertion(() => Assert.EndsWith("/ECM/EPlusSubs/List", navigation.Uri), TimeSpan.FromSeconds(10));
         Assert.DoesNotContain(await subscriptions.GetSubscriptionsAsync(), s => s.SubscriptionUUID == added.SubscriptionUUID);
     }
 

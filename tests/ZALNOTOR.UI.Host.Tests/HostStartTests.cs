@@ -161,6 +161,25 @@ public class HostStartTests
     }
 
     [Fact]
+    public async Task A_user_whose_password_an_admin_reset_is_still_locked_out_by_wrong_passwords()
+    {
+        using var scope = factory.Services.CreateScope();
+        var users = UsersAsAdmin(scope);
+        using var client = factory.CreateClient(new WebApplicationFactoryClientOptions { AllowAutoRedirect = false });
+
+        var user = await users.CreateUserAsync("reception@ecm.local", "reception@ecm.local", default, "Recep-Passw0rd!");
+        await users.UpdateUserPasswordAsync(user.Id, "Reset-Passw0rd!");
+        for (var attempt = 0; attempt < 5; attempt++)
+        {
+            await SignInAsync(client, "reception@ecm.local", "Wrong-Passw0rd!");
+        }
+        var afterWrongPasswords = await SignInAsync(client, "reception@ecm.local", "Reset-Passw0rd!");
+        await users.DeleteUserAsync(user.Id);
+
+        Assert.Contains("Lockout", afterWrongPasswords.Headers.Location?.OriginalString);
+    }
+
+    [Fact]
     public async Task The_add_user_dialog_refuses_an_e_mail_that_another_user_has_and_stays_open()
     {
         using var scope = factory.Services.CreateScope();

@@ -556,8 +556,7 @@ namespace ZALNOTOR.UI.Host.Data
 
         /// <summary>
         /// Sets a new password without knowing the old one by issuing and immediately redeeming a
-        /// reset token. Lockout is disabled even when the reset fails, because that call comes
-        /// before the result check.
+        /// reset token. A successful reset also ends any lockout; lockout itself stays enabled.
         /// </summary>
         public async Task<IdentityUserDTO?> UpdateUserPasswordAsync(string userID, string password, CancellationToken cancellationToken)
         {
@@ -582,13 +581,13 @@ namespace ZALNOTOR.UI.Host.Data
 
                 var changePasswordResult = await userManager.ResetPasswordAsync(existingUser, resetpasstoken, password);
 
-                // With lockout disabled, failed sign-ins no longer lock the account and any
-                // existing LockoutEnd is ignored by sign-in.
-                var lockoutresult = await userManager.SetLockoutEnabledAsync(existingUser, false);
                 if (!changePasswordResult.Succeeded)
                 {
                     throw new UserUpdateFailedException("Error: " + string.Join(",", changePasswordResult.Errors.Select(error => error.Description)));
                 }
+                // Clearing LockoutEnd lets the user sign in with the new password at once, while
+                // failed sign-ins still lock the account.
+                var lockoutresult = await userManager.SetLockoutEndDateAsync(existingUser, null);
 
                 result = await this.UserDTOFromAppUser(existingUser);
                 return result;

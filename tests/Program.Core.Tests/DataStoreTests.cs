@@ -120,4 +120,22 @@ public class DataStoreTests : IDisposable
         Assert.Equal(new TimeOnly(8, 0), designer.StartTime);
         Assert.Equal(ValidDirections.Up, designer.ValidDirections);
     }
+
+    [Fact]
+    public void A_continuous_schedule_with_no_end_date_runs_its_first_day_to_the_end_of_the_day()
+    {
+        var schedule = new SimpleScheduleDefinitionMutable
+        {
+            StartDate = new DateTime(2025, 3, 1),
+            StartTime = DateTime.MinValue.AddHours(8),
+            EndTime = DateTime.MinValue.AddHours(17),
+        };
+
+        var records = schedule.AsDTO();
+
+        Assert.Equal(2, records.Length);
+        Assert.Equal(new DateTime(2025, 3, 1), records[0].EndDate);
+        Assert.Equal(DateTime.MinValue.AddHours(8), records[0].StartTime);
+        Assert.Null(records[0].EndTime);
+    }
 }

@@ -460,6 +460,7 @@ public record SimpleScheduleDefinitionMutable : ISimpleScheduleImmutable
             var first = result with
             {
                 EndDate = model.startDate,
+                EndTime = null,
             };
 
             var second = result with

@@ -158,17 +158,17 @@ public partial class ReplaceDeviceDialog : ComponentBase, IDialogContentComponen
             {
                 // After the settings are copied, the old device is renamed with an "OLD_" prefix
                 // so the two devices can be told apart.
-                this._deviceService.UpdateDeviceAsync(Content.DeviceUUID, x => { x.DeviceName = "OLD_" + Content.DeviceName; }, this.dialogCancelSource.Token);
+                await this._deviceService.UpdateDeviceAsync(Content.DeviceUUID, x => { x.DeviceName = "OLD_" + Content.DeviceName; }, this.dialogCancelSource.Token);
                 // Force a refresh
                 await this.InvokeAsync(StateHasChanged);
 
-            })
+            }).Unwrap()
             .ContinueWithButThrowFaults(async t =>
             {
                 await this.RemoteService.SetTimeZoneAsync(this.selectedReplacement, Content.TimeZone.Id, RemoteServiceDefaults.SetTimeZoneTimeout, this.dialogCancelSource.Token);
                 // Force a refresh
                 await this.InvokeAsync(StateHasChanged);
-            });
+            }).Unwrap();
         // Re-renders once the chain ends so the Next button's disabled state is checked again.
         this.LastRemoteTask.ContinueWith(t =>
         {
@@ -180,10 +180,10 @@ public partial class ReplaceDeviceDialog : ComponentBase, IDialogContentComponen
     }
     public void CopyDesign()
     {
-        LastRemoteTask = RemoteService.PublishDesignCollectionToDevicesAsync(selectedReplacement, Content.DesignCollectionUUID, RemoteServiceDefaults.PublishDesignCollectionToDevicesTimeout, cancellationToken: dialogCancelSource.Token).ContinueWith(async t =>
+        LastRemoteTask = RemoteService.PublishDesignCollectionToDevicesAsync(selectedReplacement, Content.DesignCollectionUUID, RemoteServiceDefaults.PublishDesignCollectionToDevicesTimeout, cancellationToken: dialogCancelSource.Token).ContinueWithButThrowFaults(async t =>
         {
             await this.InvokeAsync(StateHasChanged);
-        });
+        }).Unwrap();
         this.LastRemoteTask.ContinueWith(t =>
         {
             return InvokeAsync(StateHasChanged);

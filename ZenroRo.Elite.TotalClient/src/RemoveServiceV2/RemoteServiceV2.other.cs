@@ -77,13 +77,13 @@
                 var connectionInfo_device_DownloadingCollection = await GetConnectionInfoV2(deviceUUID, deviceOperationCanmcellationToken);
 
                 
-                Context client_device_AquiringLock = await GetElitePITotalClientAsync
+                using Context client_device_AquiringLock = await GetElitePITotalClientAsync
                 (
                     deviceUUID:deviceUUID,
                     cancellationToken:deviceOperationCanmcellationToken
                 );
                 
-                Context client_device_DownloadingCollection = await GetElitePITotalClientAsync
+                using Context client_device_DownloadingCollection = await GetElitePITotalClientAsync
                 (
                     deviceUUID:deviceUUID,
                     cancellationToken:deviceOperationCanmcellationToken
@@ -169,13 +169,13 @@
                         cancellationToken: downloadingRgsProgress.CancellationToken
                     );
 
-                    Context? contextAquiringLock = await GetElitePITotalClientAsync
+                    using Context? contextAquiringLock = await GetElitePITotalClientAsync
                     (
                         deviceUUID: deviceUUID, 
                         cancellationToken: acquiringRgsCacheLockProgress.CancellationToken
                     );
 
-                    Context? contextDownloadingCollection = await GetElitePITotalClientAsync
+                    using Context? contextDownloadingCollection = await GetElitePITotalClientAsync
                     (
                         deviceUUID: deviceUUID,
                         cancellationToken: downloadingRgsProgress.CancellationToken
@@ -236,13 +236,13 @@
                         throw new Exception("Can't Lock a Context Twice");
                     }
                     
-                    // Cancellation is checked here, after the lock flag is set and before the try
-                    // that clears it, so a cancel at this point throws with intLock still at 1.
-                    acquiringRgsCacheLockProgress.CancellationToken.ThrowIfCancellationRequested(); //throw at safe place
                     //**********************BEGIN CRITICAL SECTION ***************************************************************************************************
                     
                     try
                     {
+                        // Cancellation is checked inside the try, so a cancel just after the lock
+                        // flag is set still reaches the finally that clears it.
+                        acquiringRgsCacheLockProgress.CancellationToken.ThrowIfCancellationRequested(); //throw at safe place
                         // This call runs on the whole operation token rather than the lock step's
                         // token, so cancelling only the lock progress task does not abort a
                         // download already under way.

@@ -93,12 +93,12 @@ namespace ZenroRo.FluentUI.Common
             {
                 RenderFragment frag = (x) =>
                 {
-                    x.OpenElement(0, "FluentSecureAnchor");
-                    x.AddAttribute(1, "Href", href);
-                    x.AddAttribute(2, "Policy", this.Policy);
-                    x.AddAttribute(3, "Appearance", Appearance);
-                    x.AddContent(4, display );
-                    x.CloseElement();
+                    x.OpenComponent<FluentSecureAnchor>(0);
+                    x.AddComponentParameter(1, "Href", href);
+                    x.AddComponentParameter(2, "Policy", this.Policy);
+                    x.AddComponentParameter(3, "Appearance", Appearance);
+                    x.AddComponentParameter(4, "ChildContent", (RenderFragment)(content => content.AddContent(5, display)));
+                    x.CloseComponent();
                 };
                 builder.AddContent(0, frag);
                 return;

@@ -4,6 +4,8 @@ using System.Text;
 using Microsoft.Extensions.DependencyInjection;
 using ZenroRo.Elite.TotalClient.Abstractions.ScannerV2;
 using ZenroRo.Elite.TotalClient.Abstractions.ENETv2;
+using ZenroRo.Elite.TotalClient.Abstractions.DeviceV2;
+using ZenroRo.Elite.TotalClient.Abstractions.GroupsV2;
 using ZALNOTOR.UI.Components.Components.ENETs;
 using Bunit;
 
@@ -64,14 +66,7 @@ public class NetworkScanTests
     {
         using var scope = factory.Services.CreateScope();
         var enets = scope.ServiceProvider.GetRequiredService<IENETServiceV2>();
-        var enet = await enets.CreateENETAsync(e =>
-        {
-            e.ENETName = "Lobby ENET";
-            e.ENETCode = "LOBBY";
-            e.ENETIPAddress = "127.0.0.3";
-            e.ENETPhysicalAddress = "020000E11703";
-            e.ENETOwner = "MANUAL";
-        });
+        var enet = await CreateManualENETAsync(enets, "Lobby ENET", "LOBBY", 3);
         using BunitContext context = new();
         // As the list links it: /ECM/ENETs/Details/127.0.0.3.
         var detail = QuickSetupWizardTests.RenderAsAdmin<ENETDetail>(context, scope.ServiceProvider, p => p.Add(d => d.ENETUUID, enet.ENETIPAddress));
@@ -82,6 +77,60 @@ public class NetworkScanTests
         for (var wait = 0; (await enets.GetENETsAsync()).Any(e => e.ENETUUID == enet.ENETUUID) && wait < 20; wait++) await Task.Delay(250);
         Assert.DoesNotContain(await enets.GetENETsAsync(), e => e.ENETUUID == enet.ENETUUID);
     }
+
+    [Fact]
+    public async Task The_ENET_list_links_each_address_to_its_details_page()
+    {
+        using var scope = factory.Services.CreateScope();
+        var enets = scope.ServiceProvider.GetRequiredService<IENETServiceV2>();
+        var enet = await CreateManualENETAsync(enets, "Garage ENET", "GARAGE", 4);
+        using BunitContext context = new();
+
+        var list = QuickSetupWizardTests.RenderAsAdmin<ENETList>(context, scope.ServiceProvider);
+        list.WaitForAssertion(() => Assert.Contains(list.FindAll("fluent-anchor"),
+            a => a.TextContent.Trim() == "127.0.0.4" && a.GetAttribute("href") == $"/ECM/ENETs/Details/{enet.ENETUUID}"), TimeSpan.FromSeconds(20));
+        await enets.RemoveENETsAsync([enet.ENETUUID]);
+    }
+
+    [Fact]
+    public async Task Set_Group_on_an_ENET_shows_an_error_when_its_display_cannot_be_moved()
+    {
+        using var scope = factory.Services.CreateScope();
+        var enets = scope.ServiceProvider.GetRequiredService<IENETServiceV2>();
+        var groups = scope.ServiceProvider.GetRequiredService<IDeviceGroupServiceV2>();
+        var devices = scope.ServiceProvider.GetRequiredService<IDeviceServiceV2>();
+        var enet = await CreateManualENETAsync(enets, "Roof ENET", "ROOF", 5);
+        var device = await devices.CreateDeviceAsync(d =>
+        {
+            d.DeviceName = "Roof 1";
+            d.DeviceCode = "R-1";
+            d.DeviceNotes = "";
+            d.ENet = n => { n.IPAddress = "127.0.0.5"; n.Port = 5120; };
+        });
+        var group = await groups.CreateDeviceGroupAsync(g => { g.DeviceGroupName = "Roof"; g.DeviceGroupCode = "RF"; });
+        using BunitContext context = new();
+        var detail = QuickSetupWizardTests.RenderAsAdmin<ENETDetail>(context, scope.ServiceProvider, p => p.Add(d => d.ENETUUID, enet.ENETIPAddress));
+
+        detail.WaitForAssertion(() => detail.FindAll("fluent-button").First(b => b.TextContent.Trim() == "Set Group").Click(), TimeSpan.FromSeconds(20));
+        detail.WaitForAssertion(() => detail.FindAll("fluent-dialog:not([hidden]) fluent-option").First(o => o.TextContent.Contains("RF - Roof")).Click(), TimeSpan.FromSeconds(10));
+        // The group is removed while the picker is open, so moving the display into it fails.
+        await groups.RemoveDeviceGroupsAsync([group.DeviceGroupUUID]);
+        detail.WaitForAssertion(() => detail.FindAll("fluent-dialog:not([hidden]) fluent-button").First(b => b.TextContent.Trim() == "Select").Click(), TimeSpan.FromSeconds(10));
+
+        detail.WaitForAssertion(() => Assert.Contains("Error occurred while processing the request", detail.Markup), TimeSpan.FromSeconds(20));
+        await devices.RemoveDevicesAsync([device.DeviceUUID]);
+        await enets.RemoveENETsAsync([enet.ENETUUID]);
+    }
+
+    /// <summary>An ENET added by hand at 127.0.0.<paramref name="host"/>.</summary>
+    private static Task<ENETDTOV2> CreateManualENETAsync(IENETServiceV2 enets, string name, string code, int host) => enets.CreateENETAsync(e =>
+    {
+        e.ENETName = name;
+        e.ENETCode = code;
+        e.ENETIPAddress = $"127.0.0.{host}";
+        e.ENETPhysicalAddress = $"020000E1170{host}";
+        e.ENETOwner = "MANUAL";
+    });
 
     private static TcpListener Listen(string greeting)
     {

@@ -214,9 +214,10 @@ string[] DesignCollectionUUIDs);
                 }
 
                 // The continuation runs whether the updates succeed or fail, and re-renders
-                // through InvokeAsync so the Loading state of the Set Group button clears.
-                RemoteAssignTask = Task.WhenAll(RemoteAssignTasks)
-                    .ContinueWith(x =>
+                // through InvokeAsync so the Loading state of the Set Group button clears. The
+                // combined task itself is kept, so a failed update shows as an error.
+                RemoteAssignTask = Task.WhenAll(RemoteAssignTasks);
+                RemoteAssignTask.ContinueWith(x =>
                     {
                         return InvokeAsync(StateHasChanged);
                     });
@@ -303,8 +304,8 @@ string[] DesignCollectionUUIDs);
 
             // The button's Loading state follows this combined task, and the continuation
             // re-renders once it has finished.
-            RemoteSendDataTask = Task.WhenAll(RemoteSendDataTasks)
-                .ContinueWith(x =>
+            RemoteSendDataTask = Task.WhenAll(RemoteSendDataTasks);
+            RemoteSendDataTask.ContinueWith(x =>
                 {
                     return InvokeAsync(StateHasChanged);
                 });

@@ -92,7 +92,7 @@ public class Graph
 
     /// <summary>
     /// Throws while any edge still references the id, so edges must be removed first. It also
-    /// throws when the id is a key in SubGraphs.
+    /// throws when a node that is not a subgraph has an id that is a key in SubGraphs.
     /// </summary>
     public void Remove(Node node)
     {
@@ -103,7 +103,7 @@ public class Graph
                 throw new Exception("Node is part of an edge");
             }
 
-            if (SubGraphs.ContainsKey(node.DiagramUUID))
+            if (node is not SubGraph && SubGraphs.ContainsKey(node.DiagramUUID))
             {
                 throw new Exception("Node is part of an subgraph");
             }

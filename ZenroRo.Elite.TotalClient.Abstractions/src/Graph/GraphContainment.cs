@@ -1,7 +1,8 @@
 namespace ZenroRo.Elite.TotalClient.Abstractions.Graph;
 
 /// <summary>
-/// Flags: Bank is 1, Group is 2 and Car is 4; All is 7, which sets all three bits.
+/// Flags: Bank is 1, Group is 2, Car is 4 and Collection is 8; All is 7, which sets the first
+/// three bits.
 /// </summary>
 [Flags]
 public enum GraphContainment
@@ -9,7 +10,7 @@ public enum GraphContainment
     Bank = 1,
     Group = 2,
     Car = 4,
-    Collection = 5,
+    Collection = 8,
     All = 7,
     // A lift car seen as one channel of displays.
     Channel = Car,

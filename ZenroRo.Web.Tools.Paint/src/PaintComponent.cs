@@ -34,9 +34,9 @@ namespace ZenroRo.Web.Tools.Paint
         {
             if (this.imageURL != null)
             {
-                // Only "=" is escaped, so a data or query URL can still be passed as the image
-                // parameter. Other reserved characters pass through unchanged.
-                return "/_content/ZenroRo.Web.Tools.Paint/paint.html?image=" + this.imageURL.Replace("=", "%3d");
+                // The whole address is escaped, so a data or query URL reaches the editor's image
+                // parameter unchanged.
+                return "/_content/ZenroRo.Web.Tools.Paint/paint.html?image=" + Uri.EscapeDataString(this.imageURL);
             }
             return "/_content/ZenroRo.Web.Tools.Paint/paint.html";
         }

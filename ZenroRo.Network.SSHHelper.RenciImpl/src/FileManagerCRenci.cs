@@ -166,7 +166,7 @@ public class FileManagerCRenci : IFileManagerCWithDospose
     {
         if (searchOption == SearchOption.AllDirectories)
         {
-            // Recursion below is bounded by the fixed depth passed in, not by this option.
+            // Only this option walks subfolders below, to a fixed depth.
             throw new NotImplementedException("Renci V3 Not Support by SBridge");
         }
 
@@ -183,7 +183,8 @@ public class FileManagerCRenci : IFileManagerCWithDospose
             throw new ArgumentException($"'{nameof(directorypath)}' Must have directory separators in the start and end", nameof(directorypath));
         }
 
-        // Walks at most ten levels below the starting folder, so deeper entries are left out.
+        // With AllDirectories, walks at most ten levels below the starting folder, so deeper
+        // entries are left out; TopDirectoryOnly lists the folder itself.
         IReadOnlyList<ISftpFile> list = await this.ListDirectoryAsync(directorypath, searchOption, 0, 10);
         string workingdirectory = await (await this.sSHClientWrapper.GetEliteRemotePathProviderAsync(cancellationToken)).GetWorkingDirectoryAsync();
         return list.Select(x =>
@@ -212,7 +213,7 @@ public class FileManagerCRenci : IFileManagerCWithDospose
         List<ISftpFile> curFiles = (await this._ListDirectoryAsync(filepath)).Where(x => !this.ignoredirs.Contains(x.Name, StringComparer.OrdinalIgnoreCase)).ToList();
         files.AddRange(curFiles);
 
-        if (level < maxlevel)
+        if (level < maxlevel && searchOption == SearchOption.AllDirectories)
         {
             foreach (ISftpFile item in curFiles.Where(c => c.IsDirectory))
             {

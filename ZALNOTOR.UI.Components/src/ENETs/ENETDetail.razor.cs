@@ -218,9 +218,9 @@ string[] DesignCollectionUUIDs);
                 // combined task itself is kept, so a failed update shows as an error.
                 RemoteAssignTask = Task.WhenAll(RemoteAssignTasks);
                 RemoteAssignTask.ContinueWith(x =>
-                    {
-                        return InvokeAsync(StateHasChanged);
-                    });
+                {
+                    return InvokeAsync(StateHasChanged);
+                });
 
 
                 // LastRemoteTask drives the shared TaskLoadingMessageBar, so it points at
@@ -306,9 +306,9 @@ string[] DesignCollectionUUIDs);
             // re-renders once it has finished.
             RemoteSendDataTask = Task.WhenAll(RemoteSendDataTasks);
             RemoteSendDataTask.ContinueWith(x =>
-                {
-                    return InvokeAsync(StateHasChanged);
-                });
+            {
+                return InvokeAsync(StateHasChanged);
+            });
 
             LastRemoteTask = RemoteSendDataTask;
 
